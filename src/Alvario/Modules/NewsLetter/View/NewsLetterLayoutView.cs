@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+namespace Alvario.Modules.NewsLetter.View
+{
+    [Obsolete]
+    public class NewsLetterLayoutView : MonoBehaviour
+    {}
+}

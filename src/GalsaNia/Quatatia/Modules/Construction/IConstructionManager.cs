@@ -1,0 +1,94 @@
+using GalsaNia.Core.Debug;
+using GalsaNia.Core.Game;
+using GalsaNia.Core.Game.Async;
+using GalsaNia.Core.Game.Config;
+using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Game.Queries;
+using GalsaNia.Core.Game.Storage;
+using GalsaNia.Core.MiscUtils;
+using GalsaNia.Core.Services;
+using GalsaNia.Core.Toolbox.Extended;
+using GalsaNia.Quatatia.Helper;
+using GalsaNia.Quatatia.Modules.Animals.Jobs;
+using GalsaNia.Quatatia.Modules.Animals.Park;
+using GalsaNia.Quatatia.Modules.Bookmarks;
+using GalsaNia.Quatatia.Modules.Commands;
+using GalsaNia.Quatatia.Modules.Construction.Park;
+using GalsaNia.Quatatia.Modules.Effects;
+using GalsaNia.Quatatia.Modules.Effects.Common;
+using GalsaNia.Quatatia.Modules.Effects.Factories;
+using GalsaNia.Quatatia.Modules.Effects.Interfaces;
+using GalsaNia.Quatatia.Modules.Items.Equipment.Tools;
+using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Modules.Jobs;
+using GalsaNia.Quatatia.Modules.Jobs.Info;
+using GalsaNia.Quatatia.Modules.ServerSync;
+using GalsaNia.Quatatia.Modules.Unlocking;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.GameObjectParts;
+using GalsaNia.Quatatia.Requests;
+using GalsaNia.Quatatia.Requests.Attributes;
+using GalsaNia.Quatatia.Requests.ServerWorkerService;
+using GalsaNia.Quatatia.Requests.WorldService;
+using GalsaNia.Quatatia.Requests.WorldService.Response;
+using GalsaNia.Quatatia.Scripts.Agriculture;
+using GalsaNia.Quatatia.Scripts.Animals;
+using GalsaNia.Quatatia.Scripts.Animals.Interactions;
+using GalsaNia.Quatatia.Scripts.Layout;
+using GalsaNia.Quatatia.Tools.Park;
+using GalsaNia.Quatatia.Tools.Park.Common;
+using GalsaNia.Quatatia.ValueObjects;
+using GalsaNia.Quatatia.ValueObjects.ConstructionData;
+using GalsaNia.Quatatia.ValueObjects.Effect;
+using GalsaNia.Quatatia.ValueObjects.ExtensionData;
+using GalsaNia.Quatatia.ValueObjects.WorkingPlace;
+using GalsaNia.Quatatia.Modules.Mongo;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Notifications.NotificationCreation;
+using GalsaNia.Quatatia.Modules.Reservation;
+using GalsaNia.Quatatia.Scripts.Notifications;
+using GalsaNia.Quatatia.Services;
+using GalsaNia.Quatatia.Tools.Park.Common.Cost.CostProvider;
+using GalsaNia.Quatatia.Utils;
+using System.Collections.Generic;
+using GalsaNia.Quatatia.Modules.Effects.States;
+using GalsaNia.Quatatia.Modules.Environment;
+using GalsaNia.Quatatia.Modules.Jobs.Builder;
+using GalsaNia.Quatatia.Modules.Production;
+using GalsaNia.Quatatia.Park.Common;
+using GalsaNia.Quatatia.Modules.Settings;
+using GalsaNia.Quatatia.Settings;
+using GalsaNia.Quatatia.UI;
+
+namespace GalsaNia.Quatatia.Modules.Construction
+{
+    /// <summary>
+    /// Lists plans, starts and finishes constructions, and reports which products are still missing
+    /// for one.
+    /// </summary>
+    public interface IConstructionManager
+    {
+        IEnumerable<IConstructionPlan> ConstructionPlans { get; }
+        /// <summary>
+        /// Returns the entity that results when the given construction is finished.
+        /// </summary>
+        GameEntity ConstructionFinished(ConstructionDataProvider constructionDataProvider);
+        /// <summary>
+        /// Looks a plan up by its id string.
+        /// </summary>
+        IConstructionPlan GetPlan(string planId);
+        /// <summary>
+        /// showResourceEffect defaults to true. Pass false to start without the resource effect.
+        /// </summary>
+        void StartConstruction(ConstructionDataProvider construction, bool showResourceEffect = true);
+        /// <summary>
+        /// Missing products come back as product counts for the given construction.
+        /// </summary>
+        IEnumerable<ProductCount> GetMissingProducts(VOConstruction construction);
+        /// <summary>
+        /// Builds from a template id at the origin cell. Unlike StartConstruction, this takes no
+        /// construction data provider.
+        /// </summary>
+        GameEntity CreateConstructionForFree(string templateId, Cell origin);
+    }
+}

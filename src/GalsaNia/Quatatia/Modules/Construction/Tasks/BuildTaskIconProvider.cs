@@ -1,0 +1,37 @@
+using Galsania.Quatatia.Tutorial;
+using GalsaNia.Quatatia.Modules.Tasks.TaskIconProvider;
+
+using UnityEngine;
+
+namespace GalsaNia.Quatatia.Modules.Construction.Tasks
+{
+    public class BuildTaskIconProvider : ITaskIconProvider
+    {
+        /// <summary>
+        /// IDs that already contain "construction" are used as they are. Otherwise the text before
+        /// the first "_" is replaced with "construction", so "deco_tree" becomes
+        /// "construction_tree".
+        /// </summary>
+        public BuildTaskIconProvider(string objectId)
+        {
+            if (objectId.Contains("construction"))
+            {
+                _constructionId = objectId;
+            }
+
+            else
+            {
+                // If there is no "_", IndexOf returns -1 and Substring throws.
+                var seperatorPosition = objectId.IndexOf("_");
+                _constructionId = objectId.Replace(objectId.Substring(0, seperatorPosition), "construction");
+            }
+        }
+
+        public Sprite GetIcon()
+        {
+            return VOConstructionPlan.GetIcon(_constructionId);
+        }
+
+        private string _constructionId;
+    }
+}

@@ -1,0 +1,81 @@
+using GalsaNia.Core.Game.Async;
+using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Game.Queries;
+using GalsaNia.Core.Game.Services;
+using GalsaNia.Core.MiscUtils;
+using GalsaNia.Core.Services;
+using GalsaNia.Quatatia.Finance;
+using GalsaNia.Quatatia.Helper;
+using GalsaNia.Quatatia.Input.Messages;
+using GalsaNia.Quatatia.Localization;
+using GalsaNia.Quatatia.Modules.Animals.Park;
+using GalsaNia.Quatatia.Modules.Audio;
+using GalsaNia.Quatatia.Modules.Bookmarks;
+using GalsaNia.Quatatia.Modules.ChanceSystem;
+using GalsaNia.Quatatia.Modules.Construction;
+using GalsaNia.Quatatia.Modules.Effects.Common;
+using GalsaNia.Quatatia.Modules.Effects.Constants;
+using GalsaNia.Quatatia.Modules.Effects.Factories;
+using GalsaNia.Quatatia.Modules.Effects.Interfaces;
+using GalsaNia.Quatatia.Modules.Effects.Orchestrator;
+using GalsaNia.Quatatia.Modules.Effects.Orchestrator.Constants;
+using GalsaNia.Quatatia.Modules.Employees;
+using GalsaNia.Quatatia.Modules.EventSystem;
+using GalsaNia.Quatatia.Modules.EventSystem.OptionResults;
+using GalsaNia.Quatatia.Modules.EventUI.Controller;
+using GalsaNia.Quatatia.Modules.FeatureMaintenance.Effects;
+using GalsaNia.Quatatia.Modules.Friends;
+using GalsaNia.Quatatia.Modules.Friends.Visit;
+using GalsaNia.Quatatia.Modules.Friends.Visit.FriendStates;
+using GalsaNia.Quatatia.Modules.FromTo;
+using GalsaNia.Quatatia.Modules.Items;
+using GalsaNia.Quatatia.Modules.Items.Equipment;
+using GalsaNia.Quatatia.Modules.Items.Factories;
+using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Modules.Jobs;
+using GalsaNia.Quatatia.Modules.Jobs.Extenders;
+using GalsaNia.Quatatia.Modules.Jobs.Info;
+using GalsaNia.Quatatia.Modules.Layout;
+using GalsaNia.Quatatia.Modules.Mentor;
+using GalsaNia.Quatatia.Modules.Mongo;
+using GalsaNia.Quatatia.Modules.Music;
+using GalsaNia.Quatatia.Modules.NBE;
+using GalsaNia.Quatatia.Modules.Packages.StaticContent;
+using GalsaNia.Quatatia.Modules.Packages.StaticContent.StaticContent.Constants;
+using GalsaNia.Quatatia.Modules.Park;
+using GalsaNia.Quatatia.Modules.Player;
+using GalsaNia.Quatatia.Modules.Quests;
+using GalsaNia.Quatatia.Modules.Quests.Constants;
+using GalsaNia.Quatatia.Modules.Reservation;
+using GalsaNia.Quatatia.Modules.ServerSync;
+using GalsaNia.Quatatia.Modules.ServerSync.Synchronizing;
+using GalsaNia.Quatatia.Modules.Settings;
+using GalsaNia.Quatatia.Modules.Storage;
+using GalsaNia.Quatatia.Modules.Unlocking;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Requests.ServerWorkerService.PauseGame;
+using GalsaNia.Quatatia.Scripts.Animals;
+using GalsaNia.Quatatia.Scripts.Layout;
+using GalsaNia.Quatatia.Scripts.Park;
+using GalsaNia.Quatatia.Services;
+using GalsaNia.Quatatia.Tools.Park.Common.Cost;
+using GalsaNia.Quatatia.Tools.Park.Common.Cost.CostProvider;
+using GalsaNia.Quatatia.Utils;
+using GalsaNia.Quatatia.Utils.Storage;
+using GalsaNia.Quatatia.ValueObjects;
+using GalsaNia.Quatatia.ValueObjects.Effect;
+using GalsaNia.Quatatia.ValueObjects.ItemData;
+using GalsaNia.Quatatia.ValueObjects.Layout;
+using GalsaNia.Quatatia.ValueObjects.Products;
+using AnimalProductsCollectorVO = GalsaNia.Quatatia.ValueObjects.Animals.AnimalProductsCollectorVO;
+using GalsaNia.Quatatia.Modules.NavigationMesh;
+using GalsaNia.Quatatia.Modules.NoMoreAttacksBonus;
+using GalsaNia.Quatatia.ValueObjects.UserStats;
+
+namespace GalsaNia.Quatatia.Modules.Effects
+{
+    /// <summary>
+    /// Takes no arguments, so it carries no position or result of the move.
+    /// </summary>
+    public delegate void OnMoveTargetReached();
+}

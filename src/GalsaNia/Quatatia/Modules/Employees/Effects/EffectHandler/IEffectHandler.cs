@@ -1,0 +1,18 @@
+using GalsaNia.Quatatia.Modules.Employees.Inventory.Serialization;
+using GalsaNia.Quatatia.Modules.Employees.Inventory;
+using GalsaNia.Quatatia.Modules.Items.Equipment;
+using GalsaNia.Quatatia.Database.Items;
+
+namespace GalsaNia.Quatatia.Modules.Employees.Effects.EffectHandler
+{
+    /// <summary>
+    /// Contract for applying one kind of employee effect; the module picks the handler by effect
+    /// type and passes the employee's data.
+    /// </summary>
+    public interface IEffectHandler
+    {
+        void InitializeEffect(IEmployee employee, IEmployeeEffect effect);
+        void ActivateEffect(IEmployee employee, IEmployeeEffect effect);
+        void DeactivateEffect(IEmployee employee, IEmployeeEffect effect);
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.Quatatia.Modules.Employees
+{
+    /// <summary>
+    /// How a villager joined the village.
+    /// </summary>
+    public enum WorkerType { Start, External, Born }    
+}

@@ -1,0 +1,17 @@
+using GalsaNia.Core.Messages;
+
+namespace GalsaNia.Quatatia.Modules.Friends.Messages
+{
+    /// <summary>
+    /// Reports how many friend invites have been received.
+    /// </summary>
+    public class FriendInvitesReceivedMessage : MessageBase
+    {
+        public int Count { get; private set; }
+
+        public FriendInvitesReceivedMessage(object sender, int count) : base(sender)
+        {
+            Count = count;
+        }
+    }
+}

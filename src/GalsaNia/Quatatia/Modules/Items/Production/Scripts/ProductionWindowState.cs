@@ -1,0 +1,11 @@
+namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
+{
+  /// <summary>
+  /// Which view the production window is showing.
+  /// </summary>
+  public enum ProductionWindowState
+  {
+    Selection,
+    Upgrade
+  }
+}

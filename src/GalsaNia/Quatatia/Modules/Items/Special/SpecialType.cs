@@ -1,0 +1,10 @@
+namespace GalsaNia.Quatatia.Modules.Items.Special
+{
+  /// <summary>
+  /// Kinds of special product.
+  /// </summary>
+  public enum SpecialType
+  {
+    UnlockInventorySlot
+  }
+}

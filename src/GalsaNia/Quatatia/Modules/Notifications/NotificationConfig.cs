@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+
+namespace GalsaNia.Quatatia.Modules.Notifications
+{
+	/// <summary>
+	/// Describes a popup to build: the notification component type, its buttons and its data.
+	/// </summary>
+	public class NotificationConfig
+	{
+		public Type Type;
+
+		public IEnumerable<NotificationButton> Buttons;
+
+		public INotificationData Data;
+
+		public NotificationConfig(Type type, IEnumerable<NotificationButton> buttons, INotificationData data)
+		{
+			Type = type;
+			Buttons = buttons;
+			Data = data;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace GalsaNia.Quatatia.Modules.Rewards.TimeSkip
+{
+  /// <summary>
+  /// Kinds of time skip.
+  /// </summary>
+  public enum TimeSkipType
+  {
+    BabyBirth
+  }
+}

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using GalsaNia.Core.WebServices;
+using GalsaNia.Quatatia.Controlmodel;
+using GalsaNia.Quatatia.Modules.Multiplayer.UnityKp;
+using GalsaNia.Quatatia.Modules.Multiplayer.UnityKp.Internal;
+using GalsaNia.Quatatia.Modules.Multiplayer.UnityKp.Internal.Requests;
+using GalsaNia.Quatatia.Modules.Park;
+using GalsaNia.Quatatia.WebServices;
+
+namespace GalsaNia.Quatatia.Modules.Shop
+{
+    /// <summary>
+    /// Remote calls of the "shop" service.
+    /// </summary>
+    public class ShopService: BaseService
+    {
+        public readonly UpJsonCall<List<VOShopItem>> getShopItems;
+
+        public ShopService(IRemoteServices remoting)
+            : base(remoting, "shop")
+        {
+            getShopItems = new UpJsonCall<List<VOShopItem>>(this, "getShopItems");
+        }
+
+        public void GetShopItems()
+        {
+            // The call is queued, not sent at once; the result arrives through getShopItems
+            // events.
+            var request = RemoteServices.CreateMessage();
+            getShopItems.PrepareMessage(request);
+            RemoteServices.QueueMessage(getShopItems, request);
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Collections;
+using GalsaNia.Core.Resources;
+using UnityEngine;
+
+namespace GalsaNia.Quatatia.Modules.Sound
+{
+    public class SoundResourceTypeHandler : IResourceTypeHandler
+    {
+        private SoundRepository _soundRepository;
+
+        public SoundResourceTypeHandler(SoundRepository soundRepository)
+        {
+            _soundRepository = soundRepository;
+        }
+
+        /// <summary>
+        /// Stores a loaded clip under its resource name; data must be an AudioClip.
+        /// </summary>
+        public IEnumerator Handle(ResourceDefinition def, object data)
+        {
+            var sound = (AudioClip) data;
+            _soundRepository.Add(def.name, sound);
+
+            yield return null;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using GalsaNia.Core.Messages;
+using UnityEngine;
+
+namespace GalsaNia.Quatatia.Park.Messages
+{
+    /// <summary>
+    /// Carries the root GameObject of the level that was loaded.
+    /// </summary>
+    public class LevelLoadedMessage : MessageBase
+    {
+        public readonly GameObject Level;
+        public LevelLoadedMessage( object sender, GameObject level ) : base(sender)
+        {
+            Level = level;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace GalsaNia.Scripts.Layout
+{
+    public enum CircleDirection
+    {
+        /// <summary>
+        /// Counterclockwise is value 0, the default for unset fields.
+        /// </summary>
+        Counterclockwise,
+        Clockwise
+    }
+}

@@ -1,0 +1,6 @@
+namespace PrefabEvolution {
+  public enum PrefabHideMode {
+    Open = 0,
+    Closed = 1
+  }
+}

@@ -1,0 +1,5 @@
+namespace Quatatia.Alvario.Ads {
+  public interface IAdsManager {
+    void ShowVideoAd();
+  }
+}

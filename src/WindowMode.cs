@@ -1,0 +1,10 @@
+/// <summary>
+/// FullyModal is value 0, the default for unset fields.
+/// </summary>
+public enum WindowMode
+{
+    FullyModal,
+    RessourcesUsable,
+    NonModal,
+    WarehouseUsable
+}
