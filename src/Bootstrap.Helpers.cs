@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Text;
+using GalsaNia.Core.Resources;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.WebServices;
@@ -10,7 +11,6 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Configs;
 using GalsaNia.Quatatia.Modules.Error;
 using GalsaNia.Quatatia.Modules.Error.Messages;
-using GalsaNia.Quatatia.Modules.NearbyMarkers.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Questing;

@@ -1,4 +1,3 @@
-using Gamelogic.Extensions;
 using UnityEngine;
 using Alvario.Extensions;
 

@@ -2,9 +2,7 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using GalsaNia.Core;
-using GalsaNia.Util;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Quatatia.Generated;
 
 public class CameraComponent : MonoBehaviour
 {

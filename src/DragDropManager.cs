@@ -4,19 +4,14 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Util;
 using GalsaNia.Scripts.UI;
-using GalsaNia.Quatatia.Building.Construction;
 using GalsaNia.Quatatia.Input.DragDrop;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
-using GalsaNia.Quatatia.UI.Menus;
 using GalsaNia.Quatatia.User;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using GalsaNia.Quatatia.UI.Menus.Stonipedia;
-using GalsaNia.Quatatia.UI.PopUps;
-using Alvario.Stonies.Modules.Notifications.UI;
 using GalsaNia.Quatatia.Park;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using AnimationsSystem;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Entities.Modules;

@@ -3,7 +3,6 @@ using System.Linq;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Entities.Modules;
-using GalsaNia.Core.Pathfinding;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Extension;
 using GalsaNia.Quatatia.Modules.Paths;

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
-using GalsaNia.Core.Debug;
 using GalsaNia.Quatatia.Input.Scripts;
-using GalsaNia.Quatatia.Modules.Bookmarks;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Friends.Visit;
-using GalsaNia.Quatatia.Scripts.Input;
-using GalsaNia.Quatatia.Scripts.UI;
 using UnityEngine;
 
 /// <summary>

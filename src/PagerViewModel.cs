@@ -1,9 +1,7 @@
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Helper;
-using GalsaNia.Quatatia.Buildings;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Resource;
-using GalsaNia.Quatatia.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

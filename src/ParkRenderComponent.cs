@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using GalsaNia.Animations;
-using GalsaNia.Core.Interfaces;
 using GalsaNia.Scripts.Rendering;
 using GalsaNia.Quatatia;
 using GalsaNia.Quatatia.Modules.Animals;

@@ -3,14 +3,12 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Modules.Priority;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Quatatia.Modules.Error;
-using GalsaNia.Quatatia.Modules.Result;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
 
 using GalsaNia.Quatatia.Park;

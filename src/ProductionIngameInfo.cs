@@ -1,12 +1,10 @@
 using System;
-using GalsaNia.Core.Debugging;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Info.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Production;
-using GalsaNia.Quatatia.Modules.Minimap;
 using GalsaNia.Quatatia.Park;
 using UnityEngine.UI;
 using UnityEngine;

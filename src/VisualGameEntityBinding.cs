@@ -1,5 +1,4 @@
 using GalsaNia.Scripts.Rendering;
-using GalsaNia.Quatatia.Modules.Items.Adornments;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

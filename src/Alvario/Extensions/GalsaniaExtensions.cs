@@ -1,11 +1,5 @@
-using km.assets;
-using km.assets.datalayers;
-using GalsaNia.Core.Assets;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Core.GraphicGrid.Projections;
-using GalsaNia.Core.Localization;
-using GalsaNia.Core.Utils.Data;
 using GalsaNia.Quatatia.Modules.Family;
 using GalsaNia.Quatatia.Park;
 using System.Linq;

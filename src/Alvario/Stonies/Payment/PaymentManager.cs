@@ -20,7 +20,6 @@ using Alvario.Modules.Core;
 using Alvario.Modules.Payment;
 using Alvario.Stonies.UI;
 using Alvario.Stonies.UI.Starterpack;
-using Alvario.Stonies.UI.Starterpack.Messages;
 using PaymentItem = Alvario.Modules.Payment.PaymentItem;
 
 namespace Alvario.Stonies.Payment

@@ -1,6 +1,5 @@
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.WebServices;
-using Alvario.Stonies.WebServices;
 
 namespace Alvario.Stonies.Payment
 {

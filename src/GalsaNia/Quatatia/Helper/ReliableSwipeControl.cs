@@ -69,9 +69,9 @@ namespace GalsaNia.Quatatia.Helper
       {
         // Touch and mouse are exclusive per step: mouse buttons are only read while no finger is
         // down.
-        if (Input.touches.Length > 0)
+        if (UnityEngine.Input.touches.Length > 0)
         {
-          foreach (var touch in Input.touches)
+          foreach (var touch in UnityEngine.Input.touches)
           {
             switch (touch.phase)
             {
@@ -125,33 +125,33 @@ namespace GalsaNia.Quatatia.Helper
           {
             // A held button not yet tracked also starts a drag, so a press missed between checks
             // is still picked up. Unlike touch, checkPosition is required here.
-            if (Input.GetMouseButtonDown(i) || Input.GetMouseButton(i) && !activeButtons.ContainsKey(i))
+            if (UnityEngine.Input.GetMouseButtonDown(i) || UnityEngine.Input.GetMouseButton(i) && !activeButtons.ContainsKey(i))
             {
               // filter out unrelated input
-              if (checkPosition(Input.mousePosition) == false)
+              if (checkPosition(UnityEngine.Input.mousePosition) == false)
                 continue;
 
               // process input
-              activeButtons[i] = Input.mousePosition;
-              deltaButtons[i] = Input.mousePosition;
-              onBeginDrag(Input.mousePosition);
+              activeButtons[i] = UnityEngine.Input.mousePosition;
+              deltaButtons[i] = UnityEngine.Input.mousePosition;
+              onBeginDrag(UnityEngine.Input.mousePosition);
             }
 
             if (activeButtons.ContainsKey(i))
             {
-              var deltaPosition = (Vector2)(Input.mousePosition - (Vector3)deltaButtons[i]);
-              deltaButtons[i] = Input.mousePosition;
-              onDrag(Input.mousePosition, deltaPosition);
+              var deltaPosition = (Vector2)(UnityEngine.Input.mousePosition - (Vector3)deltaButtons[i]);
+              deltaButtons[i] = UnityEngine.Input.mousePosition;
+              onDrag(UnityEngine.Input.mousePosition, deltaPosition);
             }
 
             // A button that is no longer held also ends the drag, covering a release that happened
             // between checks.
-            if (Input.GetMouseButtonUp(i) || !Input.GetMouseButton(i))
+            if (UnityEngine.Input.GetMouseButtonUp(i) || !UnityEngine.Input.GetMouseButton(i))
             {
               if (activeButtons.ContainsKey(i))
               {
                 // End of swipe
-                var delta = (Vector2)(Input.mousePosition - activeButtons[i]);
+                var delta = (Vector2)(UnityEngine.Input.mousePosition - activeButtons[i]);
                 if (delta.magnitude > scrollView.NextPageThreshold)
                   onSwipe(GetSwipeTrigger(delta));
 

@@ -26,7 +26,7 @@ namespace GalsaNia.Quatatia.Helper
 
     public void Update()
     {
-      if (Input.GetKeyDown(Key))
+      if (UnityEngine.Input.GetKeyDown(Key))
         Capture();
     }
   }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Conductors;
 using GalsaNia.Core.Helper;
 using UnityEngine;
 using UnityEngine.UI;

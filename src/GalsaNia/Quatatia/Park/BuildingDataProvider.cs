@@ -4,7 +4,6 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.Commands;
-using GalsaNia.Quatatia.Modules.Employees.Data;
 using GalsaNia.Quatatia.Modules.Employees.Skills;
 using GalsaNia.Quatatia.Modules.Energy;
 using GalsaNia.Quatatia.Modules.Family;

@@ -1,21 +1,15 @@
 using GalsaNia.Core.Application;
-using GalsaNia.Core.Serialization;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Core.Game.Managers;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Modules.Cache;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.Park.Managers;
-using GalsaNia.Quatatia.Service.WebServices.Managers;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Quatatia.WebServices.DataTransfer;
-using GalsaNia.Quatatia.WebServices.Parsing;
 using GalsaNia.Quatatia.Modules.Paths;
-using GalsaNia.Quatatia.WebServices.DataTransfer.Result;
 
 namespace GalsaNia.Quatatia.Park
 {
@@ -55,14 +49,14 @@ namespace GalsaNia.Quatatia.Park
         {
             if (prototypesResponse.ChecksumMatches)
             {
-                Logger.Log("[Cache]Reading game prototypes from cache.", LogLevel.INFO);
+                Logger.Log("[Cache]Reading game prototypes from cache.", LogLevel.Info);
                 // On a match the server's reply is replaced with the cached copy, so the cache
                 // must hold a full response.
                 prototypesResponse = _cache.Read("prototypes").Data;
             }
             else
             {
-                Logger.Log("[Cache]No game prototypes in cache or checksum doesnt match.", LogLevel.DEBUG);
+                Logger.Log("[Cache]No game prototypes in cache or checksum doesnt match.", LogLevel.Debug);
                 // A new or changed response is stored with its checksum for the next start.
                 _cache.Write("prototypes", prototypesResponse, prototypesResponse.Checksum);
             }

@@ -8,7 +8,6 @@ using GalsaNia.Quatatia.Modules.Paths;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Extension;
 using GalsaNia.Quatatia.Modules.Animals.Park;
-using GalsaNia.Quatatia.Modules.Pets.Park;
 using GalsaNia.Quatatia.Park.MaterialSupplier.Commands;
 using GalsaNia.Quatatia.Modules.Employees;
 

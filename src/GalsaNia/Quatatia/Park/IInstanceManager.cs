@@ -1,4 +1,3 @@
-using GalsaNia.Core.Characters;
 
 
 namespace GalsaNia.Quatatia.Park

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using GalsaNia.Core.Application;
-using GalsaNia.Quatatia.Modules.AsyncAction;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Worker;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
 using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.ValueObjects.ExtensionData;

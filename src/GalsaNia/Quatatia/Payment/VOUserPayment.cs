@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Rewards;
-using Galsania.Quatatia.Modules.VOs;
 using Newtonsoft.Json;
 
 namespace GalsaNia.Quatatia.Payment

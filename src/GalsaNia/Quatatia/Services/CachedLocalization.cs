@@ -30,7 +30,7 @@ namespace GalsaNia.Quatatia.Services
             else
             {
                 Logger.Log("[Cache]Loca chunk could not be loaded from cache: " + GetCurrentIdentifier() +
-                           ", Checksum Matches: " + response.ChecksumMatches, LogLevel.Warn);
+                           ", Checksum Matches: " + response.ChecksumMatches, LogLevel.Warning);
                 loca = response.Loca;
                 _cache.Write(GetCurrentIdentifier(), response.Loca, response.Checksum);
             }

@@ -23,7 +23,7 @@ namespace GalsaNia.Quatatia.Services
 
         public override InitPriority Priority
         {
-            get { return InitPriority.Create1; }
+            get { return InitPriority.Immediate; }
         }
 
         public override int PriorityNum

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
-using kime;
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
 using GalsaNia.Quatatia.WebServices;
@@ -35,7 +34,7 @@ namespace GalsaNia.Quatatia.Services
 
         public override InitPriority Priority
         {
-            get { return InitPriority.Create1; }
+            get { return InitPriority.Immediate; }
         }
 
         public override int PriorityNum
@@ -89,7 +88,7 @@ namespace GalsaNia.Quatatia.Services
                 {
                     Logger.Log(
                         "[Localization]Warning! Uneven number of parameters given! Skipped parameter replacement...",
-                        LogLevel.Warn);
+                        LogLevel.Warning);
                     return translation;
                 }
                 for (int i = 0; i < parameterTuples.Length; i += 2)

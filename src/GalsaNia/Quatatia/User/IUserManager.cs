@@ -4,7 +4,6 @@ namespace GalsaNia.Quatatia.User {
 
   using Core.Application;
   using WebServices.DataTransfer;
-  using Version = WebServices.DataTransfer.Version;
   
   /// <summary>
   /// Lowercase field names, likely kept to match the serialized keys sent to the server.

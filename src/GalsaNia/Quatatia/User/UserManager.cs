@@ -127,7 +127,7 @@ namespace GalsaNia.Quatatia.User
 
         public int MaxFriendSlots { get { return _maxFriendSlots; } set { _maxFriendSlots = value; } }
 
-        public override int PriorityNum { get { return (int)GalsaNia.Core.Application.InitPriority.HIGH; } }
+        public override int PriorityNum { get { return (int)GalsaNia.Core.Application.InitPriority.High; } }
 
         private void GetContentLocationOnComplete(GetContentLocationResponse response)
         {
@@ -184,7 +184,7 @@ namespace GalsaNia.Quatatia.User
 
         public override InitPriority Priority
         {
-            get { return InitPriority.HIGH; }
+            get { return InitPriority.High; }
         }
 
         protected override void DeInitializeSelf()
@@ -469,7 +469,7 @@ namespace GalsaNia.Quatatia.User
             }
             else if (response == FAILURE_ACCOUNT_BANNED)
             {
-                Logger.Log(Loca.Get("popup_account_banned_title"), LogLevel.ERROR);
+                Logger.Log(Loca.Get("popup_account_banned_title"), LogLevel.Error);
                 _bus.Publish(new TerminateGameMessage(this,
                     TerminateError.AccountBanned));
             }
@@ -481,7 +481,7 @@ namespace GalsaNia.Quatatia.User
                 PortalLoginData.Remove();
                 UniqueIdentifier.DeleteIdentifier();
 
-                Logger.Log(Loca.Get("wrong_credentials"), LogLevel.ERROR);
+                Logger.Log(Loca.Get("wrong_credentials"), LogLevel.Error);
                 _bus.Publish(new TerminateGameMessage(this,
                     TerminateError.WrongCredentials));
             }
@@ -563,7 +563,7 @@ namespace GalsaNia.Quatatia.User
 
         private void getEnergyInfo_OnError(WebError error)
         {
-            Logger.Log("[User]Error during getEnergyInfo: " + error.message, LogLevel.ERROR);
+            Logger.Log("[User]Error during getEnergyInfo: " + error.message, LogLevel.Error);
         }
 
         private void changeUserName_OnComplete(ChangeUserNameResponse response)

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GalsaNia.Quatatia.Modules.Animals.Island;
-using GalsaNia.Quatatia.Modules.Food;
 using GalsaNia.Quatatia.Modules.Items.Production;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Research;

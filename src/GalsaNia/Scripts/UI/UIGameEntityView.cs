@@ -1,5 +1,4 @@
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Scripts.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,6 @@
   using System;
   using System.Collections.Generic;
   using GalsaNia.Core.Utils;
-  using GalsaNia.Quatatia.Controller;
-  using GalsaNia.Quatatia.Events;
   using GalsaNia.Quatatia.Helper;
   using UnityEngine;
   using UnityEngine.Events;

@@ -59,7 +59,7 @@ namespace Quatatia.Alvario.Ads
 
         public override InitPriority Priority
         {
-            get { return InitPriority.Create4; }
+            get { return InitPriority.Late; }
         }
 
 

@@ -45,7 +45,7 @@ namespace Quatatia.Alvario.CrossPromotion
 
 	    public override InitPriority Priority
 	    {
-	        get { return InitPriority.Create4; }
+	        get { return InitPriority.Late; }
 	    }
 
         #endregion

@@ -9,20 +9,14 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.Popups;
 using GalsaNia.Quatatia.Modules.Rewards;
-using GalsaNia.Quatatia.Modules.Sales;
 using GalsaNia.Quatatia.Modules.StoryTasks;
 using GalsaNia.Quatatia.Payment;
 using UnityEngine;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.User;
-using Quatatia.Alvario.Achievements;
-using Quatatia.Alvario.Albums;
 using Alvario.GameCore.UI.PrimeDayOffers;
-using Alvario.Stonies.Game.EventBus.Messages;
-using Alvario.Stonies.Mainmenu;
 using Alvario.Stonies.UI;
 
 namespace Quatatia.Alvario.PrimeDay
@@ -34,7 +28,7 @@ namespace Quatatia.Alvario.PrimeDay
     public class PrimeDayManager : InitializableService, IPrimeDayManager
     {
         public override int PriorityNum => 3;
-        public override InitPriority Priority => InitPriority.PRERUN;
+        public override InitPriority Priority => InitPriority.Immediate;
 
         private List<VOPrimeDayOfferTemplate> _templates;
 

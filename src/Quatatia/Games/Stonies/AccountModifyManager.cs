@@ -14,7 +14,6 @@ using GalsaNia.Quatatia.Modules.Tutorial.Messages;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Park.Modules.ObjectSelector;
-using GalsaNia.Quatatia.Park.Surrounding.Messages;
 using GalsaNia.Quatatia.Resource;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.WebServices;
@@ -59,7 +58,7 @@ namespace Quatatia.Games.Stonies
         {
             get
             {
-                return InitPriority.Modules;
+                return InitPriority.Normal;
             }
         }
 

@@ -32,7 +32,7 @@ namespace Quatatia.Modules.Boost
 
 		public override InitPriority Priority {
 			get {
-				return InitPriority.Network;
+				return InitPriority.Normal;
 			}
 		}
 

@@ -1,4 +1,3 @@
-using GalsaNia.Core.Config.Managers;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,23 +7,18 @@ using GalsaNia.Core.Application;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Game.Utils;
 using Quatatia.Modules.CavePaintings.Commands;
 using Quatatia.Modules.CavePaintings.Container;
 using Quatatia.Modules.CavePaintings.Messages;
 using Quatatia.Modules.CavePaintings.Paintings;
 using Quatatia.Modules.Container;
-using GalsaNia.Quatatia.Modules.Evolution;
-using GalsaNia.Quatatia.Modules.Evolution.Notifications.List;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Modules.Statistics;
-using GalsaNia.Quatatia.Tools.Debug;
 using GalsaNia.Quatatia.ValueObjects.ExtensionData;
 
 using GalsaNia.Quatatia.Modules.Items.Products.DataTransfer;
 using Newtonsoft.Json.Linq;
-using GalsaNia.Quatatia.Modules.Common.Message;
 using Quatatia.Modules.CavePaintings.PaintingParts;
 using Quatatia.Modules.CavePaintings.Boxes;
 using GalsaNia.Quatatia.Modules.Mongo;

@@ -42,7 +42,7 @@ namespace Quatatia.Modules.Container
 			get {
 				// Runs after the factories because the template lookups go through
 				// ContainerFactory.
-				return InitPriority.AFTER_FACTORIES;
+				return InitPriority.Late;
 			}
 		}
 

@@ -1,7 +1,6 @@
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Decoration;
-using GalsaNia.Quatatia.Modules.Inventory;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Modules.Sound;
@@ -14,14 +13,12 @@ using Assets.Quatatia.Modules.CavePaintings.Container;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.User;
 using Alvario.Stonies.UI;
-using GalsaNia.Core.Game.Commands;
 using GalsaNia.Quatatia.WebServices.Batches;
 using System.Linq;
 using GalsaNia.Quatatia.Modules.Mongo;
 using Quatatia.Modules.Container.commands;
 using Quatatia.Modules.Container.highscores;
 using Quatatia.Modules.Container.ui;
-using Upidoo.Stonies.UI;
 using Quatatia.Modules.CavePaintings.Paintings;
 using Quatatia.Modules.CavePaintings.PaintingParts;
 

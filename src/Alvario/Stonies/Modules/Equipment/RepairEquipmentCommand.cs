@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Items.Equipment;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Employees;
-using GalsaNia.Quatatia.Modules.Items.Materials;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Payment.Requests;

@@ -1,6 +1,5 @@
 namespace Alvario.Stonies.Modules.Notifications
 {
-    using GalsaNia.DataWrappers;
     using GalsaNia.Quatatia.Modules.Notifications;
     using GalsaNia.Quatatia.Services;
     using UnityEngine;

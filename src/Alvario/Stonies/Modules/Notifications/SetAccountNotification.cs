@@ -3,7 +3,6 @@ namespace Alvario.Stonies.Modules.Notifications
     using System;
     using GalsaNia.Quatatia.Modules.Notifications;
     using GalsaNia.Quatatia.Services;
-    using GalsaNia.Quatatia.Widgets.Buttons;
     using UnityEngine;
     using UnityEngine.UI;
 

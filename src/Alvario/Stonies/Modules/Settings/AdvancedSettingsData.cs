@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using GalsaNia.Core.Helpers;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Modules.Settings;

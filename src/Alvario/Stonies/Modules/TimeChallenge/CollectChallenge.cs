@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.TimeChallenge;
 using Alvario.Stonies.Modules.TimeChallenge.ui;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Rewards;

@@ -7,7 +7,6 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Modules.StoryTasks.Messages;
-using GalsaNia.Quatatia.Park.Data;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.User;

@@ -1,7 +1,6 @@
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Modules.Items.Products.Api;
 using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Modules.Rewards.Scripts;

@@ -3,7 +3,6 @@ using System;
 using Newtonsoft.Json;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Payment.VOs;
 
 namespace Alvario.Stonies.Modules.TimeChallenge
 {

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Rewards;
-using GalsaNia.Quatatia.Modules.Rewards.Items;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

@@ -7,7 +7,6 @@ using GalsaNia.Quatatia.Modules.Rewards.Scripts;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 using UnityEngine.UI;
-using Alvario.Stonies.Langs;
 using Alvario.Stonies.Modules.TimeChallenge;
 
 namespace Alvario.Stonies.UI.TimeChallenge

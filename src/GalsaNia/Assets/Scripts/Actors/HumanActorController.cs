@@ -2,9 +2,6 @@ using UnityEngine;
 
 using System;
 using GalsaNia.Animations;
-using GalsaNia.Files;
-using GalsaNia.Triggers;
-using GalsaNia.Quatatia.Modules.Avatars;
 using GalsaNia.Quatatia.Modules.Items;
 using System.IO;
 using GalsaNia.Quatatia;

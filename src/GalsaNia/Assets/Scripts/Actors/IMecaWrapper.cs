@@ -1,5 +1,3 @@
-using GalsaNia.Quatatia.Library;
-using Alvario.Core.Tools;
 using UnityEngine;
 using GalsaNia.Animations;
 

@@ -41,7 +41,6 @@ using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.Effects;
 using GalsaNia.Quatatia.Games.Stonies.Modules.Breeding;
 using GalsaNia.Quatatia.Modules.Items.Equipment;
-using GalsaNia.Core.Resources.WWW;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Items.Animals;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Clothing;
@@ -403,13 +402,13 @@ namespace GalsaNia.Quatatia.Games.Stonies
                 }
                 else
                 {
-                    Logger.Log("Tried to get unknown config value: " + p, LogLevel.ERROR);
+                    Logger.Log("Tried to get unknown config value: " + p, LogLevel.Error);
                     return null;
                 }
             }
             else
             {
-                Logger.Log("_configData not loaded, yet! Trying to get Value: " + p, LogLevel.WARN);
+                Logger.Log("_configData not loaded, yet! Trying to get Value: " + p, LogLevel.Warning);
                 return null;
             }
         }
@@ -431,7 +430,7 @@ namespace GalsaNia.Quatatia.Games.Stonies
             }
             else
             {
-                Logger.Log("_configData not loaded, yet!", LogLevel.WARN);
+                Logger.Log("_configData not loaded, yet!", LogLevel.Warning);
                 return;
             }
         }

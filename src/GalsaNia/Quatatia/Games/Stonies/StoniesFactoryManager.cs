@@ -10,7 +10,6 @@ using GalsaNia.Quatatia.Modules.Agriculture.Park;
 using GalsaNia.Quatatia.Modules.Animals.Park;
 using GalsaNia.Quatatia.Modules.Construction;
 using GalsaNia.Quatatia.Modules.Construction.Park;
-using GalsaNia.Quatatia.Modules.Containers;
 using GalsaNia.Quatatia.Modules.Decoration;
 using GalsaNia.Quatatia.Modules.Energy;
 using GalsaNia.Quatatia.Modules.Enclosures;

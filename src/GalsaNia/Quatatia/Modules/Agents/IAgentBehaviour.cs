@@ -1,6 +1,5 @@
 using GalsaNia.Assets.Scripts.Actors;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Quatatia.Modules.NavigationMesh;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

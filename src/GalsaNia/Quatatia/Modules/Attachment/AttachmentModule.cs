@@ -1,3 +1,4 @@
+using AnimationsSystem;
 using GalsaNia.Animations;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;

@@ -63,7 +63,7 @@ namespace GalsaNia.Quatatia.Modules.Cache
 
 				if (!File.Exists(GetFileName(identifier)))
 				{
-					Logger.Log("[Cache]File does not exist: " + GetFileName(identifier), LogLevel.Debug1);
+					Logger.Log("[Cache]File does not exist: " + GetFileName(identifier), LogLevel.Debug);
 					_existingFiles[identifier] = false;
 					return false;
 				}
@@ -71,7 +71,7 @@ namespace GalsaNia.Quatatia.Modules.Cache
 				{
 					_existingFiles[identifier] = true;
 
-					Logger.Log("[Cache]File exists: " + GetFileName(identifier), LogLevel.Debug1);
+					Logger.Log("[Cache]File exists: " + GetFileName(identifier), LogLevel.Debug);
 				}
 			}
 			
@@ -96,7 +96,7 @@ namespace GalsaNia.Quatatia.Modules.Cache
 				return _data[identifier];
 			}
 
-			Logger.Log("[Cache]start reading " + identifier + "...", LogLevel.Debug1);
+			Logger.Log("[Cache]start reading " + identifier + "...", LogLevel.Debug);
 			Stopwatch watch = new Stopwatch();
 			watch.Start();
 
@@ -112,7 +112,7 @@ namespace GalsaNia.Quatatia.Modules.Cache
 				return default(CacheType);
 			}
 
-			Logger.Log("[Cache]reading " + identifier + " done. Took " + watch.ElapsedMilliseconds + "ms", LogLevel.Debug1);
+			Logger.Log("[Cache]reading " + identifier + " done. Took " + watch.ElapsedMilliseconds + "ms", LogLevel.Debug);
 			watch.Stop();
 			watch = null;
 

@@ -32,7 +32,7 @@ namespace GalsaNia.Quatatia.Modules.Cache
 		protected override SerializedCacheData<DataType> InternalRead(string identifier)
 		{
 			string fileName = GetFileName(identifier);
-			Logger.Log("[Cache]Trying to read data from internal cache: " + fileName, LogLevel.Debug1);
+			Logger.Log("[Cache]Trying to read data from internal cache: " + fileName, LogLevel.Debug);
 
 			TextAsset byteDataFromResources = Resources.Load(fileName) as TextAsset;
 			MemoryStream stream = new MemoryStream(byteDataFromResources.bytes);

@@ -1,4 +1,4 @@
-using GalsaNia.Core.WebServices.RemoteServices;
+using static GalsaNia.Core.WebServices.RemoteServices;
 using System;
 using System.Text;
 using System.IO;

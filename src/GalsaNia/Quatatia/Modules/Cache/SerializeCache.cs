@@ -1,4 +1,3 @@
-using GalsaNia.Core.WebServices.RemoteServices;
 using System.IO;
 using UnityEngine;
 using GalsaNia.Core.Utils;

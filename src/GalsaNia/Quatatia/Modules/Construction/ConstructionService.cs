@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.Modules.Construction.Scripts.MongoTemplates;
 using GalsaNia.Quatatia.WebServices;
 using Newtonsoft.Json;
 

@@ -1,7 +1,5 @@
-using GalsaNia.Quatatia.Modules.Effects.Common;
 using GalsaNia.Quatatia.Modules.Unlocking;
 using GalsaNia.Quatatia.ValueObjects;
-using GalsaNia.Quatatia.ValueObjects.ConstructionData;
 using System.Collections.Generic;
 
 namespace GalsaNia.Quatatia.Modules.Construction

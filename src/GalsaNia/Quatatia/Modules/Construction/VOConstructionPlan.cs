@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Galsania.Quatatia.Tutorial;
 
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Modules.EvoLevel;
@@ -127,7 +126,7 @@ namespace GalsaNia.Quatatia.Modules.Construction
             var sprite = UnityEngine.Resources.Load<Sprite>("Sprites/Icons/constructions/" + constructionPlanId);
             if (sprite == null && useDefault)
             {
-                GalsaNia.Core.Utils.Logger.Log("no sprite found for constructionPlan: " + constructionPlanId, LogLevel.Warn);
+                GalsaNia.Core.Utils.Logger.Log("no sprite found for constructionPlan: " + constructionPlanId, LogLevel.Warning);
                 sprite = UnityEngine.Resources.Load<Sprite>("Sprites/Icons/build_icon");
             }
             return sprite;

@@ -20,7 +20,7 @@ namespace GalsaNia.Quatatia.Modules.Effects
                 instance.name = name;
                 return instance;
             }
-            GalsaNia.Core.Utils.Logger.Log(string.Format("Could not load effect prefab '{0}'!", name), LogLevel.ERROR);
+            GalsaNia.Core.Utils.Logger.Log(string.Format("Could not load effect prefab '{0}'!", name), LogLevel.Error);
             // Callers must handle null when the prefab could not be loaded.
             return null;
         }

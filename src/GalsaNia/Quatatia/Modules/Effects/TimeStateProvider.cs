@@ -3,7 +3,6 @@ namespace GalsaNia.Quatatia.Modules.Effects
 	using System;
 	using System.Linq;
 	using GalsaNia.Core.Game;
-	using GalsaNia.Quatatia.Global;
 	using GalsaNia.Quatatia.Helper;
 	using UnityEngine;
 

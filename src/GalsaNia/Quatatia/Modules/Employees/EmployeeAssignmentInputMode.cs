@@ -21,7 +21,7 @@ using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.Paths.PathNetwork;
+using static GalsaNia.Quatatia.Modules.Paths.PathNetwork;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Modules.Rendering;
 using GalsaNia.Quatatia.Modules.Sound;

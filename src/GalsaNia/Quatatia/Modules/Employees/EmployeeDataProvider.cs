@@ -22,7 +22,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
     using Modules.Notifications;
     using Modules.Notifications.Messages;
     using Modules.Paths;
-    using Modules.Paths.PathNetwork;
+    using static Modules.Paths.PathNetwork;
     using Modules.Pins;
     using Payment;
     using Services;

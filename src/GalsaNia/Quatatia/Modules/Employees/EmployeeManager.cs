@@ -4,7 +4,6 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Employees.Commands;
-using GalsaNia.Quatatia.Modules.ArcLevel;
 using GalsaNia.Quatatia.Modules.Employees.Effects;
 using GalsaNia.Quatatia.Modules.Employees.Effects.Exteinsions;
 using GalsaNia.Quatatia.Modules.Employees.Lifespan;
@@ -31,7 +30,6 @@ using System.Linq;
 using GalsaNia.Quatatia.Modules.EvoLevel;
 using UnityEngine;
 using GalsaNia.Quatatia.ValueObjects.ExtensionData;
-using GalsaNia.Quatatia.Modules.Employees.Lifespan.Messages;
 
 namespace GalsaNia.Quatatia.Modules.Employees
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Employees.Skills;
-using GalsaNia.Quatatia.Module;
 using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.Helper;
 

@@ -1,10 +1,9 @@
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Input;
-using GalsaNia.Quatatia.Modules.Assets.WorkingPlace;
 using GalsaNia.Quatatia.Modules.Employees.WorkingOptions;
 using GalsaNia.Quatatia.Modules.Jobs;
-using GalsaNia.Quatatia.Modules.Paths.PathNetwork;
+using static GalsaNia.Quatatia.Modules.Paths.PathNetwork;
 using System.Collections.Generic;
 
 namespace GalsaNia.Quatatia.Modules.Employees

@@ -1,10 +1,9 @@
-using GalsaNia.Quatatia.Modules.Paths.PathNetwork;
+using static GalsaNia.Quatatia.Modules.Paths.PathNetwork;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Input;
 using System.Collections.Generic;
 using GalsaNia.Animations;
 using GalsaNia.Quatatia.Modules.Employees.WorkingOptions;
-using GalsaNia.Quatatia.Modules.Items.Futures;
 
 namespace GalsaNia.Quatatia.Modules.Employees
 {

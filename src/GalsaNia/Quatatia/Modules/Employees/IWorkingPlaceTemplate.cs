@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Modules.Items.Equipment.Tools;
 using GalsaNia.Quatatia.Modules.Employees.Skills;
-using GalsaNia.Quatatia.Modules.Futures;
 using System.Collections.Generic;
 
 using GalsaNia.Quatatia.ValueObjects;

@@ -1,8 +1,5 @@
 using GalsaNia.Quatatia.Modules.Animals.Park;
-using GalsaNia.Quatatia.Modules.Carnivorous.Meat;
-using GalsaNia.Quatatia.Modules.Herbivorous.Storage;
 using GalsaNia.Quatatia.Modules.Paths;
-using GalsaNia.Quatatia.Modules.Regrowth;
 using GalsaNia.Core.Game;
 
 namespace GalsaNia.Quatatia.Modules.Enclosures

@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.Quest;
 using GalsaNia.Quatatia.Payment;
 using UnityEngine;
 

@@ -1,9 +1,5 @@
 using GalsaNia.Core.Game;
-using GalsaNia.Core.Game.Cameras;
-using GalsaNia.Core.Game.Data;
-using GalsaNia.Core.Game.Data.Diff;
 using GalsaNia.Core.Game.Input;
-using GalsaNia.Core.Game.Resources;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.WebServices;

@@ -1,9 +1,5 @@
 using GalsaNia.Core.Game;
-using GalsaNia.Core.Game.Cameras;
-using GalsaNia.Core.Game.Data;
-using GalsaNia.Core.Game.Data.Diff;
 using GalsaNia.Core.Game.Input;
-using GalsaNia.Core.Game.Resources;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.WebServices;
@@ -15,7 +11,6 @@ using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
 using Newtonsoft.Json;
 using UnityEngine;
-using GalsaNia.Quatatia.Episode.VO;
 
 namespace GalsaNia.Quatatia.Modules.Energy
 {

@@ -4,7 +4,6 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Modules.Collecting;
 using GalsaNia.Quatatia.Modules.Hints;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Game.Data.Diff;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 using System.Collections;
 using GalsaNia.Core.Util;
-using GalsaNia.Quatatia.Modules.Audio;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Rewards;

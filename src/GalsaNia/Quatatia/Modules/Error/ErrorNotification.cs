@@ -1,8 +1,6 @@
-using GalsaNia.Core.Game.Data.Plugins.UI;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Notifications;
 using UnityEngine.UI;
-using GalsaNia.Quatatia.Modules.Audio;
 
 namespace GalsaNia.Quatatia.Modules.Error
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using GalsaNia.Core.FingerInput;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.UI.Menues;
 using GalsaNia.Quatatia.Modules.EventBuildings.commands;
 using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Items.Products;

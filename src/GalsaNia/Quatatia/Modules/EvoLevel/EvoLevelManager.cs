@@ -42,7 +42,7 @@ namespace GalsaNia.Quatatia.Modules.EvoLevel
 
         public override InitPriority Priority
         {
-            get { return InitPriority.Major; }
+            get { return InitPriority.High; }
         }
 
         protected override void DeInitializeSelf()

@@ -6,7 +6,6 @@ using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Energy;
 using GalsaNia.Quatatia.Modules.EvoLevel;
 using GalsaNia.Quatatia.Modules.Extension.Commands;
-using GalsaNia.Quatatia.Modules.Extension.Scripts.Services;
 using GalsaNia.Quatatia.Modules.Extensions.Messages;
 using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Mongo;
@@ -15,12 +14,9 @@ using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.StateMachine.Messages;
 using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.WebServices.Batches;
 using GalsaNia.Quatatia.Modules.Agents;
-using GalsaNia.Quatatia.Services.Tutorial.Messages;
-using GalsaNia.Quatatia.Services.ContextMenus;
 using UnityEngine;
 
 

@@ -104,7 +104,7 @@ namespace GalsaNia.Quatatia.Modules.Extension
 			}
 		}
 
-        public override GalsaNia.Core.Application.InitPriority Priority { get { return InitPriority.NORMAL; } }
+        public override GalsaNia.Core.Application.InitPriority Priority { get { return InitPriority.Normal; } }
 
         protected override IEnumerable<IInitializable> Dependencies
 		{
@@ -215,7 +215,7 @@ namespace GalsaNia.Quatatia.Modules.Extension
 
 		private void getExtensions_OnError(WebError error)
 		{
-			Logger.Log("[ParkExtensions]Error during getExtensions: "+error.message, LogLevel.ERROR);
+			Logger.Log("[ParkExtensions]Error during getExtensions: "+error.message, LogLevel.Error);
 		}
 
 		public ExtensionDef GetExtensionDef(MongoId id)

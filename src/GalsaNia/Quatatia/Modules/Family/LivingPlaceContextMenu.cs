@@ -21,7 +21,6 @@ using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
-using GalsaNia.Quatatia.Modules.Buildings;
 
 namespace GalsaNia.Quatatia.Modules.Family
 {

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Friends.ManagerHelper;
-using GalsaNia.Quatatia.Modules.Local;
 using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Services.Workers.Actions;
 using Quatatia.Modules.Friends.Backend;
 
 namespace GalsaNia.Quatatia.Modules.Friends

@@ -2,7 +2,6 @@ using System;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Friends.Points;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.Local;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.User;
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Modules.Local;
 using Newtonsoft.Json;
 
 namespace GalsaNia.Quatatia.Modules.Friends

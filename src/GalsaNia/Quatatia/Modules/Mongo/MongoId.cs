@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Text;
-using Assets.Scripts;
 using GalsaNia.Quatatia.Helper;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using Batching.Persistence;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -6,18 +6,11 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.Levelup;
-using GalsaNia.Quatatia.Modules.Levelup.Messages;
-using GalsaNia.Quatatia.Modules.Levelup.Model;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Navigator.Windows;
 using GalsaNia.Quatatia.Modules.Notifications.DataTransfer;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.Notifications.Windows;
-using GalsaNia.Quatatia.Modules.Star;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
 using GalsaNia.Quatatia.Park.Messages;
-using GalsaNia.Quatatia.Profile.Messages;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
 using UnityEngine;
@@ -46,7 +39,7 @@ namespace GalsaNia.Quatatia.Modules.Notifications {
 
 		public override InitPriority Priority
 		{
-            get { return InitPriority.VERY_HIGH; }
+            get { return InitPriority.Immediate; }
 		}
 
 		/// <summary>

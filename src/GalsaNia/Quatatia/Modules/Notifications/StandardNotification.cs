@@ -4,10 +4,8 @@ using Image = UnityEngine.UI.Image;
 
 namespace GalsaNia.Quatatia.Modules.Notifications
 {
-    using Assets.Scripts.Widgets.UiElements;
     using Core.Utils;
     using Helper;
-    using Message.VO;
     using Payment;
     using StoryTasks;
     using UnityEngine;

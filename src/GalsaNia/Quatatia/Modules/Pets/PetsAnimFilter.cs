@@ -2,7 +2,6 @@ using GalsaNia.Animations.Config;
 using GalsaNia.Core.Game;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Animals;
-using GalsaNia.Quatatia.Modules.Employees.Entities;
 using GalsaNia.Quatatia.Park;
 using System;
 using System.Linq;

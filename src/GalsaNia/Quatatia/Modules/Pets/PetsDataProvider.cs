@@ -1,7 +1,6 @@
 using System;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Infrastructure.Entities;
 using GalsaNia.Quatatia.Modules.Agents;
 using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Paths;
@@ -13,15 +12,8 @@ using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Core.Utils;
 using UnityEngine;
-using GalsaNia.Quatatia.Audio.Dialogues;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Audio.Dialogues.messages;
-using GalsaNia.Core.Utils.Extensions;
 using GalsaNia.Quatatia.Modules.Sound;
-using GalsaNia.Quatatia.Networking.services;
-using GalsaNia.Quatatia.Modules.Purchasing;
-using GalsaNia.Quatatia.Purchasing.database;
-using GalsaNia.Quatatia.Purchasing.messages;
 
 namespace GalsaNia.Quatatia.Modules.Pets
 {
@@ -126,7 +118,7 @@ namespace GalsaNia.Quatatia.Modules.Pets
             }
             else
             {
-                GalsaNia.Core.Utils.Logger.Log("AnimationModule missing for pet with id: " + this.template.id.Value, LogLevel.ERROR);
+                GalsaNia.Core.Utils.Logger.Log("AnimationModule missing for pet with id: " + this.template.id.Value, LogLevel.Error);
             }
         }
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
-using GalsaNia.Quatatia.Proxies;
 using GalsaNia.Quatatia.ValueObjects;
 
 namespace GalsaNia.Quatatia.Modules.Pets

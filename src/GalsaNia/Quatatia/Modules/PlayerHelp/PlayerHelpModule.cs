@@ -4,7 +4,6 @@ namespace GalsaNia.Quatatia.Modules.PlayerHelp
     using Core.Game.Entities;
     using Core.Messages;
     using Helper;
-    using IngameInfo;
     using Core.Util;
     using Modules.Effects;
     using Modules.Effects.Messages;

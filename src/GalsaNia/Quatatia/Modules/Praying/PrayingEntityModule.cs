@@ -7,7 +7,6 @@ using GalsaNia.Quatatia.Modules.Items.Praying.Commands;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Modules.Praying.Commands;
-using GalsaNia.Quatatia.Modules.Stash.Commands;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;

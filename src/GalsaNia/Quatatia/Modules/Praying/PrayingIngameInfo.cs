@@ -6,7 +6,6 @@ using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Runtime;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using UnityEngine.EventSystems;
 
 using GalsaNia.Quatatia.Modules.Repair.UI;
 using System.Linq;
-using GalsaNia.Core.Exceptions;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Repair

@@ -47,7 +47,7 @@ namespace GalsaNia.Quatatia.Modules.Repair
         /// sources are resolved to product templates.
         /// </summary>
         public override int PriorityNum { get { return 3; } }
-        public override InitPriority Priority { get { return InitPriority.Later; } }
+        public override InitPriority Priority { get { return InitPriority.Late; } }
 
         protected override IEnumerable<IInitializable> Dependencies
         {

@@ -1,7 +1,5 @@
-using GalsaNia.Quatatia.Modules.Calc.Configuration;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Park;
-using GalsaNia.Quatatia.World.Models;
 using Newtonsoft.Json;
 
 namespace GalsaNia.Quatatia.Modules.Repair

@@ -1,4 +1,3 @@
-using GalsaNia.Core.MessageBus;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Items.Production;
@@ -10,15 +9,10 @@ using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Services;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Quatatia.Common.API.Response;
-using GalsaNia.Quatatia.Modules.RoomService;
-using GalsaNia.Quatatia.Network;
 using GalsaNia.Quatatia.User;
 using Newtonsoft.Json;
 using UnityEngine.UI;
 using UnityEngine;
-using GalsaNia.Quatatia.Modules.Images;
-using GalsaNia.Quatatia.Common.API.Request.Data;
 
 namespace GalsaNia.Quatatia.Modules.Research {
     /// <summary>

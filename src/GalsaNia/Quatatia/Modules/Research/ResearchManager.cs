@@ -7,7 +7,7 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
-using GalsaNia.Core.WebServices.RemoteServices;
+using static GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Modules.Items.Production;
 using GalsaNia.Quatatia.Modules.Items.Production.Commands;
 using GalsaNia.Quatatia.Modules.Items.Products;
@@ -91,7 +91,7 @@ namespace GalsaNia.Quatatia.Modules.Research
 		}
 
 		public override int PriorityNum { get { return 3; } }
-		public override InitPriority Priority { get { return InitPriority.SERVICES; } }
+		public override InitPriority Priority { get { return InitPriority.Normal; } }
 
 		/// <summary>
 		/// The product manager must be initialised first, because the definitions loaded here
@@ -346,7 +346,7 @@ namespace GalsaNia.Quatatia.Modules.Research
 
 		void getResearches_OnError(GalsaNia.Core.WebServices.WebError obj)
 		{
-			Logger.Log("[Research]Error during getResearches: " + obj.message, LogLevel.ERROR);
+			Logger.Log("[Research]Error during getResearches: " + obj.message, LogLevel.Error);
 		}
 
 		void getResearches_OnComplete(List<VOResearch> response)
@@ -373,7 +373,7 @@ namespace GalsaNia.Quatatia.Modules.Research
 
 		void getProductionSlots_OnError(GalsaNia.Core.WebServices.WebError error)
 		{
-			Logger.Log("[Production]Error during getProductionSlots: " + error.message, LogLevel.ERROR);
+			Logger.Log("[Production]Error during getProductionSlots: " + error.message, LogLevel.Error);
 		}
 
 		void OnEntitiesAdded(EntitiesAddedMessage msg)

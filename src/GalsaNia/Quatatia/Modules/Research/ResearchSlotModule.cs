@@ -11,11 +11,10 @@ using GalsaNia.Quatatia.Modules.Employees.WorkingOptions;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Tools;
 using GalsaNia.Quatatia.Modules.Jobs;
-using GalsaNia.Quatatia.Modules.Paths.PathNetwork;
+using static GalsaNia.Quatatia.Modules.Paths.PathNetwork;
 using GalsaNia.Quatatia.Modules.Upgrades;
 using GalsaNia.Quatatia.Modules.Praying;
 using GalsaNia.Quatatia.Modules.Rewards;
-using GalsaNia.Quatatia.Modules.Income;
 using GalsaNia.Quatatia.Park;
 
 namespace GalsaNia.Quatatia.Modules.Research

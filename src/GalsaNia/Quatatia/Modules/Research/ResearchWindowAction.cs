@@ -1,24 +1,17 @@
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.User;
-using GalsaNia.Quatatia.Common.API.Response;
-using GalsaNia.Quatatia.Network;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using Newtonsoft.Json;
 using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
-using GalsaNia.Quatatia.Modules.RoomService;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Praying;
 using Newtonsoft.Json.Linq;
-using GalsaNia.Core.MessageBus;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Helper;
 using Newtonsoft.Json.Converters;
 using GalsaNia.Quatatia.Modules.Research.Scripts;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Quatatia.Modules.Images;
-using GalsaNia.Quatatia.Services.Analytics;
-using GalsaNia.Quatatia.Common.API.Request.Data;
 using GalsaNia.Quatatia.Park;
 
 namespace GalsaNia.Quatatia.Modules.Research {

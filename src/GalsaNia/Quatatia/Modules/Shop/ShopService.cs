@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Controlmodel;
-using GalsaNia.Quatatia.Modules.Multiplayer.UnityKp;
-using GalsaNia.Quatatia.Modules.Multiplayer.UnityKp.Internal;
-using GalsaNia.Quatatia.Modules.Multiplayer.UnityKp.Internal.Requests;
 using GalsaNia.Quatatia.Modules.Park;
 using GalsaNia.Quatatia.WebServices;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GalsaNia.Quatatia.Modules.Journal.Commands;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;

@@ -83,7 +83,7 @@ public class StoryTaskManager : InitializableService, IStoryTaskManager {
             VOUserStoryTask Task = GetUserStoryTaskById (_userStoryTasks, rewardParams ["story_task_id"]);
 
             if (Task == null) {
-                Logger.Log ("userTask not found: " + rewardParams ["story_task_id"], LogLevel.Warn);
+                Logger.Log ("userTask not found: " + rewardParams ["story_task_id"], LogLevel.Warning);
             } else {
                 Task.Active = true;
                 Task.TaskEvaluator.Initialize (true);

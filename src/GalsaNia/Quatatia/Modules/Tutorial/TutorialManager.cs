@@ -6,7 +6,6 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Util;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.Commands;
 using GalsaNia.Quatatia.Input.Messages;
 using GalsaNia.Quatatia.Modules.Hints;
 using GalsaNia.Quatatia.Modules.Tutorial;
@@ -77,7 +76,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
 
         public override InitPriority Priority
         {
-            get { return InitPriority.ComparePrios; }
+            get { return InitPriority.Normal; }
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ using GalsaNia.Quatatia.Modules.Items.Products.Commands;
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.Paths.PathNetwork;
+using static GalsaNia.Quatatia.Modules.Paths.PathNetwork;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Modules.Upgrades.Commands;
 using GalsaNia.Quatatia.Modules.Upgrades.Scripts;

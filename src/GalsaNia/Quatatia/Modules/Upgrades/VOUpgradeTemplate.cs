@@ -6,7 +6,6 @@ using GalsaNia.Quatatia.Modules.Items.Products;
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
-using WokkaNutMap;
 namespace GalsaNia.Quatatia.Modules.Upgrades
 {
 	/// <summary>

@@ -8,12 +8,7 @@ using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Park.Messages;
-using GalsaNia.Quatatia.Park.EntityModules.Initializer;
-using GalsaNia.Quatatia.Park.Service;
-using GalsaNia.Quatatia.Modules.Categories;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Core.Service.Loading;
-using GalsaNia.Core.Localize;
 using GalsaNia.Quatatia.Modules.Employees;
 
 namespace GalsaNia.Quatatia.Park.Commands

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.WebServices.RemoteServices;
+using static GalsaNia.Core.WebServices.RemoteServices;
 using Galsania.Quatatia.WebServices.DataTransfer;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Extension;

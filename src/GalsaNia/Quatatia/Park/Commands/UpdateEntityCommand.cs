@@ -2,7 +2,6 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Commands;
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Modules.Categories;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Modules.Employees;

@@ -10,7 +10,7 @@ using System.Linq;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Core.WebServices.RemoteServices;
+using static GalsaNia.Core.WebServices.RemoteServices;
 using Newtonsoft.Json;
 
 namespace GalsaNia.Quatatia.Park.Commands

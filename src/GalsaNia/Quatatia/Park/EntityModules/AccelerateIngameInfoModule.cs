@@ -7,7 +7,6 @@ using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Info.Scripts;
 using GalsaNia.Quatatia.Services;
 using System;
-using GalsaNia.Quatatia.Modules.ContextMenu;
 using GalsaNia.Quatatia.Modules.Shop;
 
 namespace GalsaNia.Quatatia.Park.EntityModules

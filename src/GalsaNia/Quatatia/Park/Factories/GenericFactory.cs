@@ -137,7 +137,7 @@ namespace GalsaNia.Quatatia.Park.Factories
 
             if (!_gameObjectDefinitions.ContainsKey(template.id))
             {
-                Logger.Log("No gameObject Definition found for " + template.id, LogLevel.Warn);
+                Logger.Log("No gameObject Definition found for " + template.id, LogLevel.Warning);
                 return null;
             }
 

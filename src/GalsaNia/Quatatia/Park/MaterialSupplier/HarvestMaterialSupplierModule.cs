@@ -13,8 +13,6 @@ namespace GalsaNia.Quatatia.Park.MaterialSupplier
 	using GalsaNia.Quatatia.Modules.Pins;
 	using GalsaNia.Quatatia.Park.EntityModules;
 	using UnityEngine;
-	using GalsaNia.Quatatia.Enterprises.Addon;
-	using GalsaNia.Quatatia.Enterprises;
 	using GalsaNia.Quatatia.Helper;
     using GalsaNia.Core.Messages;
 

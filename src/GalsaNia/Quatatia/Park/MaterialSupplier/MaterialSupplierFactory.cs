@@ -18,7 +18,6 @@ using GalsaNia.Quatatia.Park.Factories;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.WebServices.Batches;
-using GalsaNia.Quatatia.Modules.Shortcuts;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Tools;
 using GalsaNia.Quatatia.Modules.Effects;
 

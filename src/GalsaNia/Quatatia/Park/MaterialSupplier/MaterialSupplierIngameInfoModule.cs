@@ -5,7 +5,6 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Animals.Hunt;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.WorkingOptions;
-using GalsaNia.Quatatia.Modules.ExtensionSheet;
 using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Info.Scripts;
 using GalsaNia.Quatatia.Park.EntityModules;

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Quatatia.Commands;
 using GalsaNia.Quatatia.Payment.Messages;
 using Galsania.Quatatia.WebServices.DataTransfer;
 using GalsaNia.Quatatia.Services;
-using Galsania.Quatatia.WebServices;
 using GalsaNia.Quatatia.Modules.Commands;
-using GalsaNia.Core.WebServices.RemoteServices;
+using static GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Core.Utils;
 using Newtonsoft.Json;
 using GalsaNia.Quatatia.Modules.Notifications;

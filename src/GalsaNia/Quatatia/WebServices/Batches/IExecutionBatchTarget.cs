@@ -4,7 +4,6 @@ namespace GalsaNia.Quatatia.WebServices.Batches {
 
 
   public interface IExecutionBatchTarget {
-    GameEntity GetEntity();
     /// <summary>
     /// Exactly one of ActionDone and ActionFailed is expected per result.
     /// </summary>

@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Modules.MarketPlace;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Requests;

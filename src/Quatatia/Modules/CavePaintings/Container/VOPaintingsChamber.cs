@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using GalsaNia.Quatatia.Modules.Container;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Park.Map;
 using GalsaNia.Quatatia.User;
 using Newtonsoft.Json;
 using Quatatia.Modules.CavePaintings.Boxes;

@@ -13,7 +13,6 @@ using GalsaNia.Quatatia.Modules.Items.Products;
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Core.Messenger;
 using GalsaNia.Quatatia.Modules.Windows;
 using Quatatia.Modules.CavePaintings.Paintings;
 

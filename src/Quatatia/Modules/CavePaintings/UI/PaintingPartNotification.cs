@@ -1,4 +1,3 @@
-using Quatatia.Modules.Placeables.UI;
 using GalsaNia.Core.Service;
 using Quatatia.Modules.CavePaintings.Paintings;
 using GalsaNia.Quatatia.User;

@@ -1,5 +1,6 @@
 using UnityEngine.UI;
 using GalsaNia.Core.Service;
+using GalsaNia.Core.Resources;
 using Quatatia.Modules.CavePaintings.PaintingParts;
 using GalsaNia.Quatatia.Helper;
 using Quatatia.Modules.CavePaintings.Paintings;

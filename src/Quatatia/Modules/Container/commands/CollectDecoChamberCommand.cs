@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.WebServices.RemoteServices;
+using static GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.Item;
 using GalsaNia.Quatatia.Modules.Rewards.Commands;
 using Newtonsoft.Json;
 using UnityEngine;

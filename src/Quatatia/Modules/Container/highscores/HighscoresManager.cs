@@ -3,7 +3,6 @@ using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using Quatatia.Modules.Container.highscores.messages;
-using Quatatia.Modules.Container.LeagueTable;
 using GalsaNia.Quatatia.WebServices;
 using System;
 using System.Linq;
@@ -48,7 +47,7 @@ namespace Quatatia.Modules.Container.highscores
 
         public override InitPriority Priority
         {
-            get { return InitPriority.ManagersHigh; }
+            get { return InitPriority.High; }
         }
 
         #endregion

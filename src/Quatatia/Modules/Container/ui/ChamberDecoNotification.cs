@@ -3,9 +3,6 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Construction;
-using GalsaNia.Quatatia.Modules.HUD.messages;
-using GalsaNia.Quatatia.Modules.Mail;
-using GalsaNia.Quatatia.Modules.Mail.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Modules.Rewards.Scripts;
@@ -15,10 +12,6 @@ using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
 using UnityEngine;
 using UnityEngine.UI;
-using Quatatia.Modules.OfflineRewards;
-using Quatatia.Modules.Social;
-using Quatatia.Modules.User;
-using Quatatia.Helper;
 
 namespace Quatatia.Modules.Container.ui
 {

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Modules.Construction;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Modules.Store.commands;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
 

@@ -4,15 +4,9 @@ using GalsaNia.Core.DataBinding;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.ResourceManager.Messages;
-using GalsaNia.Quatatia.Modules.ResourceManager.Messages.UserResource;
 using GalsaNia.Quatatia.Modules.Windows;
-using GalsaNia.Quatatia.Modules.Windows.Messages;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Quatatia.Sound;
 using UnityEngine;
-using Quatatia.Modules.Store;
-using Quatatia.Modules.Store.commands.Cave;
 
 namespace Quatatia.Modules.Container.ui 
 {

@@ -1,11 +1,10 @@
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.WebServices.RemoteServices;
+using static GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Friends.Backend;
 using GalsaNia.Quatatia.Modules.Friends.ManagerHelper;
-using GalsaNia.Quatatia.Modules.Local;
 using Galsania.Quatatia.WebServices.DataTransfer;
 using Newtonsoft.Json;
 using System;

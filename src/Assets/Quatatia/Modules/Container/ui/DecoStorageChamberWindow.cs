@@ -5,30 +5,20 @@ using GalsaNia.Core.DataBinding;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.CanteenManager.Messages;
 using GalsaNia.Quatatia.Modules.Construction;
-using GalsaNia.Quatatia.Modules.Mail;
-using GalsaNia.Quatatia.Modules.Mail.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.ResourceManager.Messages;
-using GalsaNia.Quatatia.Modules.ResourceManager.Messages.UserResource;
 using GalsaNia.Quatatia.Modules.Windows;
-using GalsaNia.Quatatia.Modules.Windows.Messages;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Factories;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Sound;
 using UniExtensions;
 using UnityEngine;
 using Quatatia.Modules.Container;
 using Quatatia.Modules.Container.commands;
 using Quatatia.Modules.Container.messages;
 using Quatatia.Modules.Container.ui;
-using Quatatia.Modules.Payment;
-using Quatatia.Modules.Store;
-using Quatatia.Modules.Store.commands.Cave;
 
 namespace Assets.Quatatia.Modules.Container.ui 
 {

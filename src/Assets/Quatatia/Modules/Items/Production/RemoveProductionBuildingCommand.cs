@@ -1,10 +1,7 @@
-using GalsaNia.Quatatia.Park.Events;
-using GalsaNia.Quatatia.Environment.Entities;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Commands;
 using System.Collections;
 using System.Collections.Generic;
-using GalsaNia.Quatatia.Core.Network;
 using GalsaNia.Quatatia.Modules.Items.Production;
 using GalsaNia.Quatatia.Modules.Employees;
 

@@ -2,9 +2,7 @@ using GalsaNia.Core.Game.Input;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Management.Networking.Controllers;
 using GalsaNia.Quatatia.Modules.Employees;
-using GalsaNia.Quatatia.Modules.Employees.Management;
 using GalsaNia.Quatatia.Modules.Items.Food;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Items.Products.Commands;
@@ -18,7 +16,6 @@ using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.WebServices.Batches;
-using GalsaNia.Quatatia.WebServices.Requests.Implementations;
 
 namespace GalsaNia.Quatatia.Modules.Agriculture.Park
 {

@@ -4,8 +4,6 @@ using System.Linq;
 using GalsaNia.Assets.Quatatia.Modules.Employees.Messages;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Config.Configs;
-using GalsaNia.Quatatia.Modules.Animals.Config;
 using GalsaNia.Quatatia.Modules.Animals.Park;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Employees;

@@ -36,7 +36,7 @@ namespace GalsaNia.Quatatia.Modules.Animals.Feed
         {
             get
             {
-                return InitPriority.T1;
+                return InitPriority.Normal;
             }
         }
 

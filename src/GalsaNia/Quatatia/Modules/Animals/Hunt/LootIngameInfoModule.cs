@@ -3,25 +3,19 @@ using System.Linq;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Mixpanel;
 using GalsaNia.Quatatia.Modules.Animals.Park;
 using GalsaNia.Quatatia.Modules.Employees;
-using GalsaNia.Quatatia.Modules.Employees.Assets;
 using GalsaNia.Quatatia.Modules.Employees.Commands;
 using GalsaNia.Quatatia.Modules.Employees.Messages;
 using GalsaNia.Quatatia.Modules.Employees.WorkingOptions;
 using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Info.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Modules.Particles;
-using GalsaNia.Quatatia.Modules.Progression;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.Sound;
 using UnityEngine;
 using Alvario;
-using Zenject;
 
 namespace GalsaNia.Quatatia.Modules.Animals.Hunt
 {

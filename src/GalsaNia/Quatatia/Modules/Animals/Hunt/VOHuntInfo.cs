@@ -5,7 +5,6 @@ using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.Skills;
 using GalsaNia.Quatatia.Modules.Items.Equipment;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Tools;
-using GalsaNia.Quatatia.Modules.Park.ParkObjectSpecs;
 using GalsaNia.Quatatia.ValueObjects;
 using Newtonsoft.Json;
 

@@ -7,7 +7,6 @@ using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.ValueObjects;
 using Newtonsoft.Json;
 using Alvario;
-using Zenject;
 
 namespace GalsaNia.Quatatia.Modules.Animals.Hunt
 {

@@ -2,7 +2,6 @@ using GalsaNia.Animations;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Helper.GameEntities;
 using GalsaNia.Quatatia.Input.ContextMenu;
 using GalsaNia.Quatatia.Modules.Agents;
 using GalsaNia.Quatatia.Modules.Animals.Feed;
@@ -20,7 +19,6 @@ using System;
 using System.Linq;
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Modules.Animals.Hunt;
-using GalsaNia.Quatatia.Modules.Passenger.Park;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Animals.Park
@@ -150,7 +148,7 @@ namespace GalsaNia.Quatatia.Modules.Animals.Park
             if (Owner.HasModule<AnimationModule>()) {
                 Owner.GetModule<AnimationModule>().SetActivity(activity);
             } else {
-                GalsaNia.Core.Utils.Logger.Log("AnimationModule missing!", LogLevel.Warn);
+                GalsaNia.Core.Utils.Logger.Log("AnimationModule missing!", LogLevel.Warning);
             }
         }
 

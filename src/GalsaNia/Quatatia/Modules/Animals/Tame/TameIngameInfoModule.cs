@@ -1,6 +1,5 @@
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.AssetBundles;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Models;
 using GalsaNia.Quatatia.Modules.Info;

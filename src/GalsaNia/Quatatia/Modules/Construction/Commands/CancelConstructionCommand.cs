@@ -6,7 +6,6 @@ namespace GalsaNia.Quatatia.Modules.Construction.Commands {
     using GalsaNia.Quatatia.Modules.Commands;
     using GalsaNia.Quatatia.Modules.Construction.Park;
     using GalsaNia.Quatatia.Modules.Effects;
-    using GalsaNia.Quatatia.Modules.Effects.XmlVisitors;
     using GalsaNia.Quatatia.Modules.Employees;
     using GalsaNia.Quatatia.Park;
 

@@ -19,7 +19,6 @@ using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Park.Entity;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Services;

@@ -5,24 +5,20 @@ using System.Collections.Generic;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Game.Input;
 
-using GalsaNia.Core.EntityFramework;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Scripts.UI;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Core.Utils;
-using GalsaNia.Quatatia.Tutorial;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Modules.Tutorial.Conditions;
 using GalsaNia.Quatatia.Modules.Tutorial.Messages;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Quatatia.EntityComponents;
 using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Quatatia.Payment.Purchase;
 
 namespace GalsaNia.Quatatia.Modules.Construction.Scripts
 {

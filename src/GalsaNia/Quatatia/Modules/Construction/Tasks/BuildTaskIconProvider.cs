@@ -1,4 +1,3 @@
-using Galsania.Quatatia.Tutorial;
 using GalsaNia.Quatatia.Modules.Tasks.TaskIconProvider;
 
 using UnityEngine;

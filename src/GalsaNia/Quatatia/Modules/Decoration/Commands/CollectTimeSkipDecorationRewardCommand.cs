@@ -1,7 +1,6 @@
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Modules.Currency.Messages;
 using GalsaNia.Quatatia.Modules.Decoration.Scripts;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Effects;
@@ -13,7 +12,6 @@ using GalsaNia.Quatatia.ValueObjects;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Galsania.Quatatia.WebServices.Analytics;
 
 namespace GalsaNia.Quatatia.Modules.Decoration.Commands
 {

@@ -1,8 +1,7 @@
 using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.Park.Commands;
-using GalsaNia.Quatatia.Park.Events;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.WebServices.RemoteServices;
+using static GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Modules.Decoration;
 using GalsaNia.Quatatia.Modules.Rewards;
 using Newtonsoft.Json;

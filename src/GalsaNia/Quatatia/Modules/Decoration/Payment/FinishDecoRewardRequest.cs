@@ -9,7 +9,6 @@ using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Requests;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.ValueObjects;
-using GalsaNia.Quatatia.ValueObjects.Buildings.Production;
 
 namespace GalsaNia.Quatatia.Modules.Decoration.Payment
 {

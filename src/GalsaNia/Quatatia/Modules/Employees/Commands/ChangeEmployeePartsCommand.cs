@@ -7,7 +7,6 @@ using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Effects.Messages;
 using GalsaNia.Quatatia.Modules.Agents;
-using GalsaNia.Quatatia.Modules.Cells.Messages;
 using GalsaNia.Quatatia.Modules.Agents.Jobs;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Clothing;
 using System.Linq;

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Park.Commands;
 using Galsania.Quatatia.WebServices.DataTransfer;
-using GalsaNia.Core.Utilities;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Services;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Commands;
 using Galsania.Quatatia.WebServices.DataTransfer;
-using GalsaNia.Core.Messaging;
 
 namespace GalsaNia.Quatatia.Modules.Employees.Commands
 {

@@ -3,21 +3,15 @@ namespace GalsaNia.Quatatia.Modules.Employees.Effects
     using GalsaNia.Core.Game.Entities.Modules;
     using GalsaNia.Core.Messages;
     using GalsaNia.Quatatia.Modules.Employees;
-    using GalsaNia.Quatatia.Modules.Employees.Data;
-    using GalsaNia.Quatatia.Modules.Employees.Effects.Commands;
     using GalsaNia.Quatatia.Modules.Employees.Effects.Exteinsions;
-    using GalsaNia.Quatatia.Modules.Employees.Effects.Messages;
     using GalsaNia.Quatatia.Modules.Items.Equipment;
     using GalsaNia.Quatatia.Modules.Items.Products;
-    using GalsaNia.Quatatia.Modules.Traffic.Messages;
     using GalsaNia.Quatatia.ValueObjects.ExtensionData;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using GalsaNia.Core.Service.Tasks;
-    using GalsaNia.Core.Extensions.Newtonsoft.Json;
     using GalsaNia.Core.Service;
     using GalsaNia.Core.Util;
     public interface IEmployeeEffectManager : ISpecificEquipmentManager

@@ -1,9 +1,7 @@
 using GalsaNia.Core.Helper;
 using GalsaNia.Core.Service;
 using GalsaNia.Scripts.UI;
-using GalsaNia.Scripts.UI.Audio;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Input.Keyboard;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 using UnityEngine.UI;

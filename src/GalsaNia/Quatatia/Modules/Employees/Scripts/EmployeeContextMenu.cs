@@ -1,33 +1,22 @@
-using GalsaNia.Core.Game.CrossCutting.Message;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Scripts.UI;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Messages;
 using GalsaNia.Quatatia.Modules.Agents;
 using GalsaNia.Quatatia.Modules.Employees.Commands;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;
 using GalsaNia.Quatatia.Modules.Employees.Messages;
 using GalsaNia.Quatatia.Modules.Employees.Skills;
-using GalsaNia.Quatatia.Modules.Employees.Skills.Popups;
 using GalsaNia.Quatatia.Modules.Employees.Skills.Scripts;
 using GalsaNia.Quatatia.Modules.Experience;
 using GalsaNia.Quatatia.Modules.Experience.Messages;
 using GalsaNia.Quatatia.Modules.Items.Equipment;
 using GalsaNia.Quatatia.Modules.Items.Products.Messages;
-using GalsaNia.Quatatia.Modules.Migration.Messages;
-using GalsaNia.Quatatia.Modules.Orders.Contract;
 using GalsaNia.Quatatia.Modules.Sound;
 
 using GalsaNia.Assets.Quatatia.Modules.Employees.Messages;
 using GalsaNia.Quatatia.Input.ContextMenu;
-using GalsaNia.Quatatia.Input.Selection.Messages;
-using GalsaNia.Quatatia.Modules.Tutorial.Popups;
-using GalsaNia.Quatatia.Modules.Tutorial.Test;
-using GalsaNia.Quatatia.Popups;
-using GalsaNia.Quatatia.Popups.Messages;
 using UnityEngine;
 using UnityEngine.UI;
-using UnitySampleAssets.CrossPlatformInput;
 using Application = UnityEngine.Application;
 using Random = UnityEngine.Random;
 

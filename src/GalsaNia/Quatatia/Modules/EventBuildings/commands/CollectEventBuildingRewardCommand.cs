@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GalsaNia.Core.WebServices.RemoteServices;
+using static GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Decoration;
 using GalsaNia.Quatatia.Modules.Rewards;

@@ -3,13 +3,10 @@ namespace GalsaNia.Quatatia.Modules.Extension.Scripts
 	using System;
 	using System.Linq;
 	using UnityEngine;
-	using DataBinding.Widget.Collection;
 	using Items.Products;
 	using Quatatia.Modules.Info.Scripts;
 	using Modules.Extension;
-	using Quatatia.Modules.Products;
 	using Quatatia.User;
-	using Extensions.Commands;
 	using Core.Game.Entities;
 
 	/// <summary>

@@ -1,16 +1,13 @@
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Friends.Points;
-using GalsaNia.Quatatia.Modules.Local;
 using GalsaNia.Quatatia.Modules.Mongo;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Input;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Input.ContextMenu.Actions;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.Park.ConstructionState;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.Modules.Friends.ManagerHelper;

@@ -4,7 +4,6 @@ using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.CoreData;
 using GalsaNia.Quatatia.Helper;
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Friends.Backend;

@@ -8,7 +8,6 @@ using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Events.Messages;
 using System.Linq;
 
 namespace GalsaNia.Quatatia.Modules.Friends.ManagerHelper

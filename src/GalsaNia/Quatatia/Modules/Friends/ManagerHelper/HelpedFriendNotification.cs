@@ -1,8 +1,5 @@
-using GalsaNia.Core.Services;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Modules.Widget;
 using GalsaNia.Quatatia.Scripts;
 using UnityEngine.UI;
 using System.Collections;

@@ -1,5 +1,4 @@
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Managers;
 
 namespace GalsaNia.Quatatia.Modules.Friends.Messages
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Managers;
 
 namespace GalsaNia.Quatatia.Modules.Friends.Messages
 {

@@ -1,4 +1,3 @@
-using GalsaNia.Core.Logging;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Friends.Points;
 using GalsaNia.Quatatia.Modules.Items.Products;

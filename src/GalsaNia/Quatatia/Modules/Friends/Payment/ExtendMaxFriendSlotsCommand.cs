@@ -1,4 +1,3 @@
-using GalsaNia.Core.Services;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Requests;

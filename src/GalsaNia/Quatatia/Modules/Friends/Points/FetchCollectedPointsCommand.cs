@@ -1,12 +1,9 @@
 using System.Collections.Generic;
-using GalsaNia.Core.Services;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Server;
 using GalsaNia.Quatatia.Services;
 using Galsania.Quatatia.WebServices.DataTransfer;
 using Newtonsoft.Json;

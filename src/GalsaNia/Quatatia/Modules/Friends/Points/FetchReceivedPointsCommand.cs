@@ -1,10 +1,7 @@
-using GalsaNia.Core.Services;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Server;
 using GalsaNia.Quatatia.Services;
 using System;
 using System.Collections.Generic;

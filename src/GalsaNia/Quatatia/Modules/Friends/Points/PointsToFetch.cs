@@ -1,10 +1,8 @@
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Server;
 using Newtonsoft.Json;
 
 namespace GalsaNia.Quatatia.Modules.Friends.Points

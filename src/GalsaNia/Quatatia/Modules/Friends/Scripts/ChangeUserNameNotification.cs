@@ -1,5 +1,3 @@
-using GalsaNia.Core.Services;
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Scripts;
 using GalsaNia.Quatatia.Services;

@@ -1,9 +1,7 @@
 using UnityEngine.UI;
 using UnityEngine;
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Core.Services;
 using GalsaNia.Quatatia.Modules.Friends.Payment;
 using GalsaNia.Quatatia.Modules.Commands;
 

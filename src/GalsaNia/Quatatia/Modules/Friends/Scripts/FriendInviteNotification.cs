@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Scripts;

@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using UnityEngine;
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Notifications;

@@ -2,7 +2,6 @@ using System.Security.Policy;
 using UnityEngine;
 using UnityEngine.UI;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
 using System.Text;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Helper;
 
 namespace GalsaNia.Quatatia.Modules.Friends.Scripts

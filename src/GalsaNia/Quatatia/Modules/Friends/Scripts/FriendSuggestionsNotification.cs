@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Scripts;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
-using GalsaNia.Quatatia.Modules.Friends.Services;
 using GalsaNia.Quatatia.Modules.Settings;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Park.EntityModules;
-using Alvario.Stonies.Interfaces;
 
 namespace GalsaNia.Quatatia.Modules.Friends.Visit
 {

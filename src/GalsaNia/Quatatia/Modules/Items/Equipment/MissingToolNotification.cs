@@ -5,7 +5,6 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Tools;
-using GalsaNia.Quatatia.Services.Bazaar;
 
 using GalsaNia.Core.Service;
 

@@ -1,7 +1,5 @@
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Factories;
-using GalsaNia.Quatatia.Modules.Messaging;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Park.EntityModules;

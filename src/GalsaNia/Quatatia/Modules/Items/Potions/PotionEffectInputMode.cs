@@ -1,16 +1,11 @@
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
-using GalsaNia.Core.Game.Rendering;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Scripts.Core.Data;
 using GalsaNia.Quatatia.Input;
-using GalsaNia.Quatatia.Modules.Assets.Messages;
 using GalsaNia.Quatatia.Modules.Hints;
-using GalsaNia.Quatatia.Modules.Hints.Messages;
 using GalsaNia.Quatatia.Modules.Info;
-using GalsaNia.Quatatia.Modules.Info.Messages;
 using GalsaNia.Quatatia.Modules.Info.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Production;
 using GalsaNia.Quatatia.Modules.Items.Products;

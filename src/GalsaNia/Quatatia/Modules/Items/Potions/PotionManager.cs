@@ -7,7 +7,6 @@ using GalsaNia.Quatatia.Input.DragDrop;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Energy;
-using GalsaNia.Quatatia.Modules.Items.Materials;
 using GalsaNia.Quatatia.Modules.Items.Potions.Commands;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Notifications;
@@ -15,7 +14,6 @@ using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.ValueObjects.ExtensionData;
-using GalsaNia.Quatatia.WebServices.MessageResolver;
 using GalsaNia.Core.WebServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -43,7 +41,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Potions
         }
 
         public override int PriorityNum { get { return 2; } }
-        public override InitPriority Priority { get { return InitPriority.Int;} }
+        public override InitPriority Priority { get { return InitPriority.Normal;} }
 
         protected override void DeInitializeSelf()
         {

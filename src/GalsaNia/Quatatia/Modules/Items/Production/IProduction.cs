@@ -1,5 +1,3 @@
-using GalsaNia.Quatatia.Modules.Items.Futures;
-using GalsaNia.Quatatia.Modules.Futures;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production
 {     

@@ -8,21 +8,15 @@ using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Info;
-using GalsaNia.Quatatia.Modules.Items.Equipment.Scheduling.Events;
 using GalsaNia.Quatatia.Modules.Items.Potions;
 using GalsaNia.Quatatia.Modules.Items.Potions.Commands;
 using GalsaNia.Quatatia.Modules.Items.Production.Commands;
-using GalsaNia.Quatatia.Modules.Items.Production.Messages;
-using GalsaNia.Quatatia.Modules.Items.Production.Messages.Events;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Items.Products.Commands;
 using GalsaNia.Quatatia.Modules.Items.Products.DataTransfer;
-using GalsaNia.Quatatia.Modules.Items.Products.Events;
 using GalsaNia.Quatatia.Modules.Items.Products.Tasks;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.Resources.Messages;
-using GalsaNia.Quatatia.Modules.Resources.TimeResource.Messages;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Tasks;
 using GalsaNia.Quatatia.Modules.Tasks.Progress;
@@ -83,7 +77,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
 
         public override InitPriority Priority
         {
-            get { return InitPriority.MEDIUM; }
+            get { return InitPriority.Normal; }
         }
 
         protected override IEnumerable<IInitializable> Dependencies
@@ -298,7 +292,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
 
         private void getProductConversions_OnError(WebError obj)
         {
-            Logger.Log("[Production]Error during getProductConversions: " + obj.message, LogLevel.ERROR);
+            Logger.Log("[Production]Error during getProductConversions: " + obj.message, LogLevel.Error);
         }
 
         private void getProductConversions_OnComplete(List<VOProductConversion> productConversions)
@@ -326,12 +320,12 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
 
         private void getProductionSlots_OnError(WebError error)
         {
-            Logger.Log("[Production]Error during getProductionSlots: " + error.message, LogLevel.ERROR);
+            Logger.Log("[Production]Error during getProductionSlots: " + error.message, LogLevel.Error);
         }
 
         private void getProductionSlotsForBuilding_OnError(WebError obj)
         {
-            Logger.Log("[Production]Error during getProductionSlotsForBuilding: " + obj.message, LogLevel.ERROR);
+            Logger.Log("[Production]Error during getProductionSlotsForBuilding: " + obj.message, LogLevel.Error);
         }
 
         private void getProductionSlotsForBuilding_OnComplete(List<JToken> response)

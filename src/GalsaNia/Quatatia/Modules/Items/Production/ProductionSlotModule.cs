@@ -9,7 +9,6 @@ using GalsaNia.Quatatia.Modules.Agents;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Effects.Messages;
 using GalsaNia.Quatatia.Modules.Employees;
-using GalsaNia.Quatatia.Modules.Employees.ActivityIndicator;
 using GalsaNia.Quatatia.Modules.Employees.Messages;
 using GalsaNia.Quatatia.Modules.Employees.WorkingOptions;
 using GalsaNia.Quatatia.Modules.Info;
@@ -17,7 +16,6 @@ using GalsaNia.Quatatia.Modules.Items.Equipment.Tools;
 
 using GalsaNia.Quatatia.Modules.Items.Potions;
 using GalsaNia.Quatatia.Modules.Items.Potions.Commands;
-using GalsaNia.Quatatia.Modules.Items.Production.DataTransfers;
 using GalsaNia.Quatatia.Modules.Items.Production.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
 
@@ -28,15 +26,7 @@ using GalsaNia.Core.Messages;
 
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Paths;
-using GalsaNia.Quatatia.Modules.Paths.Event;
-using GalsaNia.Quatatia.Modules.Paths.PathNetwork;
-using GalsaNia.Quatatia.Modules.Player.Events;
-using GalsaNia.Quatatia.Modules.Quests.Messages;
-using GalsaNia.Quatatia.Modules.ReadyCheck.Controllers;
-using GalsaNia.Quatatia.Modules.Resources.Scripts;
-using GalsaNia.Quatatia.Modules.Sidebar.Carousel.Commands;
-using GalsaNia.Quatatia.Modules.Sidebar.Carousel.Data;
-using GalsaNia.Quatatia.Modules.Sidebar.Carousel.Messages;
+using static GalsaNia.Quatatia.Modules.Paths.PathNetwork;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Tasks;
 using GalsaNia.Quatatia.Modules.Tasks.Progress;
@@ -45,18 +35,12 @@ using GalsaNia.Quatatia.Modules.Tasks.Trigger;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;
-using GalsaNia.Quatatia.Resources;
 using GalsaNia.Quatatia.Services;
 
 using GalsaNia.Quatatia.Services.Localization;
 
-using GalsaNia.Quatatia.Services.Tutorial.Messages;
-using GalsaNia.Quatatia.Services.Tutorial.Scripts.Util;
 
-using GalsaNia.Quatatia.SmartObjects.Areas;
-using GalsaNia.Quatatia.ValueObjects.Structures;
 
-using GalsaNia.Quatatia.Windows;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 

@@ -1,19 +1,11 @@
 using UnityEngine;
-using GalsaNia.Quatatia.Modules.Handyman;
-using GalsaNia.Quatatia.Modules.Items.Availability;
-using GalsaNia.Quatatia.Modules.Windows.Listeners;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Park.Events;
-using GalsaNia.Quatatia.Park.Events.Messages;
 using GalsaNia.Quatatia.Modules.Employees;
-using GalsaNia.Quatatia.Modules.Training;
 using GalsaNia.Quatatia.Modules.Items.Equipment;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
-using GalsaNia.Quatatia.Core.Network;
 using GalsaNia.Quatatia.Park.Commands;
-using GalsaNia.Quatatia.Environment.Entities;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production
 {

@@ -6,7 +6,6 @@ using GalsaNia.Quatatia.Modules.Employees.Skills;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Tools;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Time;
 using GalsaNia.Quatatia.Services;
 using Newtonsoft.Json;
 using Alvario;

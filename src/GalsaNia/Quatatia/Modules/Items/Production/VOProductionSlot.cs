@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Employees;
-using GalsaNia.Quatatia.Modules.Items.Equipment.Automatons;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Payment;

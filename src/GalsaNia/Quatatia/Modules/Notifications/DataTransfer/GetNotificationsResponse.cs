@@ -1,12 +1,7 @@
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.Levelup.DataTransfer;
-using GalsaNia.Quatatia.Modules.Levelup.DataTransfer.VOLevelReward;
-using GalsaNia.Quatatia.Modules.Levelup.Model.Reward;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Models.Star.DataTransfer;
-using GalsaNia.Quatatia.Modules.Star.Model.Star;
 using GalsaNia.Quatatia.Payment;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

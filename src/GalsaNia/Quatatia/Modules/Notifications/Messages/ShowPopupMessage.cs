@@ -1,8 +1,6 @@
 using System;
-using Assets.GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Core.Messages;
 using System.Collections.Generic;
-using GalsaNia.Quatatia.DeepLinking;
 using GalsaNia.Quatatia.Services;
 
 namespace GalsaNia.Quatatia.Modules.Notifications.Messages {

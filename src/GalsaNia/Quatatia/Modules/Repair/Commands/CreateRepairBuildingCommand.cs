@@ -1,15 +1,8 @@
 using System.Collections.Generic;
-using GalsaNia.Core.Requests;
-using GalsaNia.Quatatia.Cupboard;
-using GalsaNia.Quatatia.Equipment.Loaders;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Repair.Loaders;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Park.Entities;
-using GalsaNia.Quatatia.Party;
 using GalsaNia.Quatatia.Utils;
 using GalsaNia.Quatatia.Park.Commands;
-using GalsaNia.Quatatia.Heroes;
 using Newtonsoft.Json.Linq;
 
 namespace GalsaNia.Quatatia.Modules.Repair.Commands {

@@ -1,6 +1,4 @@
-using GalsaNia.Quatatia.Data;
 using GalsaNia.Quatatia.Modules.Items.Equipment;
-using GalsaNia.Quatatia.Modules.Types;
 using GalsaNia.Quatatia.Modules.Windows;
 using UnityEngine;
 

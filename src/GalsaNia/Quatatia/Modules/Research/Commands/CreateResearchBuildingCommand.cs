@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Commands;
-using GalsaNia.Quatatia.Modules.Player;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Research.Profile;
 
 namespace GalsaNia.Quatatia.Modules.Research.Commands
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Items;
 using GalsaNia.Quatatia.Modules.Rewards;
-using GalsaNia.Quatatia.Modules.ServerMaintenance;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Items.Production;
 using GalsaNia.Quatatia.Modules.Commands;

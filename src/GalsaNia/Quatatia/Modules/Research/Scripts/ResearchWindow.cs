@@ -3,7 +3,6 @@ using System.Linq;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Construction;
 using GalsaNia.Quatatia.Modules.Employees;
-using GalsaNia.Quatatia.Modules.Employees.Events;
 using GalsaNia.Quatatia.Modules.Items.Production.Commands;
 using GalsaNia.Quatatia.Modules.Items.Production.Payment;
 using GalsaNia.Quatatia.Modules.Items.Products;

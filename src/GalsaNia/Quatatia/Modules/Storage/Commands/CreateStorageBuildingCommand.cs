@@ -1,10 +1,5 @@
-using GalsaNia.CommandPattern;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Maps.Components;
-using GalsaNia.Quatatia.Maps.Signals;
 using GalsaNia.Quatatia.Park.Commands;
-using GalsaNia.Quatatia.Park.Model;
-using strange.extensions.context.api;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Storage.Commands

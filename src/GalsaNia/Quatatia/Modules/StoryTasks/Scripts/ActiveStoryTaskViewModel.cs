@@ -2,7 +2,6 @@ namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
 {
     using System.Collections;
     using GalsaNia.Quatatia.Helper;
-    using GalsaNia.Quatatia.Modules.Navigation.Scripts;
     using GalsaNia.Quatatia.Modules.Tasks;
     using UnityEngine;
     using UnityEngine.UI;

@@ -2,7 +2,6 @@ namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
 {
     using System.Collections.Generic;
     using System.Linq;
-    using GalsaNia.Quatatia.Modules.General;
     using GalsaNia.Quatatia.Modules.Rewards;
     using GalsaNia.Quatatia.Modules.Rewards.Scripts;
     using UnityEngine;

@@ -1,7 +1,5 @@
 using System.Collections;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.Language;
-using GalsaNia.Quatatia.Modules.UIEffects;
 using GalsaNia.Quatatia.Modules.Windows;
 using System.Collections.Generic;
 using System.Linq;

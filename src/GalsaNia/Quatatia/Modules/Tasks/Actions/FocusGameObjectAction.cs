@@ -1,10 +1,6 @@
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Core.Utils;
-using GalsaNia.Quatatia.Epoch;
-using GalsaNia.Quatatia.Product;
-using GalsaNia.Quatatia.Buildings;
-using GalsaNia.Quatatia.View;
 using UnityEngine;
 using GalsaNia.Quatatia.Models;
 using GalsaNia.Quatatia.Modules.Tasks;

@@ -1,5 +1,4 @@
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.Port.Model;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Core.Resources;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;

@@ -1,7 +1,6 @@
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
 using GalsaNia.Quatatia.Modules.Items.Equipment;
-using GalsaNia.Quatatia.Modules.Family.Messages;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 {

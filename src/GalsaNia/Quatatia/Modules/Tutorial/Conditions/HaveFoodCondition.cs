@@ -3,8 +3,6 @@ using GalsaNia.Core.Resources;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Items.Food;
 using GalsaNia.Quatatia.Modules.Items.Food.Messages;
-using GalsaNia.Quatatia.Modules.Resources;
-using GalsaNia.Quatatia.Modules.Resources.Messages;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 {

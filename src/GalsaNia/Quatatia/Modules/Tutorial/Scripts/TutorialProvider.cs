@@ -221,7 +221,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
                     var tutorialButton = buttons.Find(b => string.Equals(b.Id, config.From.Id) && (Equals(b.SubId.Get(), config.From.SubId) || string.IsNullOrEmpty(config.From.SubId)));
                     if (tutorialButton == null)
                     {
-                        Logger.Log("[Tutorial] - start button was not found!", LogLevel.WARNING);
+                        Logger.Log("[Tutorial] - start button was not found!", LogLevel.Warning);
                         // A pointer whose start cannot be resolved is skipped entirely rather than
                         // shown half-placed.
                         continue;
@@ -246,7 +246,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
                     var tutorialButton = buttons.Find(b => string.Equals(b.Id, config.To.Id) && (Equals(b.SubId.Get(), config.To.SubId) || string.IsNullOrEmpty(config.To.SubId)));
                     if (tutorialButton == null)
                     {
-                        Logger.Log("[Tutorial] - end button was not found!", LogLevel.WARNING);
+                        Logger.Log("[Tutorial] - end button was not found!", LogLevel.Warning);
                         continue;
                     }
                     toTarget.Go = tutorialButton.gameObject;

@@ -3,9 +3,7 @@ using GalsaNia.Core.Application;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Requests;
 using GalsaNia.Quatatia.WebServices;
-using GalsaNia.Quatatia.Serialization;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.WebServices.Responses.Parks;
 using GalsaNia.Quatatia.Restaurants.Scripts;
 using GalsaNia.Quatatia.Helper;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Galsania.Quatatia.WebServices.Analytics;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.WebServices.RemoteServices;
+using static GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Commands;
-using GalsaNia.Quatatia.Modules.Currency.Messages;
 using GalsaNia.Quatatia.Modules.Decoration;
 using GalsaNia.Quatatia.Modules.Experience;
 using Galsania.Quatatia.WebServices.DataTransfer;

@@ -8,7 +8,6 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Modules.Employees.Living;
-using GalsaNia.Quatatia.Modules.Messages;
 using GalsaNia.Quatatia.Modules.Tutorial.Scripts;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Employees;
-using GalsaNia.Quatatia.Service;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Scripts.UI;
 using GalsaNia.Quatatia.Modules.Family;

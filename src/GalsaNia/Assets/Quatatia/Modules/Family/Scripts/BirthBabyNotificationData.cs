@@ -4,8 +4,6 @@ using System.Linq;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Modules.Resources.WalletPopup;
-using GalsaNia.Quatatia.Service;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Family;
 using GalsaNia.Quatatia.Modules.Mongo;

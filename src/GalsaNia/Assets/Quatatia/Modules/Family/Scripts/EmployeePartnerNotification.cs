@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
-using GalsaNia.Quatatia.Service;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Scripts.UI;
 using GalsaNia.Quatatia.Helper;

@@ -1,7 +1,5 @@
-using GalsaNia.Quatatia.Modules.Employees.Inventory.Serialization;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;
 using GalsaNia.Quatatia.Modules.Items.Equipment;
-using GalsaNia.Quatatia.Database.Items;
 
 namespace GalsaNia.Quatatia.Modules.Employees.Effects.EffectHandler
 {

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Modules.Employees.Commands;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;
-using GalsaNia.Quatatia.Modules.Employees.Inventory.Serialization;
 using System;
 using System.Linq;
 

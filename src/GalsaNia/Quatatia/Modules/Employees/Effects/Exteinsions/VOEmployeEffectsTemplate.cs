@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Modules.Items.Equipment;
-using GalsaNia.Quatatia.Modules.Items.Equipment.Adapters;
 using GalsaNia.Quatatia.ValueObjects.ExtensionData;
 using System.Collections.Generic;
 

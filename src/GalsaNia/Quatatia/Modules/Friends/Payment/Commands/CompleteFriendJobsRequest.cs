@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using UnityEngine;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Payment.Requests;
-using GalsaNia.Quatatia.Managers;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.User;

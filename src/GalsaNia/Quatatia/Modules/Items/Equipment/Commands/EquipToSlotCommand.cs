@@ -5,7 +5,6 @@ using GalsaNia.Quatatia.Modules.Employees.Inventory;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Clothing;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Commands.CommandData;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Items.Dye;
 using GalsaNia.Quatatia.Modules.Items.Products;

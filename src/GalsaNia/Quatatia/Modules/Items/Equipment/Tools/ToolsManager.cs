@@ -39,7 +39,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Equipment.Tools {
         {
             get
             {
-                return InitPriority.MODULE;
+                return InitPriority.Normal;
             }
         }
 

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Commands;
-using GalsaNia.Quatatia.Modules.Audio;
 
 using GalsaNia.Core.Service;
 

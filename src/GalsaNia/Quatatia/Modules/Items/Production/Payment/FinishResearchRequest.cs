@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SimpleJSON;
 using GalsaNia.Quatatia.Payment.Requests;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Modules.Research;

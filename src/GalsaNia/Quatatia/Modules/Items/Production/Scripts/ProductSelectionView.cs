@@ -8,7 +8,6 @@ using GalsaNia.Quatatia.Park;
 using UnityEngine;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Employees;
-using GalsaNia.Quatatia.Evolevels;
 using GalsaNia.Quatatia.Modules.EvoLevel;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts 

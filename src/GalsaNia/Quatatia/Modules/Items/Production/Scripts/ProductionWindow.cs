@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Debugging;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Items.Products;
@@ -15,8 +14,6 @@ using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Payment;
 using UnityEngine.UI;
-using GalsaNia.Quatatia.Townhopping;
-using GalsaNia.Quatatia.Modules.Windows.Events;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
 {

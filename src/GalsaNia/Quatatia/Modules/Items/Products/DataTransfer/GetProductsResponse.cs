@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GalsaNia.Quatatia.Payment.Requests.DataTransfer;
 using GalsaNia.Quatatia.Modules.Items.Production;
 using GalsaNia.Quatatia.Modules.Repair;
 using Newtonsoft.Json;

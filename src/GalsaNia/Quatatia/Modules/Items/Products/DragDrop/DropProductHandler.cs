@@ -2,12 +2,9 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 using GalsaNia.Scripts.UI;
-using GalsaNia.Scripts.DragDrop;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Messages;
 
 using GalsaNia.Quatatia.Modules.Items.Products.Messages;
-using GalsaNia.Quatatia.Modules.GoldenEggs;
 
 namespace GalsaNia.Quatatia.Modules.Items.Products.DragDrop
 {

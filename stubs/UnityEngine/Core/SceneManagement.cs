@@ -1,0 +1,23 @@
+// Part of the Unity engine stand-in: SceneManager; there are no scene files, so loading a scene only completes.
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode
+	{
+		Single = 0,
+		Additive = 1
+	}
+
+	public static class SceneManager
+	{
+		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+		public static void LoadScene(string sceneName, LoadSceneMode mode) { Debug.Log("SceneManager.LoadScene: " + sceneName); }
+
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+		{
+			LoadScene(sceneName, mode);
+			return new AsyncOperation { isDone = true };
+		}
+
+		public static bool UnloadScene(string sceneName) { return true; }
+	}
+}

@@ -1,0 +1,240 @@
+// Part of the Unity engine stand-in: Animator and its controller types; states and parameters are kept, state time follows Time.time and Update.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+	public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+
+	public class AnimatorControllerParameter
+	{
+		public string name { get; set; }
+		public AnimatorControllerParameterType type { get; set; }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal int _fullPathHash;
+		internal int _shortNameHash;
+		internal float _normalizedTime;
+		internal float _length;
+
+		public bool IsName(string name)
+		{
+			int hash = Animator.StringToHash(name);
+			return _shortNameHash != 0 && (hash == _fullPathHash || hash == _shortNameHash);
+		}
+
+		public int fullPathHash { get { return _fullPathHash; } }
+		public int shortNameHash { get { return _shortNameHash; } }
+		public float normalizedTime { get { return _normalizedTime; } }
+		public float length { get { return _length; } }
+	}
+
+	public class RuntimeAnimatorController : Object
+	{
+	}
+
+	public class AnimationClipPair
+	{
+		public AnimationClip originalClip;
+		public AnimationClip overrideClip;
+	}
+
+	public class AnimatorOverrideController : RuntimeAnimatorController
+	{
+		private List<AnimationClipPair> _pairs = new List<AnimationClipPair>();
+
+		public AnimatorOverrideController() { }
+		public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+		public AnimationClipPair[] clips
+		{
+			get { return _pairs.ConvertAll(p => new AnimationClipPair { originalClip = p.originalClip, overrideClip = p.overrideClip }).ToArray(); }
+			set { _pairs = new List<AnimationClipPair>(); if (value != null) foreach (var p in value) _pairs.Add(new AnimationClipPair { originalClip = p.originalClip, overrideClip = p.overrideClip }); }
+		}
+
+		public AnimationClip this[string name]
+		{
+			get { var p = Find(name); return p != null ? p.overrideClip : null; }
+			set
+			{
+				var p = Find(name);
+				if (p == null) { p = new AnimationClipPair { originalClip = new AnimationClip { name = name } }; _pairs.Add(p); }
+				p.overrideClip = value;
+			}
+		}
+
+		public AnimationClip this[AnimationClip clip]
+		{
+			get { return clip != null ? this[clip.name] : null; }
+			set { if (clip != null) this[clip.name] = value; }
+		}
+
+		private AnimationClipPair Find(string name) { return _pairs.Find(p => p.originalClip != null && p.originalClip.name == name); }
+	}
+
+	public class Animator : Behaviour
+	{
+		private const string BaseLayer = "Base Layer";
+		private static readonly Dictionary<int, string> _names = new Dictionary<int, string>();
+		private static readonly uint[] _crcTable = BuildCrcTable();
+
+		private struct Parameter
+		{
+			public string Name;
+			public AnimatorControllerParameterType Type;
+			public object Value;
+		}
+
+		private readonly List<Parameter> _parameters = new List<Parameter>();
+		private string _state;
+		private int _stateHash;
+		private float _stateTime;
+		private float _lastClock = float.NaN;
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		public float speed { get; set; } = 1f;
+
+		// Unity hashes names with CRC32.
+		public static int StringToHash(string name)
+		{
+			if (name == null) return 0;
+			uint crc = 0xFFFFFFFFu;
+			foreach (byte b in Encoding.UTF8.GetBytes(name)) crc = _crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
+			int hash = (int)(crc ^ 0xFFFFFFFFu);
+			lock (_names) _names[hash] = name;
+			return hash;
+		}
+
+		private static uint[] BuildCrcTable()
+		{
+			var table = new uint[256];
+			for (uint i = 0; i < 256; i++)
+			{
+				uint c = i;
+				for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+				table[i] = c;
+			}
+			return table;
+		}
+
+		public AnimatorControllerParameter[] parameters
+		{
+			get { return _parameters.ConvertAll(p => new AnimatorControllerParameter { name = p.Name, type = p.Type }).ToArray(); }
+		}
+
+		public int parameterCount { get { return _parameters.Count; } }
+
+		private void Set(string name, AnimatorControllerParameterType type, object value)
+		{
+			int i = _parameters.FindIndex(p => p.Name == name);
+			var entry = new Parameter { Name = name, Type = i >= 0 ? _parameters[i].Type : type, Value = value };
+			if (i >= 0) _parameters[i] = entry; else _parameters.Add(entry);
+		}
+
+		private T Get<T>(string name)
+		{
+			int i = _parameters.FindIndex(p => p.Name == name);
+			return i >= 0 && _parameters[i].Value is T ? (T)_parameters[i].Value : default(T);
+		}
+
+		public void SetBool(string name, bool value) { Set(name, AnimatorControllerParameterType.Bool, value); }
+		public bool GetBool(string name) { return Get<bool>(name); }
+		public void SetFloat(string name, float value) { Set(name, AnimatorControllerParameterType.Float, value); }
+		public float GetFloat(string name) { return Get<float>(name); }
+		public void SetInteger(string name, int value) { Set(name, AnimatorControllerParameterType.Int, value); }
+		public int GetInteger(string name) { return Get<int>(name); }
+		public void SetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger, true); }
+		public void ResetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger, false); }
+
+		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
+		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
+		public void Play(string stateName, int layer, float normalizedTime) { Enter(stateName, 0, normalizedTime); }
+		public void Play(int stateNameHash, int layer, float normalizedTime) { Enter(NameOf(stateNameHash), stateNameHash, normalizedTime); }
+
+		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset)
+		{
+			Play(stateName, layer, normalizedTimeOffset);
+		}
+
+		public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset)
+		{
+			Play(stateHashName, layer, normalizedTimeOffset);
+		}
+
+		public void Update(float deltaTime)
+		{
+			Sync();
+			_stateTime += deltaTime * speed;
+		}
+
+		public void Rebind()
+		{
+			_parameters.Clear();
+			_state = null;
+			_stateHash = 0;
+			_stateTime = 0f;
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			Sync();
+			if (_stateHash == 0) return new AnimatorStateInfo { _length = 1f };
+			string shortName = _state != null ? ShortName(_state) : null;
+			float length = StateLength(shortName);
+			return new AnimatorStateInfo
+			{
+				_shortNameHash = _stateHash,
+				_fullPathHash = shortName != null ? StringToHash(BaseLayer + "." + shortName) : _stateHash,
+				_length = length,
+				_normalizedTime = _stateTime / length,
+			};
+		}
+
+		// The stand-in switches states at once, so there is never a next state.
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+
+		private void Enter(string name, int hash, float normalizedTime)
+		{
+			Sync();
+			if (name != null) hash = StringToHash(ShortName(name));
+			bool same = hash == _stateHash;
+			_state = name;
+			_stateHash = hash;
+			if (float.IsNegativeInfinity(normalizedTime)) { if (!same) _stateTime = 0f; }
+			else _stateTime = normalizedTime * StateLength(name != null ? ShortName(name) : null);
+		}
+
+		// Advances the state by the game time passed since the last look, as Unity's per-frame update would.
+		private void Sync()
+		{
+			float now = Time.time;
+			if (!float.IsNaN(_lastClock) && now > _lastClock && isActiveAndEnabled) _stateTime += (now - _lastClock) * speed;
+			_lastClock = now;
+		}
+
+		// A clip set on the override controller under the state's name gives the length; otherwise one second.
+		private float StateLength(string shortName)
+		{
+			var overrides = runtimeAnimatorController as AnimatorOverrideController;
+			var clip = overrides != null && shortName != null ? overrides[shortName] : null;
+			return clip != null && clip.length > 0f ? clip.length : 1f;
+		}
+
+		private static string ShortName(string name)
+		{
+			int dot = name.LastIndexOf('.');
+			return dot >= 0 ? name.Substring(dot + 1) : name;
+		}
+
+		private static string NameOf(int hash)
+		{
+			string name;
+			lock (_names) return _names.TryGetValue(hash, out name) ? name : null;
+		}
+	}
+}

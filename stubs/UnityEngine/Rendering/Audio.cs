@@ -1,0 +1,34 @@
+// Part of the Unity engine stand-in: AudioSource, AudioClip and AudioListener; nothing is heard, the play state is kept.
+namespace UnityEngine
+{
+	public sealed class AudioClip : Object
+	{
+		public float length { get; set; }
+	}
+
+	public sealed class AudioSource : Behaviour
+	{
+		private bool _playing;
+
+		public AudioClip clip { get; set; }
+		public bool loop { get; set; }
+		public float volume { get; set; } = 1f;
+		public float pitch { get; set; } = 1f;
+		public bool mute { get; set; }
+		public bool playOnAwake { get; set; } = true;
+		public bool isPlaying { get { return _playing; } }
+
+		public void Play() { _playing = clip != null; }
+		public void Stop() { _playing = false; }
+		public void Pause() { _playing = false; }
+		public void UnPause() { _playing = clip != null; }
+		public void PlayOneShot(AudioClip clip) { }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { }
+	}
+
+	public sealed class AudioListener : Behaviour
+	{
+		public static float volume { get; set; } = 1f;
+		public static bool pause { get; set; }
+	}
+}
