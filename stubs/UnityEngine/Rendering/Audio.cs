@@ -13,15 +13,12 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public bool isPlaying { get { return _playing; } }
 
 		public void Play() { _playing = clip != null; }
 		public void Stop() { _playing = false; }
 		public void Pause() { _playing = false; }
-		public void UnPause() { _playing = clip != null; }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}

@@ -26,7 +26,6 @@ namespace UnityEngine
 			set { _aspect = value; }
 		}
 
-
 		public static Camera main
 		{
 			get

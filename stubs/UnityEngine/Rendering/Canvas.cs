@@ -25,11 +25,5 @@ namespace UnityEngine
 
 	public sealed class CanvasRenderer : Component
 	{
-		public Color GetColor() { return _color; }
-		public void SetColor(Color color) { _color = color; }
-		public float GetAlpha() { return _color.a; }
-		public void SetAlpha(float alpha) { _color.a = alpha; }
-
-		private Color _color = Color.white;
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 
 		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 
 		// World bounds: a set value, else the local bounds (mesh) around the transform's position.
 		public Bounds bounds
@@ -47,7 +46,7 @@ namespace UnityEngine
 				MakeOwn();
 				return _sharedMaterials[0];
 			}
-			set { SetFirst(value); }
+			set { SetFirst(value); _materialsOwner = 0; }
 		}
 
 		public Material[] materials

@@ -107,7 +107,6 @@ namespace UnityEngine
 		}
 
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 
 		public bool Resize(int width, int height) { Allocate(width, height); return true; }
 

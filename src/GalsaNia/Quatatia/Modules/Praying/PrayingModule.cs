@@ -10,7 +10,7 @@ using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.WorkingOptions;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Tools;
 using GalsaNia.Quatatia.Modules.Jobs;
-using static GalsaNia.Quatatia.Modules.Paths.PathNetwork;
+using GalsaNia.Quatatia.Modules.Paths;
 using GalsaNia.Quatatia.Modules.Research;
 using GalsaNia.Quatatia.Modules.Upgrades;
 using GalsaNia.Quatatia.Services;

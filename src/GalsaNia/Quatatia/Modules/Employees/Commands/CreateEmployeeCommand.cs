@@ -189,7 +189,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Commands
 				// Without a focus component, the fixed cell (106, 106, 0) is used as the focus
 				// cell.
 				var newFocusCell = (focusAndSpawnComponent != null) ? focusAndSpawnComponent.FocusCell : Cell.GetCell(106, 106, 0);
-				bool focussedIsBlocked = _instanceManager.Current.PathNetwork.IsCellBlocked(newFocusCell);
+				bool focussedIsBlocked = _instanceManager.Current.PathNetwork.IsCellBlocked(newFocusCell, Paths.PathNetwork.PathGroups.UnassignedDudes);
 
 				Cell tmpCell;
 				if (!focussedIsBlocked)

@@ -12,6 +12,7 @@ using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
+using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Services;
 
 namespace GalsaNia.Quatatia.Modules.Employees.Living

@@ -1,0 +1,6 @@
+namespace GalsaNia.Animations
+{
+    public interface IAnimationResourceProvider
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using GalsaNia.Core.Messages;
+
+namespace GalsaNia.Core.Application
+{
+    public class DeInitializeApplicationMessage : MessageBase
+    {
+        public DeInitializeApplicationMessage(object sender) : base(sender)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.Core.Application
+{
+    public interface IInitializer
+    {
+        void RegisterInitializable(IInitializable initializable);
+
+        void InitializeAll();
+    }
+}

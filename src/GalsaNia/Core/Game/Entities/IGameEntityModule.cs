@@ -1,0 +1,7 @@
+namespace GalsaNia.Core.Game.Entities
+{
+    public interface IGameEntityModule
+    {
+        GameEntity Owner { get; set; }
+    }
+}

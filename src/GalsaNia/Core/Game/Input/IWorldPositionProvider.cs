@@ -1,0 +1,7 @@
+namespace GalsaNia.Core.Game.Input
+{
+    public interface IWorldPositionProvider
+    {
+        Cell GetCurrentWorldViewCell();
+    }
+}

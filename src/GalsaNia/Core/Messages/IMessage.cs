@@ -1,0 +1,7 @@
+namespace GalsaNia.Core.Messages
+{
+    public interface IMessage
+    {
+        object Sender { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.Core.Resources
+{
+    public interface IConfig
+    {
+        string GetValue(string p);
+    }
+}

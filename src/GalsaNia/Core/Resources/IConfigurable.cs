@@ -1,0 +1,7 @@
+namespace GalsaNia.Core.Resources
+{
+    public interface IConfigurable
+    {
+        void Configure(IConfig config);
+    }
+}

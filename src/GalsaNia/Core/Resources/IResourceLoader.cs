@@ -1,0 +1,7 @@
+namespace GalsaNia.Core.Resources
+{
+    public interface IResourceLoader
+    {
+        void LoadResource(ResourceDefinition def);
+    }
+}

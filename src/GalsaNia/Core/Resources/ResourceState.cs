@@ -1,0 +1,10 @@
+namespace GalsaNia.Core.Resources
+{
+    public enum ResourceState
+    {
+        NotLoaded,
+        Loading,
+        Loaded,
+        Failed
+    }
+}

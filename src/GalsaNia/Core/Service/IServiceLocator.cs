@@ -1,0 +1,7 @@
+namespace GalsaNia.Core.Service
+{
+    public interface IServiceLocator
+    {
+        T GetService<T>();
+    }
+}

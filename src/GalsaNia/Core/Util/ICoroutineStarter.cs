@@ -1,0 +1,11 @@
+using System.Collections;
+
+namespace GalsaNia.Core.Util
+{
+    public interface ICoroutineStarter
+    {
+        void StartCoroutine(IEnumerator coroutine);
+
+        void StopCoroutine(IEnumerator coroutine);
+    }
+}

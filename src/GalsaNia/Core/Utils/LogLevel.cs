@@ -1,0 +1,11 @@
+namespace GalsaNia.Core.Utils
+{
+    public enum LogLevel
+    {
+        Verbose,
+        Debug,
+        Info,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.Core.WebServices
+{
+    public interface IRemoteServices
+    {
+        WebMessage CreateMessage();
+
+        void QueueMessage(IWebCall call, WebMessage message);
+    }
+}

@@ -1,0 +1,13 @@
+using GalsaNia.Core.Resources;
+using GalsaNia.Core.Service;
+
+namespace GalsaNia.Core.WebServices
+{
+    /// <summary>
+    /// Sends queued messages to the endpoint one after the other, in the order they were queued.
+    /// </summary>
+    public interface IWebMessageQueue : IConfigurable
+    {
+        void Enqueue(WebMessage message);
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using GalsaNia.Core.Game;
+using GalsaNia.Core.Messages;
+
+namespace GalsaNia.Quatatia.Input.Scripts
+{
+    public class ShowValidCellsMessage : MessageBase
+    {
+        public ShowValidCellsMessage(object sender, IEnumerable<Cell> cells) : base(sender)
+        {
+            Cells = cells;
+        }
+
+        public IEnumerable<Cell> Cells { get; private set; }
+    }
+}

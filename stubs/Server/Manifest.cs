@@ -1,0 +1,78 @@
+// Stand-in for the game's content server: writes manifest_all.xml from the "content" part of data.json.
+using System.Text.Json.Nodes;
+using System.Xml.Linq;
+
+namespace Quatatia.Server
+{
+    /// <summary>
+    /// The manifest root "manifest" holds one element per manifest loader of the client:
+    /// resources (files on this server), gameobjects (the cells each park object occupies),
+    /// extensions (the map area of each park extension) and bodyparts (employee looks).
+    /// </summary>
+    public static class Manifest
+    {
+        public static string Write(JsonObject data)
+        {
+            JsonObject content = data["content"].AsObject();
+            var manifest = new XElement("manifest");
+
+            var resources = new XElement("resources");
+            foreach (JsonNode resource in content["resources"].AsArray())
+            {
+                resources.Add(new XElement("resource",
+                    new XAttribute("name", (string)resource["name"]),
+                    new XAttribute("type", (string)resource["type"]),
+                    new XAttribute("loader", (string)resource["loader"]),
+                    new XAttribute("location", (string)resource["location"]),
+                    new XAttribute("preload", (bool)resource["preload"] ? "true" : "false")));
+            }
+            manifest.Add(resources);
+
+            var gameObjects = new XElement("gameobjects");
+            foreach (JsonNode gameObject in content["gameobjects"].AsArray())
+            {
+                gameObjects.Add(new XElement("gameobject",
+                    new XAttribute("id", (string)gameObject["id"]),
+                    new XAttribute("type", (string)gameObject["type"]),
+                    new XElement("occupation", Rect(0, 0, (int)gameObject["width"], (int)gameObject["height"]))));
+            }
+            manifest.Add(gameObjects);
+
+            var extensions = new XElement("extensions");
+            foreach (JsonNode extension in content["extensions"].AsArray())
+            {
+                extensions.Add(new XElement("extension",
+                    new XAttribute("id", (string)extension["id"]),
+                    Rect((int)extension["x"], (int)extension["y"], (int)extension["width"], (int)extension["height"])));
+            }
+            manifest.Add(extensions);
+
+            foreach (JsonNode bodyParts in content["bodyparts"].AsArray())
+            {
+                var element = new XElement("bodyparts", new XAttribute("gender", (string)bodyParts["gender"]));
+                foreach (JsonNode parts in bodyParts["parts"].AsArray())
+                {
+                    var partsElement = new XElement("parts", new XAttribute("type", (string)parts["type"]));
+                    foreach (JsonNode variant in parts["variants"].AsArray())
+                    {
+                        partsElement.Add(new XElement("part",
+                            new XAttribute("id", (string)variant["id"]),
+                            new XAttribute("minPhase", (int)variant["minPhase"]),
+                            new XAttribute("maxPhase", (int)variant["maxPhase"])));
+                    }
+                    element.Add(partsElement);
+                }
+                manifest.Add(element);
+            }
+
+            return manifest.ToString();
+        }
+
+        private static XElement Rect(int x, int y, int width, int height)
+        {
+            return new XElement("rect",
+                new XAttribute("x", x), new XAttribute("y", y),
+                new XAttribute("width", width), new XAttribute("height", height));
+        }
+    }
+}
