@@ -7,26 +7,16 @@ using GalsaNia.Quatatia.Games.Stonies;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Paths;
-using GalsaNia.Quatatia.Party.Default.ProgressionLadder.Scripts;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Core.Game;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
-using GalsaNia.Quatatia.Modules.ObjectInfo.Scripts;
 using GalsaNia.Quatatia.Services;
 using System.Collections;
-using GalsaNia.Quatatia.Restaurants.Scripts;
 using UnityEngine;
 using GalsaNia.Core.Util;
-using GalsaNia.Quatatia.Scripts.General;
-using GalsaNia.Quatatia.Modules.Socket;
 using GalsaNia.Scripts;
-using GalsaNia.Quatatia.Restaurants.Scripts.Meals;
-using GalsaNia.Quatatia.Model;
-using GalsaNia.Quatatia.Animation;
 using GalsaNia.Quatatia.Modules.Extension;
-using GalsaNia.Quatatia.QuestSystem.Scripts.Report;
-using GalsaNia.Quatatia.Restaurants.Tutorial;
 namespace GalsaNia.Quatatia.Park
 {
     /// <summary>

@@ -10,7 +10,6 @@ using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Models;
 using GalsaNia.Quatatia.Modules.Sound;
 using System.Collections.Generic;
-using GalsaNia.Quatatia.Park.Modules;
 using GalsaNia.Quatatia.Modules.Paths;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.Service;

@@ -4,7 +4,6 @@ using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Requests;
 using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Restaurants.Scripts;
 using GalsaNia.Quatatia.Helper;
 
 namespace GalsaNia.Quatatia.Park.MaterialSupplier.Commands

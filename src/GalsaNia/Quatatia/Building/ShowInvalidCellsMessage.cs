@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Messages;
 
-namespace GalsaNia.Quatatia.Input.Scripts
+namespace GalsaNia.Quatatia.Building
 {
     public class ShowInvalidCellsMessage : MessageBase
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Messages;
 
-namespace GalsaNia.Quatatia.Input.Scripts
+namespace GalsaNia.Quatatia.Building
 {
     // Asks for move arrows around the cells, on the free sides only; no cells and no directions
     // clear them.

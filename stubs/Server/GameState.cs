@@ -1,0 +1,603 @@
+// Stand-in for the game server: the one account and park of data.json, kept in memory, answering each call
+// and each batched command with the fields the client reads, and changing as the commands arrive.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace Quatatia.Server
+{
+    /// <summary>
+    /// An error the server answers with instead of a result.
+    /// </summary>
+    public class RpcException : Exception
+    {
+        public RpcException(int code, string message) : base(message)
+        {
+            Code = code;
+        }
+
+        public int Code { get; private set; }
+    }
+
+    /// <summary>
+    /// data.json holds: "account" (login password), "user" (what user.getUser answers), "park" (what
+    /// park.getCompleteParkOfUser answers), "prototypes" (park object templates), one entry per
+    /// other start call ("constants", "localization", "evo_levels", "products", ...),
+    /// "extension_objects" (park objects that come with an extension) and "content" (manifest).
+    /// Premium spends pay with the warehouse product product_currency_premium.
+    /// </summary>
+    public class GameState
+    {
+        public const string PremiumProduct = "product_currency_premium";
+        private const int PaymentFault = 1;
+        private const int FailureBalance = 2;
+
+        // Batched create/update/remove commands name a kind; each kind is one list of the park and
+        // the key that holds the object's template id.
+        private static readonly Dictionary<string, KeyValuePair<string, string>> Kinds = new Dictionary<string, KeyValuePair<string, string>>
+        {
+            { "Building", new KeyValuePair<string, string>("buildings", "building_id") },
+            { "EventBuilding", new KeyValuePair<string, string>("buildings", "building_id") },
+            { "Decoration", new KeyValuePair<string, string>("decoration", "decoration_id") },
+            { "Enclosure", new KeyValuePair<string, string>("enclosures", "enclosure_id") },
+            { "Field", new KeyValuePair<string, string>("fields", "field_id") },
+            { "Container", new KeyValuePair<string, string>("containers", "container_id") },
+            { "Construction", new KeyValuePair<string, string>("constructions", "construction_plan_id") },
+            { "MaterialSupplier", new KeyValuePair<string, string>("material_suppliers", "material_supplier_id") },
+            { "Pets", new KeyValuePair<string, string>("pets", "pets_id") },
+            { "RewardPets", new KeyValuePair<string, string>("pets", "pets_id") },
+        };
+
+        // Commands for real money, the portal or ads: the stand-in refuses them.
+        private static readonly HashSet<string> Refused = new HashSet<string>
+        {
+            "receiveVideoRewards", "grantStarterPackRewards", "fetchPayment"
+        };
+
+        private readonly JsonObject _data;
+        private readonly string _baseUrl;
+
+        public GameState(JsonObject data, string baseUrl)
+        {
+            _data = data;
+            _baseUrl = baseUrl;
+        }
+
+        public JsonObject Data
+        {
+            get { return _data; }
+        }
+
+        public JsonObject User
+        {
+            get { return _data["user"].AsObject(); }
+        }
+
+        public JsonObject Park
+        {
+            get { return _data["park"].AsObject(); }
+        }
+
+        public bool LoggedIn { get; private set; }
+
+        public static long Now
+        {
+            get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+        }
+
+        public int ProductCount(string productId)
+        {
+            JsonObject entry = WarehouseEntry(productId);
+            return entry == null ? 0 : (int)entry["count"];
+        }
+
+        public JsonNode Call(string service, string method, JsonArray args)
+        {
+            switch ((service ?? string.Empty).ToLowerInvariant() + "." + method)
+            {
+                case "user.validateVersion":
+                    return true;
+                case "user.getContentLocation":
+                    return new JsonObject
+                    {
+                        ["Path"] = GameServer.ManifestPath,
+                        ["Host"] = _baseUrl,
+                        ["AnimationVersion"] = Copy(_data["content"]["animation_version"])
+                    };
+                case "user.loginAction":
+                    LoggedIn = true;
+                    return 1;
+                case "user.validateLogin":
+                    return ValidateLogin(Text(args, 0), Text(args, 1));
+                case "user.portalLogin":
+                case "user.linkPortalAccount":
+                case "user.loginWithSessionId":
+                case "user.loginActionSteam":
+                    // Portal, session and Steam sign-in are not served.
+                    return 0;
+                case "user.getUser":
+                    User["server_time"] = Now;
+                    return Copy(User);
+                case "user.changeUserName":
+                    return ChangeUserName(Text(args, 0));
+                case "user.setLoginPassword":
+                    User["login"] = Text(args, 0);
+                    _data["account"]["password"] = Text(args, 1);
+                    User["settings"]["UsernameValidated"] = true;
+                    return 1;
+                case "user.checkLoginExists":
+                    return string.IsNullOrEmpty(Text(args, 0)) ? -2 : 1;
+                case "user.getNotifications":
+                    return new JsonArray();
+                case "user.setNotificationFetched":
+                    return Copy(args.Count > 0 ? args[0] : null);
+                case "user.getTutorialRewards":
+                    return Copy(_data["tutorial_rewards"]);
+                case "user.registerTutorialUser":
+                    return true;
+                case "user.getPaymentConfig":
+                    return Copy(_data["payment_config"]);
+                case "util.getLocalizationPart":
+                    return LocalizationPart(Number(args, 0), Number(args, 1), Text(args, 2));
+                case "util.getLocalization":
+                    return Localization(Text(args, 0), Text(args, 1));
+                case "util.getGameConstantsTable":
+                    return Copy(_data["constants"]);
+                case "util.throwException":
+                    Console.Error.WriteLine("[client error] " + Text(args, 1));
+                    return true;
+                case "evolevels.getEvoLevels":
+                    return Copy(_data["evo_levels"]);
+                case "products.getProducts":
+                    return Copy(_data["products"]);
+                case "products.getProductionSlotsForBuilding":
+                    return Copy(FindObject("buildings", Text(args, 0))?["production_slots"]) ?? new JsonArray();
+                case "extension.getExtensions":
+                    return Copy(_data["extensions"]);
+                case "employees.getPrototypeInfos":
+                    return Copy(_data["employee_prototypes"]);
+                case "research.getResearches":
+                    return Copy(_data["researches"]);
+                case "shop.getShopItems":
+                    return Copy(_data["shop_items"]);
+                case "storytasks.getStoryTasks":
+                    return Copy(_data["story_tasks"]);
+                case "gifts.getGiftsProviders":
+                    return Copy(_data["gifts_providers"]);
+                case "timechallenge.getTimechallengeTemplates":
+                    return Copy(_data["timechallenge_templates"]);
+                case "timechallenge.collectRewards":
+                    return 0;
+                case "payment.getPaymentPrototypes":
+                    return Copy(_data["payment_prototypes"]);
+                case "friends.getFriends":
+                    return new JsonObject { ["data"] = new JsonArray(_data["friends"].AsArray().Skip(Number(args, 1)).Take(Number(args, 0)).Select(Copy).ToArray()) };
+                case "friends.getFriendSuggestions":
+                case "friends.getMessages":
+                    return new JsonArray();
+                case "friends.createInvite":
+                    return new JsonObject { ["Success"] = false, ["IsEmail"] = false, ["login"] = Text(args, 0), ["State"] = "user_not_found", ["Email"] = null };
+                case "friends.acceptInvite":
+                    return new JsonObject { ["Success"] = false, ["Reason"] = "invite_not_found" };
+                case "friends.removeInvite":
+                    return false;
+                case "friends.sendMessage":
+                    return new JsonObject();
+                case "friends.jobDone":
+                    return new JsonObject { ["granted_points"] = 0, ["invite_id"] = Text(args, 0) };
+                case "highscores.getUserHighscores":
+                    return new JsonObject { ["highscores"] = new JsonArray(), ["next_update"] = Now + 3600 };
+                case "construction.getTemplates":
+                    return Copy(_data["prototypes"]["constructions"]);
+                case "park.getGamePrototypes":
+                    JsonObject prototypes = Copy(_data["prototypes"]).AsObject();
+                    prototypes["Checksum"] = "stand-in";
+                    prototypes["ChecksumMatches"] = false;
+                    return prototypes;
+                case "park.getCompleteParkOfUser":
+                    return CompletePark(Text(args, 0));
+                case "batch.executeBatch":
+                    return ExecuteBatch(args.Count > 0 ? args[0] as JsonArray : null, Text(args, 1));
+                default:
+                    throw new RpcException(404, "unknown call " + service + "." + method);
+            }
+        }
+
+        private JsonNode ValidateLogin(string login, string password)
+        {
+            if (login != (string)User["login"])
+            {
+                return -1;
+            }
+            if (password != (string)_data["account"]["password"])
+            {
+                return -3;
+            }
+            LoggedIn = true;
+            return 1;
+        }
+
+        private JsonNode ChangeUserName(string name)
+        {
+            if (name == (string)User["login"])
+            {
+                return new JsonObject { ["username"] = name, ["success"] = false, ["state"] = "same_name" };
+            }
+            User["login"] = name;
+            return new JsonObject { ["username"] = name, ["success"] = true, ["state"] = "changed" };
+        }
+
+        /// <summary>
+        /// The table of the language (English when it has none) in key order, count entries from
+        /// offset; a chunk below count tells the client it has the whole table.
+        /// </summary>
+        private JsonNode LocalizationPart(int count, int offset, string language)
+        {
+            JsonObject table = LocalizationTable(language);
+            var part = new JsonObject();
+            foreach (var entry in table.OrderBy(e => e.Key, StringComparer.Ordinal).Skip(offset).Take(count))
+            {
+                part[entry.Key] = Copy(entry.Value);
+            }
+            return new JsonObject { ["Loca"] = part, ["ChecksumMatches"] = false, ["Checksum"] = "stand-in" };
+        }
+
+        private JsonNode Localization(string key, string language)
+        {
+            JsonNode value = key != null ? LocalizationTable(language)[key] : null;
+            return new JsonObject { ["hash"] = key, ["value"] = value != null ? (string)value : key };
+        }
+
+        private JsonObject LocalizationTable(string language)
+        {
+            JsonObject tables = _data["localization"].AsObject();
+            return (language != null && tables[language] != null ? tables[language] : tables["en"]).AsObject();
+        }
+
+        private JsonNode CompletePark(string userId)
+        {
+            if (!string.IsNullOrEmpty(userId) && userId != (string)User["_id"])
+            {
+                throw new RpcException(2, "unknown user " + userId);
+            }
+            Park["last_sim_update"] = Park["last_sim_update"] ?? Now;
+            return new JsonObject { ["park"] = Copy(Park) };
+        }
+
+        private JsonNode ExecuteBatch(JsonArray actions, string batchId)
+        {
+            var results = new JsonArray();
+            foreach (JsonNode action in actions ?? new JsonArray())
+            {
+                bool success;
+                JsonNode data;
+                try
+                {
+                    success = Execute(action.AsObject(), out data);
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("[GameServer] " + (string)action["command_name"] + " failed: " + e.Message);
+                    success = false;
+                    data = new JsonObject { ["reason"] = e.Message };
+                }
+                results.Add(new JsonObject { ["success"] = success, ["data"] = data });
+            }
+            return new JsonObject { ["batch_id"] = batchId, ["results"] = results };
+        }
+
+        /// <summary>
+        /// Premium spends (with price_payed) are answered with a PaymentResponse: result 0 after
+        /// the price was taken from the premium balance, result 1 (Fault) when the balance is
+        /// short, and then nothing else of the command happens.
+        /// </summary>
+        private bool Execute(JsonObject action, out JsonNode data)
+        {
+            string name = (string)action["command_name"];
+            if (Refused.Contains(name))
+            {
+                data = new JsonObject { ["reason"] = "not served by the stand-in" };
+                return false;
+            }
+
+            if (action.ContainsKey("price_payed"))
+            {
+                int price = (int)Math.Ceiling(ToDouble(action["price_payed"]));
+                if (ProductCount(PremiumProduct) < price)
+                {
+                    data = new JsonObject { ["result"] = PaymentFault, ["error_reason"] = FailureBalance, ["exception"] = "premium balance too low" };
+                    return true;
+                }
+                AddProduct(PremiumProduct, -price);
+                JsonNode ignored;
+                Apply(name, action, out ignored);
+                data = new JsonObject { ["result"] = 0 };
+                return true;
+            }
+
+            return Apply(name, action, out data);
+        }
+
+        private bool Apply(string name, JsonObject action, out JsonNode data)
+        {
+            data = new JsonObject();
+            switch (name)
+            {
+                case "updateParkSimulation":
+                    Park["last_sim_update"] = Now;
+                    data = new JsonObject { ["payments"] = new JsonArray(), ["gifts_info"] = null, ["baby_info"] = null, ["time_challenges"] = new JsonArray() };
+                    return true;
+                case "getNotifications":
+                    data = new JsonArray();
+                    return true;
+                case "setNotificationFetched":
+                    data = Copy(action["notification_id"]);
+                    return true;
+                case "getFriendNews":
+                    data = new JsonObject { ["points"] = new JsonArray(), ["current_invites"] = 0, ["friends_with_messages"] = new JsonArray() };
+                    return true;
+                case "changeUserName":
+                    JsonObject answer = ChangeUserName((string)action["new_name"]).AsObject();
+                    data = new JsonObject { ["state"] = Copy(answer["state"]), ["success"] = Copy(answer["success"]) };
+                    return true;
+                case "tutorialFinished":
+                    RemoveText(User["tutorials_todo"] as JsonArray, (string)action["type"]);
+                    return true;
+                case "createEmployee":
+                    JsonObject employee = Copy(action).AsObject();
+                    employee.Remove("command_name");
+                    employee.Remove("forced_id");
+                    employee["_id"] = Copy(action["forced_id"]);
+                    Park["employees"].AsArray().Add(employee);
+                    Park["current_population"] = (int)Park["current_population"] + 1;
+                    return true;
+                case "extendPark":
+                    data = ExtendPark((string)action["extension_id"], action["used_products"] as JsonArray);
+                    return true;
+                case "collectDecorationReward":
+                case "collectPetsReward":
+                case "collectEventbuildingReward":
+                case "getEventbuildingNextReward":
+                case "collectChamberDeco":
+                    data = new JsonObject { ["next_charge_time"] = Now + 3600, ["next_rewards"] = new JsonArray() };
+                    return true;
+                case "harvestMaterialSupplier":
+                case "harvestMaterialSupplierWithoutEnergy":
+                    AddProducts(action["products"] as JsonArray, 1);
+                    JsonObject supplier = FindObject("material_suppliers", (string)action["instance_id"]);
+                    if (supplier != null)
+                    {
+                        supplier["quarries_left"] = Math.Max(0, (int)supplier["quarries_left"] - 1);
+                    }
+                    return true;
+                case "collectProductsSlot":
+                    AddProducts(action["products"] as JsonArray, 1);
+                    return true;
+                case "collectAnimalProducts":
+                case "harvestField":
+                    AddProducts(action["products_changed"] as JsonArray, 1);
+                    return true;
+                case "collectLoot":
+                    AddProducts(action["granted_loot"] as JsonArray, 1);
+                    return true;
+                case "startProduction":
+                case "startResearch":
+                case "startRepair":
+                    AddProducts(action["spent_products"] as JsonArray, -1);
+                    return true;
+                case "buyMissingProducts":
+                    foreach (JsonNode added in action["added_products"] as JsonArray ?? new JsonArray())
+                    {
+                        AddProduct((string)added["product_id"], (int)added["amount"]);
+                    }
+                    return true;
+                case "removeProductsFromWarehouse":
+                case "convertProductToFood":
+                case "usePotion":
+                    AddProduct((string)action["product_id"], -(int)action["amount"]);
+                    return true;
+                case "addMaterialToConstruction":
+                    AddProduct((string)action["product_id"], -(int)action["amount"]);
+                    return true;
+                case "buyWarehouseSpace":
+                    JsonObject warehouse = User["warehouse"].AsObject();
+                    warehouse["space_bought"] = (int)warehouse["space_bought"] + (int)_data["constants"]["buy_warehouse_space_size"];
+                    return true;
+                case "buyRefillEnergy":
+                    User["energy"] = Copy(User["max_energy"]);
+                    return true;
+                case "buyRefillFood":
+                    Park["current_food"] = Copy(Park["max_food"]);
+                    return true;
+                case "buyIncreaseMaxFood":
+                    Park["max_food"] = (int)Park["max_food"] + (int)_data["constants"]["buy_foodbar_space_size"];
+                    return true;
+                case "extendMaxFriendSlots":
+                    User["max_friends"] = (int)User["max_friends"] + 1;
+                    return true;
+                case "chargeBuildingWithEnergy":
+                    JsonObject building = FindObject("buildings", (string)action["building_instance_id"]);
+                    if (building != null)
+                    {
+                        building["charged"] = true;
+                    }
+                    return true;
+            }
+
+            return ApplyParkObjectCommand(name, action, ref data);
+        }
+
+        /// <summary>
+        /// create&lt;Kind&gt;, update&lt;Kind&gt; and remove&lt;Kind&gt;; any other command is
+        /// accepted without a change.
+        /// </summary>
+        private bool ApplyParkObjectCommand(string name, JsonObject action, ref JsonNode data)
+        {
+            foreach (string verb in new[] { "create", "update", "remove" })
+            {
+                KeyValuePair<string, string> kind;
+                if (!name.StartsWith(verb, StringComparison.Ordinal) || !Kinds.TryGetValue(name.Substring(verb.Length), out kind))
+                {
+                    continue;
+                }
+                JsonArray list = ParkList(kind.Key);
+                if (verb == "create")
+                {
+                    var created = new JsonObject
+                    {
+                        ["_id"] = Copy(action["forced_id"]),
+                        [kind.Value] = Copy(action["prototype_id"]),
+                        ["cell_x"] = Copy(action["cell_x"]),
+                        ["cell_y"] = Copy(action["cell_y"]),
+                        ["rotation"] = Copy(action["rotation"]),
+                        ["scale"] = Copy(action["scale"]),
+                        ["flipped"] = false
+                    };
+                    list.Add(created);
+                    if (action["construction_id"] != null)
+                    {
+                        RemoveObject("constructions", (string)action["construction_id"]);
+                    }
+                    // Decorations and pets answer when their next reward is due.
+                    data = new JsonObject { ["next_charge_time"] = Now + 3600, ["next_rewards"] = new JsonArray(), ["times_used"] = 0 };
+                }
+                else if (verb == "update")
+                {
+                    JsonObject target = FindObject(kind.Key, (string)action["instance_id"]);
+                    if (target == null)
+                    {
+                        return false;
+                    }
+                    foreach (string key in new[] { "cell_x", "cell_y", "rotation", "scale", "flipped" })
+                    {
+                        if (action[key] != null)
+                        {
+                            target[key] = Copy(action[key]);
+                        }
+                    }
+                }
+                else
+                {
+                    return RemoveObject(kind.Key, (string)action["instance_id"]);
+                }
+                return true;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Unlocks the extension and answers with it and the park objects that come with it
+        /// ("extension_objects" in data.json), in the lists of a park.
+        /// </summary>
+        private JsonNode ExtendPark(string extensionId, JsonArray usedProducts)
+        {
+            AddProducts(usedProducts, -1);
+            JsonArray unlocked = Park["unlocked_extensions"].AsArray();
+            if (!unlocked.Any(e => (string)e == extensionId))
+            {
+                unlocked.Add(extensionId);
+            }
+
+            var answer = new JsonObject { ["extension_id"] = extensionId };
+            foreach (string list in new[] { "buildings", "decoration", "enclosures", "material_suppliers", "constructions", "fields", "animals", "pets", "containers" })
+            {
+                answer[list] = new JsonArray();
+            }
+            JsonNode objects = _data["extension_objects"] != null ? _data["extension_objects"][extensionId] : null;
+            if (objects != null)
+            {
+                foreach (var entry in objects.AsObject())
+                {
+                    foreach (JsonNode parkObject in entry.Value.AsArray())
+                    {
+                        answer[entry.Key].AsArray().Add(Copy(parkObject));
+                        ParkList(entry.Key).Add(Copy(parkObject));
+                    }
+                }
+                _data["extension_objects"].AsObject().Remove(extensionId);
+            }
+            return answer;
+        }
+
+        private void AddProducts(JsonArray changes, int sign)
+        {
+            foreach (JsonNode change in changes ?? new JsonArray())
+            {
+                AddProduct((string)change["id"], sign * (int)change["amount"]);
+            }
+        }
+
+        public void AddProduct(string productId, int amount)
+        {
+            JsonObject entry = WarehouseEntry(productId);
+            if (entry == null)
+            {
+                entry = new JsonObject { ["product_id"] = productId, ["count"] = 0 };
+                User["warehouse"]["products"].AsArray().Add(entry);
+            }
+            entry["count"] = Math.Max(0, (int)entry["count"] + amount);
+        }
+
+        private JsonObject WarehouseEntry(string productId)
+        {
+            return User["warehouse"]["products"].AsArray()
+                .Select(p => p.AsObject())
+                .FirstOrDefault(p => (string)p["product_id"] == productId);
+        }
+
+        private JsonArray ParkList(string list)
+        {
+            if (Park[list] == null)
+            {
+                Park[list] = new JsonArray();
+            }
+            return Park[list].AsArray();
+        }
+
+        private JsonObject FindObject(string list, string id)
+        {
+            return ParkList(list).Select(o => o.AsObject()).FirstOrDefault(o => (string)o["_id"] == id);
+        }
+
+        private bool RemoveObject(string list, string id)
+        {
+            JsonObject target = FindObject(list, id);
+            return target != null && ParkList(list).Remove(target);
+        }
+
+        private static void RemoveText(JsonArray list, string text)
+        {
+            JsonNode entry = list == null ? null : list.FirstOrDefault(e => (string)e == text);
+            if (entry != null)
+            {
+                list.Remove(entry);
+            }
+        }
+
+        private static JsonNode Copy(JsonNode node)
+        {
+            return node == null ? null : node.DeepClone();
+        }
+
+        private static string Text(JsonArray args, int index)
+        {
+            if (index >= args.Count || args[index] == null)
+            {
+                return null;
+            }
+            JsonNode arg = args[index];
+            return arg.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)arg : arg.ToJsonString();
+        }
+
+        private static int Number(JsonArray args, int index)
+        {
+            return index < args.Count && args[index] != null ? (int)ToDouble(args[index]) : 0;
+        }
+
+        private static double ToDouble(JsonNode node)
+        {
+            return node.GetValueKind() == System.Text.Json.JsonValueKind.String ? double.Parse((string)node, System.Globalization.CultureInfo.InvariantCulture) : (double)node;
+        }
+    }
+}
