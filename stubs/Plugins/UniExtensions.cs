@@ -37,6 +37,16 @@ namespace UnityEngine
             if (gameObject.activeSelf != active) gameObject.SetActive(active);
         }
 
+        public static T GetComponentInParents<T>(this Transform transform) where T : Component
+        {
+            for (var current = transform.parent; current != null; current = current.parent)
+            {
+                var component = current.GetComponent<T>();
+                if (component != null) return component;
+            }
+            return null;
+        }
+
         public static Vector2 Rotate(this Vector2 v, float degrees)
         {
             float rad = degrees * Mathf.Deg2Rad, sin = Mathf.Sin(rad), cos = Mathf.Cos(rad);

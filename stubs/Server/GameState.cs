@@ -278,7 +278,7 @@ namespace Quatatia.Server
                 }
                 catch (Exception e)
                 {
-                    Console.Error.WriteLine("[GameServer] " + (string)action["command_name"] + " failed: " + e.Message);
+                    Console.Error.WriteLine("[GameServer] " + Str(action["command_name"]) + " failed: " + e.Message);
                     success = false;
                     data = new JsonObject { ["reason"] = e.Message };
                 }
@@ -294,7 +294,7 @@ namespace Quatatia.Server
         /// </summary>
         private bool Execute(JsonObject action, out JsonNode data)
         {
-            string name = (string)action["command_name"];
+            string name = Str(action["command_name"]);
             if (Refused.Contains(name))
             {
                 data = new JsonObject { ["reason"] = "not served by the stand-in" };
@@ -338,11 +338,11 @@ namespace Quatatia.Server
                     data = new JsonObject { ["points"] = new JsonArray(), ["current_invites"] = 0, ["friends_with_messages"] = new JsonArray() };
                     return true;
                 case "changeUserName":
-                    JsonObject answer = ChangeUserName((string)action["new_name"]).AsObject();
+                    JsonObject answer = ChangeUserName(Str(action["new_name"])).AsObject();
                     data = new JsonObject { ["state"] = Copy(answer["state"]), ["success"] = Copy(answer["success"]) };
                     return true;
                 case "tutorialFinished":
-                    RemoveText(User["tutorials_todo"] as JsonArray, (string)action["type"]);
+                    RemoveText(User["tutorials_todo"] as JsonArray, Str(action["type"]));
                     return true;
                 case "createEmployee":
                     JsonObject employee = Copy(action).AsObject();
@@ -353,7 +353,7 @@ namespace Quatatia.Server
                     Park["current_population"] = (int)Park["current_population"] + 1;
                     return true;
                 case "extendPark":
-                    data = ExtendPark((string)action["extension_id"], action["used_products"] as JsonArray);
+                    data = ExtendPark(Str(action["extension_id"]), action["used_products"] as JsonArray);
                     return true;
                 case "collectDecorationReward":
                 case "collectPetsReward":
@@ -365,11 +365,13 @@ namespace Quatatia.Server
                 case "harvestMaterialSupplier":
                 case "harvestMaterialSupplierWithoutEnergy":
                     AddProducts(action["products"] as JsonArray, 1);
-                    JsonObject supplier = FindObject("material_suppliers", (string)action["instance_id"]);
+                    JsonObject supplier = FindObject("material_suppliers", Str(action["instance_id"]));
                     if (supplier != null)
                     {
                         supplier["quarries_left"] = Math.Max(0, (int)supplier["quarries_left"] - 1);
                     }
+                    // Harvests read the supplier's next random rewards.
+                    data = new JsonObject { ["next_rewards"] = new JsonArray() };
                     return true;
                 case "collectProductsSlot":
                     AddProducts(action["products"] as JsonArray, 1);
@@ -389,16 +391,16 @@ namespace Quatatia.Server
                 case "buyMissingProducts":
                     foreach (JsonNode added in action["added_products"] as JsonArray ?? new JsonArray())
                     {
-                        AddProduct((string)added["product_id"], (int)added["amount"]);
+                        AddProduct(Str(added["product_id"]), (int)added["amount"]);
                     }
                     return true;
                 case "removeProductsFromWarehouse":
                 case "convertProductToFood":
                 case "usePotion":
-                    AddProduct((string)action["product_id"], -(int)action["amount"]);
+                    AddProduct(Str(action["product_id"]), -(int)action["amount"]);
                     return true;
                 case "addMaterialToConstruction":
-                    AddProduct((string)action["product_id"], -(int)action["amount"]);
+                    AddProduct(Str(action["product_id"]), -(int)action["amount"]);
                     return true;
                 case "buyWarehouseSpace":
                     JsonObject warehouse = User["warehouse"].AsObject();
@@ -417,7 +419,7 @@ namespace Quatatia.Server
                     User["max_friends"] = (int)User["max_friends"] + 1;
                     return true;
                 case "chargeBuildingWithEnergy":
-                    JsonObject building = FindObject("buildings", (string)action["building_instance_id"]);
+                    JsonObject building = FindObject("buildings", Str(action["building_instance_id"]));
                     if (building != null)
                     {
                         building["charged"] = true;
@@ -457,14 +459,14 @@ namespace Quatatia.Server
                     list.Add(created);
                     if (action["construction_id"] != null)
                     {
-                        RemoveObject("constructions", (string)action["construction_id"]);
+                        RemoveObject("constructions", Str(action["construction_id"]));
                     }
                     // Decorations and pets answer when their next reward is due.
                     data = new JsonObject { ["next_charge_time"] = Now + 3600, ["next_rewards"] = new JsonArray(), ["times_used"] = 0 };
                 }
                 else if (verb == "update")
                 {
-                    JsonObject target = FindObject(kind.Key, (string)action["instance_id"]);
+                    JsonObject target = FindObject(kind.Key, Str(action["instance_id"]));
                     if (target == null)
                     {
                         return false;
@@ -479,7 +481,7 @@ namespace Quatatia.Server
                 }
                 else
                 {
-                    return RemoveObject(kind.Key, (string)action["instance_id"]);
+                    return RemoveObject(kind.Key, Str(action["instance_id"]));
                 }
                 return true;
             }
@@ -524,7 +526,7 @@ namespace Quatatia.Server
         {
             foreach (JsonNode change in changes ?? new JsonArray())
             {
-                AddProduct((string)change["id"], sign * (int)change["amount"]);
+                AddProduct(Str(change["id"]), sign * (int)change["amount"]);
             }
         }
 
@@ -557,7 +559,7 @@ namespace Quatatia.Server
 
         private JsonObject FindObject(string list, string id)
         {
-            return ParkList(list).Select(o => o.AsObject()).FirstOrDefault(o => (string)o["_id"] == id);
+            return ParkList(list).Select(o => o.AsObject()).FirstOrDefault(o => Str(o["_id"]) == id);
         }
 
         private bool RemoveObject(string list, string id)
@@ -582,12 +584,19 @@ namespace Quatatia.Server
 
         private static string Text(JsonArray args, int index)
         {
-            if (index >= args.Count || args[index] == null)
+            return index < args.Count ? Str(args[index]) : null;
+        }
+
+        /// <summary>
+        /// A string as it is, any other value as its JSON text (ids may come as numbers).
+        /// </summary>
+        private static string Str(JsonNode node)
+        {
+            if (node == null)
             {
                 return null;
             }
-            JsonNode arg = args[index];
-            return arg.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)arg : arg.ToJsonString();
+            return node.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)node : node.ToJsonString();
         }
 
         private static int Number(JsonArray args, int index)

@@ -57,7 +57,7 @@ namespace Alvario.Stonies.UI
 		/// </summary>
 		public void SpawnTimeChallengeButton(VOTimeChallenge timeChallenge, Action<VOTimeChallenge> del)
 		{
-			if (timeChallenge.State == VOTimeChallenge.TimeChallengeState.Finished || timeChallenge.State == VOTimeChallenge.TimeChallengeState.Upgrade)
+			if (timeChallenge.State == TimeChallengeState.STATE_COLLECTED || timeChallenge.State == TimeChallengeState.STATE_UPGRADE)
 			{
 				return;
 			}

@@ -1,5 +1,4 @@
 using GalsaNia.Core.Resources;
-using GalsaNia.Core.Service;
 
 namespace GalsaNia.Core.WebServices
 {

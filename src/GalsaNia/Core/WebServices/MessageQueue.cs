@@ -3,7 +3,8 @@ using System;
 namespace GalsaNia.Core.WebServices
 {
     /// <summary>
-    /// Reports each message the queue sends and each answer it receives, by message id.
+    /// Reports each message the queue sends and each answer it receives, by message id. A failing
+    /// listener is logged and does not stop the queue.
     /// </summary>
     public static class MessageQueue
     {
@@ -13,17 +14,31 @@ namespace GalsaNia.Core.WebServices
 
         internal static void OnRequestSent(int id)
         {
-            if (RequestSent != null)
+            try
             {
-                RequestSent(id);
+                if (RequestSent != null)
+                {
+                    RequestSent(id);
+                }
+            }
+            catch (Exception e)
+            {
+                UnityEngine.Debug.LogException(e);
             }
         }
 
         internal static void OnRequestResponded(int id, string response)
         {
-            if (RequestResponded != null)
+            try
             {
-                RequestResponded(id, response);
+                if (RequestResponded != null)
+                {
+                    RequestResponded(id, response);
+                }
+            }
+            catch (Exception e)
+            {
+                UnityEngine.Debug.LogException(e);
             }
         }
     }

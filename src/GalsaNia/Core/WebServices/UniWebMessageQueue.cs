@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using GalsaNia.Core.Resources;
-using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
 using UnityEngine;
 using UnityEngine.Networking;

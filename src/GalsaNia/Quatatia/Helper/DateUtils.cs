@@ -20,7 +20,7 @@ namespace GalsaNia.Quatatia.Helper
         /// Compares against the UTC calendar day, so a local date near midnight can fall on the
         /// other day.
         /// </summary>
-        public static bool DateEqualsToday(DateTime date)
+        public static bool DateEqualsToday(this DateTime date)
         {
             var compareToDate = date.Date;
             return compareToDate.Equals(DateTime.UtcNow.Date);
@@ -135,6 +135,16 @@ namespace GalsaNia.Quatatia.Helper
             }
 
             return $"{(int)days}d {(int)days24}h";
+        }
+
+        public static string timeSpanString(this long seconds, bool forceSec = false)
+        {
+            return timeSpanString((float)seconds, forceSec);
+        }
+
+        public static string timeSpanString(this int seconds, bool forceSec = false)
+        {
+            return timeSpanString((float)seconds, forceSec);
         }
 
         public static DateTime FromUnixTime(this long unixTime)

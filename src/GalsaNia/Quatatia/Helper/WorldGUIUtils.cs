@@ -12,7 +12,7 @@ namespace GalsaNia.Quatatia.Helper
         /// the canvas. Viewport (0.5, 0.5) maps to (0, 0); on an 800x600 canvas at scale 1, (1, 1)
         /// maps to (400, 300). Throws when the canvas or its Canvas component is missing.
         /// </summary>
-        public static Vector2 World2UIPosition(Vector3 world, string canvas = "UI - Infos/Pins")
+        public static Vector2 World2UIPosition(this Vector3 world, string canvas = "UI - Infos/Pins")
         {
             Vector2 viewport = Camera.main.WorldToViewportPoint(world);
        

@@ -33,7 +33,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
             // Other states open no popup.
             switch (Data.State)
             {
-                case (int) TimeChallengeState.NotFinished:
+                case (int) TimeChallengeState.STATE_RUNNING:
                     var notificationConfigPopup = new NotificationConfig(typeof(EpochTimeChallengeNotification),
                         new[]
                         {
@@ -48,7 +48,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
                     _bus.Publish(new ShowPopupMessage(this, notificationConfigPopup));
                     break;
 
-                case (int)TimeChallengeState.Finished:
+                case (int)TimeChallengeState.STATE_SUCCESS:
                     var collectNotificationConfig = new NotificationConfig(typeof(CollectTimeChallengeNotification),
                         new[]
                         {
@@ -78,7 +78,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
                     
                 // The state is set before UpdateTimeChallenge so the update sees the reward as
                 // collected.
-                Data.State = (int)TimeChallengeState.RewardCollected;
+                Data.State = (int)TimeChallengeState.STATE_COLLECTED;
 
                 UpdateTimeChallenge();
 

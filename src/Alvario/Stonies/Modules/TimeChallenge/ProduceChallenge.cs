@@ -34,7 +34,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
             }
             
             // If the building reward wasn't granted yet and the challenge hasn't ended, wait until user builds the right building
-            if (Data.BuildingRewardGranted == 0 && Data.State == (int) TimeChallengeState.NotFinished)
+            if (Data.BuildingRewardGranted == 0 && Data.State == (int) TimeChallengeState.STATE_RUNNING)
             {
                 // The token is kept so this handler alone can be unsubscribed once the building
                 // reward is given.
@@ -43,7 +43,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
             }
 
             // If the users hasn't collected his reward, wait until he produces the required products
-            if (Data.State == (int) TimeChallengeState.NotFinished)
+            if (Data.State == (int) TimeChallengeState.STATE_RUNNING)
             {
                 AddSubscriptionForCleanup(_bus.Subscribe<ProductionFinishedMessage>(OnProductionFinished));
             }
@@ -70,9 +70,9 @@ namespace Alvario.Stonies.Modules.TimeChallenge
             base.UpdateTimeChallenge();
             // A failed produce challenge is shown as Finished; there is no separate failed outcome
             // here.
-            if (Data.State == (int) TimeChallengeState.Failed)
+            if (Data.State == (int) TimeChallengeState.STATE_FAIL)
             {
-                Data.State = (int) TimeChallengeState.Finished;
+                Data.State = (int) TimeChallengeState.STATE_SUCCESS;
             }
         }
 
@@ -80,15 +80,15 @@ namespace Alvario.Stonies.Modules.TimeChallenge
         {
             switch (Data.State)
             {
-                case (int) TimeChallengeState.NotFinished:
+                case (int) TimeChallengeState.STATE_RUNNING:
                     var notificationConfigPopup = new NotificationConfig(typeof(ProduceChallengeNotification),
                         new NotificationButton[0],
                         new ProduceChallengeNotificationData{ ChallengeData = Data, Template = Template });
                     _bus.Publish(new ShowPopupMessage(this, notificationConfigPopup));
                     break;
 
-                case (int) TimeChallengeState.Finished:
-                case (int) TimeChallengeState.Failed:
+                case (int) TimeChallengeState.STATE_SUCCESS:
+                case (int) TimeChallengeState.STATE_FAIL:
                     var endChallengeNotification = new NotificationConfig(typeof(ProduceChallengeEndNotification),
                         new[] {
                             new NotificationButton(
@@ -138,7 +138,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
         {
             // When the challenge is finished, no collect popup is shown! Start reward is collected silently
             // When the challenge failed, collect becomes meaningless so reward will be silently thrown away
-            Data.State = (int)TimeChallengeState.RewardCollected;
+            Data.State = (int)TimeChallengeState.STATE_COLLECTED;
             // An empty reward list is sent only so the server records the challenge as collected.
             var command = new CollectTimeChallengeRewardCommand(new List<IReward>(), Template.Id);
             command.Execute();
@@ -191,7 +191,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
         private void OnProductionFinished(ProductionFinishedMessage msg)
         {
             // Ignore if challenge has finished
-            if (Data.State != (int) TimeChallengeState.NotFinished)
+            if (Data.State != (int) TimeChallengeState.STATE_RUNNING)
             {
                 return;
             }
@@ -234,7 +234,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
         private void OnConstructionFinished(FinishedConstructionMessage msg)
         {
             // Ignore if challenge has finished
-            if (Data.State != (int) TimeChallengeState.NotFinished)
+            if (Data.State != (int) TimeChallengeState.STATE_RUNNING)
             {
                 return;
             }

@@ -9,5 +9,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
         public const int STATE_FAIL = 1;
         public const int STATE_SUCCESS = 2;
         public const int STATE_COLLECTED = 3;
+        // No server value; ActionButtons skips challenges in this state.
+        public const int STATE_UPGRADE = 4;
     }
 }

@@ -56,9 +56,9 @@ namespace Alvario.Stonies.Modules.TimeChallenge
         public override void UpdateTimeChallenge()
         {
             base.UpdateTimeChallenge();
-            if (Data.State == (int)TimeChallengeState.RUNNING)
+            if (Data.State == (int)TimeChallengeState.STATE_RUNNING)
             {
-                Data.State = (int)TimeChallengeState.FINISHED;
+                Data.State = (int)TimeChallengeState.STATE_SUCCESS;
             }
         }
 
@@ -75,7 +75,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
         /// </summary>
         public void OnChallengeEndConfirmed(INotification not = null)
         {
-            Data.State = (int) TimeChallengeState.SUCCEEDED;
+            Data.State = (int) TimeChallengeState.STATE_SUCCESS;
             CollectTimeChallengeRewardCommand request = new CollectTimeChallengeRewardCommand(new List<GalsaNia.Quatatia.Modules.Rewards.IReward>(), Template.Id);
             request.Execute();
         }

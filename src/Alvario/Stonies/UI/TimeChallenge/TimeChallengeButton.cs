@@ -103,18 +103,18 @@ namespace Alvario.Stonies.UI.TimeChallenge
 
 			switch (desiredState)
 			{
-				case VOTimeChallenge.NETWORK_TIMECHALLENGE_STATE_FAILED:
+				case TimeChallengeState.STATE_FAIL:
 					ChangeState(ButtonState.Failed);
 					break;
-				case VOTimeChallenge.NETWORK_TIMECHALLENGE_STATE_RUNNING:
+				case TimeChallengeState.STATE_RUNNING:
 					ChangeState(ButtonState.Running);
 					break;
-				case VOTimeChallenge.NETWORK_TIMECHALLENGE_STATE_COMPLETED:
+				case TimeChallengeState.STATE_SUCCESS:
 					ChangeState(ButtonState.Success);
 					break;
 				// A collected challenge removes the button; listeners hear of it before the object
 				// is destroyed.
-				case VOTimeChallenge.NETWORK_TIMECHALLENGE_STATE_COLLECTED:
+				case TimeChallengeState.STATE_COLLECTED:
 					if (OnDestroy != null)
 					{
 						OnDestroy(this);

@@ -155,7 +155,7 @@ namespace Alvario.Stonies.UI.TimeChallenge
 			{
 				// Running out of time marks the challenge completed here, which
 				// TimeChallengeButton then shows as success.
-				ako.UpgradeBuildingChallenge.State = VOTimeChallenge.NETWORK_TIMECHALLENGE_STATE_COMPLETED;
+				ako.UpgradeBuildingChallenge.State = TimeChallengeState.STATE_SUCCESS;
 				Close();
 			}
 		}

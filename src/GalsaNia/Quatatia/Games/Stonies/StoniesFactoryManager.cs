@@ -35,7 +35,7 @@ namespace GalsaNia.Quatatia.Games.Stonies
     /// Builds one factory per park object kind and routes creation requests to them by entity type,
     /// definition type, plan id or value object type.
     /// </summary>
-    public class StoniesFactoryManager : IInitializableFactoryManager
+    public class StoniesFactoryManager : IInitializableFactoryManager, IFactoryManager, IGameObjectDefinitionRepositoryManager
     {
         private AnimalFactory _animalFactory;
         private DecorationFactory _decoFactory;

@@ -202,7 +202,7 @@ namespace GalsaNia.Quatatia.Modules.Construction
 
             foreach (VOConstructionResource entry in construction.Data.Resources)
             {
-                Product product = _productManager.GetTemplate(entry.product_id);
+                IProductTemplate product = _productManager.GetTemplate(entry.product_id);
                 // Each command adds the full needed amount, not just the missing part.
                 AddMaterialCommand addCmd = new AddMaterialCommand(_bus, construction, product, entry.needed);
                 cmds.Add(addCmd);

@@ -21,7 +21,6 @@ using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Utils;
 using GalsaNia.Quatatia.ValueObjects;
-using AnimalProductsCollectorVO = GalsaNia.Quatatia.ValueObjects.Animals.AnimalProductsCollectorVO;
 
 namespace GalsaNia.Quatatia.Modules.Effects
 {

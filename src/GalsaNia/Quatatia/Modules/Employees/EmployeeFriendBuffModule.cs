@@ -9,7 +9,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
     using FriendBuffChangedMessage = Modules.Friends.Messages.FriendBuffChangedMessage;
     using Core;
     using PigeonCoopToolkit.Effects.Trails;
-    using Quatatia.Modules.Employees.Effects;
+    using Modules.Employees.Effects;
     using Modules.Friends.Visit;
     using UnityEngine;
     using Park;

@@ -227,7 +227,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
 				{
 					// A park of exactly one inhabitant gets an Initial worker, and any other size
 					// gets an External one.
-					CreateEmployeeCommand command = new CreateEmployeeCommand(3, (_instanceManager.Own.ParkManager.ParkData.CurrentPopulation == 1) ? WorkerType.Initial : WorkerType.External);
+					CreateEmployeeCommand command = new CreateEmployeeCommand(3, (_instanceManager.Own.ParkManager.ParkData.CurrentPopulation == 1) ? WorkerType.Start : WorkerType.External);
 					command.Execute();
 				}
 			}
@@ -236,7 +236,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
 		{
 			if (_instanceManager.Current.IsOwn && _instanceManager.Own.ParkManager.ParkData.MaySpawnExternalStoniesCounter > 0)
 			{
-				CreateEmployeeCommand command = new CreateEmployeeCommand(3, (_instanceManager.Own.ParkManager.ParkData.CurrentPopulation == 1) ? WorkerType.Initial : WorkerType.External);
+				CreateEmployeeCommand command = new CreateEmployeeCommand(3, (_instanceManager.Own.ParkManager.ParkData.CurrentPopulation == 1) ? WorkerType.Start : WorkerType.External);
 				command.Execute();
 			}
 		}

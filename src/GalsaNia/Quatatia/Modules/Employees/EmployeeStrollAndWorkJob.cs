@@ -181,7 +181,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
         private void OnJobReached(MotionActionResult result)
         {
             Debug.Log("[Uptest] Job Reached");
-            if (result == MotionActionResult.Succeeded)
+            if (result == MotionActionResult.Success)
             {
                 _workingSpotReached = true;
                 _workTime = 0;

@@ -34,7 +34,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
         /// </summary>
         int MaxWorkers { get; }        
 
-        ContextMenu.ContextMenuButtonConfig GetJobButtonConfig();
+        Input.ContextMenu.ContextMenuButtonConfig GetJobButtonConfig();
 
         // working time updated after time change and scheduling the next event call
         void UpdateWorkTime( float workBonus );

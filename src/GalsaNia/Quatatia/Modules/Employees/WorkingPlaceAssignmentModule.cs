@@ -34,7 +34,6 @@ using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.ValueObjects;
 using UnityEngine;
-using ProductVO;
 
 namespace GalsaNia.Quatatia.Modules.Employees
 {

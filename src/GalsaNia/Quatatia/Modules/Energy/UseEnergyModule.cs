@@ -56,7 +56,7 @@ namespace GalsaNia.Quatatia.Modules.Energy
 					return false;
 				}
 
-				if (_energyUser.MayUseEnergy != UseEnergyAllowance.Yes)
+				if (_energyUser.MayUseEnergy != UseEnergyAllowance.Allowed)
 				{
 					string scrollText = string.Empty;
 					switch (_energyUser.MayUseEnergy)
@@ -115,7 +115,7 @@ namespace GalsaNia.Quatatia.Modules.Energy
 
 				EnergyEffects usageEffect = _energyUser.UsageEffect;
 
-				if (usageEffect != EnergyEffects.NoEffects)
+				if (usageEffect != EnergyEffects.None)
 				{
 					_coroutineStarter.StartCoroutine(PlayEffects());
 				}

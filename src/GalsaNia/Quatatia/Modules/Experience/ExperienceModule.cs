@@ -8,7 +8,6 @@ using GalsaNia.Quatatia.Modules.Effects.Interfaces;
 using GalsaNia.Quatatia.Modules.Effects.Messages;
 using GalsaNia.Quatatia.Modules.Experience.Messages;
 using UnityEngine;
-using Happiness = GalsaNia.Quatatia.Modules.Agents.HappinessModule;
 
 namespace GalsaNia.Quatatia.Modules.Experience
 {
@@ -86,10 +85,10 @@ namespace GalsaNia.Quatatia.Modules.Experience
                 // cell's Y is negated into world Z.
                 var fromWorld = WorldGUIUtils.World2UIPosition(
                     new Vector3(Owner.Spatial.Cell.X, 0f, -Owner.Spatial.Cell.Y), "UI - Infos/Pins"
-                ).Value;
+                );
                 var toWorld = WorldGUIUtils.World2UIPosition(
                     new Vector3(Owner.Spatial.Cell.X, 2f, -Owner.Spatial.Cell.Y), "UI - Infos/Pins"
-                ).Value;
+                );
                 
                 var effect = new CollectEffect(
                         IconUtils.GetIcon("icon_experience"),

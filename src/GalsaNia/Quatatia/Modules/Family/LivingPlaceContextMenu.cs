@@ -131,7 +131,7 @@ namespace GalsaNia.Quatatia.Modules.Family
 			UpgradeView.SetShowOnlyOne(true);
 			UpgradeView.BuildingId = _buildingData.Data.building_id;
 			UpgradeView.SetModule(_buildingData.Owner.GetModule<UpgradeModule>());
-			UpgradeView.SetLockedReason(showLocked ? UpgradeView.LockedReason.BabyNotYetBorn : UpgradeView.LockedReason.None);
+			UpgradeView.SetLockedReason(showLocked ? UpgradeView.LockedReason.Baby : UpgradeView.LockedReason.None);
 			UpgradeView.Refresh();
 		}
 

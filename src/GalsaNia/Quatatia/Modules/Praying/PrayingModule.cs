@@ -179,9 +179,9 @@ namespace GalsaNia.Quatatia.Modules.Praying
 			get { return new uint[] {1,2,3,4}.ToList(); }
 		}
 
-		public List<Skills.SkillType> ValidSkills
+		public List<Employees.Skills.SkillType> ValidSkills
 		{
-			get { return new []{Skills.SkillType.WISDOM_RELIGION}.ToList();}
+			get { return new []{Employees.Skills.SkillType.WISDOM_RELIGION}.ToList();}
 		}
 
 		public bool Active

@@ -43,7 +43,7 @@ namespace GalsaNia.Quatatia.Park.Factories
             entity.AddModule(new GameEntityWobbleModule(EntityEffectValues.DECORATION_WOBBLE_MAGNITUDE, 0.1f));
 
             // Decoration types other than the two below get no data provider.
-            if (template.DecorationType == DecorationType.ACTIVATE)
+            if (template.DecorationType == DecorationType.Object)
             {
                 DecorationDataProvider dataProvider = new DecorationDataProvider(entity, template, data, _messageBus);
                 entity.AddModule(dataProvider);

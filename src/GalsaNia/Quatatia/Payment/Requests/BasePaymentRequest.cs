@@ -92,7 +92,7 @@ namespace GalsaNia.Quatatia.Payment.Requests
                 throw new Exception("Payment Error: BalanceProvider not set!");
             }
             var result = Balance.HasSufficientBalance(_selectedPrice, _amount);
-            if (result != PaymentFailure.Success)
+            if (result != PaymentFailure.None)
             {
                 OnFail(result);
                 return false;

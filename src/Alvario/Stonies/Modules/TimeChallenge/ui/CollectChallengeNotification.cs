@@ -67,7 +67,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge.ui
             // Once time reaches zero the challenge is marked Finished and the popup closes itself.
             if (remainingTime <= 0)
             {
-                Data.ChallengeData.State = (int) TimeChallengeState.Finished;
+                Data.ChallengeData.State = (int) TimeChallengeState.STATE_SUCCESS;
                 Close();
             }
         }

@@ -166,7 +166,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge.ui
 
             if (remainingTime <= 0f)
             {
-                Data.ChallengeData.State = (int)TimeChallengeState.FINISHED;
+                Data.ChallengeData.State = (int)TimeChallengeState.STATE_SUCCESS;
                 Close();
             }
         }

@@ -23,7 +23,6 @@ using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Quatatia.Modules.Pins;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -15,7 +15,6 @@ using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Quatatia.Modules.Pins;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Animals.Collect

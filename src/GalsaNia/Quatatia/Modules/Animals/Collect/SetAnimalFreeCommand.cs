@@ -6,7 +6,7 @@ using GalsaNia.Quatatia.Modules.Enclosures;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.User;
-using GalsaNia.Quatatia.Quatatia.Modules.Pins;
+using GalsaNia.Quatatia.Modules.Pins;
 
 namespace GalsaNia.Quatatia.Modules.Animals.Collect
 {

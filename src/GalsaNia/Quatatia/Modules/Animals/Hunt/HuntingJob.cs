@@ -209,7 +209,7 @@ namespace GalsaNia.Quatatia.Modules.Animals.Hunt
 
         private void OnJobReached(MotionActionResult result)
         {
-            if (result == MotionActionResult.SUCCESS)
+            if (result == MotionActionResult.Success)
             {
                 // Failed or cancelled moves leave _targetReached false, so Update waits for the
                 // range check instead of repathing.

@@ -24,7 +24,6 @@ using GalsaNia.Quatatia.Modules.Paths;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;
-using GalsaNia.Quatatia.Quatatia.Modules.Pins;
 using UnityEngine;
 using Alvario;
 

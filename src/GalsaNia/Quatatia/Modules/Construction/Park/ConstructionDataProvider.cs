@@ -22,7 +22,6 @@ using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Quatatia.Modules.Pins;
 using UnityEngine;
 using Vector3 = UnityEngine.Vector3;
 

@@ -42,7 +42,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Lifespan
         public void AdvanceSimulation(ParkState state)
         {
             // Visitors without a living place never age.
-            if (Employee.LivingPlaceId == null && Employee.WorkerType == WorkerType.Visitor) return;
+            if (Employee.LivingPlaceId == null && Employee.WorkerType == WorkerType.External) return;
 
             Employee.Age += state.EmployeeAgeGain;
         }

@@ -96,7 +96,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Living
         public bool HasNeed()
         {
             BuildingDataProvider livingPlace = GetLivingPlace();
-            return _employee.Data.WorkerType != WorkerType.Visitor &&
+            return _employee.Data.WorkerType != WorkerType.External &&
                    _employee.Data.LifePhase >= 3 &&
                    (_employee.Data.LivingPlaceId == null
                     || livingPlace.Data.FamilyInfo.Couple.Any(couple => _employee.Data.Parents.Contains(couple)));

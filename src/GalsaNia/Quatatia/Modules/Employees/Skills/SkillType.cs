@@ -1,8 +1,5 @@
-using Client;
 using GalsaNia.Quatatia.Modules.Animals.Collect;
 using GalsaNia.Quatatia.Modules.Animals.Hunt;
-using GalsaNia.Quatatia.Modules.Territory.Core;
-using GalsaNia.Quatatia.Modules.Territory.Projects;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

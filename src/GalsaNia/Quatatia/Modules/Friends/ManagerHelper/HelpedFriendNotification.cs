@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using WidgetConstants = GalsaNia.Quatatia.Configuration.Constants.WidgetConstants;
 
 namespace GalsaNia.Quatatia.Modules.Friends.ManagerHelper
 {

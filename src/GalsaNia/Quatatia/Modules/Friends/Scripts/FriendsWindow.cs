@@ -298,7 +298,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
                 content = Loca.Get("friend_delete_friend_notification_text",
                     "user", StringUtils.ReplaceHtmlChars(t.FriendSlot.Friend.Name));
             }
-            else if (t.FriendSlot.Friend.State == FriendState.Inviting)
+            else if (t.FriendSlot.Friend.State == FriendState.UserInvited)
             {
                 title = Loca.Get("friend_delete_friend_invite_notification_title");
                 content = Loca.Get("friend_delete_friend_invite_notification_text",

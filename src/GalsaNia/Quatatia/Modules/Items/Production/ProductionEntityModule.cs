@@ -19,7 +19,6 @@ using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;
-using GalsaNia.Quatatia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.WebServices.Batches;
 using UnityEngine;
 

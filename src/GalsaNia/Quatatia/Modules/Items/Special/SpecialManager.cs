@@ -45,7 +45,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Special
             if (msg.Equipment.Template.ProductTemplate.HasExtensionData<ISpecialTemplate>())
             {
                 ISpecialTemplate extData = msg.Equipment.Template.ProductTemplate.GetExtensionData<ISpecialTemplate>();
-                if (extData.Type == SpecialType.INVENTORY)
+                if (extData.Type == SpecialType.UnlockInventorySlot)
                 {
                     foreach (IEmployeeInventorySlot slot in msg.Employee.Inventory.Slots)
                     {
@@ -70,7 +70,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Special
             if (msg.Equipment.Template.ProductTemplate.HasExtensionData<ISpecialTemplate>())
             {
                 ISpecialTemplate extData = msg.Equipment.Template.ProductTemplate.GetExtensionData<ISpecialTemplate>();
-                if (extData.Type == SpecialType.INVENTORY)
+                if (extData.Type == SpecialType.UnlockInventorySlot)
                 {
                     IEmployeeInventorySlot slotBefore = null;
                     foreach (IEmployeeInventorySlot slot in msg.Employee.Inventory.Slots)

@@ -126,7 +126,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
                     UpgradeView.gameObject.SetActive(true);
                     UpgradeView.BuildingId = _windowAction.BuildingData.Data.building_id;
                     UpgradeView.SetModule(_windowAction.BuildingData.Owner.GetModule<UpgradeModule>());
-                    UpgradeView.SetLockedReason(slotlocked ? UpgradeView.LockedReason.CurrentlyProducing : UpgradeView.LockedReason.None);
+                    UpgradeView.SetLockedReason(slotlocked ? UpgradeView.LockedReason.Production : UpgradeView.LockedReason.None);
                     UpgradeView.Refresh();
                     break;
             }

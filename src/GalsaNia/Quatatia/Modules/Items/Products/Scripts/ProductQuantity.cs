@@ -1,6 +1,7 @@
 namespace GalsaNia.Quatatia.Modules.Items.Products.Scripts
 {
     using System;
+    using UnityEngine;
 
     public class ProductQuantity : UnityEngine.MonoBehaviour
     {

@@ -1,6 +1,4 @@
-using GalsaNia.Quatatia.Modules.Pins;
-
-namespace GalsaNia.Quatatia.Quatatia.Modules.Pins
+namespace GalsaNia.Quatatia.Modules.Pins
 {
     /// <summary>
     /// Each property builds a new PinConfig on every read, so callers can change the result without

@@ -1,0 +1,8 @@
+using System;
+
+namespace Alvario.Modules.Core
+{
+    public class NotificationModuleEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using GalsaNia.Quatatia.ValueObjects.ExtensionData;
+
+namespace Assets.Quatatia.Modules.CavePaintings.Boxes
+{
+    public interface IPaintingBoxTemplateExtension : IExtensionData
+    {
+    }
+}

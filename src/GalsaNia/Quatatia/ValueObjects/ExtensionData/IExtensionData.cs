@@ -1,0 +1,6 @@
+namespace GalsaNia.Quatatia.ValueObjects.ExtensionData
+{
+    public interface IExtensionData
+    {
+    }
+}
