@@ -32,6 +32,11 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
 
 	protected T _notificationData;
 
+	protected T Data
+	{
+		get { return _notificationData; }
+	}
+
 	private Animator _animator;
 
 	public int NotificationId { get; set; }

@@ -18,5 +18,19 @@ namespace AnimationsSystem
         public IGraphSerializer Definition { get; set; }
 
         public List<Object> Assets { get; private set; }
+
+        public AnimationClip GetAnimationClip(string name)
+        {
+            foreach (var asset in Assets)
+            {
+                var clip = asset as AnimationClip;
+                if (clip != null && clip.name == name)
+                {
+                    return clip;
+                }
+            }
+
+            return null;
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace GalsaNia.Quatatia.Park {
   /// Park data and level loading; Initialize reports completion through the callback rather than by
   /// returning.
   /// </summary>
-  public interface IParkManager : IInitializable {
+  public interface IParkManager : IInitializable, Core.Resources.IGraphLoader {
     VOPark ParkData {
       get;
     }

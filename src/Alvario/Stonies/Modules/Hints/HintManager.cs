@@ -321,7 +321,7 @@ namespace Alvario.Stonies.Modules.Hints
 
         private void OnNavigate(Navigate msg)
         {
-            if (msg.Action == NavigationAction.open)
+            if (msg.Action == NavigateAction.Show)
             {
                 // Only an open action goes on to change visibility; a close only clears the flag
                 // and returns early.

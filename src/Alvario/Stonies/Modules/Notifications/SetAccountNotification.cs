@@ -81,8 +81,8 @@ namespace Alvario.Stonies.Modules.Notifications
                 this.InUsername.text = data.SavedUsername;
             }
 
-            // Stored after validation has run; the validation does not read _data.
-            this._data = data;
+            // Stored after validation has run; the validation does not read _notificationData.
+            this._notificationData = data;
 
             // The submit button's first child must hold a Text component for its caption.
             this.BtnSubmit.transform.GetChild(0).GetComponent<Text>().text = Loca.Get("alert_button_setaccount");
@@ -94,7 +94,7 @@ namespace Alvario.Stonies.Modules.Notifications
             for (var i = 0; i < this.PasswordOptions.Length; i++)
             {
                 // Password option rows are shown or hidden together by one flag.
-                this.PasswordOptions[i].gameObject.SetActive(this._data.ShowPasswordOptions);
+                this.PasswordOptions[i].gameObject.SetActive(this._notificationData.ShowPasswordOptions);
             }
         }
 
@@ -103,7 +103,7 @@ namespace Alvario.Stonies.Modules.Notifications
             // Disabled before calling back so the form cannot be submitted twice while waiting;
             // the callback must re-enable it when needed.
             this.BtnSubmit.interactable = false;
-            this._data.OnSubmit(this);
+            this._notificationData.OnSubmit(this);
         }
 
         public void SetNameInvalid(string reason)
@@ -130,17 +130,17 @@ namespace Alvario.Stonies.Modules.Notifications
         }
 
         /// <summary>
-        /// _data is cleared after OnClose runs, so the callback may still read it but nothing may
+        /// _notificationData is cleared after OnClose runs, so the callback may still read it but nothing may
         /// use it afterwards.
         /// </summary>
         public override void OnCloseAnimFinished()
         {
-            if (this._data.OnClose != null)
+            if (this._notificationData.OnClose != null)
             {
-                this._data.OnClose(this);
+                this._notificationData.OnClose(this);
             }
 
-            this._data = null;
+            this._notificationData = null;
             this.Manager.CloseCurrentPopup();
         }
 

@@ -110,12 +110,12 @@ namespace Alvario.Stonies.UI.Starterpack
         /// </summary>
         void FixedUpdate()
         {
-            if (ako.PaymentPackage.RemainingTime==null)
+            if (Data.PaymentPackage.RemainingTime==null)
             {
                 return;
             }
 
-            float RemainingStarterpackTime = ako.PaymentPackage.RemainingTime.Value - (Time.realtimeSinceStartup-ako.PaymentPackage.TimeOfCreation);
+            float RemainingStarterpackTime = Data.PaymentPackage.RemainingTime.Value - (Time.realtimeSinceStartup-Data.PaymentPackage.TimeOfCreation);
 
             TxtRemainingTime.text = DateUtils.timeSpanString(RemainingStarterpackTime);
             if (RemainingStarterpackTime <= 0)
@@ -127,7 +127,7 @@ namespace Alvario.Stonies.UI.Starterpack
         public void OnButtonClicked()
         {
             // The click handler runs before Close, so it still sees this notification open.
-            ako.OnClicked(this);
+            Data.OnClicked(this);
             Close();
         }
     }

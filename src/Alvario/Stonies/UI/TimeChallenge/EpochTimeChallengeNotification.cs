@@ -83,7 +83,7 @@ namespace Alvario.Stonies.UI.TimeChallenge
 		/// </summary>
 		void FixedUpdate()
 		{
-			float remainingTime = ako.Data.RemainingTime - (Time.realtimeSinceStartup - ako.Data.TimeOfCreation);
+			float remainingTime = Data.Data.RemainingTime - (Time.realtimeSinceStartup - Data.Data.TimeOfCreation);
 
 			TxtRemainingTime.text = DateUtils.timeSpanString(remainingTime);
 			if (remainingTime <= 0)

@@ -137,25 +137,25 @@ namespace Alvario.Stonies.UI.TimeChallenge
 		{
 			// Only the first start reward is granted; with none the click does nothing and the
 			// pop-up stays open.
-			if (ako.UpgradeBuildingChallengeTemplate.StartRewards == null || ako.UpgradeBuildingChallengeTemplate.StartRewards.Count() == 0)
+			if (Data.UpgradeBuildingChallengeTemplate.StartRewards == null || Data.UpgradeBuildingChallengeTemplate.StartRewards.Count() == 0)
 			{
 				return;
 			}
 			var rewardManager = ServiceLocator.Instance.GetService<IRewardManager>();
-			rewardManager.GrantPendingReward(ako.UpgradeBuildingChallengeTemplate.StartRewards.Cast<VOReward>().First());
+			rewardManager.GrantPendingReward(Data.UpgradeBuildingChallengeTemplate.StartRewards.Cast<VOReward>().First());
 			Close();
 		}
 
 		void FixedUpdate()
 		{
-			float RemainingTime = ako.UpgradeBuildingChallenge.RemainingTime - (Time.realtimeSinceStartup - ako.UpgradeBuildingChallenge.TimeOfCreation);
+			float RemainingTime = Data.UpgradeBuildingChallenge.RemainingTime - (Time.realtimeSinceStartup - Data.UpgradeBuildingChallenge.TimeOfCreation);
 
 			TxtRemainingTime.text = DateUtils.timeSpanString(RemainingTime);
 			if (RemainingTime <= 0)
 			{
 				// Running out of time marks the challenge completed here, which
 				// TimeChallengeButton then shows as success.
-				ako.UpgradeBuildingChallenge.State = TimeChallengeState.STATE_SUCCESS;
+				Data.UpgradeBuildingChallenge.State = TimeChallengeState.STATE_SUCCESS;
 				Close();
 			}
 		}

@@ -227,7 +227,7 @@ namespace GalsaNia.Assets.Scripts.Actors
 
         public void SetTargetPosition(Vector3 pos)
         {
-            _steering.SetTargetPosition(pos);
+            _steering.SetTargetPosition(pos, 0f);
         }
 
         public MotionState GetMotionState()

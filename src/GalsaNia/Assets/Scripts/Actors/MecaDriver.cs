@@ -5,7 +5,6 @@ using UnityEngine;
 
 using GalsaNia.Animations;
 using System.Linq;
-using GalsaNia.Debugging;
 
 namespace GalsaNia.Assets.Scripts.Actors
 {

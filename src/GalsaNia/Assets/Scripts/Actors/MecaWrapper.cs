@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using GalsaNia.Animations;
-using GalsaNia.Debugging;
 
 namespace GalsaNia.Assets.Scripts.Actors
 {

@@ -95,6 +95,7 @@ using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Messages;
 using GalsaNia.Quatatia.Modules.Construction.Messages;
 using GalsaNia.Quatatia.Modules.Shop.Messages;
+using GalsaNia.Quatatia.Modules.Shop;
 using GalsaNia.Quatatia.WebServices.Debug;
 using GalsaNia.Quatatia.Modules.Storage;
 using GalsaNia.Quatatia.Modules.Extension;
@@ -212,6 +213,9 @@ namespace GalsaNia.Quatatia.Games.Stonies
 
             locator.RegisterSingleton<SoundRepository, SoundRepository>();
             locator.RegisterSingleton<PrefabRepository, PrefabRepository>();
+            locator.RegisterSingleton<GalsaNia.Quatatia.Modules.Navigator.WindowNavigator, GalsaNia.Quatatia.Modules.Navigator.WindowNavigator>();
+            locator.RegisterSingleton<GalsaNia.Quatatia.Modules.Info.IngameInfoManager, GalsaNia.Quatatia.Modules.Info.IngameInfoManager>();
+            locator.RegisterSingleton<Galsania.Quatatia.Input.Scripts.ContextMenuManager, Galsania.Quatatia.Input.Scripts.ContextMenuManager>();
             locator.RegisterSingleton<CavePartsRepository, CavePartsRepository>();
             locator.RegisterSingleton<IGameEntityFactory, GameEntityFactory>();
 

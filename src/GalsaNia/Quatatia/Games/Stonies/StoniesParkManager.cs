@@ -21,6 +21,7 @@ using Newtonsoft.Json.Converters;
 using UnityEngine;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Park.Factories;
+using GalsaNia.Quatatia.ValueObjects;
 using Logger = GalsaNia.Core.Utils.Logger;
 
 namespace GalsaNia.Quatatia.Games.Stonies{

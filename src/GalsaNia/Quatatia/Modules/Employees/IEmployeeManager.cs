@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Resources;
 using GalsaNia.Quatatia.Modules.Employees.Skills;
 using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.Helper;
@@ -12,7 +13,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
     /// Central access to villagers: name and skill data, adding and removing villagers, population
     /// counts and partner matching.
     /// </summary>
-    public interface IEmployeeManager
+    public interface IEmployeeManager : IGraphLoader
     {
         IEnumerable<BodyPartDefinition> GetBodyPartDefinitions();
         IEnumerable<VOSkillTemplate> GetSkillTemplates();

@@ -40,7 +40,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
         /// </summary>
         void VisualizeCause(HasJobResultType cause, EmployeeDataProvider employee);
 
-        ContextMenu.ContextMenuButtonConfig GetJobButtonConfig();
+        Input.ContextMenu.ContextMenuButtonConfig GetJobButtonConfig();
 
         IEnumerable<string> GetIcons(EmployeeDataProvider employee);
 

@@ -12,16 +12,16 @@ namespace GalsaNia.Quatatia.Modules.Error
         protected override void Init()
         {
             base.Init();
-            Title.text = _data.Title;
-            Content.text = _data.Content;
+            Title.text = _notificationData.Title;
+            Content.text = _notificationData.Content;
 
-            if (Icon != null && !string.IsNullOrEmpty(_data.Icon))
+            if (Icon != null && !string.IsNullOrEmpty(_notificationData.Icon))
             {
                 Icon.gameObject.SetActive(true);
-                Icon.sprite = IconUtils.GetIcon(_data.Icon);
+                Icon.sprite = IconUtils.GetIcon(_notificationData.Icon);
             }
             // The close callback is taken from the data so that closing the popup calls it.
-            _onClose = _data.OnClose;
+            _onClose = _notificationData.OnClose;
         }
     }
 

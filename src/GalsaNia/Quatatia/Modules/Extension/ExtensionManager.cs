@@ -50,7 +50,7 @@ namespace GalsaNia.Quatatia.Modules.Extension
 
 				CountingTask task = new CountingTask(float.Parse(taskParams["amount"]), 0f, active, new ChargedProgress(_parkManager, taskParams["object_id"]));
 				task.AddTrigger(new GalsaNia.Quatatia.Modules.Extensions.Tasks.ChargedTrigger (bus));
-				task.IconProvider = new TaskIconProvider.TaskIconImageProvider("blitz_i");
+				task.IconProvider = new Modules.Tasks.TaskIconProvider.TaskIconImageProvider("blitz_i");
 				task.Action = new DoTaskAction (CreateChargeTaskAction);
                     
 				return task;
@@ -61,7 +61,7 @@ namespace GalsaNia.Quatatia.Modules.Extension
 
 				CountingTask task = new CountingTask(float.Parse(taskParams["amount"]),0f, active, new ExtensionProgress(this, taskParams["extension_id"]));
 				task.AddTrigger(new GalsaNia.Quatatia.Modules.Extensions.Tasks.ExtensionTrigger (bus));
-				task.IconProvider = new TaskIconProvider.TaskIconImageProvider("opfern");
+				task.IconProvider = new Modules.Tasks.TaskIconProvider.TaskIconImageProvider("opfern");
 				task.Action = new DoTaskAction (CreateExtendTaskAction);
 
 				return task;

@@ -11,7 +11,7 @@ namespace GalsaNia.Quatatia.Modules.Extension
     /// <summary>
     /// Handles park extensions: unlocked areas, their definitions and material respawns.
     /// </summary>
-    public interface IExtensionManager
+    public interface IExtensionManager : GalsaNia.Core.Resources.IGraphLoader
     {
         IParkExtension GetExtension(MongoId extensionId);
 

@@ -502,7 +502,7 @@ namespace GalsaNia.Quatatia.Modules.Family
 		{
 			// Owner.Renderer must be a MeshRenderModule or the cast throws. The effect spawns 6.5
 			// units above the building.
-			IVisualEffect flowerRainEffect = new ParticleVisualEffect(((MeshRenderModule)this.Owner.Renderer).PrefabInstance.gameObject.transform.position, new Vector3(0, 6.5f, 0), "FlowerRainEffect");
+			Effects.Interfaces.IVisualEffect flowerRainEffect = new ParticleVisualEffect(((MeshRenderModule)this.Owner.Renderer).PrefabInstance.gameObject.transform.position, new Vector3(0, 6.5f, 0), "FlowerRainEffect");
 			EffectMessage effectMessage = new EffectMessage(this, flowerRainEffect);
 
 			this._messageBus.Publish(effectMessage);

@@ -43,12 +43,12 @@ namespace GalsaNia.Quatatia.Modules.Notifications
 
         protected override void ProcessData(StandardNotificationData data)
         {
-            _data = data;
+            _notificationData = data;
 
             _onClose = data.OnClose;
 
-            TitleLabel.text = _data.Title;
-            TextLabel.text = _data.Content;
+            TitleLabel.text = _notificationData.Title;
+            TextLabel.text = _notificationData.Content;
 
             if (SubTitle != null && !string.IsNullOrEmpty(data.SubTitle))
             {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Animations;
-using GalsaNia.Animations.UsedInScripts;
+using GalsaNia.Core.Messages;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
@@ -84,7 +84,7 @@ namespace GalsaNia.Quatatia.Modules.Praying
 		{
 			// DurabilityLoss is 1, so loss equals the seconds worked; 120 seconds costs 120
 			// durability.
-			return ((IJobProvider)this).DurabilityLoss * workTimeSeconds;
+			return ((IWorkingPlaceTemplate)this).DurabilityLoss * workTimeSeconds;
 		}
 		
 		public float GetDurabilityLossUnits()

@@ -72,7 +72,7 @@ namespace GalsaNia.Quatatia.Modules.Rating
 				Application.OpenURL ("market://details?id=com.alvario.stonies");
 			}
 			else {
-				Application.OpenURL (Quatatia.Bootstrap.Instance.FeedbackUrl);
+				Application.OpenURL (global::Bootstrap.Instance.FeedbackUrl);
 			}
 		}
 

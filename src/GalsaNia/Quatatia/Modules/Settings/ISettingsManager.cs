@@ -1,11 +1,12 @@
 using System.Collections.Generic;
+using GalsaNia.Core.Resources;
 
 namespace GalsaNia.Quatatia.Modules.Settings
 {
   /// <summary>
   /// Account and settings actions that go to the backend.
   /// </summary>
-  public interface ISettingsManager
+  public interface ISettingsManager : IGraphLoader
   {
     ISettings Settings { get; set; }
 

@@ -3,18 +3,11 @@ using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Research;
-using GalsaNia.Quatatia.Modules.Research.Messages;
 using GalsaNia.Core.Utils;
-using GalsaNia.Quatatia.Park.Displays;
 using GalsaNia.Quatatia.ValueObjects;
-using GalsaNia.Quatatia.Modules.Factory;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Modules.Analytics;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Modules.Settings;
-using GalsaNia.Quatatia.Modules.FairyTale;
-using GalsaNia.Quatatia.Modules.Story;
-using GalsaNia.Quatatia.Modules.Information;
 
 namespace GalsaNia.Quatatia.Modules.Windows
 {

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Items;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Settings;
 using Newtonsoft.Json;
-using Project.ALVARIO.Stonies.Modules.Login.VO;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.User.DataTransfer

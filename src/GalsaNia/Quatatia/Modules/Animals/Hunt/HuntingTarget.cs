@@ -1,3 +1,4 @@
+using GalsaNia.Animations;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;

@@ -318,7 +318,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Scripts
         }
 
         private void OnNavigate(Navigate nav) {
-            if(nav.Action == NavAction.Show)
+            if(nav.Action == NavigateAction.Show)
             {
                 // Stops whatever input mode is active, then closes as if by the player, which also
                 // clears the selection.

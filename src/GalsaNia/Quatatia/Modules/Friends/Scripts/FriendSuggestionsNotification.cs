@@ -37,7 +37,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
             base.Init();
             // The data is set before the provider is attached, so the list is built once from
             // complete data.
-            _suggestionContentProvider.UpdateData(_data.FriendSuggestions);
+            _suggestionContentProvider.UpdateData(_notificationData.FriendSuggestions);
             SwipeListConfig.UpdateDataProvider(_suggestionContentProvider);
         }
 

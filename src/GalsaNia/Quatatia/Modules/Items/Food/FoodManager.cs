@@ -61,7 +61,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Food
                 // fails for a malformed definition.
                 var task = new CountingTask(Single.Parse(taskParams["amount"]), startCount, active, new Tasks.FillFoodProgress(this));
                 task.AddTrigger(new Tasks.FillFoodTrigger(bus));
-                task.IconProvider = new TaskIconProvider.TaskIconImageProvider("icon_food_needed");
+                task.IconProvider = new Modules.Tasks.TaskIconProvider.TaskIconImageProvider("icon_food_needed");
                 return task;
             });
         }

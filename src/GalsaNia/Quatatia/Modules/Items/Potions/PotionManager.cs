@@ -5,6 +5,7 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Input.DragDrop;
 using GalsaNia.Quatatia.Modules.Effects;
+using GalsaNia.Quatatia.Modules.Effects.Messages;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Energy;
 using GalsaNia.Quatatia.Modules.Items.Potions.Commands;

@@ -3,6 +3,7 @@ using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.EvoLevel;
 using GalsaNia.Quatatia.Modules.Unlocking;
+using GalsaNia.Quatatia.Services;
 
 namespace GalsaNia.Quatatia.Modules.Upgrades.Scripts
 {

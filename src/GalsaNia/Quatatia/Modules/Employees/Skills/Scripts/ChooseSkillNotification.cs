@@ -51,7 +51,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Skills.Scripts
                 // This counts the points spent in this popup. It works because _skillPointsLeft
                 // starts at the employee's point total and only goes down. For example, 5 points
                 // with 3 left gives 2 used.
-                return ako.Employee.Experience.Points - _skillPointsLeft;
+                return Data.Employee.Experience.Points - _skillPointsLeft;
             }
         }
 
@@ -101,8 +101,8 @@ namespace GalsaNia.Quatatia.Modules.Employees.Skills.Scripts
 
             // The camera and the cloned employee are keyed by employee id. The clone sits at
             // y=100, away from the scene origin where the camera spawns.
-            EmployeeView.Camera = EntityCloner.Clone(ako.Employee.Id, _cameraPrefab, Vector3.zero, Quaternion.identity);
-            EmployeeView.GameObject = EntityCloner.Clone(ako.Employee.Id, _employeeManager.GetEmployeeEntity(ako.Employee), new Vector3(0f, 100f, 0f), Quaternion.Euler(new Vector3(0, 180, 0)));
+            EmployeeView.Camera = EntityCloner.Clone(Data.Employee.Id, _cameraPrefab, Vector3.zero, Quaternion.identity);
+            EmployeeView.GameObject = EntityCloner.Clone(Data.Employee.Id, _employeeManager.GetEmployeeEntity(Data.Employee), new Vector3(0f, 100f, 0f), Quaternion.Euler(new Vector3(0, 180, 0)));
             StartCoroutine(EntityCloner.EnableCameraDelayed(EmployeeView.Camera));
 
         }
@@ -139,9 +139,9 @@ namespace GalsaNia.Quatatia.Modules.Employees.Skills.Scripts
             // player has already raised.
             if(_skills.Count == 0)
             {
-                foreach(VOSkillTemplate template in ako.SkillTemplates)
+                foreach(VOSkillTemplate template in Data.SkillTemplates)
                 {
-                    ISkill skill = ako.Employee.Skills.FirstOrDefault(e => e.Template == template);
+                    ISkill skill = Data.Employee.Skills.FirstOrDefault(e => e.Template == template);
                     ISkill dummySkill = new DummySkill()
                     {
                         Template = template,
@@ -174,13 +174,13 @@ namespace GalsaNia.Quatatia.Modules.Employees.Skills.Scripts
             if(_skillPointsLeft > 0)
             {
                 Content.text = Loca.Get("improve_skill_popup_content", new string[]{
-                    "name", ako.Employee.Name.Translation,
-                    "level", ako.Employee.Experience.Level.ToString(),
+                    "name", Data.Employee.Name.Translation,
+                    "level", Data.Employee.Experience.Level.ToString(),
                     "points", _skillPointsLeft.ToString()});
             }
             else
             {
-                IExperienceInfo experience = ako.Employee.Experience;
+                IExperienceInfo experience = Data.Employee.Experience;
                 IExperienceLevelInfo currentExperienceLevel = _experienceLevelProvider.GetExperienceLevelInfo(experience.Level);
                 // This uses the level after the current one. A null result means the employee is
                 // at max level, and the max-level text is shown instead.
@@ -192,7 +192,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Skills.Scripts
                     string experienceNeeded = (nextExperienceLevel.Experience - experience.Current).ToString();
                     string nextExperienceLevelString = (experience.Level + 1u).ToString();
                     Content.text = Loca.Get("improve_skill_popup_content_no_points_left", new string[]{
-                        "name", ako.Employee.Name.Translation,
+                        "name", Data.Employee.Name.Translation,
                         "xp", experienceNeeded,
                         "level", nextExperienceLevelString});
                 }
@@ -202,7 +202,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Skills.Scripts
                 }
             }
 
-            Title.text = ako.Employee.Name.Translation;
+            Title.text = Data.Employee.Name.Translation;
 
             if (ButtonAnimation != null && UsedPointsAmount > 0)
             {
@@ -211,7 +211,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Skills.Scripts
 
             if(EmployeeLevel != null)
             {
-                EmployeeLevel.text = ako.Employee.Experience.Level.ToString();
+                EmployeeLevel.text = Data.Employee.Experience.Level.ToString();
             }
 
 
@@ -244,7 +244,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Skills.Scripts
 
             foreach (ISkill dummySkill in _skills)
             {
-                ISkill realSkill = ako.Employee.Skills.FirstOrDefault(e => e.Template == dummySkill.Template);
+                ISkill realSkill = Data.Employee.Skills.FirstOrDefault(e => e.Template == dummySkill.Template);
                 if(dummySkill.Level > 0)
                 {
                     if (realSkill == null || dummySkill.Level != realSkill.Level)

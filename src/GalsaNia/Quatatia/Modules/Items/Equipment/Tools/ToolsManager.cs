@@ -8,6 +8,7 @@ using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Services;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
+using System.Linq;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Modules.Items.Equipment;

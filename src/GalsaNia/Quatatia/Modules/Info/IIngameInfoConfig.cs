@@ -1,0 +1,9 @@
+namespace GalsaNia.Quatatia.Modules.Info
+{
+    /// <summary>
+    /// Settings handed to an ingame info panel through ShowIngameInfoMessage.
+    /// </summary>
+    public interface IIngameInfoConfig
+    {
+    }
+}
