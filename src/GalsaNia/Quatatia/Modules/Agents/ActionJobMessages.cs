@@ -1,6 +1,5 @@
 using GalsaNia.Assets.Scripts.Actors;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Quatatia.Utils;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Agents
