@@ -10,8 +10,6 @@ using GalsaNia.Quatatia.Services;
 
 namespace GalsaNia.Quatatia.Modules.Tasks
 {
-    public delegate void TaskProgress (object sender, TaskEventArgs e);
-    public delegate void TaskFullfilled (object sender, TaskEventArgs e);
 
     public class TaskEventArgs : EventArgs {
 

@@ -29,8 +29,6 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
         public int Progress { get; private set; }
     }
     
-    public delegate void ConditionProgressed(object sender, ConditionEventArgs e);
-    public delegate void ConditionFullfilled(object sender, ConditionEventArgs e);
     
     /// <summary>
     /// Base for tutorial conditions: counts Progress towards _target and reports progress and
