@@ -52,7 +52,12 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
-		public static void Destroy(Object obj, float t = 0f)
+		public static void Destroy(Object obj)
+		{
+			Destroy(obj, 0f);
+		}
+
+		public static void Destroy(Object obj, float t)
 		{
 			if (!IsAlive(obj)) return;
 			Engine.ScheduleDestroy(obj, t);

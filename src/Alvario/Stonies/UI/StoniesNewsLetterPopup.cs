@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GalsaNia.Core.Service;
 using GalsaNia.Scripts.UI;
 using GalsaNia.Quatatia.Services;
 using Alvario.Modules.Core;

@@ -199,7 +199,7 @@ namespace Quatatia.Modules.Container
 						command.Execute();
 					}
 					else {
-						_bus.Publish(new ShowTextMessage(this, Loca.Get("popup_deco_slots_full_content"), content_title: Loca.Get("popup_deco_slots_full_title"), type: "error"));
+						_bus.Publish(new ShowTextMessage(this, Loca.Get("popup_deco_slots_full_content"), title: Loca.Get("popup_deco_slots_full_title"), icon: "error"));
 					}
 				}
 			}

@@ -64,7 +64,7 @@ namespace Quatatia.Modules.Container
 					return true;
 				}
 				//Popup show wrong evo level
-				_messageBus.Publish(new ShowTextMessage(this, Loca.Get("popup_higher_evo_level_required_content", "level", template.MinEvolevel.ToString()), Loca.Get("popup_higher_evo_level_required_title"),type:"error"));
+				_messageBus.Publish(new ShowTextMessage(this, Loca.Get("popup_higher_evo_level_required_content", "level", template.MinEvolevel.ToString()), Loca.Get("popup_higher_evo_level_required_title"),icon:"error"));
 				return false;
 			}
 			return false;

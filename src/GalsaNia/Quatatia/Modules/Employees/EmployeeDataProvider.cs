@@ -469,7 +469,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
                     NotificationButton[] buttons = new[]
                     {
                         new NotificationButton(Loca.Get("alert_button_buy_inventory_slot"),
-                            onClicked: notification =>
+                            handler: notification =>
                             {
                                 BuyInventorySlotRequest request = new BuyInventorySlotRequest(inventorySlot, Data.Inventory, price);
 

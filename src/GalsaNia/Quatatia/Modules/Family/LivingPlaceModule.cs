@@ -388,7 +388,7 @@ namespace GalsaNia.Quatatia.Modules.Family
 			// The query is deferred, so it reads the entity manager and family list again each
 			// time it is enumerated.
 			var adultsInLivingPlace = entityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Where(e => e.GetModule<EmployeeDataProvider>().Data.LifePhase >= 3)
-				.Where(e => _familyInfo.Employees.Contains(e.GetModule<EmployeeDataProvider>().Data._id));
+				.Where(e => _familyInfo.Employees.Contains(e.GetModule<EmployeeDataProvider>().Data.Id));
 			return adultsInLivingPlace;
 		}
 		#region IDisposible implementation

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
+using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
+using GalsaNia.Quatatia.Modules.Settings;
 using GalsaNia.Quatatia.Resource;
 using UnityEngine;
 using Logger = GalsaNia.Core.Utils.Logger;
@@ -14,7 +16,8 @@ namespace GalsaNia.Quatatia.Modules.Info
     // Opens the ingame info panels asked for by ShowIngameInfoMessage and closes them on
     // HideIngameInfoMessage. A panel is made once per type and entity, from the prefab repository's
     // entry of the type name or Resources "Prefabs/UI/IngameInfos/<type name>", under the "UI -
-    // Infos" canvas. Opening a panel closes the open ones of other entities that are not forced.
+    // Infos" canvas. Opening a panel closes the open ones of other entities, except forced ones and,
+    // while the player's ShowIngameInfos setting is on, those that do not ignore it.
     public class IngameInfoManager
     {
         private const string PrefabFolder = "Prefabs/UI/IngameInfos/";
@@ -109,12 +112,23 @@ namespace GalsaNia.Quatatia.Modules.Info
 
         private void HideOthers(GameEntity entity)
         {
+            var alwaysShow = AlwaysShow;
             foreach (var other in _infos.ToList())
             {
-                if (other != null && other.Entity != entity && other.gameObject.activeSelf && !other.ForceShow)
+                if (other != null && other.Entity != entity && other.gameObject.activeSelf && !other.ForceShow && !(alwaysShow && other.KeptByAlwaysShow))
                 {
                     other.Hide();
                 }
+            }
+        }
+
+        private static bool AlwaysShow
+        {
+            get
+            {
+                var serviceLocator = ServiceLocator.Instance;
+                var settingsManager = serviceLocator != null ? serviceLocator.GetService<ISettingsManager>() : null;
+                return settingsManager != null && settingsManager.Settings != null && settingsManager.Settings.ShowIngameInfos;
             }
         }
 

@@ -14,11 +14,15 @@ namespace GalsaNia.Quatatia.Modules.Notifications
 
 		public INotificationData Data;
 
-		public NotificationConfig(Type type, IEnumerable<NotificationButton> buttons, INotificationData data)
+		public NotificationConfig(Type notificationType, IEnumerable<NotificationButton> buttons, INotificationData data)
 		{
-			Type = type;
+			Type = notificationType;
 			Buttons = buttons;
 			Data = data;
+		}
+
+		public NotificationConfig(Type notificationType, NotificationButton button, INotificationData data) : this(notificationType, new[] { button }, data)
+		{
 		}
 	}
 }

@@ -215,7 +215,7 @@ namespace GalsaNia.Quatatia.Payment.Requests
             }
         }
 
-        public void ShowConfirmationPopup(string title, string content, NotificationButton.NotificationDelegate OnConfirmed, string icon = null, NotificationButton.NotificationDelegate OnClose = null, bool showNegativButton = false)
+        public void ShowConfirmationPopup(string title, string content, NotificationButton.NotificationDelegate OnConfirmed, string icon = null, NotificationDelegate OnClose = null, bool showNegativButton = false)
         {
             // Shows the total cost, the selected price times the amount.
             var config = NotificationConfigBuilder.CreatePopupNotificationConfig(title, content, OnConfirmed, new IBasePrice[]{new PriceAmount(_selectedPrice, _amount)}, icon, OnClose, true, showNegativButton);

@@ -77,7 +77,7 @@ namespace GalsaNia.Quatatia.Modules.Animals.Tame
             AccelerateTameRequest request = new AccelerateTameRequest(price, _animal);
             request.ShowConfirmationPopup(Loca.Get("popup_accelerate_title"),
                                           Loca.Get("popup_accelerate_tame_content"),
-                                          onYes: delegate(INotification n)
+                                          OnConfirmed: delegate(INotification n)
                             {
                                 _paymentManager.ExecuteRequest(request);
                                 // The info panel is hidden only after the player confirms and the

@@ -1,10 +1,8 @@
-using GalsaNia.Quatatia.Modules.Items.Constants;
 using GalsaNia.Quatatia.Modules.Items.Equipment;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Clothing;
 using GalsaNia.Quatatia.Modules.Items.Dye;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Items.Products.DragDrop;
-using GalsaNia.Quatatia.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using System;

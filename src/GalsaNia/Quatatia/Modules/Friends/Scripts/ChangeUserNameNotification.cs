@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Scripts;
 using GalsaNia.Quatatia.Services;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Scripts;
 using UnityEngine.UI;
 
 namespace GalsaNia.Quatatia.Modules.Friends.Scripts

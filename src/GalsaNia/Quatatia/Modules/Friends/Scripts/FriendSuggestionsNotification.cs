@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Scripts;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
+using GalsaNia.Core.DataBinding;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Payment;

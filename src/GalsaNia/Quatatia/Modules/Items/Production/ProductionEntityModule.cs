@@ -264,7 +264,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
                 }
                 else
                 {
-                    _messageBus.Publish(new Navigate(this, typeof(Scripts.ProductionWindow), NavigateAction.Show, WindowMode.RessourcesUsable, new ProductionWindowAction(_buildingData, ProductionWindowState.Selection), adjustBackground: true));
+                    _messageBus.Publish(new Navigate(this, typeof(Scripts.ProductionWindow), NavigateAction.Show, WindowMode.RessourcesUsable, new ProductionWindowAction(_buildingData, ProductionWindowState.Selection), showAdvisor: true));
                 }
                 return true;
             }

@@ -34,7 +34,7 @@ namespace GalsaNia.Quatatia.Modules.Notifications.Messages {
     /// </summary>
     public class ShowTextMessage : ShowPopupMessage
     {
-        public ShowTextMessage(object sender, string text, string title, string icon, NotificationButton[] buttons= null, bool showInForeignPark = false, NotificationDelegate onClose = null) : base(sender, new NotificationConfig(typeof(StandardNotification), buttons == null ? new[] {new NotificationButton(Loca.Get("alert_button_ok"), null) } : buttons, new StandardNotificationData()
+        public ShowTextMessage(object sender, string text, string title, string icon = null, NotificationButton[] buttons= null, bool showInForeignPark = false, NotificationDelegate onClose = null) : base(sender, new NotificationConfig(typeof(StandardNotification), buttons == null ? new[] {new NotificationButton(Loca.Get("alert_button_ok"), null) } : buttons, new StandardNotificationData()
         {
             Title = title,
             Content = text,
@@ -44,6 +44,10 @@ namespace GalsaNia.Quatatia.Modules.Notifications.Messages {
         }))
         {
         }
+
+        public ShowTextMessage(object sender, string text, string title, string icon, NotificationButton button) : this(sender, text, title, icon, new[] { button })
+        {
+        }
     }
 
     /// <summary>
@@ -51,10 +55,10 @@ namespace GalsaNia.Quatatia.Modules.Notifications.Messages {
     /// </summary>
     public class ShowTextMessageYesNo : ShowPopupMessage
     {
-        public ShowTextMessageYesNo(object sender, string text, string title, string icon, NotificationButton.NotificationDelegate yesDelegate) : base(sender, new NotificationConfig(typeof(StandardNotification),
+        public ShowTextMessageYesNo(object sender, string text, string title, string icon = null, NotificationButton.NotificationDelegate onYesDelegate = null) : base(sender, new NotificationConfig(typeof(StandardNotification),
             new[]
             {
-                new NotificationButton(Loca.Get("alert_button_yes"), yesDelegate),
+                new NotificationButton(Loca.Get("alert_button_yes"), onYesDelegate),
                 new NotificationButton(Loca.Get("alert_button_no"), null)
             }, new StandardNotificationData()
             {

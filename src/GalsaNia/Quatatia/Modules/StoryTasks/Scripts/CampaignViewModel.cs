@@ -1,6 +1,7 @@
 namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
 {
     using System.Linq;
+    using GalsaNia.Core.DataBinding;
     using UnityEngine;
     using UnityEngine.UI;
 

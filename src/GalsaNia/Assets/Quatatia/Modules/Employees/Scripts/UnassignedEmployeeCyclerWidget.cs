@@ -3,6 +3,7 @@ using System.Linq;
 using GalsaNia.Assets.Quatatia.Modules.Employees.Messages;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Service;
 using GalsaNia.Scripts.UI;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Employees;
