@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.ValueObjects.ExtensionData;
 using GalsaNia.Quatatia.Modules.Items.Food;
-using GalsaNia.Quatatia.Utils;
 /// <summary>
 /// Shows a product icon and tints it with an overlay when the food is not fresh.
 /// </summary>

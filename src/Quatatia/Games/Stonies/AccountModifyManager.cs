@@ -4,7 +4,6 @@ using GalsaNia.Core.Game;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Gifts;
-using GalsaNia.Quatatia.Modules.Gifts.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Rewards;
@@ -13,7 +12,6 @@ using GalsaNia.Quatatia.Modules.Storage;
 using GalsaNia.Quatatia.Modules.Tutorial.Messages;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
-using GalsaNia.Quatatia.Park.Modules.ObjectSelector;
 using GalsaNia.Quatatia.Resource;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.WebServices;
@@ -22,12 +20,9 @@ using GalsaNia.Quatatia.Payment;
 using System;
 using Quatatia.Modules.CavePaintings;
 using GalsaNia.Quatatia.Modules.Extension;
-using GalsaNia.Quatatia.Modules.Research.Messages;
 using GalsaNia.Quatatia.Modules.Research;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.User;
-using Quatatia.Service.Analytics;
-using Quatatia.Service.Analytics.Messages;
 
 namespace Quatatia.Games.Stonies
 {

@@ -6,7 +6,6 @@ using GalsaNia.Quatatia.Modules.Construction.Commands;
 using GalsaNia.Quatatia.Modules.Construction.Messages;
 using GalsaNia.Quatatia.Modules.Construction.Park;
 using GalsaNia.Quatatia.Modules.EventBuildings.messages;
-using GalsaNia.Quatatia.Modules.Factory;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Notifications;

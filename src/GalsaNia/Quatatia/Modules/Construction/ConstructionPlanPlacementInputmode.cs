@@ -3,7 +3,6 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Construction.Park;
 using GalsaNia.Quatatia.Modules.Extension;
-using GalsaNia.Quatatia.Modules.Factory;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Paths;

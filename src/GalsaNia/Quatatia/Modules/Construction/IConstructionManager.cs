@@ -16,9 +16,7 @@ using GalsaNia.Quatatia.ValueObjects.ExtensionData;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Utils;
 using System.Collections.Generic;
-using GalsaNia.Quatatia.Modules.Production;
 using GalsaNia.Quatatia.Modules.Settings;
 
 namespace GalsaNia.Quatatia.Modules.Construction

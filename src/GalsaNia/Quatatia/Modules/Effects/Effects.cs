@@ -12,14 +12,11 @@ using GalsaNia.Quatatia.Modules.Items.Equipment;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Park;
-using GalsaNia.Quatatia.Modules.Quests;
 using GalsaNia.Quatatia.Modules.Settings;
 using GalsaNia.Quatatia.Modules.Storage;
 using GalsaNia.Quatatia.Modules.Unlocking;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Utils;
 using GalsaNia.Quatatia.ValueObjects;
 
 namespace GalsaNia.Quatatia.Modules.Effects

@@ -23,16 +23,13 @@ using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using static GalsaNia.Quatatia.Modules.Paths.PathNetwork;
 using GalsaNia.Quatatia.Modules.Pins;
-using GalsaNia.Quatatia.Modules.Rendering;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Modules.Unlocking;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Quatatia.Scripts;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
-using GalsaNia.Quatatia.EntityModules.Behaviour;
 
 namespace GalsaNia.Quatatia.Modules.Employees
 {

@@ -3,7 +3,6 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Paths;
-using GalsaNia.Quatatia.Modules.Resources.Abundance;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;

@@ -6,7 +6,6 @@ using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.UI;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;

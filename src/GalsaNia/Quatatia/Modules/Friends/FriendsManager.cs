@@ -10,8 +10,6 @@ using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Points;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.Park;
-using GalsaNia.Quatatia.Modules.UI;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.User.Messages;

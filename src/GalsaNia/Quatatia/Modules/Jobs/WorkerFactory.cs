@@ -17,8 +17,6 @@ using GalsaNia.Quatatia.Modules.Items.Equipment;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Clothing;
 using GalsaNia.Quatatia.Modules.Items.Food;
 using GalsaNia.Quatatia.Modules.Paths;
-using GalsaNia.Quatatia.Modules.Story;
-using GalsaNia.Quatatia.Modules.UI;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Factories;

@@ -4,7 +4,6 @@ using System.Linq;
 using GalsaNia.Assets.Quatatia.Helper;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.EntityHighlighting;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Employees.Messages;
 using GalsaNia.Quatatia.Modules.Pins.Messages;

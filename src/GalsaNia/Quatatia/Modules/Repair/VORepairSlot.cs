@@ -6,7 +6,6 @@ using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Production;
 using GalsaNia.Quatatia.Payment;
 using Newtonsoft.Json;
 using UnityEngine;

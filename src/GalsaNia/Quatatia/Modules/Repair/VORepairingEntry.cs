@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Modules.Park;
 using Newtonsoft.Json;
 
 namespace GalsaNia.Quatatia.Modules.Repair

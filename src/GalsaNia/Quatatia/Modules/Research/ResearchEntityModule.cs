@@ -14,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Quatatia.Park.Factories;
-using GalsaNia.Quatatia.Modules.Information;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Praying;

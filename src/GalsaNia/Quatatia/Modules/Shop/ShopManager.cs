@@ -4,7 +4,6 @@ using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.Controlmodel;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Shop.Commands;
 using GalsaNia.Quatatia.Payment;

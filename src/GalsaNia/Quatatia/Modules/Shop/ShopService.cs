@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.Controlmodel;
-using GalsaNia.Quatatia.Modules.Park;
 using GalsaNia.Quatatia.WebServices;
 
 namespace GalsaNia.Quatatia.Modules.Shop

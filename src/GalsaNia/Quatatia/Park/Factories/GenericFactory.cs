@@ -7,7 +7,6 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.WebServices.Batches;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Models;
 using GalsaNia.Quatatia.Modules.Sound;
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Paths;

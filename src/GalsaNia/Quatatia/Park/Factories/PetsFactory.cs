@@ -1,7 +1,6 @@
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Pets;
 using GalsaNia.Quatatia.WebServices.Batches;
-using GalsaNia.Quatatia.Models;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Park.Factories;

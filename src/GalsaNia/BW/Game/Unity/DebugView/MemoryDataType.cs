@@ -1,4 +1,3 @@
-using UnityEngine.Profiling;
 
 namespace GalsaNia.BW.Game.Unity.DebugView
 {

@@ -17,7 +17,6 @@ using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Paths;
 using GalsaNia.Quatatia.Modules.Pins;
-using GalsaNia.Quatatia.Modules.Sound.Messages;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Models;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Requests;
 using GalsaNia.Quatatia.Modules.Animals.Park;

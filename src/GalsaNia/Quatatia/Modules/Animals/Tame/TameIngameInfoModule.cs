@@ -1,12 +1,10 @@
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Models;
 using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Utils;
 using GalsaNia.Core.Service;
 using UnityEngine;
 using System.Linq;

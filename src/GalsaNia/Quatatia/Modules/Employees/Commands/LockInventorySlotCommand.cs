@@ -4,7 +4,6 @@ using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;
 using GalsaNia.Quatatia.Modules.Items.Equipment;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Commands;
-using GalsaNia.Quatatia.Modules.Items.Equipment.Messages;
 using Galsania.Quatatia.WebServices.DataTransfer;
 
 namespace GalsaNia.Quatatia.Modules.Employees.Commands

@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Modules.Serialization;
 
 namespace GalsaNia.Quatatia.Modules.Employees.Inventory
 {

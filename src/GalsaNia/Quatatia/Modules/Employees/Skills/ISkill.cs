@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.Serialization;
 using GalsaNia.Quatatia.ValueObjects;
 using Newtonsoft.Json;
 

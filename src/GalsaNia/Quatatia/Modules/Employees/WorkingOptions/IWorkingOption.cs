@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Modules.Serialization;
 using Newtonsoft.Json;
 namespace GalsaNia.Quatatia.Modules.Employees.WorkingOptions
 {

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Scripts;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Scripts;
 
 namespace GalsaNia.Quatatia.Modules.Friends.ManagerHelper
 {

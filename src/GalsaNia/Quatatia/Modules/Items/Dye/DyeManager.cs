@@ -19,7 +19,6 @@ using GalsaNia.Quatatia.Modules.Employees.Messages;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.Items.Equipment.Messages;
 using GalsaNia.Core.Util;
 using GalsaNia.Quatatia.Modules.Dyeing;
 using GalsaNia.Quatatia.Services;

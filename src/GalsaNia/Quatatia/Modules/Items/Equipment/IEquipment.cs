@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Serialization;
 using GalsaNia.Quatatia.ValueObjects.ExtensionData;
 
 namespace GalsaNia.Quatatia.Modules.Items.Equipment

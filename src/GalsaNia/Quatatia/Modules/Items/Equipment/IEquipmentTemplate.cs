@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Items.Equipment.Tools;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
-using GalsaNia.Quatatia.Modules.Serialization;
 using GalsaNia.Quatatia.ValueObjects.ExtensionData;
 
 namespace GalsaNia.Quatatia.Modules.Items.Equipment

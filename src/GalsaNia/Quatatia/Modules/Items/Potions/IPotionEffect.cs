@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Modules.Serialization;
 using System.Collections.Generic;
 
 namespace GalsaNia.Quatatia.Modules.Items.Potions

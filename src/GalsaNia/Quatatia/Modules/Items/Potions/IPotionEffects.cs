@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GalsaNia.Quatatia.Modules.Serialization;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.ValueObjects.ExtensionData;
 

@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Modules.Serialization;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production
 {

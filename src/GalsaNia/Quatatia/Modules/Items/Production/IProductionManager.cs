@@ -1,6 +1,5 @@
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Modules.Serialization;
 using System.Collections.Generic;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.Serialization;
 using GalsaNia.Quatatia.Modules.Mongo;
 using System.Collections.Generic;
 namespace GalsaNia.Quatatia.Modules.Items.Production

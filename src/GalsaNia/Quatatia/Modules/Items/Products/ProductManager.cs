@@ -14,7 +14,6 @@ using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Storage.Messages;
 using Alvario.Stonies.Payment;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Utils;
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Storage;

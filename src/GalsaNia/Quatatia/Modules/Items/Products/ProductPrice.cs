@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Quatatia.Utils;
 using UnityEngine;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.ValueObjects.ExtensionData;

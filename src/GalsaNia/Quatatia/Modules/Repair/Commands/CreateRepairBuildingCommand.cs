@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Utils;
 using GalsaNia.Quatatia.Park.Commands;
 using Newtonsoft.Json.Linq;
 

@@ -2,7 +2,6 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Core.Utils;
 using UnityEngine;
-using GalsaNia.Quatatia.Models;
 using GalsaNia.Quatatia.Modules.Tasks;
 
 namespace GalsaNia.Quatatia.Modules.Tasks.Actions {

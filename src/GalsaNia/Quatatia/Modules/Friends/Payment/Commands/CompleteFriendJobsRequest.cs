@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GalsaNia.Quatatia.Scripts;
 using Newtonsoft.Json;
 using UnityEngine;
 using GalsaNia.Quatatia.Modules.Commands;
