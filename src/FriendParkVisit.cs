@@ -185,7 +185,7 @@ internal class FriendParkVisit : IFriendsUiSubject
 
     void SwitchToFriendPark(Action onSwitched)
     {
-        _messageBus.Publish(new SwitchToFriendParkMessage(sender: this, userId: Friend.Id, onSwitched: onSwitched));
+        _messageBus.Publish(new SwitchToFriendParkMessage(sender: this, userId: Friend.Id, callback: onSwitched));
     }
 
     public int TotalJobs

@@ -42,7 +42,7 @@ public class MoveMaterialSupplierRequest : BasePaymentRequest<MoveMaterialSuppli
 		// Tells the input mode that payment went through.
 		this._inputMode.PremiumPayed = true;
 
-		this._messageBus.Publish(new GameEntityMovedMessage(this, this._dataProvider.Owner, oldCell, this._dataProvider.Owner.Spatial.Cell));
+		_messageBus.Publish(new GameEntityMovedMessage(this, this._dataProvider.Owner, oldCell, this._dataProvider.Owner.Spatial.Cell));
 	}
 
 	protected override void AddTransferData(Dictionary<string, object> data)

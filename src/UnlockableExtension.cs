@@ -25,7 +25,7 @@ public static class UnlockableExtension
 		if (constructionManager != null)
 		{
 			GalsaNia.Quatatia.Modules.Construction.IConstructionPlan plan = constructionManager.GetPlan(unlockable.Id.Value);
-			if (plan != null && plan.Lock == GalsaNia.Quatatia.Modules.Unlocking.UnlockState.UNLOCKED)
+			if (plan != null && plan.Lock == GalsaNia.Quatatia.Modules.Construction.LockType.unlocked)
 			{
 				return true;
 			}

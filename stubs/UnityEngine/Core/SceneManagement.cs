@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: SceneManager; there are no scene files, so loading a scene only completes.
+// Part of the Unity engine stand-in: SceneManager; there are no scene files, so a loaded scene is an empty root object named after it.
 namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
@@ -10,7 +10,11 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { Debug.Log("SceneManager.LoadScene: " + sceneName); }
+		public static void LoadScene(string sceneName, LoadSceneMode mode)
+		{
+			Debug.Log("SceneManager.LoadScene: " + sceneName);
+			new GameObject(sceneName);
+		}
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{

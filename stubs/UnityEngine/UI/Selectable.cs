@@ -99,6 +99,13 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerEnter(PointerEventData eventData) { _pointerInside = true; Evaluate(); }
 		public virtual void OnPointerExit(PointerEventData eventData) { _pointerInside = false; Evaluate(); }
+		// Makes this the EventSystem's selected object, as a click on it would.
+		public virtual void Select()
+		{
+			if (EventSystem.current == null || EventSystem.current.alreadySelecting) return;
+			EventSystem.current.SetSelectedGameObject(gameObject);
+		}
+
 		public virtual void OnSelect(BaseEventData eventData) { _hasSelection = true; Evaluate(); }
 		public virtual void OnDeselect(BaseEventData eventData) { _hasSelection = false; Evaluate(); }
 	}

@@ -30,7 +30,7 @@ namespace Alvario.Stonies.UI
 		
         public ConstructionPlacementInputMode(
 			IConstructionManager factoryManager, 
-			string templateId, bool drag, 
+			string templateId, bool drag = false, 
 			bool startInstantly = false)
 			: base(factoryManager.CreateConstructionForFree(templateId, Cell.GetCell(0, 0, 0)), drag, startInstantly)
         {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Services;

@@ -183,7 +183,7 @@ namespace GalsaNia.Quatatia.Modules.Construction
             IEnumerable<VOConstructionResource> premiumResources = construction.Data.Resources.Where(entry => entry.product_id == ProductManager.PRODUCT_CURRENCY_PREMIUM);
             bool containsPremiumResource = premiumResources.Any();
             // Only the first premium entry is charged; with no premium entry the cost is 0.
-            uint premiumCost = containsPremiumResource ? premiumResources.First().needed : 0;
+            uint premiumCost = (uint)(containsPremiumResource ? premiumResources.First().needed : 0);
 
             _productManager.ValidatePremiumResource("construction", containsPremiumResource, premiumCost, () =>
             {

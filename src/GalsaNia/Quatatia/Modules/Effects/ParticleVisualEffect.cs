@@ -94,7 +94,7 @@ namespace GalsaNia.Quatatia.Modules.Effects
 		/// </summary>
 		public void Remove()
 		{
-			Destroy(_particleEffect);
+			Object.Destroy(_particleEffect);
 		}
 	}
 }

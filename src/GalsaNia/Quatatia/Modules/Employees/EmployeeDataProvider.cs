@@ -388,7 +388,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
 
             EpochTime start = _employee.AssignedTime;
 
-            return end - start;
+            return (float)(end - start);
         }
 
         public void PlayHappy()

@@ -36,7 +36,7 @@ namespace GalsaNia.Quatatia.Modules.Enclosures
 
 	        if (_instanceManager.IsOwn)
 	        {
-		        entity.AddModule(new EntityPlacementModule(_inputManager, allowOutsideMap: false, messageBus: _messageBus));
+		        entity.AddModule(new EntityPlacementModule(_inputManager, rotatable: false, bus: _messageBus));
 	        }
 	        
 	        entity.AddModule(new ConstructionPlacableModule(entity, _instanceManager));

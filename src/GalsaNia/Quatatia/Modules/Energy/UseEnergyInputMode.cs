@@ -35,7 +35,7 @@ namespace GalsaNia.Quatatia.Modules.Energy
          // The lightning hint is shown only to players at evo level 2 or below.
          if (_userManager.User.EvoLevel <= 2)
          {
-            _messageBus.Publish(new ShowHintMessage(this, new HintConfig("lightning_mode", Loca.Get("hint_lightning_spell"), "blitz_i", false, HintPriority.Normal, 0, HintManager.RenderTypes.Arbitrarily, resetFocus: true)));
+            _messageBus.Publish(new ShowHintMessage(this, new HintConfig("lightning_mode", Loca.Get("hint_lightning_spell"), "blitz_i", false, HintPriority.Normal, 0, HintManager.RenderTypes.Arbitrarily, dontShowAgain: true)));
          }
       }
 

@@ -277,7 +277,7 @@ namespace GalsaNia.Quatatia.Modules.Extension
 			var hasPremiumCost = productryPremiumCost.Any();
 			var premiumCost = (uint)(hasPremiumCost ? productryPremiumCost.First().Quantity : 0);
 
-			_productManager.ValidatePremiumResource("parkextension", hasPremiumCost:  hasPremiumCost, amount: premiumCost, callback: () => _ExtendPark(extensionProvider));
+			_productManager.ValidatePremiumResource("parkextension", any:  hasPremiumCost, count: premiumCost, execute: () => _ExtendPark(extensionProvider));
         }
 
 		void _ExtendPark(ExtensionBuildingDataProvider extensionProvider)

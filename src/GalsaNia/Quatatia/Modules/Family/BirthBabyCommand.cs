@@ -21,7 +21,7 @@ namespace GalsaNia.Quatatia.Modules.Family
 		private VOFamilyInfo _family;
 		private GameEntity _livingPlace;
 
-		public BirthBabyCommand(VOFamilyInfo family, Cell spawningCell, GameEntity livingPlace) : base(1, WorkerType.Born, new [] { family })
+		public BirthBabyCommand(VOFamilyInfo family, Cell spawningCell, GameEntity livingPlace) : base(1, WorkerType.Born, family)
 		{
 			SpawnAtCell = spawningCell;
 

@@ -12,7 +12,7 @@ namespace GalsaNia.Quatatia.Modules.Hints
         /// dontShowAgain defaults to true, so callers wanting the hint again, as the friend visit
         /// does, must pass false.
         /// </summary>
-        public HintConfig(string hintType, string text, string icon, bool showMenuButtons = false, 
+        public HintConfig(string hintType, string text, string icon = "", bool showMenuButtons = false, 
             HintPriority priority = HintPriority.Normal, float lifeTime = 0, HintManager.RenderTypes hintPosition = HintManager.RenderTypes.Arbitrarily, bool dontShowAgain = true)
         {
             HintType = hintType;

@@ -86,6 +86,8 @@ namespace GalsaNia.Quatatia.Modules.PlayerHelp
             get { return true; }
         }
 
+        public Type ContextMenu { get { return null; } }
+
         ~PlayerHelpModule()
         {
             Dispose(false);

@@ -15,18 +15,10 @@ namespace GalsaNia.Quatatia.Modules.Repair
 
     IRepairing GetRepairing(string repairingId);
 
-    /// <summary>
-    /// Slots arrive as raw JSON tokens from the backend.
-    /// </summary>
-    void UpdateRepairSlots(List<JToken> slots);
-
     /// <summary>Return the repairing for the given product</summary>
     IRepairing GetRepairing(IProductTemplate template);
 
-    /// <summary>
-    /// Quantity defaults to one repair; missing amounts scale with it.
-    /// </summary>
-    IEnumerable<ProductCount> GetMissingProducts(IRepairing repairing, int quantity = 1);
+    IEnumerable<ProductCount> GetMissingProducts(IRepairSlot slot);
 
     /// <summary>
     /// With showConfirmation set the player is asked before cancelling.

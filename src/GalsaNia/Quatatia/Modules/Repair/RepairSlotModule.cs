@@ -63,6 +63,11 @@ namespace GalsaNia.Quatatia.Modules.Repair
             return 0;
         }
 
+        public float GetDurabilityLossUnits()
+        {
+            return 0;
+        }
+
         /// <summary>
         /// Experience rate is the duration-weighted average of the repairings. Example: gains 2
         /// over 100 s and 4 over 300 s give (200+1200)/400 = 3.5 per second. With no repairings

@@ -15,7 +15,7 @@ namespace GalsaNia.Quatatia.Modules.Repair
 	/// <summary>
 	/// Saved state of one repair slot: placed repairings, equipment slots and timing.
 	/// </summary>
-	public class VORepairSlot : IRepairSlot
+	public class VORepairSlot : IRepairSlot, IWorkingPlaceData
 	{
 		private List<IRepairing> _repairings;
 

@@ -256,7 +256,7 @@ namespace GalsaNia.Quatatia.Modules.Research
 			var premiumCosts = slot.Research.ProductSources.Where(entry => entry.Product.Id == ProductManager.PRODUCT_CURRENCY_PREMIUM);
 			bool hasPremiumCosts = premiumCosts.Any();
 			// Only the first premium-currency entry is used as the premium amount.
-			uint premiumCostsAmount = hasPremiumCosts ? premiumCosts.First().Quantity : 0;
+			uint premiumCostsAmount = (uint)(hasPremiumCosts ? premiumCosts.First().Quantity : 0);
 
 			// The premium check runs first. Research only starts through the callback, if the
 			// check calls it.

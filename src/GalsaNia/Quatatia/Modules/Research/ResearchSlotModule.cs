@@ -59,6 +59,11 @@ namespace GalsaNia.Quatatia.Modules.Research
 			return _slot.Research.DurabilityLoss * workTimeSeconds;
 		}
 
+		public float GetDurabilityLossUnits()
+		{
+			return _slot.Research.DurabilityLoss;
+		}
+
 		public float GetExperienceGain(float workTimeSeconds)
 		{
 			return _slot.Research.ExperienceGain * workTimeSeconds;

@@ -170,7 +170,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
             var config = new HintConfig(
                 "timeskip_mode",
                 Loca.Get("hint_timeskip_inputmode"),
-                prio:HintPriority.Normal);
+                priority:HintPriority.Normal);
 
             _messageBus.Publish(new ShowHintMessage(this, config));
         }

@@ -6,6 +6,6 @@ namespace GalsaNia.Quatatia.Modules.Statistics
   public interface IStatistics
   {
     float GetStatValue(string statName);
-    void IncrementStat(string statName, float amount);
+    void IncrementStat(string statName, float amount = 1);
   }
 }

@@ -40,7 +40,7 @@ namespace GalsaNia.Quatatia.Modules.Statistics
         /// Adds amount to the stored value, or starts from amount when the stat is new; e.g. 3 then
         /// +2 gives 5. Goes through SetStat so a change message is always published.
         /// </summary>
-        public void IncrementStat(string statName, float amount)
+        public void IncrementStat(string statName, float amount = 1)
         {
             if (_stats.ContainsKey(statName))
             {

@@ -112,7 +112,7 @@ namespace GalsaNia.Quatatia.Modules.Tasks
 
             if (existingConstructionEntity != null)
             {
-                _bus.Publish(new FocusMessage(existingConstructionEntity.Spatial.CenterCell, sender: this, actualFocus: true));
+                _bus.Publish(new FocusMessage(existingConstructionEntity.Spatial.CenterCell, sender: this, tween: true));
                 existingConstructionEntity.GetModule<ConstructionDataProvider>().ShowIngameInfo();
             }
             else

@@ -139,7 +139,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
         {
             var tutorialName = tutorialNode.GetAttribute("type", string.Empty);
 
-            var tutorial = new Tutorial(tutorialName);
+            var tutorial = new Tutorial(tutorialName, false);
 
             var fulfilledNode = tutorialNode.GetChildNode("tutorialfullfilled");
 

@@ -469,6 +469,11 @@ namespace GalsaNia.Quatatia.Modules.Upgrades
             return GetCurrentUpgrade().Template.DurabilityLoss * workTimeSeconds;
         }
 
+        public float GetDurabilityLossUnits()
+        {
+            return GetCurrentUpgrade().Template.DurabilityLoss;
+        }
+
         public float GetExperienceGain(float workTimeSeconds)
         {
             return GetCurrentUpgrade().Template.ExperienceGain * workTimeSeconds;

@@ -92,7 +92,7 @@ namespace GalsaNia.Quatatia.Modules.Upgrades
                 // navigateMessage stays null for building types other than research, production
                 // and population, and is still published.
                 _bus.Publish(navigateMessage);
-                _bus.Publish(new FocusMessage(target.Spatial.CenterCell, this, centered: true));
+                _bus.Publish(new FocusMessage(target.Spatial.CenterCell, this, tween: true));
             }
         }
     }

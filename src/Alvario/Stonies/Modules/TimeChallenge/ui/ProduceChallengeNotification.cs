@@ -106,14 +106,14 @@ namespace Alvario.Stonies.Modules.TimeChallenge.ui
             if (data.Template.StartRewards.FirstOrDefault(r => r.Type == RewardType.Construction) != null)
             {
                 builtConstruction = constructionFactory.GetTemplate((string) data.Template.StartRewards.First(r=>r.Type == RewardType.Construction).Params["construction_id"]) as VOConstructionPlan;
-                buildingTemplate = factoryManager.GetFactory<BuildingFactory>().GetTemplateByPlanID(builtConstruction.construction_plan_id);
+                buildingTemplate = factoryManager.GetFactory<BuildingFactory>().GetTemplateByPlanID(builtConstruction.construction_plan_id) as VOBuildingTemplate;
             }
             else
             {
                 IProductTemplate requiredProductTemplate = ServiceLocator.Instance.GetService<IProductManager>()
                     .GetTemplate(data.Template.RewardStages.First().Requirements.First().ProductId);
                 
-                VOProductConversion convResult = productionManager.GetConversion(requiredProductTemplate);
+                IProductConversion convResult = productionManager.GetConversion(requiredProductTemplate);
 
                 buildingTemplate = factoryManager.GetFactory<BuildingFactory>().GetTemplate(convResult.BuildingId) as VOBuildingTemplate;
 

@@ -147,6 +147,11 @@ namespace GalsaNia.Quatatia.Modules.Animals.Hunt
             return _animal.HuntInfo.DurabilityLoss;
         }
 
+        public float GetDurabilityLossUnits()
+        {
+            return _animal.HuntInfo.DurabilityLoss;
+        }
+
         public float GetExperienceGain(float workTimeSeconds)
         {
             return _animal.Template.HuntInfo.ExperienceGain;

@@ -118,6 +118,11 @@ namespace GalsaNia.Quatatia.Modules.Animals.Hunt
             return _animal.Template.LootInfo.DurabilityLoss * normalizedTime * _animal.Data.WorkingOption.GetFactor();
         }
 
+        public float GetDurabilityLossUnits()
+        {
+            return _animal.Template.LootInfo.DurabilityLoss;
+        }
+
         public float GetExperienceGain(float workTimeSeconds)
         {
             var normalizedTime = WorkingPlace.GetNormalizedWorkTime(_animal.Template.LootInfo.LootDuration, workTimeSeconds, _animal.Data.WorkingOption);

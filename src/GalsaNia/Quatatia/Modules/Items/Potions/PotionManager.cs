@@ -2,6 +2,7 @@ using GalsaNia.Core.Application;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
+using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Input.DragDrop;
 using GalsaNia.Quatatia.Modules.Effects;

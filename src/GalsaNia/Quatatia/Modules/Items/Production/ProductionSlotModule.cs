@@ -37,7 +37,6 @@ using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Services;
 
-using GalsaNia.Quatatia.Services.Localization;
 
 
 
@@ -84,6 +83,11 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
         public float GetDurabilityLoss(float workTimeSeconds)
         {
             return _slot.ProductConversion.DurabilityLoss * workTimeSeconds;
+        }
+
+        public float GetDurabilityLossUnits()
+        {
+            return _slot.ProductConversion.DurabilityLoss;
         }
 
         public float GetExperienceGain(float workTimeSeconds)

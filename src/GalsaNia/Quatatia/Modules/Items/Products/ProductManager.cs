@@ -587,7 +587,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
 						{
 							Title=title,
 							Content=content,
-							Icon= _price.Currency==PriceCurrency.Soft ? "icon_currency_premium": "icon_currency_premium",
+							Icon= _price.Currency==Currency.Default ? "icon_currency_premium": "icon_currency_premium",
 							Prices= new PriceAmount[]{new PriceAmount(_price, amount)},
 							ShowInForeignPark=true
 						})
@@ -621,7 +621,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
 		}
 		void OnGotoBank(INotification not)
 		{
-			ServiceLocator.Instance.GetService<PaymentManager>().ShowPaymentWindow();
+			ServiceLocator.Instance.GetService<Alvario.Stonies.Payment.PaymentManager>().ShowPaymentWindow();
 		}
 
 		#endregion IPriceValidator Methods

@@ -93,10 +93,10 @@ namespace GalsaNia.Quatatia.Modules.Shop.Scripts
         private int SortByPrice(ShopItemWrapper comp1, ShopItemWrapper comp2)
         {
             var i1 = comp1.Item != null
-                ? comp1.Item.Price.Amount
+                ? (int) comp1.Item.Price.Amount
                 : comp1.ConstructionPlan.Resources.First(e => e.ProductId == "product_friend_point").Count;
             var i2 = comp2.Item != null
-                ? comp2.Item.Price.Amount
+                ? (int) comp2.Item.Price.Amount
                 : comp2.ConstructionPlan.Resources.First(e => e.ProductId == "product_friend_point").Count;
             // Both values are cast to int before comparing so uint and int amounts compare on one
             // scale.

@@ -126,7 +126,7 @@ namespace GalsaNia.Quatatia.Park.MaterialSupplier.Commands
 			}
 
 
-			this._messageBus.Publish(new MaterialSupplierHarvestedMessage(this, _changedProducts));
+			_messageBus.Publish(new MaterialSupplierHarvestedMessage(this, _changedProducts));
 		}
 
 		#endregion

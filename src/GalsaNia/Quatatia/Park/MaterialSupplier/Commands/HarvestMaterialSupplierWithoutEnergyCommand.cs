@@ -105,7 +105,7 @@ namespace GalsaNia.Quatatia.Park.MaterialSupplier.Commands
                 global::GalsaNia.Core.Service.ServiceLocator.Instance.GetService<IStatistics>().IncrementStat(changedProduct.ProductId + "_collected", changedProduct.Amount);
             }
 
-            this._messageBus.Publish(new MaterialSupplierHarvestedMessage(this, _changedProducts));
+            _messageBus.Publish(new MaterialSupplierHarvestedMessage(this, _changedProducts));
         }
 
         public override void ActionDone(Galsania.Quatatia.WebServices.DataTransfer.ExecutionBatchResult result)
