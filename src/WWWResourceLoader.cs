@@ -20,10 +20,25 @@ using Logger = GalsaNia.Core.Utils.Logger;
             StartCoroutine(Download(def));
         }
 
-        // The handler gets the downloaded bytes; a location is relative to the CDN root.
+        // A location is relative to the CDN root. The handler gets what the resource's type is read as: a
+        // sound is one clip, a manifest the downloaded bytes, and anything else (prefabs, animations,
+        // textures) is an asset bundle, of which the handler gets all assets.
         private IEnumerator Download(ResourceDefinition def)
         {
-            var request = UnityWebRequest.Get(CdnUrl + "/" + def.location.TrimStart('/'));
+            var url = CdnUrl + "/" + def.location.TrimStart('/');
+            UnityWebRequest request;
+            if (def.type == "sound")
+            {
+                request = UnityWebRequestMultimedia.GetAudioClip(url, AudioType.OGGVORBIS);
+            }
+            else if (def.type == "manifest")
+            {
+                request = UnityWebRequest.Get(url);
+            }
+            else
+            {
+                request = UnityWebRequestAssetBundle.GetAssetBundle(url);
+            }
             yield return request.Send();
 
             if (request.isNetworkError || request.isHttpError)
@@ -33,7 +48,21 @@ using Logger = GalsaNia.Core.Utils.Logger;
                 yield break;
             }
 
-            yield return def.typeHandler.Handle(def, request.downloadHandler.data);
+            object data;
+            if (def.type == "sound")
+            {
+                data = DownloadHandlerAudioClip.GetContent(request);
+            }
+            else if (def.type == "manifest")
+            {
+                data = request.downloadHandler.data;
+            }
+            else
+            {
+                data = DownloadHandlerAssetBundle.GetContent(request).LoadAllAssets();
+            }
+
+            yield return def.typeHandler.Handle(def, data);
             def.state = ResourceState.Loaded;
         }
     }

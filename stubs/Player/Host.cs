@@ -1,17 +1,25 @@
 // The host's part (Unity's player): builds the objects of the start scene that the game's scripts look for
 // and runs frames. There are no scene files, so each serialized reference of a scene object that is not set
-// gets a blank object of its type, as a scene would hold it.
+// gets a blank object of its type, as a scene would hold it; a prefab the scene refers to is the engine's blank
+// placeholder carrying the components the game looks up in its copies.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using Alvario.Modules.CrossPromotion2;
 using Alvario.Modules.NewsLetter;
+using Alvario.Scripts.Components;
 using Alvario.Stonies.Modules.Hints;
 using Alvario.Stonies.UI;
+using GalsaNia.Assets.Quatatia.Helper;
 using GalsaNia.Core.WebServices;
+using GalsaNia.Quatatia.Modules.Effects;
+using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
 using GalsaNia.Scripts;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Quatatia.Player
 {
@@ -33,14 +41,30 @@ namespace Quatatia.Player
             bootstrapObject.SetActive(true);
             new GameObject("UICamera", typeof(Camera));
             new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
-            SceneObject<LoadingScreen>();
+            var loadingScreen = SceneObject<LoadingScreen>();
+            // The button that ends the intro is hidden until the intro is there; its click event holds SkipIntro.
+            loadingScreen.SkipButton.gameObject.SetActive(false);
+            loadingScreen.SkipButton.onClick.AddListener(loadingScreen.SkipIntro);
             SceneObject<PopupManager>();
             SceneObject<HintManager>();
             SceneObject<MenuButtons>();
             SceneObject<ActionButtons>();
             SceneObject<CrossPromotion2Module>();
+            SceneObject<PinUIRenderManager>(PinPrefabs);
+            // The canvases that pins and in-game infos are placed on, found by name.
+            var infos = new GameObject("UI - Infos", typeof(RectTransform), typeof(Canvas));
+            new GameObject("Pins", typeof(RectTransform), typeof(Canvas)).transform.SetParent(infos.transform, false);
+            // The render components that mirror the park's entities are internal to the game's assembly.
+            SceneObject(typeof(Bootstrap).Assembly.GetType("ParkRenderComponent", true), RenderPrefabs);
+            SceneObject(typeof(Bootstrap).Assembly.GetType("GalsaNia.Quatatia.Modules.Agents.AgentRenderComponent", true), RenderPrefabs);
 
             return bootstrap;
+        }
+
+        // The player's click on a button.
+        public static void Click(Button button)
+        {
+            button.OnPointerClick(new PointerEventData(EventSystem.current));
         }
 
         // Runs frames, giving the network time between them, until the condition holds or the time is up.
@@ -59,14 +83,69 @@ namespace Quatatia.Player
             return false;
         }
 
-        private static T SceneObject<T>() where T : Component
+        private static T SceneObject<T>(Action<Component> prefabs = null) where T : Component
         {
-            var gameObject = new GameObject(typeof(T).Name);
+            return (T)SceneObject(typeof(T), prefabs);
+        }
+
+        private static Component SceneObject(Type type, Action<Component> prefabs = null)
+        {
+            var gameObject = new GameObject(type.Name);
             gameObject.SetActive(false);
-            var component = gameObject.AddComponent<T>();
+            var component = gameObject.AddComponent(type);
+            if (prefabs != null)
+            {
+                prefabs(component);
+            }
             Wire(component);
             gameObject.SetActive(true);
             return component;
+        }
+
+        // The base prefabs a render component instantiates for each entity and each visual element, with the
+        // component the prefab carries: the link to the entity, the visual element holders.
+        private static void RenderPrefabs(Component render)
+        {
+            Prefab(render, "GameObjectBasePrefab", typeof(GameEntityComponent));
+            Prefab(render, "VisualElementBase", typeof(VisualElementComponent));
+            Prefab(render, "BuildingVisualBase", typeof(VisualBuildingElementComponent));
+        }
+
+        // One pin prefab per base type: the object placed over its entity, and in it the pin that pops in and out.
+        private static void PinPrefabs(Component component)
+        {
+            var manager = (PinUIRenderManager)component;
+            manager.Prefabs = new List<StringGameObjectPair>();
+            foreach (PinBaseType type in Enum.GetValues(typeof(PinBaseType)))
+            {
+                var prefab = Resources.Load<EntityInfoComponent>("Host/Pins/" + type).gameObject;
+                var pin = PrefabPart<Pin>(prefab.transform, "Host/Pins/" + type + "/Pin");
+                if (pin.GetComponent<AppearingEffects>() == null)
+                {
+                    pin.gameObject.AddComponent<AppearingEffects>();
+                }
+                pin.BaseImage = PrefabPart<Image>(pin.transform, "Host/Pins/" + type + "/Pin/Base");
+                pin.IconImage = PrefabPart<Image>(pin.transform, "Host/Pins/" + type + "/Pin/Icon");
+                manager.Prefabs.Add(new StringGameObjectPair { key = type.ToString(), gameObject = prefab });
+            }
+        }
+
+        // A part of a prefab: the engine's blank placeholder with the component, put under its parent.
+        private static T PrefabPart<T>(Transform parent, string path) where T : Component
+        {
+            var part = Resources.Load<T>(path);
+            part.transform.SetParent(parent, false);
+            return part;
+        }
+
+        // A prefab is an asset, not a scene object: the engine's blank placeholder, carrying the component.
+        private static void Prefab(Component owner, string name, Type component)
+        {
+            var field = owner.GetType().GetField(name);
+            if (field != null)
+            {
+                field.SetValue(owner, ((Component)Resources.Load("Host/" + name, component)).gameObject);
+            }
         }
 
         // Gives each unset serialized reference of a scene object a blank object of its type, and so on down

@@ -14,7 +14,7 @@ namespace Quatatia.Server
     /// POST, any path: one call {"id":..,"service":..,"method":..,"params":[..]}, answered by
     /// {"id":..,"result":..} or {"id":..,"error":{"code":..,"message":..}}.
     /// GET /assets/Manifests/manifest_all.xml: the manifest; any other GET under /assets/: a blank
-    /// placeholder file.
+    /// placeholder file. Each call and each GET is written to the console as one line.
     /// </summary>
     public class GameServer
     {
@@ -179,6 +179,7 @@ namespace Quatatia.Server
                 string service = (string)call["service"];
                 string method = (string)call["method"];
                 JsonArray args = call["params"] as JsonArray ?? new JsonArray();
+                Console.WriteLine("[GameServer] " + service + "." + method);
                 JsonNode result = State.Call(service, method, args);
                 answer["id"] = id;
                 answer["result"] = result;
@@ -198,6 +199,7 @@ namespace Quatatia.Server
 
         private void Serve(HttpListenerContext context, string path)
         {
+            Console.WriteLine("[GameServer] GET " + path);
             if (path == ManifestPath)
             {
                 string manifest;

@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json.Nodes;
 
 namespace Quatatia.Server
@@ -139,7 +141,7 @@ namespace Quatatia.Server
                 case "user.getPaymentConfig":
                     return Copy(_data["payment_config"]);
                 case "util.getLocalizationPart":
-                    return LocalizationPart(Number(args, 0), Number(args, 1), Text(args, 2));
+                    return LocalizationPart(Number(args, 0), Number(args, 1), Text(args, 2), Text(args, 3));
                 case "util.getLocalization":
                     return Localization(Text(args, 0), Text(args, 1));
                 case "util.getGameConstantsTable":
@@ -192,8 +194,8 @@ namespace Quatatia.Server
                     return Copy(_data["prototypes"]["constructions"]);
                 case "park.getGamePrototypes":
                     JsonObject prototypes = Copy(_data["prototypes"]).AsObject();
-                    prototypes["Checksum"] = "stand-in";
-                    prototypes["ChecksumMatches"] = false;
+                    prototypes["Checksum"] = Checksum(_data["prototypes"]);
+                    prototypes["ChecksumMatches"] = Text(args, 0) == (string)prototypes["Checksum"];
                     return prototypes;
                 case "park.getCompleteParkOfUser":
                     return CompletePark(Text(args, 0));
@@ -230,9 +232,10 @@ namespace Quatatia.Server
 
         /// <summary>
         /// The table of the language (English when it has none) in key order, count entries from
-        /// offset; a chunk below count tells the client it has the whole table.
+        /// offset; a chunk below count tells the client it has the whole table. The checksum is the
+        /// chunk's: when the client's cached copy has it, the client reads that copy.
         /// </summary>
-        private JsonNode LocalizationPart(int count, int offset, string language)
+        private JsonNode LocalizationPart(int count, int offset, string language, string checksum)
         {
             JsonObject table = LocalizationTable(language);
             var part = new JsonObject();
@@ -240,7 +243,8 @@ namespace Quatatia.Server
             {
                 part[entry.Key] = Copy(entry.Value);
             }
-            return new JsonObject { ["Loca"] = part, ["ChecksumMatches"] = false, ["Checksum"] = "stand-in" };
+            string sum = Checksum(part);
+            return new JsonObject { ["Loca"] = part, ["ChecksumMatches"] = checksum == sum, ["Checksum"] = sum };
         }
 
         private JsonNode Localization(string key, string language)
@@ -575,6 +579,14 @@ namespace Quatatia.Server
             {
                 list.Remove(entry);
             }
+        }
+
+        /// <summary>
+        /// A checksum of the data an answer holds, as the client keeps it with its cached copy.
+        /// </summary>
+        private static string Checksum(JsonNode node)
+        {
+            return Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(node.ToJsonString())));
         }
 
         private static JsonNode Copy(JsonNode node)

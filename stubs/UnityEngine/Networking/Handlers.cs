@@ -69,4 +69,44 @@ namespace UnityEngine.Networking
 
 		public static Texture2D GetContent(UnityWebRequest www) { return ((DownloadHandlerTexture)www.downloadHandler).texture; }
 	}
+
+	// The sound is not decoded: a blank clip.
+	public sealed class DownloadHandlerAudioClip : DownloadHandler
+	{
+		private AudioClip _audioClip;
+
+		public DownloadHandlerAudioClip(string url, AudioType audioType) { }
+
+		public AudioClip audioClip
+		{
+			get
+			{
+				if (_audioClip == null && GetData() != null)
+					_audioClip = new AudioClip();
+				return _audioClip;
+			}
+		}
+
+		public static AudioClip GetContent(UnityWebRequest www) { return ((DownloadHandlerAudioClip)www.downloadHandler).audioClip; }
+	}
+
+	// The bundle is not read: a blank bundle that holds no assets.
+	public sealed class DownloadHandlerAssetBundle : DownloadHandler
+	{
+		private AssetBundle _assetBundle;
+
+		public DownloadHandlerAssetBundle(string url, uint crc) { }
+
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				if (_assetBundle == null && GetData() != null)
+					_assetBundle = new AssetBundle();
+				return _assetBundle;
+			}
+		}
+
+		public static AssetBundle GetContent(UnityWebRequest www) { return ((DownloadHandlerAssetBundle)www.downloadHandler).assetBundle; }
+	}
 }

@@ -208,4 +208,20 @@ namespace UnityEngine.Networking
 			return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(!nonReadable), null);
 		}
 	}
+
+	public static class UnityWebRequestMultimedia
+	{
+		public static UnityWebRequest GetAudioClip(string uri, AudioType audioType)
+		{
+			return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAudioClip(uri, audioType), null);
+		}
+	}
+
+	public static class UnityWebRequestAssetBundle
+	{
+		public static UnityWebRequest GetAssetBundle(string uri)
+		{
+			return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAssetBundle(uri, 0), null);
+		}
+	}
 }

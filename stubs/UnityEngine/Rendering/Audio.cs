@@ -1,6 +1,11 @@
-// Part of the Unity engine stand-in: AudioSource, AudioClip and AudioListener; nothing is heard, the play state is kept.
+// Part of the Unity engine stand-in: AudioSource, AudioClip, AudioListener and AudioType; nothing is heard, the play state is kept.
 namespace UnityEngine
 {
+	public enum AudioType
+	{
+		OGGVORBIS = 14
+	}
+
 	public sealed class AudioClip : Object
 	{
 		public float length { get; set; }

@@ -5,8 +5,8 @@ using GalsaNia.Core.Utils;
 
 namespace GalsaNia.Core.Application
 {
-    // Initializes the registered services one after another: by PriorityNum, then Priority, then
-    // order of registration, and a service only once its Dependencies are initialized. Each one
+    // Initializes the registered services one after another: by PriorityNum, then in order of
+    // registration, and a service only once its Dependencies are initialized. Each one
     // is waited for until IsInitialized, which may come frames later; the wait is polled on every
     // update.
     public class ApplicationInitializer : IInitializer, IUpdatable
@@ -101,7 +101,6 @@ namespace GalsaNia.Core.Application
 
                     var next = _pending
                         .OrderBy(initializable => initializable.PriorityNum)
-                        .ThenBy(initializable => initializable.Priority)
                         .FirstOrDefault(DependenciesInitialized);
                     if (next == null)
                     {

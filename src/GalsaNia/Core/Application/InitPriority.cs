@@ -1,7 +1,7 @@
 namespace GalsaNia.Core.Application
 {
-    // Ascending: a lower value initializes earlier among services with the same PriorityNum.
-    // A service that does not set PriorityNum uses the value of its Priority.
+    // A service that does not set PriorityNum uses the value of its Priority as PriorityNum, so a
+    // lower value initializes earlier; services with the same PriorityNum go in order of registration.
     public enum InitPriority
     {
         InitPriorityNone,

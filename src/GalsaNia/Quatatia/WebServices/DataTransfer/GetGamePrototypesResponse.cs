@@ -14,6 +14,7 @@ namespace GalsaNia.Quatatia.WebServices.DataTransfer
     /// <summary>
     /// The templates of every kind of park object, answered by park.getGamePrototypes.
     /// </summary>
+    [System.Serializable]
     public class GetGamePrototypesResponse
     {
         public List<VOAnimalTemplate> animals;
