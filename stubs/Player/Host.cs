@@ -12,10 +12,15 @@ using Alvario.Scripts.Components;
 using Alvario.Stonies.Modules.Hints;
 using Alvario.Stonies.UI;
 using GalsaNia.Assets.Quatatia.Helper;
+using GalsaNia.Core.Application;
+using GalsaNia.Core.Messages;
+using GalsaNia.Core.Service;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.User.Messages;
 using GalsaNia.Scripts;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -62,6 +67,45 @@ namespace Quatatia.Player
         }
 
         // The player's click on a button.
+        // Starts the game from the start scene as a new user would, who presses the loading screen's button after
+        // the intro; true once all services are initialized and the loading screen is hidden.
+        public static bool StartGame(TimeSpan timeout, Action<string> report)
+        {
+            CreateScene();
+            report("[Host] Bootstrap awake, services registered and loaded");
+            var bus = ServiceLocator.Instance.GetService<IMessageBus>();
+            bool allInitialized = false, loadingScreenHidden = false;
+            int initialized = 0;
+            bus.Subscribe<GameVersionValidatedMessage>(m => report("[Host] game version valid: " + m.VersionValid));
+            bus.Subscribe<UserLoggedInMessage>(m => report("[Host] user logged in"));
+            bus.Subscribe<InitializedMessage>(m =>
+            {
+                initialized++;
+                report("[Host] initialized: " + m.InitializedObject.GetType().FullName);
+            });
+            bus.Subscribe<CompleteParkHandledMessage>(m => report("[Host] park loaded"));
+            bus.Subscribe<AllInitializedMessage>(m =>
+            {
+                report("[Host] all initialized (" + initialized + " services)");
+                allInitialized = true;
+            });
+            bus.Subscribe<LoadingScreenHiddenMessage>(m =>
+            {
+                report("[Host] loading screen hidden");
+                loadingScreenHidden = true;
+            });
+            var loadingScreen = UnityEngine.Object.FindObjectOfType<LoadingScreen>();
+            return RunUntil(() =>
+            {
+                if (loadingScreen.SkipButton.gameObject.activeInHierarchy)
+                {
+                    report("[Host] the player presses the loading screen's button");
+                    Click(loadingScreen.SkipButton);
+                }
+                return allInitialized && loadingScreenHidden;
+            }, timeout);
+        }
+
         public static void Click(Button button)
         {
             button.OnPointerClick(new PointerEventData(EventSystem.current));

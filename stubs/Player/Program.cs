@@ -2,17 +2,12 @@
 // presses the start button of the loading screen, and prints what arrived.
 using System;
 using System.Linq;
-using GalsaNia.Core.Application;
-using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Modules.Windows.Scripts;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.User.DataTransfer;
-using GalsaNia.Quatatia.User.Messages;
 using Quatatia.Server;
 using UnityEngine;
 
@@ -34,40 +29,7 @@ namespace Quatatia.Player
             };
             try
             {
-                var bootstrap = Host.CreateScene();
-                Console.WriteLine("[Host] Bootstrap awake, services registered and loaded");
-                var bus = ServiceLocator.Instance.GetService<IMessageBus>();
-                bool allInitialized = false, loadingScreenHidden = false;
-                int initialized = 0;
-                bus.Subscribe<GameVersionValidatedMessage>(m => Console.WriteLine("[Host] game version valid: " + m.VersionValid));
-                bus.Subscribe<UserLoggedInMessage>(m => Console.WriteLine("[Host] user logged in"));
-                bus.Subscribe<InitializedMessage>(m =>
-                {
-                    initialized++;
-                    Console.WriteLine("[Host] initialized: " + m.InitializedObject.GetType().FullName);
-                });
-                bus.Subscribe<CompleteParkHandledMessage>(m => Console.WriteLine("[Host] park loaded"));
-                bus.Subscribe<AllInitializedMessage>(m =>
-                {
-                    Console.WriteLine("[Host] all initialized (" + initialized + " services)");
-                    allInitialized = true;
-                });
-                bus.Subscribe<LoadingScreenHiddenMessage>(m =>
-                {
-                    Console.WriteLine("[Host] loading screen hidden");
-                    loadingScreenHidden = true;
-                });
-                var loadingScreen = UnityEngine.Object.FindObjectOfType<LoadingScreen>();
-                var started = Host.RunUntil(() =>
-                {
-                    // After the intro the loading screen waits for the player to press its button.
-                    if (loadingScreen.SkipButton.gameObject.activeInHierarchy)
-                    {
-                        Console.WriteLine("[Host] the player presses the loading screen's button");
-                        Host.Click(loadingScreen.SkipButton);
-                    }
-                    return allInitialized && loadingScreenHidden;
-                }, TimeSpan.FromSeconds(120));
+                var started = Host.StartGame(TimeSpan.FromSeconds(120), Console.WriteLine);
                 Console.WriteLine(started ? "Game started." : "Game did not start.");
                 PrintSummary(errors);
                 return started && errors == 0 ? 0 : 1;

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using GalsaNia.Core.Service;
+using GalsaNia.Quatatia.Modules.Commands;
+using Quatatia.Player;
+using Quatatia.Server;
+using UnityEngine;
+using Xunit;
+
+// The started game and the tests that build their own services share static state: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Quatatia.Tests.Support
+{
+    [CollectionDefinition(Name)]
+    public class StartedGameCollection : ICollectionFixture<StartedGame>
+    {
+        public const string Name = "Started game";
+    }
+
+    // The game started once, as the player host starts it, against the server stand-in on the port the
+    // config resource names; the jobs' tests then play it.
+    public sealed class StartedGame : IDisposable
+    {
+        public readonly GameServer Server;
+        public readonly bool Started;
+        public readonly List<string> Log = new List<string>();
+
+        public StartedGame()
+        {
+            Engine.Reset();
+            PlayerPrefs.DeleteAll();
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "Quatatia.Tests", Guid.NewGuid().ToString("N"));
+            Application.logMessageReceived += OnLog;
+            Server = new GameServer(8642, GameServer.DefaultDataFile);
+            Server.Start();
+            Started = Host.StartGame(TimeSpan.FromSeconds(60), Log.Add);
+        }
+
+        public T Get<T>()
+        {
+            return ServiceLocator.Instance.GetService<T>();
+        }
+
+        // Runs frames, giving the network time between them, until the condition holds.
+        public void RunUntil(Func<bool> condition)
+        {
+            Assert.True(Host.RunUntil(condition, TimeSpan.FromSeconds(10)), "timed out");
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            Server.Stop();
+            Engine.Reset();
+            ServiceLocator.Instance = null;
+            foreach (var field in typeof(AbstractCommand).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                field.SetValue(null, null);
+            }
+        }
+
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            Log.Add("[" + type + "] " + text);
+        }
+    }
+}
