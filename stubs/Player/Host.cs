@@ -17,7 +17,9 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Effects;
+using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Pins;
+using GalsaNia.Quatatia.Modules.Sound.Scripts;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.User.Messages;
@@ -45,13 +47,17 @@ namespace Quatatia.Player
             bootstrap.DefaultAudioSource = new GameObject("DefaultAudio").AddComponent<AudioSource>();
             bootstrapObject.SetActive(true);
             new GameObject("UICamera", typeof(Camera));
+            // The UI's input dispatcher, which selects the buttons that popups add.
+            new GameObject("EventSystem", typeof(EventSystem));
             new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             var loadingScreen = SceneObject<LoadingScreen>();
             // The button that ends the intro is hidden until the intro is there; its click event holds SkipIntro.
             loadingScreen.SkipButton.gameObject.SetActive(false);
             loadingScreen.SkipButton.onClick.AddListener(loadingScreen.SkipIntro);
+            NotificationPrefabs();
             SceneObject<PopupManager>();
             SceneObject<HintManager>();
+            SceneObject<SoundEnabler>();
             SceneObject<MenuButtons>();
             SceneObject<ActionButtons>();
             SceneObject<CrossPromotion2Module>();
@@ -171,6 +177,79 @@ namespace Quatatia.Player
                 pin.BaseImage = PrefabPart<Image>(pin.transform, "Host/Pins/" + type + "/Pin/Base");
                 pin.IconImage = PrefabPart<Image>(pin.transform, "Host/Pins/" + type + "/Pin/Icon");
                 manager.Prefabs.Add(new StringGameObjectPair { key = type.ToString(), gameObject = prefab });
+            }
+        }
+
+        // The prefabs inside a popup that it makes copies of (by field name, or type and field name), with the
+        // component it looks up in its copies.
+        private static readonly Dictionary<string, Type> PopupParts = new Dictionary<string, Type>
+        {
+            { "ButtonPrefab", typeof(Button) },
+            { "PricePrefab", typeof(GalsaNia.Quatatia.Modules.Notifications.Scripts.PriceDisplayConfig) },
+            { "PagePrefab", typeof(GridLayoutGroup) },
+            { "SwipeListPager.Prefab", typeof(PagerIconViewModel) },
+        };
+
+        // The popups' prefabs, which PopupManager loads from Resources "Prefabs/UI/Notifications/<type name>": the
+        // engine's blank placeholder, inactive, carrying the notification; each of its serialized references is a
+        // blank part of the prefab (parts sit side by side under the prefab's root, as lists lay out every child
+        // of theirs).
+        private static void NotificationPrefabs()
+        {
+            foreach (var type in typeof(Bootstrap).Assembly.GetTypes())
+            {
+                if (type.IsAbstract || type.ContainsGenericParameters || !typeof(INotification).IsAssignableFrom(type) || !typeof(Component).IsAssignableFrom(type))
+                {
+                    continue;
+                }
+                var path = "Prefabs/UI/Notifications/" + type.Name;
+                var prefab = Resources.Load<GameObject>(path);
+                if (prefab.GetComponent(type) == null)
+                {
+                    prefab.SetActive(false);
+                    WirePrefab(prefab.AddComponent(type), prefab.transform, path, 5);
+                }
+            }
+        }
+
+        private static void WirePrefab(Component component, Transform root, string path, int depth)
+        {
+            foreach (var field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (depth == 0 || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.IsInitOnly || field.GetValue(component) != null)
+                {
+                    continue;
+                }
+                var type = field.FieldType;
+                Type carried;
+                if (type == typeof(GameObject) && (PopupParts.TryGetValue(field.DeclaringType.Name + "." + field.Name, out carried) || PopupParts.TryGetValue(field.Name, out carried)))
+                {
+                    var part = (Component)Resources.Load(path + "/" + field.Name, carried);
+                    part.transform.SetParent(root, false);
+                    WirePrefab(part, root, path + "/" + field.Name, depth - 1);
+                    field.SetValue(component, part.gameObject);
+                }
+                else if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(RectTransform))
+                {
+                    var part = PrefabPart<RectTransform>(root, path + "/" + field.Name);
+                    field.SetValue(component, type == typeof(GameObject) ? (object)part.gameObject : part);
+                }
+                else if (typeof(Component).IsAssignableFrom(type))
+                {
+                    // An abstract reference (a layout group) holds a kind of it.
+                    if (type.IsAbstract)
+                    {
+                        type = Array.Find(type.Assembly.GetTypes(), t => type.IsAssignableFrom(t) && !t.IsAbstract);
+                        if (type == null)
+                        {
+                            continue;
+                        }
+                    }
+                    var part = (Component)Resources.Load(path + "/" + field.Name, type);
+                    part.transform.SetParent(root, false);
+                    WirePrefab(part, root, path + "/" + field.Name, depth - 1);
+                    field.SetValue(component, part);
+                }
             }
         }
 

@@ -34,6 +34,7 @@ namespace Quatatia.Server
         public const string PremiumProduct = "product_currency_premium";
         private const int PaymentFault = 1;
         private const int FailureBalance = 2;
+        private const int PaymentInvalid = 4;
 
         // Batched create/update/remove commands name a kind; each kind is one list of the park and
         // the key that holds the object's template id.
@@ -128,11 +129,15 @@ namespace Quatatia.Server
                     _data["account"]["password"] = Text(args, 1);
                     User["settings"]["UsernameValidated"] = true;
                     return 1;
+                case "settings.saveSettings":
+                    User["settings"] = Copy(args.Count > 0 ? args[0] : null) ?? User["settings"];
+                    return true;
                 case "user.checkLoginExists":
                     return string.IsNullOrEmpty(Text(args, 0)) ? -2 : 1;
                 case "user.getNotifications":
-                    return new JsonArray();
+                    return Copy(Notifications);
                 case "user.setNotificationFetched":
+                    RemoveNotification(Text(args, 0));
                     return Copy(args.Count > 0 ? args[0] : null);
                 case "user.getTutorialRewards":
                     return Copy(_data["tutorial_rewards"]);
@@ -305,6 +310,13 @@ namespace Quatatia.Server
                 return false;
             }
 
+            // A prime day offer is sold only while the payment config holds it.
+            if (name == "buyPrimedayItem" && !_data["payment_config"]["primeday_items"].AsArray().Any(o => Str(o["_id"]) == Str(action["template_id"])))
+            {
+                data = new JsonObject { ["result"] = PaymentFault, ["error_reason"] = PaymentInvalid, ["exception"] = "no such offer" };
+                return true;
+            }
+
             if (action.ContainsKey("price_payed"))
             {
                 int price = (int)Math.Ceiling(ToDouble(action["price_payed"]));
@@ -330,14 +342,49 @@ namespace Quatatia.Server
             {
                 case "updateParkSimulation":
                     Park["last_sim_update"] = Now;
-                    data = new JsonObject { ["payments"] = new JsonArray(), ["gifts_info"] = null, ["baby_info"] = null, ["time_challenges"] = new JsonArray() };
+                    data = new JsonObject { ["payments"] = new JsonArray(), ["gifts_info"] = DailyGift(), ["baby_info"] = null, ["time_challenges"] = Copy(User["time_challenges"]) };
+                    return true;
+                case "timeChallengeUserNotified":
+                    // The event starts for the player: its start rewards are granted.
+                    GrantRewards(FindById(_data["timechallenge_templates"] as JsonArray, Str(action["template_id"]))["start_rewards"] as JsonArray);
+                    UserTimeChallenge(Str(action["template_id"]))["user_notified"] = true;
+                    return true;
+                case "grantTimeChallengeRewards":
+                    GrantRewards(FindById(_data["timechallenge_templates"] as JsonArray, Str(action["template_id"]))["rewards"] as JsonArray);
+                    UserTimeChallenge(Str(action["template_id"]))["state"] = 3;
+                    return true;
+                case "storyTaskDone":
+                    string storyTaskId = Str(action["story_task_id"]);
+                    JsonObject storyTask = FindById(User["story_tasks"] as JsonArray, storyTaskId, "story_task_id", "Tasks");
+                    if (storyTask == null)
+                    {
+                        storyTask = new JsonObject { ["story_task_id"] = storyTaskId, ["Active"] = true, ["start_count"] = 0 };
+                        User["story_tasks"].AsArray().Add(storyTask);
+                    }
+                    GrantRewards(FindById(_data["story_tasks"]["Templates"] as JsonArray, storyTaskId, "_id", "Tasks")["Rewards"] as JsonArray);
+                    storyTask["finished_time"] = Now;
                     return true;
                 case "getNotifications":
-                    data = new JsonArray();
+                    data = Copy(Notifications);
                     return true;
                 case "setNotificationFetched":
+                    RemoveNotification(Str(action["notification_id"]));
                     data = Copy(action["notification_id"]);
                     return true;
+                case "buyItem":
+                    JsonNode item = _data["shop_items"].AsArray().FirstOrDefault(i => Str(i["_id"]) == Str(action["item_id"]));
+                    foreach (JsonNode reward in item?["Rewards"] as JsonArray ?? new JsonArray())
+                    {
+                        if (Str(reward["type"]) == "Product")
+                        {
+                            AddProduct(Str(reward["params"]["product_id"]), int.Parse(Str(reward["params"]["amount"])));
+                        }
+                        else if (Str(reward["type"]) == "RefillEnergy")
+                        {
+                            User["energy"] = Copy(User["max_energy"]);
+                        }
+                    }
+                    return item != null;
                 case "getFriendNews":
                     data = new JsonObject { ["points"] = new JsonArray(), ["current_invites"] = 0, ["friends_with_messages"] = new JsonArray() };
                     return true;
@@ -347,6 +394,11 @@ namespace Quatatia.Server
                     return true;
                 case "tutorialFinished":
                     RemoveText(User["tutorials_todo"] as JsonArray, Str(action["type"]));
+                    JsonObject tutorialReward = FindById(_data["tutorial_rewards"] as JsonArray, Str(action["type"]), "tutorial_id");
+                    if (tutorialReward != null)
+                    {
+                        GrantRewards(tutorialReward["rewards"] as JsonArray);
+                    }
                     return true;
                 case "createEmployee":
                     JsonObject employee = Copy(action).AsObject();
@@ -379,6 +431,17 @@ namespace Quatatia.Server
                     return true;
                 case "collectProductsSlot":
                     AddProducts(action["products"] as JsonArray, 1);
+                    SetSlot("production_slots", action, null, 0);
+                    return true;
+                case "cancelProduction":
+                    SetSlot("production_slots", action, null, 0);
+                    return true;
+                case "planProduction":
+                    SetSlot("production_slots", action, Copy(action["product_conversion_id"]), (int)action["amount"]);
+                    return true;
+                case "buyFinishProduction":
+                    JsonObject finished = Slot("production_slots", action);
+                    finished["completion_time"] = Now;
                     return true;
                 case "collectAnimalProducts":
                 case "harvestField":
@@ -524,6 +587,135 @@ namespace Quatatia.Server
                 _data["extension_objects"].AsObject().Remove(extensionId);
             }
             return answer;
+        }
+
+        /// <summary>
+        /// The slot (slot_id) of the building (building_instance_id) in the building's list of slots.
+        /// </summary>
+        private JsonObject Slot(string slots, JsonObject action)
+        {
+            JsonObject building = FindObject("buildings", Str(action["building_instance_id"]));
+            string slotId = Str(action["slot_id"]);
+            return building[slots].AsArray().Select(o => o.AsObject()).First(o => Str(o["_id"]) == slotId);
+        }
+
+        private void SetSlot(string slots, JsonObject action, JsonNode conversionId, int quantity)
+        {
+            JsonObject slot = Slot(slots, action);
+            slot["product_conversion_id"] = conversionId;
+            slot["Quantity"] = quantity;
+            slot["completion_time"] = null;
+        }
+
+        /// <summary>
+        /// Rewards of a template (story task, gift, event, tutorial) as the server grants them;
+        /// those the player places later wait among the user's pending rewards.
+        /// </summary>
+        private void GrantRewards(JsonArray rewards)
+        {
+            foreach (JsonNode reward in rewards ?? new JsonArray())
+            {
+                JsonNode parameters = reward["params"];
+                int amount = parameters != null && parameters["amount"] != null ? (int)ToDouble(parameters["amount"]) : 0;
+                switch (Str(reward["type"]))
+                {
+                    case "Product":
+                        AddProduct(Str(parameters["product_id"]), amount);
+                        break;
+                    case "Premium":
+                        AddProduct(PremiumProduct, amount);
+                        break;
+                    case "PremiumShard":
+                        AddProduct("product_premium_shard", amount);
+                        break;
+                    case "Energy":
+                        User["energy"] = Math.Min((int)User["max_energy"], (int)User["energy"] + amount);
+                        break;
+                    case "RefillEnergy":
+                        User["energy"] = Copy(User["max_energy"]);
+                        break;
+                    case "EvoLevel":
+                        User["evolevel"] = (int)User["evolevel"] + 1;
+                        break;
+                    case "UnlockObject":
+                        User["unlocked_objects"].AsArray().Add(Str(parameters["object_id"]));
+                        break;
+                    default:
+                        User["pending_rewards"].AsArray().Add(Copy(reward));
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The gift of the day once the user's next_daily_gift time has come: the daily gifts in
+        /// turn, granted here, the next one a day later; null before then.
+        /// </summary>
+        private JsonArray DailyGift()
+        {
+            JsonArray daily = _data["gifts_providers"]["daily"] as JsonArray;
+            if (daily == null || daily.Count == 0 || User["next_daily_gift"] == null || (long)User["next_daily_gift"] > Now)
+            {
+                return null;
+            }
+            int received = User["daily_gifts_received"] != null ? (int)User["daily_gifts_received"] : 0;
+            JsonNode gift = daily[received % daily.Count];
+            GrantRewards(gift["rewards"] as JsonArray);
+            User["next_daily_gift"] = Now + 24 * 60 * 60;
+            User["daily_gifts_received"] = received + 1;
+            return new JsonArray(Copy(gift["_id"]));
+        }
+
+        /// <summary>
+        /// The user's run of the event, started when the user first hears of it.
+        /// </summary>
+        private JsonObject UserTimeChallenge(string templateId)
+        {
+            JsonObject challenge = FindById(User["time_challenges"] as JsonArray, templateId, "template_id");
+            if (challenge == null)
+            {
+                JsonObject template = FindById(_data["timechallenge_templates"] as JsonArray, templateId);
+                challenge = new JsonObject { ["template_id"] = templateId, ["state"] = 0, ["time_left"] = Copy(template["duration"]), ["user_notified"] = false };
+                User["time_challenges"].AsArray().Add(challenge);
+            }
+            return challenge;
+        }
+
+        /// <summary>
+        /// The entry of a list whose key holds the id, looked for in the entries' sub-lists too.
+        /// </summary>
+        private static JsonObject FindById(JsonArray list, string id, string key = "_id", string children = null)
+        {
+            foreach (JsonNode entry in list ?? new JsonArray())
+            {
+                if (Str(entry[key]) == id)
+                {
+                    return entry.AsObject();
+                }
+                JsonObject found = children != null ? FindById(entry[children] as JsonArray, id, key, children) : null;
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The user's server notifications ("notifications" in data.json) that were not fetched yet.
+        /// </summary>
+        private JsonArray Notifications
+        {
+            get { return _data["notifications"].AsArray(); }
+        }
+
+        private void RemoveNotification(string id)
+        {
+            JsonNode fetched = Notifications.FirstOrDefault(n => Str(n["_id"]) == id);
+            if (fetched != null)
+            {
+                Notifications.Remove(fetched);
+            }
         }
 
         private void AddProducts(JsonArray changes, int sign)

@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: UnityWebRequest over real HTTP (System.Net.Http on a background task; results are read on the main thread once isDone).
+// Part of the Unity engine stand-in: UnityWebRequest over real HTTP to this machine's own addresses (System.Net.Http on a background task; results are read on the main thread once isDone); other hosts are not reached.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -116,6 +116,9 @@ namespace UnityEngine.Networking
 			HttpRequestMessage message;
 			try { message = BuildMessage(); }
 			catch (Exception e) { Finish(0, "Malformed URL: " + e.Message, true, null, null); return _operation; }
+			// This machine reaches no host but its own: a request elsewhere (the portal, payment, ads) fails as a
+			// network error without leaving it.
+			if (!message.RequestUri.IsLoopback) { message.Dispose(); Finish(0, "Cannot resolve destination host", true, null, null); return _operation; }
 			var token = _cancel.Token;
 			Task.Run(() => Run(message, token));
 			return _operation;

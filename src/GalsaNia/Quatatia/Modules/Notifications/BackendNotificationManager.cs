@@ -59,6 +59,7 @@ namespace GalsaNia.Quatatia.Modules.Notifications {
 
 		public void RefreshNotifications()
         {
+            _userService.GetNotifications();
 		}
 
 		public void SetNotificationFetched(MongoId id) {

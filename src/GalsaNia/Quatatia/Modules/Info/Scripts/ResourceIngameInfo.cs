@@ -26,6 +26,13 @@ namespace GalsaNia.Quatatia.Modules.Info.Scripts
 
         private ListProvider<ProductUserCount, ProductQuantity> _productsProvider;
 
+        public override void Init()
+        {
+            base.Init();
+            _productManager = GalsaNia.Core.Service.ServiceLocator.Instance.GetService<IProductManager>();
+            _paymentManager = GalsaNia.Core.Service.ServiceLocator.Instance.GetService<IPaymentManager>();
+        }
+
         protected virtual void Refresh(bool forceRefresh = false)
         {
         }

@@ -1,0 +1,71 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using GalsaNia.Core.Service;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Rating;
+using GalsaNia.Quatatia.User;
+using Quatatia.Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Quatatia.Tests.Jobs
+{
+    [Collection(StartedGameCollection.Name)]
+    public class MessageTests
+    {
+        private readonly StartedGame _game;
+
+        public MessageTests(StartedGame game)
+        {
+            _game = game;
+        }
+
+        // Job 50: a notification the server holds for the user (192, a payment arrived) is fetched as at each
+        // simulation tick and shown as its handler's popup; the next fetch lists it again, and it is not shown twice.
+        [Fact]
+        public void AServerNotificationIsFetchedAtTheTickAndShownOnce()
+        {
+            var userService = _game.Get<UserService>();
+            int answers = 0;
+            System.Action<GalsaNia.Quatatia.Modules.Notifications.DataTransfer.GetNotificationsResponse> counted = r => answers++;
+            userService.OnGetNotificationsComplete += counted;
+            _game.Server.State.Data["notifications"].AsArray().Add(JsonNode.Parse("{\"_id\":\"notification_192\",\"type\":192,\"params\":{}}"));
+            try
+            {
+                // What the manager does at each simulation tick.
+                var notifications = _game.Get<IBackendNotificationManager>();
+                var popups = Acts.Popups(_game, () =>
+                {
+                    notifications.RefreshNotifications();
+                    _game.RunUntil(() => answers >= 1);
+                    notifications.RefreshNotifications();
+                    _game.RunUntil(() => answers >= 2);
+                }, p => p.Sender is BackendNotificationManager);
+
+                Assert.Equal(GalsaNia.Quatatia.Services.Loca.Get("popup_payment_arrived_title"), popups.Single().Data.Title);
+            }
+            finally
+            {
+                userService.OnGetNotificationsComplete -= counted;
+                Acts.CloseAllPopups(_game);
+                _game.Server.State.Data["notifications"].AsArray().Clear();
+            }
+        }
+
+        // Job 54: the rating popup shows until the player rates the game; afterwards it is not asked again.
+        [Fact]
+        public void TheRatingPopupIsNotShownAgainOnceThePlayerRated()
+        {
+            var rating = _game.Get<RatingManager>();
+            PlayerPrefs.DeleteKey("Stonies_Rating_hide");
+
+            var first = Acts.Popups(_game, rating.Show, p => p.PopupType == typeof(RatingNotification));
+            Acts.CloseAllPopups(_game);
+            rating.Rate(5);
+            var second = Acts.Popups(_game, rating.Show);
+
+            Assert.Single(first);
+            Assert.DoesNotContain(second, p => p.PopupType == typeof(RatingNotification));
+        }
+    }
+}

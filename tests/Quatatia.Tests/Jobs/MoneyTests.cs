@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using Alvario.Stonies.UI.Starterpack;
+using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.Friends;
+using GalsaNia.Quatatia.Modules.Friends.Payment;
+using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Rewards;
+using GalsaNia.Quatatia.Modules.Shop;
+using GalsaNia.Quatatia.Modules.Shop.Commands;
+using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.Modules.Energy;
+using Quatatia.Alvario.Ads;
+using Quatatia.Alvario.PrimeDay;
+using Quatatia.Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Quatatia.Tests.Jobs
+{
+    [Collection(StartedGameCollection.Name)]
+    public class MoneyTests
+    {
+        private const string Premium = "product_currency_premium";
+        private readonly StartedGame _game;
+
+        public MoneyTests(StartedGame game)
+        {
+            _game = game;
+        }
+
+        // Job 56: the player buys a shop item (an energy refill) and confirms; its price is taken from the premium
+        // balance and the energy is refilled, in the game and on the server.
+        [Fact]
+        public void AShopItemCostsItsPriceAndGrantsItsReward()
+        {
+            var shop = _game.Get<IShopManager>();
+            var energy = _game.Get<IEnergyProvider>().EnergyInfo;
+            var server = _game.Server.State;
+            var item = shop.GetItems().Single(i => i.Id == "shop_item_energy");
+            int premium = server.ProductCount(Premium), ownPremium = _game.Get<IProductManager>().GetProductCount(Premium);
+            server.User["energy"] = 10;
+            energy.Energy = 10;
+
+            Acts.Press(_game, Acts.Popups(_game, () => shop.BuyItem(item), p => p.Sender is BuyItemCommand).Single());
+
+            _game.RunUntil(() => (int)server.User["energy"] == (int)server.User["max_energy"]);
+            Assert.Equal(premium - 5, server.ProductCount(Premium));
+            Assert.Equal(ownPremium - 5, _game.Get<IProductManager>().GetProductCount(Premium));
+            Assert.Equal(energy.MaxEnergy, energy.Energy);
+        }
+
+        // Job 57: a coin package of the bank is bought for real money; billing answers unpaid, so the store never
+        // opens and nothing is granted in the game or on the server.
+        [Fact]
+        public void ABankPackageIsNotPaidAndGrantsNothing()
+        {
+            var payment = _game.Get<global::Alvario.Stonies.Payment.PaymentManager>();
+            var server = _game.Server.State;
+            int premium = server.ProductCount(Premium), ownPremium = _game.Get<IProductManager>().GetProductCount(Premium);
+
+            var popups = Acts.Popups(_game, () =>
+            {
+                payment.BuyPaymentItem("com.alvario.stonies.p1");
+                Quatatia.Player.Host.RunUntil(() => false, TimeSpan.FromSeconds(0.5));
+            });
+
+            Assert.DoesNotContain(popups, p => p.Sender is global::Alvario.Stonies.Payment.PaymentManager);
+            Assert.False(UnityEngine.Object.FindObjectOfType<global::Alvario.Modules.Payment.PaymentModule>().IsInitialized);
+            Assert.Equal(premium, server.ProductCount(Premium));
+            Assert.Equal(ownPremium, _game.Get<IProductManager>().GetProductCount(Premium));
+        }
+
+        // Job 58: the new user is offered the starter pack; buying it is a real-money purchase that stays unpaid,
+        // so the offer stays and nothing is granted.
+        [Fact]
+        public void TheStarterPackIsOfferedAndItsPurchaseIsNotPaid()
+        {
+            var server = _game.Server.State;
+            int premium = server.ProductCount(Premium);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<StarterpackButton>());
+
+            _game.Get<global::Alvario.Stonies.Payment.PaymentManager>().BuyPaymentItem("com.alvario.stonies.pstarter");
+            Quatatia.Player.Host.RunUntil(() => false, TimeSpan.FromSeconds(0.5));
+
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<StarterpackButton>());
+            Assert.NotEqual(1, PlayerPrefs.GetInt("payment_has_starterpack", 0));
+            Assert.Equal(premium, server.ProductCount(Premium));
+        }
+
+        // Job 59: the server offers no prime day offers, and an offer it does not hold is refused by it: the
+        // premium on the server stays and the player sees the failure.
+        [Fact]
+        public void APrimeDayOfferTheServerDoesNotHoldIsRefused()
+        {
+            Assert.Empty(_game.Server.State.Data["payment_config"]["primeday_items"].AsArray());
+            var server = _game.Server.State;
+            int premium = server.ProductCount(Premium);
+            var offer = new VOPrimeDayOfferTemplate
+            {
+                Id = "primeday_1", Price = 3, OriginalPrice = 10, StartTimeStamp = DateTime.UtcNow.AddDays(-1), EndTimeStamp = DateTime.UtcNow.AddDays(1),
+                EvolevelRewards = new List<VOPrimeDayEvoRewards> { new VOPrimeDayEvoRewards { MinEvolevel = 0, MaxEvolevel = 99, Rewards = new List<IReward>() } }
+            };
+
+            var popups = Acts.Popups(_game, () => _game.Get<IPrimeDayManager>().BuyOffer(offer), p => p is ShowErrorMessage);
+
+            Assert.Single(popups);
+            Assert.Equal(premium, server.ProductCount(Premium));
+            Acts.CloseAllPopups(_game);
+        }
+
+        // Job 60: a premium spend the balance does not cover is refused by the game before anything is sent; the
+        // balance and the thing to buy stay as they are.
+        [Fact]
+        public void APremiumSpendAboveTheBalanceIsRefused()
+        {
+            var friends = _game.Get<IFriendsManager>().FriendsInfo;
+            var server = _game.Server.State;
+            int premium = server.ProductCount(Premium), slots = friends.MaxFriendSlots;
+            var price = new VOPrice((uint)_game.Get<IProductManager>().GetProductCount(Premium) + 1, Currency.Premium);
+
+            var popups = Acts.Popups(_game, () => _game.Get<IPaymentManager>().ExecuteRequest(new ExtendMaxFriendSlotsCommand(friends, price)), p => p.Sender is IPriceValidator);
+            Quatatia.Player.Host.RunUntil(() => false, TimeSpan.FromSeconds(0.5));
+
+            Assert.Single(popups);
+            Assert.Equal(slots, friends.MaxFriendSlots);
+            Assert.Equal(premium, server.ProductCount(Premium));
+            Assert.Equal(slots, (int)server.User["max_friends"]);
+            Acts.CloseAllPopups(_game);
+        }
+
+        // Job 61: the player asks for a video ad; no ad is ever ready, so after its wait the game says so and grants
+        // no premium shards.
+        [Fact]
+        public void AVideoAdIsNotAvailableAndGrantsNothing()
+        {
+            var server = _game.Server.State;
+            int shards = server.ProductCount("product_premium_shard"), ownShards = _game.Get<IProductManager>().GetProductCount("product_premium_shard");
+
+            var popups = Acts.Popups(_game, () => ((AdManager)_game.Get<IAdsManager>()).ShowVideoAd(), p => p.Sender is AdManager);
+
+            Assert.Equal(Loca("popup_video_ads_not_available_title"), popups.Single().Data.Title);
+            Assert.Equal(shards, server.ProductCount("product_premium_shard"));
+            Assert.Equal(ownShards, _game.Get<IProductManager>().GetProductCount("product_premium_shard"));
+            Acts.CloseAllPopups(_game);
+        }
+
+        private static string Loca(string key)
+        {
+            return GalsaNia.Quatatia.Services.Loca.Get(key);
+        }
+    }
+
+    // What the player does around popups and the park's clock, for the social, message and money jobs.
+    internal static class Acts
+    {
+        // The popups the action asks for (of the given kind, waiting for the first), while other popups of the
+        // game (daily gifts ...) may come in between.
+        public static List<ShowPopupMessage> Popups(StartedGame game, Action action, Func<ShowPopupMessage, bool> kind = null)
+        {
+            var popups = new List<ShowPopupMessage>();
+            var bus = game.Get<IMessageBus>();
+            var token = bus.Subscribe<ShowPopupMessage>(m =>
+            {
+                if (kind == null || kind(m))
+                {
+                    popups.Add(m);
+                }
+            });
+            try
+            {
+                action();
+                game.RunUntil(() => kind == null || popups.Count > 0);
+            }
+            finally
+            {
+                bus.Unsubscribe(token);
+            }
+            return popups;
+        }
+
+        // The player presses one of the popup's buttons, once the popup is in front (other popups closed).
+        public static void Press(StartedGame game, ShowPopupMessage popup, int button = 0)
+        {
+            var pressed = popup.Buttons.ElementAt(button);
+            game.RunUntil(() =>
+            {
+                if (pressed.Notification != null)
+                {
+                    return true;
+                }
+                game.Get<IMessageBus>().Publish(new CloseCurrentPopupMessage(game));
+                return false;
+            });
+            pressed.OnUIButtonClicked(null);
+        }
+
+        public static void CloseAllPopups(StartedGame game)
+        {
+            game.RunUntil(() =>
+            {
+                if (!PopupManager.Instance.HasOpenPopup())
+                {
+                    return true;
+                }
+                game.Get<IMessageBus>().Publish(new CloseCurrentPopupMessage(game));
+                return false;
+            });
+        }
+    }
+}

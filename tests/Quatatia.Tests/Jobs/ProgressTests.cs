@@ -1,0 +1,138 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Alvario.Stonies.Modules.TimeChallenge;
+using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.Commands;
+using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Modules.Statistics;
+using GalsaNia.Quatatia.Modules.StoryTasks;
+using GalsaNia.Quatatia.Modules.StoryTasks.Commands;
+using GalsaNia.Quatatia.Modules.Unlocking;
+using GalsaNia.Quatatia.Park.Simulation;
+using GalsaNia.Quatatia.User;
+using Quatatia.Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Quatatia.Tests.Jobs
+{
+    [Collection(StartedGameCollection.Name)]
+    public class ProgressTests
+    {
+        private readonly StartedGame _game;
+
+        public ProgressTests(StartedGame game)
+        {
+            _game = game;
+        }
+
+        private int Count(string productId)
+        {
+            return _game.Get<IProductManager>().GetProductCount(productId);
+        }
+
+        private JsonObject ServerStoryTask(string id)
+        {
+            return _game.Server.State.User["story_tasks"].AsArray().SelectMany(t => ((t["Tasks"] as JsonArray) ?? new JsonArray()).Prepend(t))
+                .Single(t => (string)t["story_task_id"] == id).AsObject();
+        }
+
+        // Plays on (a second a frame) until the park's next simulation step has gone out and the
+        // server's answer is back.
+        private void PlayOneSimulationStep()
+        {
+            var bus = _game.Get<IMessageBus>();
+            var answered = false;
+            var answer = bus.Subscribe<ParkBackendSimulationMessage>(m => answered = true);
+            var frameTime = Engine.FrameTime;
+            Engine.FrameTime = 1f;
+            try
+            {
+                _game.RunUntil(() => answered);
+            }
+            finally
+            {
+                Engine.FrameTime = frameTime;
+                bus.Unsubscribe(answer);
+            }
+        }
+
+        // Job 42: a quest of an epoch is done once its goal is met (two flints collected); the server
+        // records it and its reward arrives in the warehouse on both sides.
+        [Fact]
+        public void AStoryTaskIsDoneWhenItsGoalIsMetAndGrantsItsReward()
+        {
+            var tasks = _game.Get<IStoryTaskManager>();
+            Assert.True(tasks.IsStoryTaskActive("story_02_a"));
+            int wood = Count("product_wood"), serverWood = _game.Server.State.ProductCount("product_wood");
+
+            var statistics = _game.Get<IStatistics>();
+            statistics.IncrementStat("product_flint_collected", 1);
+            Assert.False(tasks.IsStoryTaskDone("story_02_a"));
+            statistics.IncrementStat("product_flint_collected", 1);
+
+            _game.RunUntil(() => ServerStoryTask("story_02_a")["finished_time"] != null);
+            Assert.True(tasks.IsStoryTaskDone("story_02_a"));
+            Assert.Equal(wood + 3, Count("product_wood"));
+            Assert.Equal(serverWood + 3, _game.Server.State.ProductCount("product_wood"));
+        }
+
+        // Job 43: closing an epoch raises the evo level and unlocks its objects, in the game and on
+        // the server. The story task manager shows the next epoch's popup then, whose prefab is not
+        // here, so the test runs the command the manager runs for the done epoch task.
+        [Fact]
+        public void ClosingAnEpochRaisesTheEvoLevelAndUnlocksObjects()
+        {
+            var user = _game.Get<IUserManager>().User;
+            int level = user.EvoLevel, serverLevel = (int)_game.Server.State.User["evolevel"];
+            var epoch = _game.Get<IStoryTaskManager>().GetUserStoryTasks().Single(t => t.StoryTaskId == "story_01");
+
+            new StoryTaskDoneCommand(epoch).Execute();
+            _game.RunUntil(() => ServerStoryTask("story_01")["finished_time"] != null);
+
+            Assert.True(_game.Get<IStoryTaskManager>().IsStoryTaskDone("story_01"));
+            Assert.Equal(level + 1, user.EvoLevel);
+            Assert.Equal(serverLevel + 1, (int)_game.Server.State.User["evolevel"]);
+            Assert.True(_game.Get<IUnlockManager>().IsObjectUnlocked("building_totem"));
+            Assert.Contains(_game.Server.State.User["unlocked_objects"].AsArray(), o => (string)o == "building_totem");
+        }
+
+        // Job 47: every minute of play the park's simulation step goes to the server, which keeps
+        // the time of the step, and its answer comes back to the managers.
+        [Fact]
+        public void EachMinuteTheParkSimulationStepReachesTheServer()
+        {
+            var state = _game.Server.State;
+            state.Park["last_sim_update"] = 0;
+
+            PlayOneSimulationStep();
+
+            Assert.True((long)state.Park["last_sim_update"] >= DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60);
+        }
+
+        // Job 46: a gift event: once the player is told, the server grants its start reward; the
+        // event's OK collects it. The event comes with the simulation step and opens a popup whose
+        // prefab is not here, so the test runs the commands below it: the manager's notice and the
+        // popup button's handler.
+        [Fact]
+        public void AGiftEventGrantsItsStartRewardAndIsCollected()
+        {
+            var state = _game.Server.State;
+            var data = new VOTimeChallenge { TemplateId = "tc_gift", State = TimeChallengeState.STATE_RUNNING, RemainingTime = 3600 };
+            Func<JsonObject> serverEvent = () => (JsonObject)state.User["time_challenges"].AsArray().SingleOrDefault(c => (string)c["template_id"] == "tc_gift");
+            int berries = state.ProductCount("product_berries");
+
+            // The notice is internal to the game's assembly.
+            var notified = typeof(TimedGiftChallenge).Assembly.GetType("Alvario.Stonies.Modules.TimeChallenge.TimeChallengeNotifiedCommand");
+            ((AbstractCommand)Activator.CreateInstance(notified, "tc_gift")).Execute();
+            _game.RunUntil(() => serverEvent() != null && (bool)serverEvent()["user_notified"]);
+            Assert.Equal(berries + 5, state.ProductCount("product_berries"));
+
+            var challenge = new TimedGiftChallenge(_game.Get<ITimeChallengeManager>().GetTemplate("tc_gift"), data);
+            challenge.OnChallengeEndConfirmed();
+            Assert.Equal(TimeChallengeState.STATE_SUCCESS, data.State);
+            _game.RunUntil(() => (int)serverEvent()["state"] == TimeChallengeState.STATE_COLLECTED);
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System.Linq;
+using GalsaNia.Quatatia.Modules.Friends;
+using GalsaNia.Quatatia.Modules.Friends.Payment;
+using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Payment;
+using Quatatia.Tests.Support;
+using Xunit;
+
+namespace Quatatia.Tests.Jobs
+{
+    [Collection(StartedGameCollection.Name)]
+    public class SocialTests
+    {
+        private const string Premium = "product_currency_premium";
+        private readonly StartedGame _game;
+
+        public SocialTests(StartedGame game)
+        {
+            _game = game;
+        }
+
+        // Job 48: the player opens a closed friend slot of the friend list (as FriendsWindow does) and confirms;
+        // the slot's buy option is paid from the premium balance and the user has one friend slot more, in the
+        // game and on the server.
+        [Fact]
+        public void AClosedFriendSlotIsBoughtWithPremium()
+        {
+            var friends = _game.Get<IFriendsManager>();
+            var payment = _game.Get<IPaymentManager>();
+            var server = _game.Server.State;
+            int premium = server.ProductCount(Premium), ownPremium = _game.Get<IProductManager>().GetProductCount(Premium), slots = friends.FriendsInfo.MaxFriendSlots, serverSlots = (int)server.User["max_friends"];
+            var command = new ExtendMaxFriendSlotsCommand(friends.FriendsInfo, payment.GetBuyOption(ExtendMaxFriendSlotsCommand.BUY_OPTION));
+
+            var confirm = Acts.Popups(_game, () => command.ShowConfirmationPopup("extend", "extend", n => payment.ExecuteRequest(command)), p => p.Sender == command);
+            Acts.Press(_game, confirm.Single());
+
+            _game.RunUntil(() => (int)server.User["max_friends"] == serverSlots + 1);
+            Assert.Equal(premium - 20, server.ProductCount(Premium));
+            Assert.Equal(ownPremium - 20, _game.Get<IProductManager>().GetProductCount(Premium));
+            Assert.Equal(slots + 1, friends.FriendsInfo.MaxFriendSlots);
+            Assert.True(friends.HasFriendSlotsLeft);
+        }
+    }
+}
