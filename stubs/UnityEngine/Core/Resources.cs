@@ -31,6 +31,7 @@ namespace UnityEngine
 	{
 		private static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".gif", ".bmp", ".tif", ".tiff", ".exr" };
 		private static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
+		private static readonly Dictionary<string, GameObject> _placeholders = new Dictionary<string, GameObject>();
 
 		private static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
@@ -45,7 +46,8 @@ namespace UnityEngine
 				Object asset;
 				if (_cache.TryGetValue(key, out asset) && Object.IsAlive(asset)) return asset;
 				var file = FindFile(path);
-				asset = file != null ? FromFile(file, systemTypeInstance) : Placeholder(path, systemTypeInstance);
+				if (file == null) return Placeholder(path, systemTypeInstance);
+				asset = FromFile(file, systemTypeInstance);
 				if (asset != null) _cache[key] = asset;
 				return asset;
 			}
@@ -79,7 +81,7 @@ namespace UnityEngine
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 
-		internal static void ClearCache() { lock (_cache) _cache.Clear(); }
+		internal static void ClearCache() { lock (_cache) { _cache.Clear(); _placeholders.Clear(); } }
 
 		private static Object FromFile(string file, Type type)
 		{
@@ -106,12 +108,15 @@ namespace UnityEngine
 			catch (MissingMethodException) { return null; }
 		}
 
-		// A prefab that is not there: a blank, inactive-in-scene template named after the path.
+		// A prefab that is not there: one blank, inactive-in-scene template a path, named after it, which carries
+		// each component that it is asked for.
 		private static Object Placeholder(string path, Type type)
 		{
 			bool isComponent = typeof(Component).IsAssignableFrom(type);
 			if (type != typeof(GameObject) && type != typeof(Object) && !isComponent) return null;
-			var go = new GameObject(Path.GetFileName(path), typeof(RectTransform), true);
+			GameObject go;
+			if (!_placeholders.TryGetValue(path, out go) || !Object.IsAlive(go))
+				_placeholders[path] = go = new GameObject(Path.GetFileName(path), typeof(RectTransform), true);
 			if (!isComponent) return go;
 			return type.IsAbstract ? go.GetComponent(type) : go.GetComponent(type) ?? go.AddComponent(type);
 		}
