@@ -194,7 +194,7 @@ namespace Quatatia.Server
                 case "friends.jobDone":
                     return new JsonObject { ["granted_points"] = 0, ["invite_id"] = Text(args, 0) };
                 case "highscores.getUserHighscores":
-                    return new JsonObject { ["highscores"] = new JsonArray(), ["next_update"] = Now + 3600 };
+                    return Highscores();
                 case "construction.getTemplates":
                     return Copy(_data["prototypes"]["constructions"]);
                 case "park.getGamePrototypes":
@@ -401,18 +401,53 @@ namespace Quatatia.Server
                     }
                     return true;
                 case "createEmployee":
+                case "createRewardExtraEmployee":
+                    if (name == "createRewardExtraEmployee")
+                    {
+                        // The user's pending extra-employee reward is settled by placing the employee.
+                        JsonNode pending = User["pending_rewards"].AsArray().FirstOrDefault(r => Str(r["type"]) == "ExtraEmployee");
+                        if (pending == null)
+                        {
+                            return false;
+                        }
+                        User["pending_rewards"].AsArray().Remove(pending);
+                    }
                     JsonObject employee = Copy(action).AsObject();
                     employee.Remove("command_name");
                     employee.Remove("forced_id");
+                    employee.Remove("skill_points");
                     employee["_id"] = Copy(action["forced_id"]);
                     Park["employees"].AsArray().Add(employee);
                     Park["current_population"] = (int)Park["current_population"] + 1;
                     return true;
+                case "assignEmployeeToWorkingPlace":
+                case "buyWorkingOptionAndAssignToWorkplace":
+                    JsonObject assigned = FindObject("employees", Str(action["employee_id"]));
+                    assigned["working_place_id"] = Copy(action["working_place_id"]);
+                    assigned["working_place_type"] = Copy(action["working_place_type"]);
+                    assigned["assigned_time"] = Now;
+                    return true;
+                case "setEmployeeParts":
+                    FindObject("employees", Str(action["employee_id"]))["parts"] = Copy(action["parts"]);
+                    return true;
+                case "unassignEmployeeFromWorkingPlace":
+                    JsonObject unassigned = FindObject("employees", Str(action["employee_id"]));
+                    unassigned["working_place_id"] = null;
+                    unassigned["working_place_type"] = null;
+                    unassigned["assigned_time"] = null;
+                    return true;
                 case "extendPark":
                     data = ExtendPark(Str(action["extension_id"]), action["used_products"] as JsonArray);
                     return true;
-                case "collectDecorationReward":
                 case "collectPetsReward":
+                    data = CollectRandomReward("pets", "pets", Str(action["instance_id"]), Str(action["prototype_id"]));
+                    return true;
+                case "collectDecorationReward":
+                    data = CollectRandomReward("decoration", "decorations", Str(action["instance_id"]), Str(action["prototype_id"]));
+                    return true;
+                case "finishDecoReward":
+                    FindObject("decoration", Str(action["instance_id"]))["next_charge_time"] = Now;
+                    return true;
                 case "collectEventbuildingReward":
                 case "getEventbuildingNextReward":
                 case "collectChamberDeco":
@@ -427,6 +462,13 @@ namespace Quatatia.Server
                         supplier["quarries_left"] = Math.Max(0, (int)supplier["quarries_left"] - 1);
                     }
                     // Harvests read the supplier's next random rewards.
+                    data = new JsonObject { ["next_rewards"] = new JsonArray() };
+                    return true;
+                case "harvestMaterialSupplierWithEnergy":
+                    // Every quarry left is harvested at once for the energy the client spent.
+                    AddProducts(action["products"] as JsonArray, 1);
+                    FindObject("material_suppliers", Str(action["instance_id"]))["quarries_left"] = 0;
+                    User["energy"] = Math.Max(0, (int)(ToDouble(action["user_energy"]) - ToDouble(action["energy_needed"])));
                     data = new JsonObject { ["next_rewards"] = new JsonArray() };
                     return true;
                 case "collectProductsSlot":
@@ -462,9 +504,28 @@ namespace Quatatia.Server
                     }
                     return true;
                 case "removeProductsFromWarehouse":
+                    AddProduct(Str(action["product_id"]), -(int)action["amount"]);
+                    return true;
                 case "convertProductToFood":
+                    AddProduct(Str(action["product_id"]), -(int)action["amount"]);
+                    double food = ToDouble(Park["current_food"]) + ToDouble(ProductTemplate(Str(action["product_id"]))["food_value"]) * (int)action["amount"];
+                    Park["current_food"] = Math.Min(food, ToDouble(Park["max_food"]));
+                    return true;
                 case "usePotion":
                     AddProduct(Str(action["product_id"]), -(int)action["amount"]);
+                    foreach (JsonNode effect in ProductTemplate(Str(action["product_id"]))["potion_effects"] as JsonArray ?? new JsonArray())
+                    {
+                        if (Str(effect["type"]) == "Energy")
+                        {
+                            User["energy"] = Math.Min((int)User["max_energy"], (int)User["energy"] + (int)ToDouble(effect["amount"]) * (int)action["amount"]);
+                        }
+                    }
+                    return true;
+                case "convertProduct":
+                    JsonNode convertible = ProductTemplate(Str(action["product_id"]))["convertible_info"];
+                    int input = (int)action["input"];
+                    AddProduct(Str(action["product_id"]), -input);
+                    AddProduct(Str(convertible["result"]), input / (int)convertible["required_amount"] * (int)convertible["result_amount"]);
                     return true;
                 case "addMaterialToConstruction":
                     AddProduct(Str(action["product_id"]), -(int)action["amount"]);
@@ -530,6 +591,16 @@ namespace Quatatia.Server
                     }
                     // Decorations and pets answer when their next reward is due.
                     data = new JsonObject { ["next_charge_time"] = Now + 3600, ["next_rewards"] = new JsonArray(), ["times_used"] = 0 };
+                    if (kind.Key == "decoration")
+                    {
+                        // A decoration draws its first reward from its template and is due after its charge time.
+                        JsonObject template = FindById(_data["prototypes"]["decorations"] as JsonArray, Str(action["prototype_id"]));
+                        JsonArray possible = template["possible_rewards"] as JsonArray ?? new JsonArray();
+                        created["next_rewards"] = possible.Count > 0 ? new JsonArray(Copy(possible[0])) : new JsonArray();
+                        created["next_charge_time"] = Now + (int)template["charge_time"];
+                        created["times_used"] = 0;
+                        data = new JsonObject { ["next_charge_time"] = Copy(created["next_charge_time"]), ["next_rewards"] = Copy(created["next_rewards"]), ["times_used"] = 0 };
+                    }
                 }
                 else if (verb == "update")
                 {
@@ -648,6 +719,49 @@ namespace Quatatia.Server
         }
 
         /// <summary>
+        /// Grants the park object's drawn rewards and draws the next ones from its template's
+        /// possible_rewards in turn; the charge time grows by a tenth per use.
+        /// </summary>
+        private JsonNode CollectRandomReward(string list, string prototypes, string instanceId, string prototypeId)
+        {
+            JsonObject target = FindObject(list, instanceId);
+            JsonObject template = FindById(_data["prototypes"][prototypes] as JsonArray, prototypeId);
+            int used = target["times_used"] != null ? (int)target["times_used"] : 0;
+            GrantRewards(target["next_rewards"] as JsonArray);
+            JsonArray possible = template["possible_rewards"] as JsonArray ?? new JsonArray();
+            target["next_rewards"] = possible.Count > 0 ? new JsonArray(Copy(possible[used % possible.Count])) : new JsonArray();
+            target["times_used"] = used + 1;
+            int charge = (int)template["charge_time"];
+            target["next_charge_time"] = Now + charge + charge / 10 * (used + 1);
+            return new JsonObject { ["next_charge_time"] = Copy(target["next_charge_time"]), ["next_rewards"] = Copy(target["next_rewards"]) };
+        }
+
+        /// <summary>
+        /// A ranking of each type and filter: the user and the friends by evolevel, points from
+        /// the statistic of the type.
+        /// </summary>
+        private JsonNode Highscores()
+        {
+            var lists = new JsonArray();
+            foreach (string type in new[] { "Deco", "Relish", "Nature", "Produce", "Build" })
+            {
+                foreach (string filter in new[] { "Evolevel", "Friends" })
+                {
+                    var players = new[] { User }.Concat(filter == "Friends" ? _data["friends"].AsArray().Select(f => f.AsObject()) : Enumerable.Empty<JsonObject>())
+                        .OrderByDescending(u => u["evolevel"] != null ? (int)u["evolevel"] : 0).ToList();
+                    var entries = new JsonArray();
+                    for (int i = 0; i < players.Count; i++)
+                    {
+                        JsonNode points = players[i]["statistics"] != null ? players[i]["statistics"][type.ToLowerInvariant() + "_points"] : null;
+                        entries.Add(new JsonObject { ["rank"] = i + 1, ["rank_diff"] = 0, ["login"] = Copy(players[i]["login"]), ["evolevel"] = Copy(players[i]["evolevel"]), ["points"] = points != null ? (int)points : 0 });
+                    }
+                    lists.Add(new JsonObject { ["type"] = type, ["filter"] = filter, ["user"] = entries });
+                }
+            }
+            return new JsonObject { ["highscores"] = lists, ["next_update"] = Now + 3600 };
+        }
+
+        /// <summary>
         /// The gift of the day once the user's next_daily_gift time has come: the daily gifts in
         /// turn, granted here, the next one a day later; null before then.
         /// </summary>
@@ -735,6 +849,11 @@ namespace Quatatia.Server
                 User["warehouse"]["products"].AsArray().Add(entry);
             }
             entry["count"] = Math.Max(0, (int)entry["count"] + amount);
+        }
+
+        private JsonObject ProductTemplate(string productId)
+        {
+            return FindById(_data["products"]["products"] as JsonArray, productId);
         }
 
         private JsonObject WarehouseEntry(string productId)

@@ -34,7 +34,8 @@ namespace Quatatia.Server
                 gameObjects.Add(new XElement("gameobject",
                     new XAttribute("id", (string)gameObject["id"]),
                     new XAttribute("type", (string)gameObject["type"]),
-                    new XElement("occupation", Rect(0, 0, (int)gameObject["width"], (int)gameObject["height"]))));
+                    new XElement("occupation", Rect(0, 0, (int)gameObject["width"], (int)gameObject["height"])),
+                    CellSet("validCells", gameObject["valid"]), CellSet("entranceCells", gameObject["entrance"])));
             }
             manifest.Add(gameObjects);
 
@@ -66,6 +67,12 @@ namespace Quatatia.Server
             }
 
             return manifest.ToString();
+        }
+
+        // An enclosure's inner and entrance cells, when the game object has them.
+        private static XElement CellSet(string name, JsonNode rect)
+        {
+            return rect == null ? null : new XElement(name, Rect((int)rect["x"], (int)rect["y"], (int)rect["width"], (int)rect["height"]));
         }
 
         private static XElement Rect(int x, int y, int width, int height)

@@ -46,6 +46,8 @@ namespace UnityEngine
 
 		public static event LogCallback logMessageReceived;
 
+		internal static void ClearLogHandlers() { logMessageReceived = null; }
+
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static bool isEditor { get { return false; } }

@@ -101,6 +101,7 @@ namespace UnityEngine
 			_invokes.Clear();
 			_pendingDestroys.Clear();
 			Resources.ClearCache();
+			Application.ClearLogHandlers();
 			Time.ResetClock();
 			QuitRequested = false;
 		}

@@ -1,9 +1,15 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.WebServices;
+using GalsaNia.Quatatia.Games.Stonies;
 using GalsaNia.Quatatia.Helper;
+using GalsaNia.Quatatia.Modules.Agents;
 using GalsaNia.Quatatia.Modules.Agriculture;
 using GalsaNia.Quatatia.Modules.Agriculture.Park;
+using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Extension;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Mongo;
@@ -12,9 +18,9 @@ using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.ValueObjects;
+using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Quatatia.WebServices.Batches;
 using GalsaNia.Quatatia.WebServices.DataTransfer;
-using System.Collections.Generic;
 using Quatatia.Tests.Support;
 using UnityEngine;
 using Xunit;
@@ -29,11 +35,15 @@ namespace Quatatia.Tests.Game
         private const string Seed = "product_seed_berry";
         private const string Berries = "product_berries";
 
-        private static GameServices Start()
+        private static GameServices Start(Action<JsonObject> moreData = null)
         {
             var game = new GameServices(withServer: true);
-            Play.ForgetCachedServices();
+            Play.ForgetEarlierGames();
             var data = game.Server.State.Data;
+            if (moreData != null)
+            {
+                moreData(data);
+            }
             // The seed's own values sit in its "seed" block, which names neither the product nor the skin.
             Play.Add(data["products"]["products"],
                 "{\"_id\":\"" + Seed + "\",\"categories\":[\"Seed\"],\"skin\":\"seed_berry\",\"product_value\":1,\"evolevel\":1," +
@@ -44,6 +54,7 @@ namespace Quatatia.Tests.Game
 
             game.LoadManifest("<manifest><gameobjects>" +
                 "<gameobject id=\"field_small\" type=\"field\"><occupation><rect x=\"0\" y=\"0\" width=\"2\" height=\"2\"/></occupation></gameobject>" +
+                "<gameobject id=\"male\" type=\"worker\"><occupation><rect x=\"0\" y=\"0\" width=\"1\" height=\"1\"/></occupation></gameobject>" +
                 "</gameobjects><extensions><extension id=\"Level01\"><rect x=\"40\" y=\"60\" width=\"60\" height=\"60\"/></extension></extensions></manifest>");
             game.Get<IInitializableFactoryManager>().HandlePrototypes(game.Get<IJsonConverter>().DeserializeObject<GetGamePrototypesResponse>(
                 "{\"animals\":[],\"decorations\":[],\"pets\":[],\"enclosures\":[],\"materialSuppliers\":[],\"constructions\":[],\"containers\":[],\"buildings\":[]," +
@@ -117,9 +128,10 @@ namespace Quatatia.Tests.Game
                 var berriesBefore = products.GetProductCount(Berries);
                 var serverBerriesBefore = game.Server.State.ProductCount(Berries);
 
-                // A full warehouse keeps the crop on the field.
-                var free = products.GetWarehouse().MaxSpace - products.GetWarehouse().Products.Where(p => !p.ProductTemplate.Categories.Contains(ProductCategory.IgnoreWarehouseSpace)).Sum(p => p.Count);
-                products.DecreaseWarehouseSpace(free - 5);
+                // A full warehouse (room for 5 of the 6 berries) keeps the crop on the field.
+                var warehouse = products.GetWarehouse();
+                var used = warehouse.Products.Where(p => !p.ProductTemplate.Categories.Contains(ProductCategory.IgnoreWarehouseSpace)).Sum(p => p.Count);
+                products.DecreaseWarehouseSpace(warehouse.MaxSpace - used - 5);
                 field.CommitPinAction(PinTemplate.PIN_FINISH);
                 Assert.Equal(Seed, field.Data.CurrentSeed);
                 Assert.Equal(berriesBefore, products.GetProductCount(Berries));
@@ -135,6 +147,53 @@ namespace Quatatia.Tests.Game
 
                 Play.SendBatch(game);
                 Assert.Equal(serverBerriesBefore + 6, game.Server.State.ProductCount(Berries));
+            }
+        }
+
+        [Fact]
+        public void AFarmerOfTheParkComesWithHisColoursAndSkillAndWorksTheFieldFasterByIt()
+        {
+            // The server's employees get the crops skill (a quarter a level), the first one at level 2.
+            using (var game = Start(data =>
+            {
+                Play.Add(data["employee_prototypes"]["SkillInfos"], "{\"_id\":\"skill_crops\",\"skill_type\":\"farming_crops\",\"bonus_per_level\":0.25,\"max_level\":3}");
+                data["park"]["employees"][0]["skills"] = JsonNode.Parse("[{\"skill_id\":\"skill_crops\",\"level\":2}]");
+            }))
+            {
+                var employees = game.Get<IEmployeeManager>();
+                Play.Initialize(game, employees);
+                VOPark park = null;
+                game.Get<ParkService>().getCompleteParkOfUser.Call(response => park = response.park, error => { }, "user_1");
+                Play.RunUntil(game, () => park != null);
+
+                // The employee as the server holds it: its colours, and its skill on the manager's template.
+                var farmer = park.Employees.Single(e => e.Id == "emp_1");
+                Assert.Equal(new[] { 0.4f, 0.25f, 0.1f }, farmer.Colors.HairRGB);
+                Assert.Equal(new[] { 0.8f, 0.8f, 0.2f }, farmer.Colors.AccessoryRGB);
+                var skill = Assert.Single(farmer.Skills);
+                Assert.Same(employees.GetSkillTemplate("skill_crops"), skill.Template);
+                Assert.Equal(2, skill.Level);
+                Assert.Empty(park.Employees.Single(e => e.Id == "emp_2").Skills);
+
+                // As the park spawns it: the figure wears the server's colours.
+                var own = game.Get<IInstanceManager>().Own;
+                var worker = ((StoniesFactoryManager)game.Get<IFactoryManager>()).GetWorkerFactory().CreateEntity("male", own.PathNetwork, farmer);
+                own.EntityManager.AddEntity(worker);
+                Assert.Equal(new Color(0.9f, 0.75f, 0.6f), worker.GetModule<ColorSchemeModule>().SkinColor);
+
+                // At the field his skill counts: he works half again as fast.
+                var field = PlaceField(game, new VOField { CurrentSeed = Seed });
+                worker.GetModule<EmployeeDataProvider>().Assign(field.Owner.GetModule<WorkingPlaceAssignmentModule>());
+                Assert.True(farmer.IsWorking);
+                Assert.Equal(1.5f, farmer.GetWorkBonus(), 3);
+                Assert.InRange(Remaining(field), 398, 400);
+
+                // Harvested, the field lets him go.
+                field.Data.CompletionTime = EpochTime.NOW();
+                field.CommitPinAction(PinTemplate.PIN_FINISH);
+                Assert.Null(field.Data.CurrentSeed);
+                Assert.False(farmer.IsWorking);
+                Assert.Equal(1f, farmer.GetWorkBonus(), 3);
             }
         }
 
@@ -158,11 +217,14 @@ namespace Quatatia.Tests.Game
                 field.HandleDrop(InWarehouse(game, Seed));
                 Assert.Equal(3, products.GetProductCount(Seed));
                 Assert.Equal(Seed, field.Data.CurrentSeed);
+                // The seed's product lends it its skin.
+                Assert.Equal("Products/seed_berry", field.CurrentSeed.Skin);
                 Assert.Null(field.CompletionTime);
                 field.UpdateSimulation();
                 Assert.True(field.HasVisualState("level1"));
                 var added = game.Get<IBatchManager>().LazyBatch.Entries.Last().Data;
-                Assert.Equal(new object[] { "addSeed", "field_1", Seed, 2 }, new[] { added["command_name"], added["instance_id"].ToString(), ((MongoId)added["product_id"]).Value, added["amount"] });
+                Assert.Equal(new object[] { "addSeed", "field_1", Seed, 2 },
+                    new[] { added["command_name"], added["instance_id"].ToString(), ((MongoId)added["product_id"]).Value, added["amount"] });
 
                 // One seed a field: a second one is refused.
                 field.HandleDrop(InWarehouse(game, Seed));

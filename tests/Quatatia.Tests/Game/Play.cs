@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using GalsaNia.Assets.Quatatia.Helper;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
-using GalsaNia.Assets.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.WebServices.Batches;
 using Quatatia.Tests.Support;
@@ -25,8 +25,10 @@ namespace Quatatia.Tests.Game
     // batch sent and answered.
     internal static class Play
     {
-        // Loca and Const keep the first locator's services in static fields.
-        public static void ForgetCachedServices()
+        // What earlier games leave in static state: Loca and Const keep the first locator's services, and a
+        // started game's Bootstrap stays a listener of the log after its scene is gone (the player's process
+        // would end with it), turning any logged exception into the old game's error handling.
+        public static void ForgetEarlierGames()
         {
             foreach (var type in new[] { typeof(Loca), typeof(Const) })
             {
@@ -35,6 +37,7 @@ namespace Quatatia.Tests.Game
                     field.SetValue(null, null);
                 }
             }
+            typeof(Application).GetField("logMessageReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
         public static void Add(JsonNode list, string json)
@@ -85,10 +88,16 @@ namespace Quatatia.Tests.Game
         }
 
         // The parts of the start scene that the park's objects reach for (Host.CreateScene builds them for the
-        // program): the main camera, the canvas of pins and in-game infos, the pins' manager with a blank prefab
-        // per pin type, and the warehouse widget's target for products flying in.
+        // program): Bootstrap's instance, the main camera, the canvas of pins and in-game infos, the pins' manager
+        // with a blank prefab per pin type, and the warehouse widget's target for products flying in.
         public static void Scene()
         {
+            // Bootstrap's instance, not awake (its services are the test's): the game's random numbers.
+            var bootstrap = new GameObject("Bootstrap");
+            bootstrap.SetActive(false);
+            typeof(Bootstrap).GetProperty("Instance").SetValue(null, bootstrap.AddComponent<Bootstrap>());
+            typeof(Bootstrap).GetProperty("Random").SetValue(Bootstrap.Instance, new System.Random(1));
+
             new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             var infos = new GameObject("UI - Infos", typeof(RectTransform), typeof(Canvas));
             new GameObject("Pins", typeof(RectTransform), typeof(Canvas)).transform.SetParent(infos.transform, false);
@@ -117,7 +126,8 @@ namespace Quatatia.Tests.Game
             var warehouse = new GameObject("Warehouse", typeof(Animator));
             warehouse.SetActive(false);
             WarehouseWidget.Instance = warehouse.AddComponent<WarehouseWidget>();
-            typeof(WarehouseWidget).GetField("_animator", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(WarehouseWidget.Instance, warehouse.GetComponent<Animator>());
+            typeof(WarehouseWidget).GetField("_animator", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(WarehouseWidget.Instance, warehouse.GetComponent<Animator>());
             WarehouseWidget.STATIC_DROP_TARGET = new GameObject("Drop").transform;
         }
 

@@ -80,7 +80,7 @@ namespace GalsaNia.Quatatia.Modules.Agriculture.Park
             ShowOnScreen = false
         };
 
-        public float DropBonus { get; set; }
+        public float DropBonus { get { return WorkingPlaceData.DropBonus; } set { WorkingPlaceData.DropBonus = value; } }
 
         /// <summary>
         /// This is null while no seed is planted, so callers must check it before reading seed
