@@ -1,0 +1,107 @@
+using System;
+using System.Linq;
+using GalsaNia.Core.Game.Entities;
+using GalsaNia.Quatatia.Modules.Employees;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.MaterialSupplier;
+using GalsaNia.Quatatia.Modules.Employees.Commands;
+using GalsaNia.Core.Messages;
+using UnityEngine;
+using Quatatia.Player;
+using Quatatia.Tests.Support;
+using Xunit;
+
+namespace Quatatia.Tests.Jobs
+{
+    [Collection(StartedGameCollection.Name)]
+    public class EmployeeTests
+    {
+        private readonly StartedGame _game;
+        private readonly int _logStart;
+
+        public EmployeeTests(StartedGame game)
+        {
+            _game = game;
+            _logStart = game.Log.Count;
+            WorkerPrefabs(game);
+        }
+
+        // Job 22: when the park may take in an outsider, the next sim tick spawns one; the server stores it.
+        [Fact]
+        public void ANewEmployeeArrivesWhenTheParkMaySpawnOne()
+        {
+            var manager = _game.Get<IEmployeeManager>();
+            var park = _game.Get<IInstanceManager>().Own.ParkManager.ParkData;
+            int before = manager.GetEmployees().Count(), onServer = Employees().Count, population = park.CurrentPopulation;
+
+            park.MaySpawnExternalStoniesCounter++;
+            var popups = Acts.Popups(_game, () => RunUntil(() => Employees().Count == onServer + 1), p => p.PopupType == typeof(NewEmployeeNotification));
+            Acts.CloseAllPopups(_game);
+            Assert.Same(manager.GetEmployees().Last(), ((NewEmployeeNotifcationData)popups.Single().Data).Employee);
+            Assert.Equal(before + 1, manager.GetEmployees().Count());
+            Assert.Equal(population + 1, park.CurrentPopulation);
+            Assert.Equal(0, park.MaySpawnExternalStoniesCounter);
+            var added = manager.GetEmployees().Last();
+            Assert.Equal(added.Id.ToString(), (string)Employees().Last()["_id"]);
+            Assert.NotNull(manager.GetEmployeeEntity(added));
+        }
+
+        // Job 23: an idle employee is sent to a tree (as the choose-job menu does) and called back from the
+        // context menu; the server records the working place and clears it again.
+        [Fact]
+        public void AnEmployeeIsAssignedToATreeAndCalledBack()
+        {
+            var own = _game.Get<IInstanceManager>().Own;
+            var tree = own.EntityManager.GetEntities().First(e => e.HasModule<MaterialSupplierDataProvider>()).GetModule<WorkingPlaceAssignmentModule>();
+            var employee = own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => !e.IsAssigned);
+
+            tree.Assign(employee);
+            RunUntil(() => (string)ServerEmployee(employee)["working_place_id"] == tree.WorkingPlaceId);
+            Assert.Same(tree, employee.CurrentAssignment);
+            Assert.Contains(employee, tree.CurrentAssignedEmployees);
+
+            new UnassignEmployeeCommand(employee.CurrentAssignment, employee).Execute();
+            RunUntil(() => ServerEmployee(employee)["working_place_id"] == null);
+            Assert.False(employee.IsAssigned);
+            Assert.Empty(tree.CurrentAssignedEmployees);
+        }
+
+        // The worker's prefab as the render component puts it in when its asset has loaded (the manifest here
+        // describes no worker visuals): the new-employee popup portrays a copy of it, and the pins over it are
+        // ordered by its distance to the main camera, which the scene's camera component names.
+        private static void WorkerPrefabs(StartedGame game)
+        {
+            CameraComponent.MainCamera = CameraComponent.MainCamera ?? Camera.main;
+            if (_prefabs == null)
+            {
+                _prefabs = game.Get<IMessageBus>().Subscribe<EntitiesAddedMessage>(m =>
+                {
+                    foreach (var renderer in m.Entities.Where(e => e.HasModule<EmployeeDataProvider>()).Select(e => e.Renderer as MeshRenderModule))
+                    {
+                        renderer.PrefabInstance = renderer.PrefabInstance ?? new GameObject("worker");
+                    }
+                });
+            }
+        }
+
+        private static MessageSubscriptionToken _prefabs;
+
+        private System.Text.Json.Nodes.JsonNode ServerEmployee(EmployeeDataProvider employee)
+        {
+            return Employees().First(e => (string)e["_id"] == employee.Id);
+        }
+
+        private System.Text.Json.Nodes.JsonArray Employees()
+        {
+            return _game.Server.State.Park["employees"].AsArray();
+        }
+
+        // Runs frames until the condition holds; a timeout reports what the game logged meanwhile.
+        private void RunUntil(Func<bool> condition)
+        {
+            bool done;
+            try { done = Host.RunUntil(condition, TimeSpan.FromSeconds(10)); } catch (Exception e) { throw new Exception(string.Join("\n", _game.Log.Skip(_logStart)), e); }
+            Assert.True(done, "timed out\n" + string.Join("\n", _game.Log.Skip(_logStart)));
+        }
+    }
+}

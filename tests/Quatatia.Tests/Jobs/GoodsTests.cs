@@ -1,0 +1,148 @@
+using System.Linq;
+using System.Reflection;
+using GalsaNia.Core.Game.Input;
+using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.Energy.Scripts;
+using GalsaNia.Quatatia.Modules.Energy;
+using GalsaNia.Quatatia.Modules.Items.Food.Commands;
+using GalsaNia.Quatatia.Modules.Items.Food;
+using GalsaNia.Quatatia.Modules.Items.Potions;
+using GalsaNia.Quatatia.Modules.Items.Products.Commands;
+using GalsaNia.Quatatia.Modules.Items.Products.Convertibles;
+using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
+using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Modules.Needs.Scripts;
+using GalsaNia.Quatatia.Park.MaterialSupplier;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Payment;
+using Quatatia.Player;
+using Quatatia.Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Quatatia.Tests.Jobs
+{
+    [Collection(StartedGameCollection.Name)]
+    public class GoodsTests
+    {
+        private const string Premium = "product_currency_premium";
+        private readonly StartedGame _game;
+        private readonly int _logStart;
+
+        public GoodsTests(StartedGame game)
+        {
+            _game = game;
+            _logStart = game.Log.Count;
+            // The HUD's energy and food bars, where the gained amounts fly to.
+            EnergyWidget.ENERGY_WIDGET_TRANSFORM = EnergyWidget.ENERGY_WIDGET_TRANSFORM ?? new GameObject("EnergyWidget").transform;
+            NeedsWidget.FOOD_WIDGET_TRANSFORM = NeedsWidget.FOOD_WIDGET_TRANSFORM ?? new GameObject("NeedsWidget").transform;
+            Warehouse();
+        }
+
+        // The HUD's warehouse widget as the scene holds it: its references set, a drop target for each category.
+        private static WarehouseWidget Warehouse()
+        {
+            if (WarehouseWidget.Instance == null)
+            {
+                var widget = new GameObject("WarehouseWidget");
+                widget.SetActive(false);
+                var warehouse = widget.AddComponent<WarehouseWidget>();
+                warehouse.CategoryDropTargets = Enumerable.Range(0, 6).Select(i => new GameObject("Category" + i).transform).ToArray();
+                typeof(Host).GetMethod("Wire", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { warehouse, 3 });
+                widget.SetActive(true);
+            }
+            return WarehouseWidget.Instance;
+        }
+
+        // Runs frames until the condition holds; a timeout reports what the game logged meanwhile.
+        private void RunUntil(System.Func<bool> condition)
+        {
+            Assert.True(Host.RunUntil(condition, System.TimeSpan.FromSeconds(10)), "timed out\n" + string.Join("\n", _game.Log.Skip(_logStart)));
+        }
+
+        private IProductManager Products
+        {
+            get { return _game.Get<IProductManager>(); }
+        }
+
+        private IUserProduct Stack(string productId)
+        {
+            return Products.GetWarehouse().Products.Single(p => p.ProductId == productId);
+        }
+
+        // Job 15: in the energy mode the player taps a rock; its every quarry is harvested at once for energy, the
+        // stone goes to the warehouse and the rock is empty, in the game and on the server.
+        [Fact]
+        public void ARockIsHarvestedWithEnergy()
+        {
+            var rock = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<MaterialSupplierDataProvider>())
+                .First(m => m != null && m.Data.material_supplier_id == "ms_rock" && m.QuarriesLeft > 0);
+            var server = _game.Server.State;
+            int stone = server.ProductCount("product_stone"), quarries = rock.QuarriesLeft;
+            var input = _game.Get<IInputManager>();
+            server.User["energy"] = 50;
+            _game.Get<IEnergyProvider>().EnergyInfo.Energy = 50;
+            // The rock's model, which the content server's bundle does not hold, where the mana strike is shown.
+            var model = (MeshRenderModule)rock.Owner.Renderer;
+            model.PrefabInstance = model.PrefabInstance ?? new GameObject("ms_rock");
+
+            input.StartInputMode(new UseEnergyInputMode(_game.Get<IMessageBus>()));
+            input.InjectEntitySelected(rock.Owner);
+            input.StopInputMode(InputModeStop.User);
+
+            RunUntil(() => server.ProductCount("product_stone") == stone + 2 * quarries && rock.QuarriesLeft == 0);
+            Assert.Equal(stone + 2 * quarries, Products.GetProductCount("product_stone"));
+            Assert.Equal(50 - quarries, (int)server.User["energy"]);
+            Assert.Equal(50 - quarries, _game.Get<IEnergyProvider>().EnergyInfo.Energy);
+            Assert.Equal(0, (int)server.Park["material_suppliers"].AsArray().Single(m => (string)m["_id"] == rock.Id)["quarries_left"]);
+        }
+
+        // Job 19: fruit dropped on the food bar feeds the population by its food value, and a refill bought for
+        // premium fills the bar, in the game and on the server.
+        [Fact]
+        public void FoodIsEatenAndRefilledForPremium()
+        {
+            var food = _game.Get<IFoodManager>();
+            var server = _game.Server.State;
+            int fruit = server.ProductCount("product_fruit"), premium = server.ProductCount(Premium);
+            server.Park["current_food"] = (double)food.MaxFood - 20;
+            food.UpdateFood(new ProductsChanged { CurrentFood = food.MaxFood - 20 });
+
+            new ConvertProductToFoodCommand(Stack("product_fruit"), food, 2).Execute();
+            RunUntil(() => server.ProductCount("product_fruit") == fruit - 2);
+            Assert.Equal(food.MaxFood - 10, food.CurrentFood);
+            Assert.Equal(food.MaxFood - 10, (double)server.Park["current_food"]);
+
+            var refill = new BuyFoodRequest(food, _game.Get<IPaymentManager>());
+            Acts.Press(_game, Acts.Popups(_game, () => refill.ShowConfirmationPopup("", "", _ => _game.Get<IPaymentManager>().ExecuteRequest(refill)), p => p.Sender == refill).Single());
+            RunUntil(() => server.ProductCount(Premium) == premium - 10);
+            Assert.Equal(food.MaxFood, food.CurrentFood);
+            Assert.Equal(food.MaxFood, (double)server.Park["current_food"]);
+        }
+
+        // Job 20: a refill bought for premium fills the energy bar; an energy potion then adds its energy and is
+        // used up, in the game and on the server.
+        [Fact]
+        public void EnergyIsRefilledForPremiumAndRaisedByAPotion()
+        {
+            var energy = _game.Get<IEnergyProvider>();
+            var server = _game.Server.State;
+            int premium = server.ProductCount(Premium), potions = server.ProductCount("product_potion_energy");
+            server.User["energy"] = 95;
+            energy.EnergyInfo.Energy = 95;
+
+            Acts.Press(_game, Acts.Popups(_game, energy.RefillEnergy, p => p.Sender is RefillEnergyRequest).Single());
+            RunUntil(() => (int)server.User["energy"] == 100);
+            Assert.Equal(premium - 5, server.ProductCount(Premium));
+            Assert.Equal(100, energy.EnergyInfo.Energy);
+
+            server.User["energy"] = 50;
+            energy.EnergyInfo.Energy = 50;
+            _game.Get<IPotionManager>().UsePotion(Stack("product_potion_energy"));
+            RunUntil(() => server.ProductCount("product_potion_energy") == potions - 1);
+            Assert.Equal(60, (int)server.User["energy"]);
+            Assert.Equal(60, energy.EnergyInfo.Energy);
+            Assert.Equal(potions - 1, Products.GetProductCount("product_potion_energy"));
+        }
+    }
+}
