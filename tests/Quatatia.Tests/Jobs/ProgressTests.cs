@@ -107,8 +107,13 @@ namespace Quatatia.Tests.Jobs
             state.Park["last_sim_update"] = 0;
 
             PlayOneSimulationStep();
+            // An answer to a step sent before the reset may come first: then the next step is the test's.
+            if (state.Park["last_sim_update"].ToJsonString() == "0")
+            {
+                PlayOneSimulationStep();
+            }
 
-            Assert.True((long)state.Park["last_sim_update"] >= DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60);
+            Assert.True(long.Parse(state.Park["last_sim_update"].ToJsonString()) >= DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60);
         }
 
         // Job 46: a gift event: once the player is told, the server grants its start reward; the
