@@ -273,7 +273,7 @@ namespace Quatatia.Player
 
         // Gives each unset serialized reference of a scene object a blank object of its type, and so on down
         // to a few levels; the engine's own components get their references set the same way.
-        private static void Wire(Component component, int depth = 3)
+        public static void Wire(Component component, int depth = 3)
         {
             if (depth == 0)
             {

@@ -40,7 +40,7 @@ namespace Quatatia.Tests.Jobs
             go.SetActive(false);
             go.transform.SetParent(manager.transform, false);
             popup = go.AddComponent<T>();
-            typeof(Host).GetMethod("Wire", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { popup, 3 });
+            Host.Wire(popup);
             var buttonPrefab = (GameObject)typeof(T).GetField("ButtonPrefab").GetValue(popup);
             buttonPrefab.AddComponent<Button>();
             return popup;

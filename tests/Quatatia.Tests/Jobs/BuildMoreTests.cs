@@ -21,13 +21,11 @@ namespace Quatatia.Tests.Jobs
     public class BuildMoreTests
     {
         private readonly StartedGame _game;
-        private readonly int _logStart;
 
         public BuildMoreTests(StartedGame game)
         {
             _game = game;
-            _logStart = game.Log.Count;
-            WarehouseWidgetInScene();
+            game.WarehouseWidget();
         }
 
         // Job 12: a placed decoration is sped up for premium (as its in-game info's finish button does) and its
@@ -39,37 +37,22 @@ namespace Quatatia.Tests.Jobs
             var deco = _game.Get<IFactoryManager>().CreateEntityAndAdd(new VODecoration { decoration_id = "deco_totem", cell_x = 60, cell_y = 100 });
             var provider = deco.GetModule<DecorationDataProvider>();
             provider.CreateEntityCommand().Execute();
-            RunUntil(() => provider.Data.next_rewards != null && provider.Data.next_rewards.Count == 1);
+            _game.RunUntil(() => provider.Data.next_rewards != null && provider.Data.next_rewards.Count == 1);
             int premium = server.ProductCount(GameState.PremiumProduct), wood = server.ProductCount("product_wood");
             int ownWood = _game.Get<IProductManager>().GetProductCount("product_wood");
 
             var payment = _game.Get<IPaymentManager>();
             payment.ExecuteRequest(new FinishDecoRewardRequest(provider.Data.GetAcceleratePrice(payment.GetBuyOption(FinishDecoRewardRequest.BUY_OPTION)), provider));
-            RunUntil(() => (long)ServerObject("decoration", provider.Id)["next_charge_time"] <= GameState.Now);
+            _game.RunUntil(() => (long)ServerObject("decoration", provider.Id)["next_charge_time"] <= GameState.Now);
             Assert.Equal(premium - 1, server.ProductCount(GameState.PremiumProduct));
             // The tap collects only once the park's prefab shows the sparkle, and no park prefab exists here: the
             // command the tap runs is run instead.
             Assert.True(provider.Collectable);
             new CollectDecorationRewardCommand(provider).Execute();
 
-            RunUntil(() => server.ProductCount("product_wood") == wood + 2);
+            _game.RunUntil(() => server.ProductCount("product_wood") == wood + 2);
             Assert.Equal(ownWood + 2, _game.Get<IProductManager>().GetProductCount("product_wood"));
             Assert.False(provider.Collectable);
-        }
-
-        // The HUD's warehouse widget, where collected goods fly to, as the scene holds it (references set, a drop
-        // target for each category).
-        private static void WarehouseWidgetInScene()
-        {
-            if (WarehouseWidget.Instance == null)
-            {
-                var widget = new GameObject("WarehouseWidget");
-                widget.SetActive(false);
-                var warehouse = widget.AddComponent<WarehouseWidget>();
-                warehouse.CategoryDropTargets = Enumerable.Range(0, 6).Select(i => new GameObject("Category" + i).transform).ToArray();
-                typeof(Host).GetMethod("Wire", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { warehouse, 3 });
-                widget.SetActive(true);
-            }
         }
 
         private JsonObject ServerObject(string list, string id)
@@ -77,12 +60,5 @@ namespace Quatatia.Tests.Jobs
             return _game.Server.State.Park[list].AsArray().Select(o => o.AsObject()).FirstOrDefault(o => (string)o["_id"] == id);
         }
 
-        // Runs frames until the condition holds; a timeout reports what the game logged meanwhile.
-        private void RunUntil(Func<bool> condition)
-        {
-            bool done;
-            try { done = Host.RunUntil(condition, TimeSpan.FromSeconds(10)); } catch (Exception e) { throw new Exception(string.Join("\n", _game.Log.Skip(_logStart)), e); }
-            Assert.True(done, "timed out\n" + string.Join("\n", _game.Log.Skip(_logStart)));
-        }
     }
 }

@@ -17,12 +17,10 @@ namespace Quatatia.Tests.Jobs
     public class EmployeeTests
     {
         private readonly StartedGame _game;
-        private readonly int _logStart;
 
         public EmployeeTests(StartedGame game)
         {
             _game = game;
-            _logStart = game.Log.Count;
             WorkerPrefabs(game);
         }
 
@@ -35,7 +33,7 @@ namespace Quatatia.Tests.Jobs
             int before = manager.GetEmployees().Count(), onServer = Employees().Count, population = park.CurrentPopulation;
 
             park.MaySpawnExternalStoniesCounter++;
-            var popups = Acts.Popups(_game, () => RunUntil(() => Employees().Count == onServer + 1), p => p.PopupType == typeof(NewEmployeeNotification));
+            var popups = Acts.Popups(_game, () => _game.RunUntil(() => Employees().Count == onServer + 1), p => p.PopupType == typeof(NewEmployeeNotification));
             Acts.CloseAllPopups(_game);
             Assert.Same(manager.GetEmployees().Last(), ((NewEmployeeNotifcationData)popups.Single().Data).Employee);
             Assert.Equal(before + 1, manager.GetEmployees().Count());
@@ -56,12 +54,12 @@ namespace Quatatia.Tests.Jobs
             var employee = own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => !e.IsAssigned);
 
             tree.Assign(employee);
-            RunUntil(() => (string)ServerEmployee(employee)["working_place_id"] == tree.WorkingPlaceId);
+            _game.RunUntil(() => (string)ServerEmployee(employee)["working_place_id"] == tree.WorkingPlaceId);
             Assert.Same(tree, employee.CurrentAssignment);
             Assert.Contains(employee, tree.CurrentAssignedEmployees);
 
             new UnassignEmployeeCommand(employee.CurrentAssignment, employee).Execute();
-            RunUntil(() => ServerEmployee(employee)["working_place_id"] == null);
+            _game.RunUntil(() => ServerEmployee(employee)["working_place_id"] == null);
             Assert.False(employee.IsAssigned);
             Assert.Empty(tree.CurrentAssignedEmployees);
         }
@@ -96,12 +94,5 @@ namespace Quatatia.Tests.Jobs
             return _game.Server.State.Park["employees"].AsArray();
         }
 
-        // Runs frames until the condition holds; a timeout reports what the game logged meanwhile.
-        private void RunUntil(Func<bool> condition)
-        {
-            bool done;
-            try { done = Host.RunUntil(condition, TimeSpan.FromSeconds(10)); } catch (Exception e) { throw new Exception(string.Join("\n", _game.Log.Skip(_logStart)), e); }
-            Assert.True(done, "timed out\n" + string.Join("\n", _game.Log.Skip(_logStart)));
-        }
     }
 }

@@ -27,38 +27,16 @@ namespace Quatatia.Tests.Jobs
     {
         private const string Premium = "product_currency_premium";
         private readonly StartedGame _game;
-        private readonly int _logStart;
 
         public GoodsTests(StartedGame game)
         {
             _game = game;
-            _logStart = game.Log.Count;
             // The HUD's energy and food bars, where the gained amounts fly to.
             EnergyWidget.ENERGY_WIDGET_TRANSFORM = EnergyWidget.ENERGY_WIDGET_TRANSFORM ?? new GameObject("EnergyWidget").transform;
             NeedsWidget.FOOD_WIDGET_TRANSFORM = NeedsWidget.FOOD_WIDGET_TRANSFORM ?? new GameObject("NeedsWidget").transform;
-            Warehouse();
+            game.WarehouseWidget();
         }
 
-        // The HUD's warehouse widget as the scene holds it: its references set, a drop target for each category.
-        private static WarehouseWidget Warehouse()
-        {
-            if (WarehouseWidget.Instance == null)
-            {
-                var widget = new GameObject("WarehouseWidget");
-                widget.SetActive(false);
-                var warehouse = widget.AddComponent<WarehouseWidget>();
-                warehouse.CategoryDropTargets = Enumerable.Range(0, 6).Select(i => new GameObject("Category" + i).transform).ToArray();
-                typeof(Host).GetMethod("Wire", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { warehouse, 3 });
-                widget.SetActive(true);
-            }
-            return WarehouseWidget.Instance;
-        }
-
-        // Runs frames until the condition holds; a timeout reports what the game logged meanwhile.
-        private void RunUntil(System.Func<bool> condition)
-        {
-            Assert.True(Host.RunUntil(condition, System.TimeSpan.FromSeconds(10)), "timed out\n" + string.Join("\n", _game.Log.Skip(_logStart)));
-        }
 
         private IProductManager Products
         {
@@ -90,7 +68,7 @@ namespace Quatatia.Tests.Jobs
             input.InjectEntitySelected(rock.Owner);
             input.StopInputMode(InputModeStop.User);
 
-            RunUntil(() => server.ProductCount("product_stone") == stone + 2 * quarries && rock.QuarriesLeft == 0);
+            _game.RunUntil(() => server.ProductCount("product_stone") == stone + 2 * quarries && rock.QuarriesLeft == 0);
             Assert.Equal(stone + 2 * quarries, Products.GetProductCount("product_stone"));
             Assert.Equal(50 - quarries, (int)server.User["energy"]);
             Assert.Equal(50 - quarries, _game.Get<IEnergyProvider>().EnergyInfo.Energy);
@@ -109,13 +87,13 @@ namespace Quatatia.Tests.Jobs
             food.UpdateFood(new ProductsChanged { CurrentFood = food.MaxFood - 20 });
 
             new ConvertProductToFoodCommand(Stack("product_fruit"), food, 2).Execute();
-            RunUntil(() => server.ProductCount("product_fruit") == fruit - 2);
+            _game.RunUntil(() => server.ProductCount("product_fruit") == fruit - 2);
             Assert.Equal(food.MaxFood - 10, food.CurrentFood);
             Assert.Equal(food.MaxFood - 10, (double)server.Park["current_food"]);
 
             var refill = new BuyFoodRequest(food, _game.Get<IPaymentManager>());
             Acts.Press(_game, Acts.Popups(_game, () => refill.ShowConfirmationPopup("", "", _ => _game.Get<IPaymentManager>().ExecuteRequest(refill)), p => p.Sender == refill).Single());
-            RunUntil(() => server.ProductCount(Premium) == premium - 10);
+            _game.RunUntil(() => server.ProductCount(Premium) == premium - 10);
             Assert.Equal(food.MaxFood, food.CurrentFood);
             Assert.Equal(food.MaxFood, (double)server.Park["current_food"]);
         }
@@ -132,14 +110,14 @@ namespace Quatatia.Tests.Jobs
             energy.EnergyInfo.Energy = 95;
 
             Acts.Press(_game, Acts.Popups(_game, energy.RefillEnergy, p => p.Sender is RefillEnergyRequest).Single());
-            RunUntil(() => (int)server.User["energy"] == 100);
+            _game.RunUntil(() => (int)server.User["energy"] == 100);
             Assert.Equal(premium - 5, server.ProductCount(Premium));
             Assert.Equal(100, energy.EnergyInfo.Energy);
 
             server.User["energy"] = 50;
             energy.EnergyInfo.Energy = 50;
             _game.Get<IPotionManager>().UsePotion(Stack("product_potion_energy"));
-            RunUntil(() => server.ProductCount("product_potion_energy") == potions - 1);
+            _game.RunUntil(() => server.ProductCount("product_potion_energy") == potions - 1);
             Assert.Equal(60, (int)server.User["energy"]);
             Assert.Equal(60, energy.EnergyInfo.Energy);
             Assert.Equal(potions - 1, Products.GetProductCount("product_potion_energy"));

@@ -21,12 +21,10 @@ namespace Quatatia.Tests.Jobs
     public class ProduceTests
     {
         private readonly StartedGame _game;
-        private readonly int _logStart;
 
         public ProduceTests(StartedGame game)
         {
             _game = game;
-            _logStart = game.Log.Count;
             ProductionInfoPrefab();
         }
 
@@ -44,16 +42,16 @@ namespace Quatatia.Tests.Jobs
             int wood = server.ProductCount("product_wood"), stone = server.ProductCount("product_stone");
 
             new PlanProductionCommand(slot, conversion, data, 2).Execute();
-            RunUntil(() => (string)ServerSlot(data)["product_conversion_id"] == conversion.Id);
+            _game.RunUntil(() => (string)ServerSlot(data)["product_conversion_id"] == conversion.Id);
             // The player closes the slot's in-game info and starts from the production window.
             _game.Get<IMessageBus>().Publish(new HideIngameInfoMessage(this, typeof(ProductionIngameInfo), workshop, true));
             manager.StartProduction(slot, workshop);
-            RunUntil(() => server.ProductCount("product_wood") == wood - 4);
+            _game.RunUntil(() => server.ProductCount("product_wood") == wood - 4);
             Assert.Equal(stone - 2, server.ProductCount("product_stone"));
             Assert.Equal(wood - 4, _game.Get<IProductManager>().GetProductCount("product_wood"));
 
             manager.CancelProduction(slot, workshop, false);
-            RunUntil(() => ServerSlot(data)["product_conversion_id"] == null);
+            _game.RunUntil(() => ServerSlot(data)["product_conversion_id"] == null);
             Assert.False(slot.Started);
             Assert.Null(slot.ProductConversion);
         }
@@ -74,17 +72,10 @@ namespace Quatatia.Tests.Jobs
         // The host's wiring of a scene object's unset references with blank objects.
         private static T Wire<T>(T component) where T : Component
         {
-            typeof(Host).GetMethod("Wire", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { component, 3 });
+            Host.Wire(component);
             return component;
         }
 
-        // Runs frames until the condition holds; a timeout reports what the game logged meanwhile.
-        private void RunUntil(Func<bool> condition)
-        {
-            bool done;
-            try { done = Host.RunUntil(condition, TimeSpan.FromSeconds(10)); } catch (Exception e) { throw new Exception(string.Join("\n", _game.Log.Skip(_logStart)), e); }
-            Assert.True(done, "timed out\n" + string.Join("\n", _game.Log.Skip(_logStart)));
-        }
 
         private GameEntity Entity<T>()
         {

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Commands;
+using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
 using Quatatia.Player;
 using Quatatia.Server;
 using UnityEngine;
@@ -45,10 +47,34 @@ namespace Quatatia.Tests.Support
             return ServiceLocator.Instance.GetService<T>();
         }
 
-        // Runs frames, giving the network time between them, until the condition holds.
+        // Runs frames, giving the network time between them, until the condition holds; a time-out or an
+        // exception reports what the game logged last.
         public void RunUntil(Func<bool> condition)
         {
-            Assert.True(Host.RunUntil(condition, TimeSpan.FromSeconds(10)), "timed out");
+            bool done;
+            try { done = Host.RunUntil(condition, TimeSpan.FromSeconds(10)); } catch (Exception e) { throw new Exception(RecentLog(), e); }
+            Assert.True(done, "timed out\n" + RecentLog());
+        }
+
+        // The HUD's warehouse widget, where collected goods fly to, as the scene holds it: its references set, a
+        // drop target for each category.
+        public WarehouseWidget WarehouseWidget()
+        {
+            if (GalsaNia.Quatatia.Modules.Items.Products.Scripts.WarehouseWidget.Instance == null)
+            {
+                var widget = new GameObject("WarehouseWidget");
+                widget.SetActive(false);
+                var warehouse = widget.AddComponent<WarehouseWidget>();
+                warehouse.CategoryDropTargets = Enumerable.Range(0, 6).Select(i => new GameObject("Category" + i).transform).ToArray();
+                Host.Wire(warehouse);
+                widget.SetActive(true);
+            }
+            return GalsaNia.Quatatia.Modules.Items.Products.Scripts.WarehouseWidget.Instance;
+        }
+
+        private string RecentLog()
+        {
+            return string.Join("\n", Log.Skip(Math.Max(0, Log.Count - 60)));
         }
 
         public void Dispose()
