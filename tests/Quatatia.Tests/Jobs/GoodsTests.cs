@@ -87,7 +87,8 @@ namespace Quatatia.Tests.Jobs
             food.UpdateFood(new ProductsChanged { CurrentFood = food.MaxFood - 20 });
 
             new ConvertProductToFoodCommand(Stack("product_fruit"), food, 2).Execute();
-            _game.RunUntil(() => server.ProductCount("product_fruit") == fruit - 2);
+            // The server changes before its answer reaches the game: wait for both.
+            _game.RunUntil(() => server.ProductCount("product_fruit") == fruit - 2 && food.CurrentFood == food.MaxFood - 10);
             Assert.Equal(food.MaxFood - 10, food.CurrentFood);
             Assert.Equal(food.MaxFood - 10, (double)server.Park["current_food"]);
 
