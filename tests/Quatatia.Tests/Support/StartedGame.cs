@@ -37,7 +37,7 @@ namespace Quatatia.Tests.Support
             PlayerPrefs.DeleteAll();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "Quatatia.Tests", Guid.NewGuid().ToString("N"));
             Application.logMessageReceived += OnLog;
-            Server = new GameServer(8642, GameServer.DefaultDataFile);
+            Server = new GameServer(GameServer.ReadPort(null), GameServer.DefaultDataFile);
             Server.Start();
             Started = Host.StartGame(TimeSpan.FromSeconds(60), Log.Add);
         }
