@@ -402,6 +402,7 @@ namespace Quatatia.Server
                     return true;
                 case "createEmployee":
                 case "createRewardExtraEmployee":
+                case "birthBaby":
                     if (name == "createRewardExtraEmployee")
                     {
                         // The user's pending extra-employee reward is settled by placing the employee.
@@ -419,6 +420,10 @@ namespace Quatatia.Server
                     employee["_id"] = Copy(action["forced_id"]);
                     Park["employees"].AsArray().Add(employee);
                     Park["current_population"] = (int)Park["current_population"] + 1;
+                    if (name == "birthBaby")
+                    {
+                        BirthBaby(employee);
+                    }
                     return true;
                 case "assignEmployeeToWorkingPlace":
                 case "buyWorkingOptionAndAssignToWorkplace":
@@ -493,8 +498,6 @@ namespace Quatatia.Server
                     AddProducts(action["granted_loot"] as JsonArray, 1);
                     return true;
                 case "startProduction":
-                case "startResearch":
-                case "startRepair":
                     AddProducts(action["spent_products"] as JsonArray, -1);
                     return true;
                 case "buyMissingProducts":
@@ -546,11 +549,195 @@ namespace Quatatia.Server
                 case "extendMaxFriendSlots":
                     User["max_friends"] = (int)User["max_friends"] + 1;
                     return true;
+                case "cancelConstruction":
+                    RemoveObject("constructions", Str(action["instance_id"]));
+                    return true;
+                case "planUpgrade":
+                    JsonObject upgradable = FindObject("buildings", Str(action["instance_id"]));
+                    upgradable["upgrades"] = upgradable["upgrades"] ?? new JsonArray();
+                    if (Upgrade(action) == null)
+                    {
+                        upgradable["upgrades"].AsArray().Add(new JsonObject { ["upgrade_id"] = Str(action["upgrade_id"]), ["completion_time"] = null, ["work_bonus"] = 0, ["working_option"] = null, ["Planned"] = true, ["Started"] = false, ["Finished"] = false });
+                    }
+                    return true;
+                case "startUpgrade":
+                    StartUpgrade(action);
+                    return true;
+                case "finishUpgrade":
+                    FinishUpgrade(action);
+                    return true;
+                case "cancelUpgrade":
+                case "abortUpgrade":
+                    FindObject("buildings", Str(action["instance_id"]))["upgrades"].AsArray().Remove(Upgrade(action));
+                    return true;
+                case "buyAccelerateUpgrade":
+                    Upgrade(action)["completion_time"] = Now;
+                    return true;
+                case "createBuilding":
+                    StorageSpace(Str(action["prototype_id"]), 1);
+                    break;
+                case "removeBuilding":
+                    StorageSpace(Str(FindObject("buildings", Str(action["instance_id"]))?["building_id"]), -1);
+                    break;
+                case "collectDecorationTimeSkipReward":
+                    TimeSkip(FindObject("decoration", Str(action["instance_id"])), FindObject("buildings", Str(action["target_instance_id"])));
+                    return true;
+                case "addSeed":
+                    JsonObject seeded = FindObject("fields", Str(action["instance_id"]));
+                    AddProduct(Str(action["product_id"]), -(int)action["amount"]);
+                    seeded["current_seed"] = Copy(action["product_id"]);
+                    seeded["completion_time"] = null;
+                    return true;
+                case "cancelSeed":
+                    JsonObject unseeded = FindObject("fields", Str(action["instance_id"]));
+                    unseeded["current_seed"] = null;
+                    unseeded["completion_time"] = null;
+                    return true;
+                case "planResearch":
+                    JsonObject planned = Slot("research_slots", action);
+                    planned["research_id"] = Copy(action["research_id"]);
+                    SetField(planned, "Planned", true);
+                    return true;
+                case "startResearch":
+                    AddProducts(action["spent_products"] as JsonArray, -1);
+                    JsonObject researching = Slot("research_slots", action);
+                    researching["research_id"] = Copy(action["research_id"]);
+                    researching["completion_time"] = null;
+                    SetField(researching, "Started", true);
+                    return true;
+                case "finishResearch":
+                    FinishResearch(Slot("research_slots", action));
+                    return true;
+                case "cancelResearch":
+                    JsonObject cancelled = Slot("research_slots", action);
+                    cancelled["research_id"] = null;
+                    EndWork(cancelled);
+                    return true;
+                case "buyFinishResearch":
+                    Slot("research_slots", action)["completion_time"] = Now;
+                    return true;
+                case "buyAccelerateHarvest":
+                    FindObject("material_suppliers", Str(action["instance_id"]))["quarry_completion_delta_time"] = Now;
+                    return true;
+                case "swapMaterialSupplierQuarries":
+                    JsonObject supplierA = FindObject("material_suppliers", Str(action["instance_id_a"]));
+                    JsonObject supplierB = FindObject("material_suppliers", Str(action["instance_id_b"]));
+                    JsonNode quarries = Copy(supplierA["quarries_left"]);
+                    supplierA["quarries_left"] = Copy(supplierB["quarries_left"]);
+                    supplierB["quarries_left"] = quarries;
+                    return true;
+                case "finishPraying":
+                case "cancelPraying":
+                    JsonObject praying = FindObject("buildings", Str(action["building_instance_id"]))["praying_slot"].AsObject();
+                    praying["completion_time"] = null;
+                    SetField(praying, "Started", false);
+                    if (name == "finishPraying")
+                    {
+                        AddProduct("product_premium_shard", (int)_data["constants"]["pray_reward"]);
+                    }
+                    return true;
+                case "convertPotion":
+                    ConvertPotion(Str(action["product_id"]), Str(action["instance_id"]));
+                    return true;
+                case "improveSkills":
+                    ImproveSkills(FindObject("employees", Str(action["instance_id"])), action["changed_skills"].AsArray());
+                    return true;
+                case "equipToEmployeeInventorySlot":
+                case "exchangeEquipmentWithWarehouse":
+                    JsonObject equipped = InventorySlot(action);
+                    JsonNode previous = Field(equipped, "Equipment");
+                    TakeEquipment(equipped, Str(action["equipment_template_id"]));
+                    if (name == "exchangeEquipmentWithWarehouse")
+                    {
+                        MoveToWarehouse(previous);
+                    }
+                    DyeClothing(equipped, Str(action["equipment_template_id"]), name == "exchangeEquipmentWithWarehouse");
+                    return true;
+                case "removeFromEmployeeInventorySlot":
+                case "lockInventorySlot":
+                    JsonObject emptied = InventorySlot(action);
+                    if (name == "lockInventorySlot")
+                    {
+                        SetField(emptied, "Locked", true);
+                    }
+                    if (Field(emptied, "Equipment") != null)
+                    {
+                        MoveToWarehouse(Field(emptied, "Equipment"));
+                        SetField(emptied, "Equipment", null);
+                        emptied["dye_color"] = "None";
+                    }
+                    return true;
+                case "unlockInventorySlot":
+                case "buyNextInventorySlot":
+                    SetField(InventorySlot(action), "Locked", false);
+                    return true;
+                case "repairEquipment":
+                    SetField(Field(InventorySlot(action), "Equipment").AsObject(), "Durability", Copy(ProductTemplate(Str(action["equipment_id"]))["durability"]));
+                    return true;
+                case "dyeSlot":
+                    AddProduct(Str(action["dye_id"]), -1);
+                    InventorySlot(action)["dye_color"] = Copy(ProductTemplate(Str(action["dye_id"]))["dyeing"]["color"]);
+                    return true;
+                case "planRepair":
+                    SetField(RepairSlot(action), "Planned", true);
+                    return true;
+                case "startRepair":
+                    AddProducts(action["spent_products"] as JsonArray, -1);
+                    SetField(RepairSlot(action), "Started", true);
+                    SetField(RepairSlot(action), "Planned", false);
+                    return true;
+                case "addProductToRepairSlot":
+                    TakeEquipment(RepairEquipmentSlot(action), Str(action["equipment_template_id"]));
+                    return true;
+                case "removeProductFromRepairSlot":
+                    MoveToWarehouse(Field(RepairEquipmentSlot(action), "Equipment"));
+                    SetField(RepairEquipmentSlot(action), "Equipment", null);
+                    return true;
+                case "collectRepairSlot":
+                    foreach (JsonNode repaired in action["equipment_slots"] as JsonArray ?? new JsonArray())
+                    {
+                        MoveToWarehouse(repaired);
+                    }
+                    foreach (JsonNode equipmentSlot in RepairSlot(action)["equipment_slots"] as JsonArray ?? new JsonArray())
+                    {
+                        SetField(equipmentSlot.AsObject(), "Equipment", null);
+                    }
+                    EndWork(RepairSlot(action));
+                    return true;
+                case "cancelRepair":
+                    EndWork(RepairSlot(action));
+                    return true;
+                case "buyFinishRepair":
+                    RepairSlot(action)["completion_time"] = Now;
+                    return true;
+                case "buyNextRepairEquipmentSlot":
+                    SetField(RepairEquipmentSlot(action), "Locked", false);
+                    return true;
+                case "assignToLivingPlace":
+                case "startFamily":
+                    JsonObject family = AssignToLivingPlace(FindObject("buildings", Str(action["building_instance_id"])), action["employee_ids"].AsArray());
+                    if (name == "startFamily")
+                    {
+                        family["baby_count"] = 0;
+                        SetField(family, "Couple", Copy(action["employee_ids"]));
+                    }
+                    return true;
+                case "confirmBabyBirth":
+                    JsonObject named = FamilyInfo(FindObject("buildings", Str(action["building_instance_id"])));
+                    named["baby_name_id"] = Copy(action["baby_name_id"]);
+                    named["baby_gender"] = Copy(action["baby_gender"]);
+                    return true;
+                case "buyFinishBabyBirth":
+                    FamilyInfo(FindObject("buildings", Str(action["instance_id"])))["baby_completion_time"] = Now;
+                    return true;
                 case "chargeBuildingWithEnergy":
                     JsonObject building = FindObject("buildings", Str(action["building_instance_id"]));
                     if (building != null)
                     {
                         building["charged"] = true;
+                        // The charge takes the energy the building's extension costs.
+                        JsonObject extension = FindById(_data["extensions"] as JsonArray, Str(building["extension_id"]));
+                        User["energy"] = Math.Max(0, (int)User["energy"] - (extension != null ? (int)extension["energy_cost"] : 0));
                     }
                     return true;
             }
@@ -676,6 +863,356 @@ namespace Quatatia.Server
             slot["product_conversion_id"] = conversionId;
             slot["Quantity"] = quantity;
             slot["completion_time"] = null;
+        }
+
+        /// <summary>
+        /// A key of a stored object as the client's binding finds it: names that the client's
+        /// classes carry without a JSON name (Locked, Started, Equipment, Durability ...) match
+        /// in any case.
+        /// </summary>
+        private static JsonNode Field(JsonNode node, string name)
+        {
+            return node.AsObject().FirstOrDefault(e => string.Equals(e.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
+        }
+
+        private static void SetField(JsonObject node, string name, JsonNode value)
+        {
+            string key = node.Select(e => e.Key).FirstOrDefault(k => string.Equals(k, name, StringComparison.OrdinalIgnoreCase));
+            node[key ?? name] = value;
+        }
+
+        /// <summary>
+        /// A research, repair or praying slot's work ends: no completion time, neither started nor planned.
+        /// </summary>
+        private static void EndWork(JsonObject slot)
+        {
+            slot["completion_time"] = null;
+            SetField(slot, "Started", false);
+            SetField(slot, "Planned", false);
+        }
+
+        /// <summary>
+        /// The building's (instance_id) upgrade of upgrade_id.
+        /// </summary>
+        private JsonObject Upgrade(JsonObject action)
+        {
+            JsonArray upgrades = FindObject("buildings", Str(action["instance_id"]))["upgrades"] as JsonArray ?? new JsonArray();
+            return upgrades.Select(u => u.AsObject()).FirstOrDefault(u => Str(u["upgrade_id"]) == Str(action["upgrade_id"]));
+        }
+
+        private JsonObject UpgradeTemplate(JsonObject building, string upgradeId)
+        {
+            JsonObject template = FindById(_data["prototypes"]["buildings"] as JsonArray, Str(building["building_id"]));
+            return template["upgrades"].AsArray().Select(u => u.AsObject()).First(u => Str(Field(u, "Id")) == upgradeId);
+        }
+
+        /// <summary>
+        /// The upgrade's products are taken and the building's current upgrade (the first planned
+        /// or started one) is started.
+        /// </summary>
+        private void StartUpgrade(JsonObject action)
+        {
+            JsonObject building = FindObject("buildings", Str(action["instance_id"]));
+            foreach (JsonNode required in UpgradeTemplate(building, Str(action["upgrade_id"]))["required_products"] as JsonArray ?? new JsonArray())
+            {
+                AddProduct(Str(required["product_id"]), -(int)ToDouble(Field(required, "Amount")));
+            }
+            JsonObject current = building["upgrades"].AsArray().Select(u => u.AsObject())
+                .First(u => (bool?)Field(u, "Planned") == true || (bool?)Field(u, "Started") == true);
+            SetField(current, "Planned", false);
+            SetField(current, "Started", true);
+        }
+
+        /// <summary>
+        /// The upgrade is finished and the building takes its stage and its boni: upgrade
+        /// production slots unlocked, the production cap raised on the building and its slots,
+        /// the user's maximum energy raised, the experience factor set for the building and the
+        /// employees who live in it.
+        /// </summary>
+        private void FinishUpgrade(JsonObject action)
+        {
+            JsonObject building = FindObject("buildings", Str(action["instance_id"]));
+            JsonObject upgrade = Upgrade(action);
+            upgrade["completion_time"] = null;
+            SetField(upgrade, "Finished", true);
+            SetField(upgrade, "Started", false);
+            JsonObject template = UpgradeTemplate(building, Str(action["upgrade_id"]));
+            building["upgrade_stage"] = Copy(Field(template, "Stage"));
+            foreach (JsonNode bonus in template["upgrade_boni"] as JsonArray ?? new JsonArray())
+            {
+                double amount = ToDouble(Field(bonus, "Amount"));
+                JsonArray slots = building["production_slots"] as JsonArray ?? new JsonArray();
+                switch (Str(Field(bonus, "Type")))
+                {
+                    case "production_slot":
+                        int unlock = (int)amount;
+                        foreach (JsonObject slot in slots.Select(o => o.AsObject()))
+                        {
+                            string type = Str(Field(slot, "Type"));
+                            if ((bool?)Field(slot, "Locked") == true && (type == "1" || string.Equals(type, "Upgrade", StringComparison.OrdinalIgnoreCase)))
+                            {
+                                SetField(slot, "Locked", false);
+                                unlock--;
+                            }
+                            if (unlock == 0)
+                            {
+                                break;
+                            }
+                        }
+                        break;
+                    case "production_cap":
+                        building["cur_max_production"] = (int)ToDouble(building["cur_max_production"] ?? 0) + (int)amount;
+                        foreach (JsonObject slot in slots.Select(o => o.AsObject()))
+                        {
+                            slot["max_production"] = Copy(building["cur_max_production"]);
+                        }
+                        break;
+                    case "energy_cap":
+                        User["max_energy"] = (int)User["max_energy"] + (int)amount;
+                        break;
+                    case "experience_factor":
+                        building["experience_factor"] = amount;
+                        foreach (JsonNode id in building["family_info"] != null ? Field(building["family_info"], "Employees") as JsonArray ?? new JsonArray() : new JsonArray())
+                        {
+                            Experience(FindObject("employees", Str(id)))["bonus_factor"] = amount;
+                        }
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A storage building raises (sign 1) or lowers (sign -1) the warehouse's max_space by its space.
+        /// </summary>
+        private void StorageSpace(string buildingId, int sign)
+        {
+            JsonObject template = FindById(_data["prototypes"]["buildings"] as JsonArray, buildingId);
+            if (template != null && Str(template["building_type"]) == "storage")
+            {
+                JsonObject warehouse = User["warehouse"].AsObject();
+                warehouse["max_space"] = (int)warehouse["max_space"] + sign * (int)template["storage_space"];
+            }
+        }
+
+        /// <summary>
+        /// A time-skip decoration's reward shortens the living place's wait for its baby to the
+        /// reward's time_factor of the time left and adds its baby_skill_points.
+        /// </summary>
+        private void TimeSkip(JsonObject decoration, JsonObject target)
+        {
+            JsonNode parameters = decoration["next_rewards"][0]["params"];
+            JsonNode family = target["family_info"];
+            if (family != null && family["baby_completion_time"] != null && (long)ToDouble(family["baby_completion_time"]) > Now)
+            {
+                long completion = (long)ToDouble(family["baby_completion_time"]);
+                family["baby_completion_time"] = completion - (long)((completion - Now) * (1 - ToDouble(parameters["time_factor"])));
+                family["baby_skill_points"] = (long)ToDouble(family["baby_skill_points"] ?? 0) + (long)ToDouble(parameters["baby_skill_points"]);
+            }
+            decoration["times_used"] = (decoration["times_used"] != null ? (int)decoration["times_used"] : 0) + 1;
+        }
+
+        /// <summary>
+        /// The research is the user's and its rewards are granted; the slot is free again.
+        /// </summary>
+        private void FinishResearch(JsonObject slot)
+        {
+            string researchId = Str(slot["research_id"]);
+            if (!User["finished_research"].AsArray().Any(r => Str(r) == researchId))
+            {
+                User["finished_research"].AsArray().Add(researchId);
+            }
+            GrantRewards(Field(FindById(_data["researches"] as JsonArray, researchId), "Rewards") as JsonArray);
+            slot["research_id"] = null;
+            EndWork(slot);
+        }
+
+        /// <summary>
+        /// A potion used on a material supplier or on a building's production slot: time skips
+        /// take seconds (Absolute) or a percentage of the time left (Relative) off a running
+        /// completion, output boosts add to the slot's quantity; the potion is used up.
+        /// </summary>
+        private void ConvertPotion(string productId, string instanceId)
+        {
+            JsonObject supplier = FindObject("material_suppliers", instanceId);
+            JsonObject target = supplier ?? (FindObject("buildings", instanceId)["production_slots"][0]).AsObject();
+            string completionKey = supplier != null ? "quarry_completion_delta_time" : "completion_time";
+            foreach (JsonNode effect in ProductTemplate(productId)["potion_effects"] as JsonArray ?? new JsonArray())
+            {
+                double amount = ToDouble(effect["amount"]);
+                bool absolute = Str(effect["mode"]) == "Absolute" || Str(effect["mode"]) == "1";
+                if (Str(effect["type"]) == "TimeSkip" && target[completionKey] != null && (long)ToDouble(target[completionKey]) > Now)
+                {
+                    long completion = (long)ToDouble(target[completionKey]);
+                    target[completionKey] = completion - (long)(absolute ? amount : (completion - Now) * amount / 100);
+                }
+                else if (Str(effect["type"]) == "Output" && supplier == null)
+                {
+                    int quantity = (int)ToDouble(Field(target, "Quantity"));
+                    SetField(target, "Quantity", quantity + (absolute ? (int)amount : (int)Math.Ceiling(quantity * amount / 100)));
+                }
+            }
+            target["potion_ids"] = target["potion_ids"] ?? new JsonArray();
+            target["potion_ids"].AsArray().Add(productId);
+            AddProduct(productId, -1);
+        }
+
+        /// <summary>
+        /// Each changed skill takes its new level; every level gained costs the employee one skill point.
+        /// </summary>
+        private void ImproveSkills(JsonObject employee, JsonArray changedSkills)
+        {
+            employee["skills"] = employee["skills"] ?? new JsonArray();
+            int used = 0;
+            foreach (JsonNode changed in changedSkills)
+            {
+                JsonNode skill = employee["skills"].AsArray().FirstOrDefault(k => Str(k["skill_id"]) == Str(Field(changed, "Id")));
+                if (skill == null)
+                {
+                    skill = new JsonObject { ["skill_id"] = Str(Field(changed, "Id")), ["level"] = 0 };
+                    employee["skills"].AsArray().Add(skill);
+                }
+                used += (int)Field(changed, "Level") - (int)skill["level"];
+                skill["level"] = (int)Field(changed, "Level");
+            }
+            Experience(employee)["points"] = (int)ToDouble(employee["experience"]["points"]) - used;
+        }
+
+        /// <summary>
+        /// The employee's inventory slot (slot_id) of the employee (employee_id).
+        /// </summary>
+        private JsonObject InventorySlot(JsonObject action)
+        {
+            JsonNode inventory = FindObject("employees", Str(action["employee_id"]))["inventory"];
+            return Field(inventory, "Slots").AsArray().Select(o => o.AsObject()).First(o => Str(o["_id"]) == Str(action["slot_id"]));
+        }
+
+        /// <summary>
+        /// The repair slot (repair_slot_id, or slot_id) of the building (building_instance_id).
+        /// </summary>
+        private JsonObject RepairSlot(JsonObject action)
+        {
+            string slotId = Str(action["repair_slot_id"] ?? action["slot_id"]);
+            JsonObject building = FindObject("buildings", Str(action["building_instance_id"]));
+            return building["repair_slots"].AsArray().Select(o => o.AsObject()).First(o => Str(o["_id"]) == slotId);
+        }
+
+        private JsonObject RepairEquipmentSlot(JsonObject action)
+        {
+            return RepairSlot(action)["equipment_slots"].AsArray().Select(o => o.AsObject()).First(o => Str(o["_id"]) == Str(action["equipment_slot_id"]));
+        }
+
+        /// <summary>
+        /// One piece of the warehouse's equipment goes into the slot with the warehouse stack's durability.
+        /// </summary>
+        private void TakeEquipment(JsonObject slot, string equipmentId)
+        {
+            JsonObject stack = WarehouseEntry(equipmentId);
+            JsonNode durability = stack != null && stack["durability"] != null ? stack["durability"] : ProductTemplate(equipmentId)["durability"];
+            SetField(slot, "Equipment", new JsonObject { ["equipment_id"] = equipmentId, ["Durability"] = Copy(durability) });
+            AddProduct(equipmentId, -1);
+        }
+
+        /// <summary>
+        /// Clothing dyed in its template takes the dye's colour; on an exchange, undyed clothing
+        /// leaves the slot without colour.
+        /// </summary>
+        private void DyeClothing(JsonObject slot, string equipmentId, bool exchange)
+        {
+            JsonArray clothing = ProductTemplate(equipmentId)["clothing"] as JsonArray;
+            string dyeId = clothing != null && clothing.Count > 0 ? Str(clothing[0]["dye_id"]) : null;
+            if (!string.IsNullOrEmpty(dyeId))
+            {
+                slot["dye_color"] = Copy(ProductTemplate(dyeId)["dyeing"]["color"]);
+            }
+            else if (clothing != null && exchange)
+            {
+                slot["dye_color"] = "None";
+            }
+        }
+
+        /// <summary>
+        /// Equipment with durability left goes back to the warehouse; the stack's durability
+        /// becomes the count-weighted average.
+        /// </summary>
+        private void MoveToWarehouse(JsonNode equipment)
+        {
+            double durability = ToDouble(Field(equipment, "Durability"));
+            if (durability > 0)
+            {
+                string equipmentId = Str(equipment["equipment_id"]);
+                int count = ProductCount(equipmentId);
+                JsonNode old = WarehouseEntry(equipmentId)?["durability"];
+                AddProduct(equipmentId, 1);
+                WarehouseEntry(equipmentId)["durability"] = count == 0 || old == null ? durability : (ToDouble(old) * count + durability) / (count + 1);
+            }
+        }
+
+        /// <summary>
+        /// The employee's experience; an employee created without one starts at none.
+        /// </summary>
+        private static JsonObject Experience(JsonObject employee)
+        {
+            if (employee["experience"] == null)
+            {
+                employee["experience"] = new JsonObject { ["current"] = 0, ["points"] = 0, ["points_total"] = 0, ["bonus_factor"] = 1 };
+            }
+            return employee["experience"].AsObject();
+        }
+
+        private JsonObject FamilyInfo(JsonObject house)
+        {
+            if (house["family_info"] == null)
+            {
+                house["family_info"] = new JsonObject { ["Employees"] = new JsonArray(), ["Couple"] = new JsonArray(), ["baby_completion_time"] = null, ["baby_count"] = 0, ["baby_skill_points"] = 0, ["baby_name_id"] = null };
+            }
+            return house["family_info"].AsObject();
+        }
+
+        /// <summary>
+        /// The employees move into the house: out of their old house's family, into this one's,
+        /// with the house's experience factor (the template's bonus_factor when it has none).
+        /// </summary>
+        private JsonObject AssignToLivingPlace(JsonObject house, JsonArray employeeIds)
+        {
+            JsonObject family = FamilyInfo(house);
+            double factor = house["experience_factor"] != null && ToDouble(house["experience_factor"]) > 0
+                ? ToDouble(house["experience_factor"])
+                : ToDouble(FindById(_data["prototypes"]["buildings"] as JsonArray, Str(house["building_id"]))["bonus_factor"]);
+            foreach (JsonNode id in employeeIds)
+            {
+                JsonObject employee = FindObject("employees", Str(id));
+                JsonObject oldHouse = employee["living_place_id"] != null ? FindObject("buildings", Str(employee["living_place_id"])) : null;
+                if (oldHouse != null)
+                {
+                    JsonArray members = Field(FamilyInfo(oldHouse), "Employees").AsArray();
+                    members.Remove(members.FirstOrDefault(m => Str(m) == Str(id)));
+                }
+                Field(family, "Employees").AsArray().Add(Str(id));
+                employee["living_place_id"] = Copy(house["_id"]);
+                Experience(employee)["bonus_factor"] = factor;
+            }
+            return family;
+        }
+
+        /// <summary>
+        /// The baby born in its family's house: its parents (the grown-ups there), its home, the
+        /// family's skill points; the family waits for no baby now. The population was counted
+        /// when the baby was announced.
+        /// </summary>
+        private void BirthBaby(JsonObject baby)
+        {
+            JsonObject house = FindObject("buildings", Str(baby["building_instance_id"]));
+            JsonObject family = FamilyInfo(house);
+            baby.Remove("building_instance_id");
+            Park["current_population"] = (int)Park["current_population"] - 1;
+            baby["parents"] = new JsonArray(Field(family, "Employees").AsArray().Where(id => (int)ToDouble(FindObject("employees", Str(id))["lifePhase"]) == 3).Select(Copy).ToArray());
+            baby["living_place_id"] = Copy(house["_id"]);
+            long points = family["baby_skill_points"] != null ? (long)ToDouble(family["baby_skill_points"]) : 0;
+            Experience(baby)["points"] = (long)ToDouble(baby["experience"]["points"]) + points;
+            baby["experience"]["points_total"] = (long)ToDouble(baby["experience"]["points_total"]) + points;
+            family["baby_completion_time"] = null;
+            Field(family, "Employees").AsArray().Add(Str(baby["_id"]));
+            family["baby_name_id"] = null;
         }
 
         /// <summary>
@@ -929,7 +1466,7 @@ namespace Quatatia.Server
 
         private static double ToDouble(JsonNode node)
         {
-            return node.GetValueKind() == System.Text.Json.JsonValueKind.String ? double.Parse((string)node, System.Globalization.CultureInfo.InvariantCulture) : (double)node;
+            return double.Parse(node.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)node : node.ToJsonString(), System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
