@@ -882,7 +882,7 @@ namespace Quatatia.Server
         }
 
         /// <summary>
-        /// A research, repair or praying slot's work ends: no completion time, neither started nor planned.
+        /// A research or repair slot's work ends: no completion time, neither started nor planned.
         /// </summary>
         private static void EndWork(JsonObject slot)
         {

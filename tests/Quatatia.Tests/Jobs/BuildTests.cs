@@ -58,13 +58,15 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(from.X, (int)ServerObject("buildings", "b_storage_1")["cell_x"]);
         }
 
-        // Job 13: a storage building raises the warehouse's capacity by its space while it stands, on the server's
-        // list of buildings, and gives it back when removed.
+        // Job 13: a storage building raises the warehouse's capacity by its space, in the game and on the server's
+        // list of buildings and account, and gives it back when removed.
         [Fact]
         public void AStorageBuildingRaisesTheWarehouseCapacityUntilItIsRemoved()
         {
             var warehouse = _game.Get<IProductManager>().GetWarehouse();
             var before = warehouse.MaxSpace;
+            var serverWarehouse = _game.Server.State.User["warehouse"];
+            int serverBefore = (int)serverWarehouse["max_space"];
             var storage = _game.Get<IFactoryManager>().CreateEntityAndAdd(new VOBuilding { building_id = "building_storage", cell_x = 50, cell_y = 110 });
             var provider = storage.GetModule<BuildingDataProvider>();
 
@@ -72,10 +74,12 @@ namespace Quatatia.Tests.Jobs
             var id = provider.Data.id;
             _game.RunUntil(() => ServerObject("buildings", id.Value) != null);
             Assert.Equal(before + 100, warehouse.MaxSpace);
+            Assert.Equal(serverBefore + 100, (int)serverWarehouse["max_space"]);
 
             provider.CommitEntityRemoval();
             _game.RunUntil(() => ServerObject("buildings", id.Value) == null);
             Assert.Equal(before, warehouse.MaxSpace);
+            Assert.Equal(serverBefore, (int)serverWarehouse["max_space"]);
         }
     }
 }
