@@ -68,9 +68,11 @@ namespace Alvario.Stonies.UI
 
         protected override void CommitInternal()
         {
-            base.CommitInternal();
-
+			// A new object: its placement goes into the data that OnSubmit's create command sends.
 			var provider = _entity.GetModule<ParkObjectDataProvider>();
+			provider.UpdatePosition();
+			_entity.CurrentState = GameEntityState.Usable;
+			_placableModule.PlacementCommit();
 
             _bus.Publish(new GameEntityBuiltMessage(this,  _entity));
 

@@ -117,7 +117,7 @@ namespace GalsaNia.Quatatia.Park
             PlaySound(_defaultSound);
         }
 
-        private void UpdatePosition()
+        public void UpdatePosition()
         {
             // With no owner the data keeps its last position.
             if (Owner == null) return;

@@ -362,6 +362,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
             }
             rewardEntity.CurrentState = GameEntityState.Active;
             ParkObjectDataProvider provider = rewardEntity.GetModule<ParkObjectDataProvider>();
+            provider.UpdatePosition();
             GrantConstructionPendingRewardCommand constructionRewardCommand = new GrantConstructionPendingRewardCommand("grantConstructionPendingReward", provider);
             constructionRewardCommand.ConstructionId = (MongoId)_pendingRewardGrant.Reward.Params["construction_id"];
             constructionRewardCommand.NewId = rewardEntity.GetModule<ParkObjectDataProvider>().Data.id;
