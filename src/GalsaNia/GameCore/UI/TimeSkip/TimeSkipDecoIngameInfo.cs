@@ -19,5 +19,11 @@ namespace GalsaNia.GameCore.UI.TimeSkip
                 SkipsLeftLabel.text = (deco.Template.MaxSkips - deco.Data.times_used).ToString();
             }
         }
+
+        // The use button: the player then taps the building that takes the time skip.
+        public void UseTimeSkip()
+        {
+            Entity.GetModule<TimeSkipDecoDataProvider>().UseTimeSkip();
+        }
     }
 }

@@ -1,8 +1,13 @@
+using System.Linq;
 using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Game.Input;
 using GalsaNia.Core.Messages;
+using GalsaNia.Core.Service;
 using GalsaNia.GameCore.UI.TimeSkip;
 using GalsaNia.Quatatia.Modules.Decoration;
+using GalsaNia.Quatatia.Modules.Decoration.Commands;
 using GalsaNia.Quatatia.Modules.Info;
+using GalsaNia.Quatatia.Modules.Rewards;
 
 namespace GalsaNia.Quatatia.Modules.Decoration
 {
@@ -43,6 +48,27 @@ namespace GalsaNia.Quatatia.Modules.Decoration
 				return true;
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// The player taps the object that takes the next skip; tapping elsewhere, or this
+		/// decoration, keeps the skip.
+		/// </summary>
+		public void UseTimeSkip()
+		{
+			if (!this.Collectable || this._currentlyCollecting)
+			{
+				return;
+			}
+			this._currentlyCollecting = true;
+			var mode = new TimeSkipRewardInputMode(this.Data.next_rewards.First(), Owner);
+			mode.OnSubmit = target =>
+			{
+				this._currentlyCollecting = false;
+				new CollectTimeSkipDecorationRewardCommand(this, target).Execute();
+			};
+			mode.OnDecline = () => this._currentlyCollecting = false;
+			ServiceLocator.Instance.GetService<IInputManager>().StartInputMode(mode);
 		}
 
 		public bool HasVisualState(string state)
