@@ -26,10 +26,11 @@ namespace Quatatia.Server
     /// data.json holds: "account" (login password), "user" (what user.getUser answers), "park" (what
     /// park.getCompleteParkOfUser answers), "prototypes" (park object templates), one entry per
     /// other start call ("constants", "localization", "evo_levels", "products", ...),
-    /// "extension_objects" (park objects that come with an extension) and "content" (manifest).
+    /// "extension_objects" (park objects that come with an extension), "friend_parks" (each friend's
+    /// park by the friend's _id) and "content" (manifest).
     /// Premium spends pay with the warehouse product product_currency_premium.
     /// </summary>
-    public class GameState
+    public partial class GameState
     {
         public const string PremiumProduct = "product_currency_premium";
         private const int PaymentFault = 1;
@@ -132,8 +133,25 @@ namespace Quatatia.Server
                 case "settings.saveSettings":
                     User["settings"] = Copy(args.Count > 0 ? args[0] : null) ?? User["settings"];
                     return true;
+                case "settings.changeEmail":
+                    bool emailChanged = Text(args, 1) == (string)_data["account"]["password"];
+                    if (emailChanged)
+                    {
+                        _data["account"]["email"] = Text(args, 0);
+                    }
+                    return new JsonObject { ["Result"] = emailChanged, ["Email"] = Text(args, 0) };
+                case "settings.changePassword":
+                    bool passwordChanged = Text(args, 0) == (string)_data["account"]["password"];
+                    if (passwordChanged)
+                    {
+                        _data["account"]["password"] = Text(args, 1);
+                    }
+                    return passwordChanged;
+                case "settings.deleteAccount":
+                    // The one account of the stand-in stays; the client starts over with a new device login.
+                    return Text(args, 0) == (string)_data["account"]["password"];
                 case "user.checkLoginExists":
-                    return string.IsNullOrEmpty(Text(args, 0)) ? -2 : 1;
+                    return string.IsNullOrEmpty(Text(args, 0)) || Text(args, 0) == (string)User["login"] || _data["friends"].AsArray().Any(f => Str(f["login"]) == Text(args, 0)) ? -2 : 1;
                 case "user.getNotifications":
                     return Copy(Notifications);
                 case "user.setNotificationFetched":
@@ -184,13 +202,16 @@ namespace Quatatia.Server
                 case "friends.getMessages":
                     return new JsonArray();
                 case "friends.createInvite":
-                    return new JsonObject { ["Success"] = false, ["IsEmail"] = false, ["login"] = Text(args, 0), ["State"] = "user_not_found", ["Email"] = null };
+                    // The stand-in knows no other player than the friends of data.json.
+                    bool isFriend = _data["friends"].AsArray().Any(f => Str(f["login"]) == Text(args, 0));
+                    return new JsonObject { ["Success"] = false, ["IsEmail"] = false, ["login"] = Text(args, 0), ["State"] = isFriend ? "Accepted" : "Unknown", ["Email"] = null };
                 case "friends.acceptInvite":
-                    return new JsonObject { ["Success"] = false, ["Reason"] = "invite_not_found" };
+                    return new JsonObject { ["Success"] = false, ["Reason"] = "Deleted" };
                 case "friends.removeInvite":
                     return false;
                 case "friends.sendMessage":
-                    return new JsonObject();
+                    // FriendMessageResult.MESSAGE_RESULT_SUCCESS
+                    return 1;
                 case "friends.jobDone":
                     return new JsonObject { ["granted_points"] = 0, ["invite_id"] = Text(args, 0) };
                 case "highscores.getUserHighscores":
@@ -268,7 +289,13 @@ namespace Quatatia.Server
         {
             if (!string.IsNullOrEmpty(userId) && userId != (string)User["_id"])
             {
-                throw new RpcException(2, "unknown user " + userId);
+                // A friend's park: "friend_parks" in data.json holds one for each friend, by the friend's _id.
+                JsonNode friendPark = _data["friend_parks"] != null ? _data["friend_parks"][userId] : null;
+                if (friendPark == null)
+                {
+                    throw new RpcException(2, "unknown user " + userId);
+                }
+                return new JsonObject { ["park"] = Copy(friendPark) };
             }
             Park["last_sim_update"] = Park["last_sim_update"] ?? Now;
             return new JsonObject { ["park"] = Copy(Park) };
@@ -342,6 +369,7 @@ namespace Quatatia.Server
             {
                 case "updateParkSimulation":
                     Park["last_sim_update"] = Now;
+                    SimulateTimeAway(action);
                     data = new JsonObject { ["payments"] = new JsonArray(), ["gifts_info"] = DailyGift(), ["baby_info"] = null, ["time_challenges"] = Copy(User["time_challenges"]) };
                     return true;
                 case "timeChallengeUserNotified":
@@ -350,7 +378,12 @@ namespace Quatatia.Server
                     UserTimeChallenge(Str(action["template_id"]))["user_notified"] = true;
                     return true;
                 case "grantTimeChallengeRewards":
-                    GrantRewards(FindById(_data["timechallenge_templates"] as JsonArray, Str(action["template_id"]))["rewards"] as JsonArray);
+                    // Only an epoch (evolevel) challenge grants its rewards on collecting; the others grant theirs before.
+                    JsonObject challengeTemplate = FindById(_data["timechallenge_templates"] as JsonArray, Str(action["template_id"]));
+                    if (Str(challengeTemplate["type"]) == "evolevel")
+                    {
+                        GrantRewards(challengeTemplate["rewards"] as JsonArray);
+                    }
                     UserTimeChallenge(Str(action["template_id"]))["state"] = 3;
                     return true;
                 case "storyTaskDone":
@@ -447,11 +480,6 @@ namespace Quatatia.Server
                     return true;
                 case "finishDecoReward":
                     FindObject("decoration", Str(action["instance_id"]))["next_charge_time"] = Now;
-                    return true;
-                case "collectEventbuildingReward":
-                case "getEventbuildingNextReward":
-                case "collectChamberDeco":
-                    data = new JsonObject { ["next_charge_time"] = Now + 3600, ["next_rewards"] = new JsonArray() };
                     return true;
                 case "harvestMaterialSupplier":
                 case "harvestMaterialSupplierWithoutEnergy":
@@ -555,6 +583,10 @@ namespace Quatatia.Server
                     return true;
             }
 
+            if (ApplyMore(name, action, ref data))
+            {
+                return true;
+            }
             return ApplyParkObjectCommand(name, action, ref data);
         }
 
@@ -704,6 +736,12 @@ namespace Quatatia.Server
                         break;
                     case "RefillEnergy":
                         User["energy"] = Copy(User["max_energy"]);
+                        break;
+                    case "RefillFood":
+                        Park["current_food"] = Copy(Park["max_food"]);
+                        break;
+                    case "PaintingBox":
+                        // The client creates the boxes with createPaintingBox.
                         break;
                     case "EvoLevel":
                         User["evolevel"] = (int)User["evolevel"] + 1;

@@ -7,7 +7,8 @@ namespace Quatatia.Server
     /// <summary>
     /// The manifest root "manifest" holds one element per manifest loader of the client:
     /// resources (files on this server), gameobjects (the cells each park object occupies),
-    /// extensions (the map area of each park extension) and bodyparts (employee looks).
+    /// extensions (the map area of each park extension), bodyparts (employee looks), tutorials
+    /// (each tutorial's type and steps) and avatars (the user's avatar ids).
     /// </summary>
     public static class Manifest
     {
@@ -65,6 +66,25 @@ namespace Quatatia.Server
                 }
                 manifest.Add(element);
             }
+
+            var tutorials = new XElement("tutorials");
+            foreach (JsonNode tutorial in content["tutorials"].AsArray())
+            {
+                var element = new XElement("tutorial", new XAttribute("type", (string)tutorial["type"]));
+                foreach (JsonNode step in tutorial["steps"].AsArray())
+                {
+                    element.Add(new XElement("tutorialstep", new XElement("stepID", (string)step)));
+                }
+                tutorials.Add(element);
+            }
+            manifest.Add(tutorials);
+
+            var avatars = new XElement("avatars");
+            foreach (JsonNode avatar in content["avatars"].AsArray())
+            {
+                avatars.Add(new XElement("avatar", new XAttribute("id", (string)avatar)));
+            }
+            manifest.Add(avatars);
 
             return manifest.ToString();
         }
