@@ -1,6 +1,8 @@
 using System.Linq;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Friends.Payment;
+using GalsaNia.Quatatia.Modules.Friends.Scripts;
+using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Payment;
 using Quatatia.Tests.Support;
@@ -39,6 +41,24 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(ownPremium - 20, _game.Get<IProductManager>().GetProductCount(Premium));
             Assert.Equal(slots + 1, friends.FriendsInfo.MaxFriendSlots);
             Assert.True(friends.HasFriendSlotsLeft);
+        }
+
+        // Job 48: the player opens a free friend slot (as FriendsWindow does), types a name no player has and sends
+        // the invite; the server answers with a state the game knows, shown as the unknown-user popup, and no friend
+        // is added on the server.
+        [Fact]
+        public void AnInviteToANameNoPlayerHasShowsTheUnknownUserPopup()
+        {
+            Acts.CloseAllPopups(_game);
+            var invite = Acts.Popups(_game, _game.Get<IFriendsManager>().Invites.OpenFriendInvite, p => p.PopupType == typeof(FriendInviteNotification)).Single();
+            _game.RunUntil(() => invite.Buttons.First().Notification != null);
+            ((FriendInviteNotification)invite.Buttons.First().Notification).InputField.text = "Nobody";
+
+            var answer = Acts.Popups(_game, () => Acts.Press(_game, invite), p => p.Data is StandardNotificationData && ((StandardNotificationData)p.Data).Content == GalsaNia.Quatatia.Services.Loca.Get("friend_invite_view_model_unknown_user"));
+            Acts.CloseAllPopups(_game);
+
+            Assert.Single(answer);
+            Assert.Empty(_game.Server.State.Data["friends"].AsArray());
         }
     }
 }
