@@ -163,7 +163,9 @@ namespace Quatatia.Server
         /// <summary>
         /// The time away as the client simulates it: from 50 seconds on, energy grows by
         /// energy_gain_per_minute per whole minute (one minute up to 120 seconds), up to the
-        /// maximum; the suppliers the client respawned have their quarries again.
+        /// maximum, and each supplier respawn timer of the user's highest extension counts down,
+        /// starting again with the time left over when it ran out; the suppliers the client
+        /// respawned have their quarries again.
         /// </summary>
         private void SimulateTimeAway(JsonObject action)
         {
@@ -172,6 +174,21 @@ namespace Quatatia.Server
             {
                 double gain = ToDouble(_data["constants"]["energy_gain_per_minute"]) * (absent > 120 ? absent / 60 : 1);
                 User["energy"] = (int)Math.Min((int)User["max_energy"], (int)User["energy"] + gain);
+                JsonNode extension = _data["extensions"].AsArray().OrderBy(e => (int)e["evo_level"])
+                    .LastOrDefault(e => Park["unlocked_extensions"].AsArray().Any(u => Str(u) == Str(e["_id"])));
+                JsonArray infos = extension != null ? extension["respawn_infos"].AsArray() : new JsonArray();
+                JsonObject remainings = Park["material_supplier_respawn_remainings"].AsObject();
+                foreach (JsonNode info in infos.Where(i => remainings[Str(i["material_supplier_id"])] == null))
+                {
+                    // The client keeps a timer for each supplier of its respawn infos, starting at the charge time.
+                    remainings[Str(info["material_supplier_id"])] = new JsonObject { ["remaining"] = Copy(info["charge_time"]) };
+                }
+                foreach (var timer in remainings.ToList())
+                {
+                    JsonNode info = infos.FirstOrDefault(i => Str(i["material_supplier_id"]) == timer.Key);
+                    int remaining = (int)timer.Value["remaining"];
+                    remainings[timer.Key] = new JsonObject { ["remaining"] = info != null && absent >= remaining ? (int)info["charge_time"] - (absent - remaining) % (int)info["charge_time"] : remaining - absent };
+                }
             }
             foreach (var respawn in action["respawns"] as JsonObject ?? new JsonObject())
             {
