@@ -378,7 +378,7 @@ namespace Quatatia.Server
                     UserTimeChallenge(Str(action["template_id"]))["user_notified"] = true;
                     return true;
                 case "grantTimeChallengeRewards":
-                    // Only an epoch (evolevel) challenge grants its rewards on collecting; the others grant theirs before.
+                    // As the client: only an epoch (evolevel) challenge grants its template's rewards on collecting.
                     JsonObject challengeTemplate = FindById(_data["timechallenge_templates"] as JsonArray, Str(action["template_id"]));
                     if (Str(challengeTemplate["type"]) == "evolevel")
                     {
