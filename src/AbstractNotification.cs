@@ -145,8 +145,8 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
 			button.Deregister();
 		}
 
-		// With an animator, teardown waits for OnCloseAnimFinished; otherwise it happens at once.
-		if (_animator && !SkipCloseAnimation)
+		// With an animator, teardown waits for OnCloseAnimFinished; otherwise, or before the popup is shown, it happens at once.
+		if (_animator && !SkipCloseAnimation && IsOpen)
 		{
 			IsOpen = false;
 		}

@@ -1,5 +1,7 @@
-// Part of the Unity engine stand-in: the device (Screen, SystemInfo) and Input, which reports no input.
+// Part of the Unity engine stand-in: the device (Screen, SystemInfo) and Input, which reports no touches and only the keys
+// the host presses (Engine.PressKey).
 using System;
+using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -82,12 +84,35 @@ namespace UnityEngine
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static Touch GetTouch(int index) { return default(Touch); }
 		public static float GetAxis(string axisName) { return 0f; }
-		public static bool GetKey(KeyCode key) { return false; }
+		private static readonly HashSet<KeyCode> _pressed = new HashSet<KeyCode>();
+		private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
+		private static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
+
+		public static bool GetKey(KeyCode key) { return _down.Contains(key); }
 		public static bool GetKey(string name) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
 		public static bool GetKeyDown(string name) { return false; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }
 		public static bool GetKeyUp(string name) { return false; }
+
+		// A key pressed by the host is down for the next frame and up in the one after.
+		internal static void Press(KeyCode key) { _pressed.Add(key); }
+
+		internal static void BeginFrame()
+		{
+			_up.Clear();
+			_up.UnionWith(_down);
+			_down.Clear();
+			_down.UnionWith(_pressed);
+			_pressed.Clear();
+		}
+
+		internal static void Reset()
+		{
+			_pressed.Clear();
+			_down.Clear();
+			_up.Clear();
+		}
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }

@@ -28,6 +28,8 @@ namespace UnityEngine
 		private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
 		private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
 		private static readonly List<PendingInvoke> _invokes = new List<PendingInvoke>();
+		private static readonly List<KeyValuePair<int, Action>> _engineCalls = new List<KeyValuePair<int, Action>>();
+		private static readonly List<KeyValuePair<Behaviour, string>> _animationEvents = new List<KeyValuePair<Behaviour, string>>();
 		private static readonly List<KeyValuePair<Object, float>> _pendingDestroys = new List<KeyValuePair<Object, float>>();
 		private static readonly Dictionary<Type, Messages> _messages = new Dictionary<Type, Messages>();
 		private static readonly Dictionary<string, MethodInfo> _namedMethods = new Dictionary<string, MethodInfo>();
@@ -38,6 +40,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.BeginFrame(FrameTime);
+			Input.BeginFrame();
 
 			foreach (var mb in _behaviours.ToArray())
 				if (ShouldRun(mb)) EnsureStarted(mb);
@@ -53,6 +56,7 @@ namespace UnityEngine
 			}
 
 			RunInvokes();
+			RunEngineCalls();
 
 			foreach (var mb in _behaviours.ToArray())
 			{
@@ -63,6 +67,8 @@ namespace UnityEngine
 
 			ResumeCoroutines(Coroutine.Wait.NextFrame);
 
+			RunAnimationEvents();
+
 			foreach (var mb in _behaviours.ToArray())
 				if (ShouldRun(mb) && mb._started) Call(mb, MessagesOf(mb).LateUpdate);
 
@@ -70,6 +76,22 @@ namespace UnityEngine
 
 			RunDestroys();
 			_behaviours.RemoveAll(b => b._destroyed);
+		}
+
+		// What Unity's player sends the scripts: focus lost/regained, pause/resume (to every running MonoBehaviour
+		// that has the message), and a key press (down in the next frame, up in the one after).
+		public static void SendApplicationFocus(bool hasFocus) { SendToAll("OnApplicationFocus", hasFocus); }
+		public static void SendApplicationPause(bool paused) { SendToAll("OnApplicationPause", paused); }
+		public static void PressKey(KeyCode key) { Input.Press(key); }
+
+		private static void SendToAll(string message, bool value)
+		{
+			foreach (var mb in _behaviours.ToArray())
+			{
+				if (!ShouldRun(mb)) continue;
+				var method = FindMessage(mb.GetType(), message, value);
+				if (method != null) Call(mb, method, method.GetParameters().Length == 1 ? new object[] { value } : null);
+			}
 		}
 
 		public static void RunFrames(int n)
@@ -99,9 +121,12 @@ namespace UnityEngine
 			_behaviours.Clear();
 			_coroutines.Clear();
 			_invokes.Clear();
+			_animationEvents.Clear();
+			_engineCalls.Clear();
 			_pendingDestroys.Clear();
 			Resources.ClearCache();
 			Application.ClearLogHandlers();
+			Input.Reset();
 			Time.ResetClock();
 			QuitRequested = false;
 		}
@@ -449,6 +474,39 @@ namespace UnityEngine
 				default:
 					return phase == Coroutine.Wait.NextFrame && ((Coroutine)co._waitFor)._done;
 			}
+		}
+
+		// What the engine's own services (the store) answer a frame later, before the frame's Update
+
+		internal static void NextFrame(Action call)
+		{
+			_engineCalls.Add(new KeyValuePair<int, Action>(Time.frameCount, call));
+		}
+
+		private static void RunEngineCalls()
+		{
+			var due = _engineCalls.FindAll(c => c.Key < Time.frameCount);
+			_engineCalls.RemoveAll(c => c.Key < Time.frameCount);
+			foreach (var call in due)
+			{
+				try { call.Value(); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
+		}
+
+		// Animation events: sent in the animation step (after Update) to the object of an animator that still plays
+
+		internal static void QueueAnimationEvent(Behaviour animator, string message)
+		{
+			_animationEvents.Add(new KeyValuePair<Behaviour, string>(animator, message));
+		}
+
+		private static void RunAnimationEvents()
+		{
+			var due = _animationEvents.ToArray();
+			_animationEvents.Clear();
+			foreach (var e in due)
+				if (!e.Key._destroyed && e.Key.isActiveAndEnabled) e.Key.gameObject.SendMessage(e.Value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// Invoke by method name

@@ -70,7 +70,7 @@ namespace UnityEngine.Networking
 		public static Texture2D GetContent(UnityWebRequest www) { return ((DownloadHandlerTexture)www.downloadHandler).texture; }
 	}
 
-	// The sound is not decoded: a blank clip.
+	// The sound is not decoded: a blank clip that lasts a second.
 	public sealed class DownloadHandlerAudioClip : DownloadHandler
 	{
 		private AudioClip _audioClip;
@@ -82,7 +82,7 @@ namespace UnityEngine.Networking
 			get
 			{
 				if (_audioClip == null && GetData() != null)
-					_audioClip = new AudioClip();
+					_audioClip = new AudioClip { length = 1f };
 				return _audioClip;
 			}
 		}

@@ -1,4 +1,5 @@
-// Part of the Unity engine stand-in: Unity IAP. The store is never available, so nothing is ever paid; only a test may plug in another store through UnityPurchasing.TestStore.
+// Part of the Unity engine stand-in: Unity IAP. The store sets up a frame later with the products asked for, and every
+// purchase fails as not paid (PaymentDeclined), so nothing is ever paid.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -142,18 +143,13 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
-		// Test hook, null by default. When a test sets it, Initialize hands the listener and the products to it
-		// instead of reporting the store as unavailable (a test may answer with OnInitialized(new StandInStoreController(...), ...)).
-		public static Action<IStoreListener, ConfigurationBuilder> TestStore;
-
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
-			if (TestStore != null) TestStore(listener, builder);
-			else listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
+			Engine.NextFrame(() => listener.OnInitialized(new StandInStoreController(listener, builder), new StandInExtensionProvider()));
 		}
 	}
 
-	// A store that lists the configured products but cannot take money: every purchase fails as PurchasingUnavailable.
+	// A store that lists the configured products but takes no money: every purchase fails as not paid, a frame later.
 	public class StandInStoreController : IStoreController
 	{
 		private readonly IStoreListener _listener;
@@ -167,7 +163,7 @@ namespace UnityEngine.Purchasing
 
 		public ProductCollection products { get; private set; }
 
-		public void InitiatePurchase(Product product) { _listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable); }
+		public void InitiatePurchase(Product product) { Engine.NextFrame(() => _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined)); }
 		public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId)); }
 		public void ConfirmPendingPurchase(Product product) { }
 	}

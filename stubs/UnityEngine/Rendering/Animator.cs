@@ -1,4 +1,7 @@
 // Part of the Unity engine stand-in: Animator and its controller types; states and parameters are kept, state time follows Time.time and Update.
+// An animator without a controller is a blank prefab's, which has no animation art: its clips take no time, and the
+// events that the art's clips send at their end (animation events, SendMessage to the object) go out in the frame's
+// animation step.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -90,6 +93,10 @@ namespace UnityEngine
 			public object Value;
 		}
 
+		// The blank art's clip events: the bool parameter, the value that plays the clip, the message its end sends
+		// (a popup's close clip).
+		private static readonly Tuple<string, bool, string>[] BlankClipEvents = { Tuple.Create("IsOpen", false, "OnCloseAnimFinished") };
+
 		private readonly List<Parameter> _parameters = new List<Parameter>();
 		private string _state;
 		private int _stateHash;
@@ -142,7 +149,14 @@ namespace UnityEngine
 			return i >= 0 && _parameters[i].Value is T ? (T)_parameters[i].Value : default(T);
 		}
 
-		public void SetBool(string name, bool value) { Set(name, AnimatorControllerParameterType.Bool, value); }
+		public void SetBool(string name, bool value)
+		{
+			bool changed = GetBool(name) != value;
+			Set(name, AnimatorControllerParameterType.Bool, value);
+			if (!changed || runtimeAnimatorController != null) return;
+			foreach (var clip in BlankClipEvents)
+				if (clip.Item1 == name && clip.Item2 == value) Engine.QueueAnimationEvent(this, clip.Item3);
+		}
 		public bool GetBool(string name) { return Get<bool>(name); }
 		public void SetFloat(string name, float value) { Set(name, AnimatorControllerParameterType.Float, value); }
 		public float GetFloat(string name) { return Get<float>(name); }

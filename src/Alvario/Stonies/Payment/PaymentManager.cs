@@ -42,6 +42,7 @@ namespace Alvario.Stonies.Payment
         private ICollection<VOPaymentItem> _paymentItems2;
         private ICollection<VOPaymentItemsConfig> _paymentItemsConfigs;
         private IPaymentModule _paymentModule;
+        private bool _retryingInitialize;
 
 	    /// <summary>
 	    /// The config call handlers are attached here, before InitializeSelf queues the request, so
@@ -152,13 +153,16 @@ namespace Alvario.Stonies.Payment
 
         /// <summary>
         /// Retries initialization on every init error while the module is still uninitialized, so a
-        /// persistent failure keeps retrying and never shows an error popup.
+        /// persistent failure keeps retrying and never shows an error popup; an error reported within
+        /// a retry (no payment config) is not retried again there.
         /// </summary>
         private void OnEventPaymentInitializingFailed(string msg)
         {
-            if (!_paymentModule.IsInitialized)
+            if (!_paymentModule.IsInitialized && !_retryingInitialize)
             {
+                _retryingInitialize = true;
                 _paymentModule.Initialize();
+                _retryingInitialize = false;
             }
         }
 

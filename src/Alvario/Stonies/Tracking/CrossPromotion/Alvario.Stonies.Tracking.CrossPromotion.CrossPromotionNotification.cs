@@ -50,7 +50,7 @@ namespace Alvario.Stonies.Tracking.CrossPromotion
 
             // Replaces the callbacks on PointerDown entries with empty ones, which drops their
             // listeners.
-            foreach (var trigger in GetComponentInChildren<EventTrigger>().triggers)
+            foreach (var trigger in GetComponentInChildren<EventTrigger>(true).triggers)
             {
                 if (trigger.eventID == EventTriggerType.PointerDown)
                 {

@@ -92,15 +92,16 @@ namespace GalsaNia.Quatatia.Modules.Sound
 
             while (_playQueue.Count > 0)
             {
-                var request = _playQueue.Dequeue();
+                var request = _playQueue.Peek();
 
                 if (!_soundRepository.Contains(request.Name))
                 {
                     Logger.Log("[Sound] Audioclip not found - \"" + request.Name + "\"", LogLevel.Warning);
-                    // The first request that cannot play ends this update, and that request is
-                    // discarded, not kept for later.
+                    // The first request that cannot play ends this update; it stays queued until its
+                    // clip has loaded or it expires.
                     return true;
                 }
+                _playQueue.Dequeue();
 
                 var source = request.Source;
                 if (source == null)
