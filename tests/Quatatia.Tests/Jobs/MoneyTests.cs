@@ -115,7 +115,8 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 60: a premium spend the balance does not cover is refused by the game before anything is sent; the
-        // balance and the thing to buy stay as they are.
+        // balance and the thing to buy stay as they are. The popup's "to bank" button turns to the bank's store,
+        // which has no payment config to sell, so nothing is paid.
         [Fact]
         public void APremiumSpendAboveTheBalanceIsRefused()
         {
@@ -125,9 +126,10 @@ namespace Quatatia.Tests.Jobs
             var price = new VOPrice((uint)_game.Get<IProductManager>().GetProductCount(Premium) + 1, Currency.Premium);
 
             var popups = Acts.Popups(_game, () => _game.Get<IPaymentManager>().ExecuteRequest(new ExtendMaxFriendSlotsCommand(friends, price)), p => p.Sender is IPriceValidator);
+            Acts.Press(_game, popups.Single());
             Quatatia.Player.Host.RunUntil(() => false, TimeSpan.FromSeconds(0.5));
 
-            Assert.Single(popups);
+            Assert.False(UnityEngine.Object.FindObjectOfType<global::Alvario.Modules.Payment.PaymentModule>().IsInitialized);
             Assert.Equal(slots, friends.MaxFriendSlots);
             Assert.Equal(premium, server.ProductCount(Premium));
             Assert.Equal(slots, (int)server.User["max_friends"]);
