@@ -145,10 +145,15 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
 			button.Deregister();
 		}
 
-		// With an animator, teardown waits for OnCloseAnimFinished; otherwise, or before the popup is shown, it happens at once.
+		// With an animator, teardown waits for OnCloseAnimFinished, which runs at once before the popup is shown (no
+		// close animation then); otherwise it happens at once.
 		if (_animator && !SkipCloseAnimation && IsOpen)
 		{
 			IsOpen = false;
+		}
+		else if (_animator && !SkipCloseAnimation)
+		{
+			OnCloseAnimFinished();
 		}
 		else
 		{

@@ -1,4 +1,5 @@
-// Part of the Unity engine stand-in: the host's frame driver (what Unity's player loop does) and the object life cycle.
+// Part of the Unity engine stand-in: the host's frame driver (what Unity's player loop does), what the player sends the
+// scripts (focus, pause, key presses) and the object life cycle.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -188,6 +189,7 @@ namespace UnityEngine
 				else
 					Deactivate(mb);
 			}
+			if (!now) _animationEvents.RemoveAll(e => e.Key._gameObject == go);
 			foreach (var child in go.transform._children.ToArray())
 				RefreshActive(child._gameObject);
 		}
