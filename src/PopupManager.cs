@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Quatatia.Modules.Error;
+using GalsaNia.Quatatia.Modules.Settings;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
 
 using GalsaNia.Quatatia.Park;
@@ -131,12 +132,13 @@ public class PopupManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Duplicates of the open popup are dropped; other messages are queued and shown at once if
-	/// nothing is open.
+	/// Duplicates of the open popup are dropped, and a story task's popup (a mini quest's) unless
+	/// the player's popup notification filter lets mini quests through; other messages are queued
+	/// and shown at once if nothing is open.
 	/// </summary>
 	private void ShowPopup(ShowPopupMessage message)
 	{
-		if (CheckIfPopupIsOpen(message))
+		if (CheckIfPopupIsOpen(message) || (message.PopupType == typeof(StoryTaskCompletedNotification) && (ServiceLocator.Instance.GetService<ISettingsManager>().Settings.PopupNotificationFilterLevel & NotificationFilter.Miniquests) == 0))
 		{
 			return;
 		}

@@ -68,8 +68,12 @@ namespace Alvario.Scripts.UI
 
         private void Awake()
         {
-            // By default the console stays hidden and the game scene loads right away. The console
-            // only appears through Start when earlier login data exists.
+            // The console stays hidden and the game scene loads right away, unless earlier login
+            // data exists: then the console stays for Start, which shows it with that login.
+            if (Bootstrap.HasOldLoginData(out Bootstrap.LoginData login))
+            {
+                return;
+            }
             gameObject.SetActive(false);
             SceneManager.LoadScene("default", LoadSceneMode.Single);
         }

@@ -177,12 +177,13 @@ namespace Alvario.Stonies.Modules.Notifications
 
         public void SubmitName()
         {
+            this._notificationData.OnSubmitName(this);
         }
     }
 
     /// <summary>
-    /// OnSubmit is called by Submit and OnClose when the close animation finishes; OnSubmitName is
-    /// not called anywhere shown.
+    /// OnSubmit is called by Submit, OnSubmitName by SubmitName and OnClose when the close
+    /// animation finishes.
     /// </summary>
     public class SetAccountNotificationData : INotificationData
     {

@@ -45,6 +45,11 @@ namespace GalsaNia.Quatatia.User.Commands {
                 // Setting this makes the Username getter return the real name instead of the
                 // placeholder.
                 _settings.Settings.UsernameValidated = true;
+                // The accepted name is the login from now on, with the stored password.
+                Bootstrap.LoginData login;
+                if (Bootstrap.HasOldLoginData(out login) && !login.VendorLogin) {
+                    Bootstrap.SetNewLoginData(response.Username, login.Password);
+                }
             }
 
             // Published on failure as well; listeners read State for the reason.

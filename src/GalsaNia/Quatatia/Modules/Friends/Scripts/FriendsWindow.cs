@@ -374,10 +374,10 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
         {
             RefreshFriendSlots(msg.Friends);
             
-            Details.Friend = _pageContentProvider.GetComponentsForCurrentPage().First().FriendSlot.Friend;
+            var vm = _pageContentProvider.GetComponentsForCurrentPage().FirstOrDefault();
+            Details.Friend = vm != null ? vm.FriendSlot.Friend : null;
             _friends = msg.Friends.ToList();
 
-            var vm = _pageContentProvider.GetComponentsForCurrentPage().First();
             if (vm != null)
             {
                 if (vm.FriendSlot.State == FriendSlotState.Filled)
