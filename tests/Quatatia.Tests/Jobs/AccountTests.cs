@@ -1,5 +1,8 @@
 using System;
+using System.Linq;
 using System.Reflection;
+using Alvario.Languages;
+using Alvario.Scripts.UI;
 using Alvario.Stonies.Modules.User.Messages;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
@@ -55,6 +58,31 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => seen != null);
             bus.Unsubscribe(token);
             return seen;
+        }
+
+        // Job 1: with an earlier login by name and password stored, the developer console stays at the start and
+        // shows it; the player picks English and presses start, and the game, started again, logs in with it.
+        [Fact]
+        public void TheDeveloperConsoleShowsTheStoredLoginAndTheGameLogsInWithIt()
+        {
+            var server = _game.Server.State;
+            Bootstrap.SetNewLoginData((string)server.User["login"], (string)server.Data["account"]["password"]);
+            var go = new GameObject("DeveloperConsole");
+            go.SetActive(false);
+            var console = go.AddComponent<DeveloperConsole>();
+            Host.Wire(console);
+            go.SetActive(true);
+            _game.RunUntil(() => !DeveloperConsole.UseDeviceLogin);
+
+            Assert.True(go.activeSelf);
+            Assert.Equal((string)server.User["login"], go.transform.Find("inputUsername").GetComponent<InputField>().text);
+            go.GetComponentInChildren<Dropdown>(true).value = LanguageHelper.GetAvailableLanguageCodes().ToList().IndexOf("en");
+            console.StartGame();
+            Await<UserLoggedInMessage>(() => Bootstrap.Instance.ReloadGame(true));
+            Bootstrap.LoginData login;
+            Assert.True(Bootstrap.HasOldLoginData(out login));
+            Assert.Equal((string)server.User["login"], login.Name);
+            UnityEngine.Object.Destroy(go);
         }
 
         // Job 2: the account form's submit sets login and password on the server; its answer validates the name.
