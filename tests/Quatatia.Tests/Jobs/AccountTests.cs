@@ -100,18 +100,23 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal("flint", (string)_game.Server.State.Data["account"]["password"]);
         }
 
-        // Job 3: a new user name goes to the server in the batch at once and becomes the user's name on its answer.
+        // Job 3: a new user name goes to the server in the batch at once and becomes the user's name on its answer,
+        // and the stored login's from then on.
         [Fact]
         public void ChangingTheUserNameRenamesTheUserOnTheServerAndInTheGame()
         {
             var users = _game.Get<IUserManager>();
             var name = "Ugg" + Environment.TickCount % 1000;
+            Bootstrap.SetNewLoginData((string)_game.Server.State.User["login"], (string)_game.Server.State.Data["account"]["password"]);
 
             var changed = Await<UserNameChangedMessage>(() => ((UserManager)users).ChangeUserName(name));
 
             Assert.True(changed.Response.Success);
             Assert.Equal(name, users.User.Username);
             Assert.Equal(name, (string)_game.Server.State.User["login"]);
+            Bootstrap.LoginData login;
+            Assert.True(Bootstrap.HasOldLoginData(out login));
+            Assert.Equal(name, login.Name);
         }
 
         // Job 4: the portal sign-in service is not reached: linking a portal account ends in the connection error
