@@ -70,7 +70,7 @@ namespace Alvario.Scripts.UI
         {
             // The console stays hidden and the game scene loads right away, unless earlier login
             // data exists: then the console stays for Start, which shows it with that login.
-            if (Bootstrap.HasOldLoginData(out Bootstrap.LoginData login))
+            if (Bootstrap.HasOldLoginData(out _))
             {
                 return;
             }
@@ -116,7 +116,7 @@ namespace Alvario.Scripts.UI
 
         private void Start()
         {
-            if (Bootstrap.HasOldLoginData(out Bootstrap.LoginData login))
+            if (Bootstrap.HasOldLoginData(out _))
             {
                 CustomUsername = login.Name;
                 CustomPassword = login.Password;
