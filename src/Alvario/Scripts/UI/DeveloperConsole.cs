@@ -116,7 +116,7 @@ namespace Alvario.Scripts.UI
 
         private void Start()
         {
-            if (Bootstrap.HasOldLoginData(out _))
+            if (Bootstrap.HasOldLoginData(out Bootstrap.LoginData login))
             {
                 CustomUsername = login.Name;
                 CustomPassword = login.Password;
