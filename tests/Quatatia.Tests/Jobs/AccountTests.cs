@@ -1,5 +1,8 @@
 using System;
+using System.Linq;
 using System.Reflection;
+using Alvario.Languages;
+using Alvario.Scripts.UI;
 using Alvario.Stonies.Modules.User.Messages;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
@@ -57,6 +60,31 @@ namespace Quatatia.Tests.Jobs
             return seen;
         }
 
+        // Job 1: with an earlier login by name and password stored, the developer console stays at the start and
+        // shows it; the player picks English and presses start, and the game, started again, logs in with it.
+        [Fact]
+        public void TheDeveloperConsoleShowsTheStoredLoginAndTheGameLogsInWithIt()
+        {
+            var server = _game.Server.State;
+            Bootstrap.SetNewLoginData((string)server.User["login"], (string)server.Data["account"]["password"]);
+            var go = new GameObject("DeveloperConsole");
+            go.SetActive(false);
+            var console = go.AddComponent<DeveloperConsole>();
+            Host.Wire(console);
+            go.SetActive(true);
+            _game.RunUntil(() => !DeveloperConsole.UseDeviceLogin);
+
+            Assert.True(go.activeSelf);
+            Assert.Equal((string)server.User["login"], go.transform.Find("inputUsername").GetComponent<InputField>().text);
+            go.GetComponentInChildren<Dropdown>(true).value = LanguageHelper.GetAvailableLanguageCodes().ToList().IndexOf("en");
+            console.StartGame();
+            Await<UserLoggedInMessage>(() => Bootstrap.Instance.ReloadGame(true));
+            Bootstrap.LoginData login;
+            Assert.True(Bootstrap.HasOldLoginData(out login));
+            Assert.Equal((string)server.User["login"], login.Name);
+            UnityEngine.Object.Destroy(go);
+        }
+
         // Job 2: the account form's submit sets login and password on the server; its answer validates the name.
         [Fact]
         public void CreatingAnAccountSetsLoginAndPasswordAndValidatesTheName()
@@ -72,18 +100,23 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal("flint", (string)_game.Server.State.Data["account"]["password"]);
         }
 
-        // Job 3: a new user name goes to the server in the batch at once and becomes the user's name on its answer.
+        // Job 3: a new user name goes to the server in the batch at once and becomes the user's name on its answer,
+        // and the stored login's from then on.
         [Fact]
         public void ChangingTheUserNameRenamesTheUserOnTheServerAndInTheGame()
         {
             var users = _game.Get<IUserManager>();
             var name = "Ugg" + Environment.TickCount % 1000;
+            Bootstrap.SetNewLoginData((string)_game.Server.State.User["login"], (string)_game.Server.State.Data["account"]["password"]);
 
             var changed = Await<UserNameChangedMessage>(() => ((UserManager)users).ChangeUserName(name));
 
             Assert.True(changed.Response.Success);
             Assert.Equal(name, users.User.Username);
             Assert.Equal(name, (string)_game.Server.State.User["login"]);
+            Bootstrap.LoginData login;
+            Assert.True(Bootstrap.HasOldLoginData(out login));
+            Assert.Equal(name, login.Name);
         }
 
         // Job 4: the portal sign-in service is not reached: linking a portal account ends in the connection error
