@@ -132,13 +132,13 @@ public class PopupManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Duplicates of the open popup are dropped, and a story task's popup (a mini quest's) unless
-	/// the player's popup notification filter lets mini quests through; other messages are queued
+	/// Duplicates of the open popup are dropped, and a story task's popup (a mini quest's) when
+	/// the player's popup notification filter holds mini quests; other messages are queued
 	/// and shown at once if nothing is open.
 	/// </summary>
 	private void ShowPopup(ShowPopupMessage message)
 	{
-		if (CheckIfPopupIsOpen(message) || (message.PopupType == typeof(StoryTaskCompletedNotification) && (ServiceLocator.Instance.GetService<ISettingsManager>().Settings.PopupNotificationFilterLevel & NotificationFilter.Miniquests) == 0))
+		if (CheckIfPopupIsOpen(message) || (message.PopupType == typeof(StoryTaskCompletedNotification) && (ServiceLocator.Instance.GetService<ISettingsManager>().Settings.PopupNotificationFilterLevel & NotificationFilter.Miniquests) != 0))
 		{
 			return;
 		}

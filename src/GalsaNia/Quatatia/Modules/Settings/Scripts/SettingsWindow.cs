@@ -54,7 +54,7 @@ namespace GalsaNia.Quatatia.Modules.Settings.Scripts
                 settings.HighGraphicsEnabled = on;
                 QualitySettings.SetQualityLevel(on ? 1 : 0);
             }));
-            PopupNotificationsToggle.onValueChanged.AddListener(on => Change(settings => settings.PopupNotificationFilterLevel = on ? NotificationFilter.Miniquests : NotificationFilter.None));
+            PopupNotificationsToggle.onValueChanged.AddListener(on => Change(settings => settings.PopupNotificationFilterLevel = on ? NotificationFilter.None : NotificationFilter.Miniquests));
             NextAvatarButton.onClick.AddListener(NextAvatar);
             ChangeEmailButton.onClick.AddListener(() => ShowPopup(typeof(ChangeEmailNotification), "popup_change_email_title",
                 popup => _settingsManager.ChangeEmail(((ChangeEmailNotification)popup).Email.text, ((ChangeEmailNotification)popup).Password.text)));
@@ -78,7 +78,7 @@ namespace GalsaNia.Quatatia.Modules.Settings.Scripts
             _showingSettings = true;
             SoundToggle.isOn = settings.SoundEnabled;
             GraphicsToggle.isOn = settings.HighGraphicsEnabled;
-            PopupNotificationsToggle.isOn = (settings.PopupNotificationFilterLevel & NotificationFilter.Miniquests) != 0;
+            PopupNotificationsToggle.isOn = (settings.PopupNotificationFilterLevel & NotificationFilter.Miniquests) == 0;
             _showingSettings = false;
             Avatar.sprite = IconUtils.GetIcon("avatars/" + settings.AvatarId);
         }
