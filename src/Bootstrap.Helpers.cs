@@ -20,6 +20,7 @@ using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.User.Messages;
+using Alvario.Commands;
 using Alvario.Stonies.Modules.LocalNotifications;
 using Alvario.Stonies.Tracking;
 using UnityEngine;
@@ -246,6 +247,13 @@ public partial class Bootstrap
 				UnityEngine.Debug.Log("send gameresumedmessage");
 				_eventBus.Publish(new GameResumedMessage(this));
 			}
+
+			new GameFocusChangeForegroundCommand().Execute();
+			// Back after a long absence, the game starts afresh (OnTerminateGame).
+			if (Time.realtimeSinceStartup - _absentTime > MaxAbsentSeconds)
+			{
+				_eventBus.Publish(new TerminateGameMessage(this, TerminateError.AbsentTimeExceeded));
+			}
 		}
 		else
 		{
@@ -258,6 +266,9 @@ public partial class Bootstrap
 				UnityEngine.Debug.Log("send gamepausedmessage");
 				_eventBus.Publish(new GamePausedMessage(this));
 			}
+
+			_absentTime = Time.realtimeSinceStartup;
+			new GameFocusChangeBackgroundCommand().Execute();
 		}
 
 		// Tracking

@@ -79,6 +79,8 @@ public partial class Bootstrap : MonoBehaviour, ICoroutineStarter
     private const int AdminMode = -3;
     private const int ClientWrong = -2;
     private const int ForceReload = -4;
+    // Seconds away (focus lost or paused) after which the game reloads.
+    private const float MaxAbsentSeconds = 30 * 60;
 
     #endregion
 

@@ -64,6 +64,8 @@ namespace Quatatia.Tests.Game
 
             Play.Scene();
             game.Get<IAgricultureManager>();
+            // As at the game's start, the boosts' manager is there before the user data it reads.
+            game.Get<global::Quatatia.Modules.Boost.IBoostManager>();
             Play.Initialize(game, game.Get<IUserManager>(), game.Get<IProductManager>());
             return game;
         }

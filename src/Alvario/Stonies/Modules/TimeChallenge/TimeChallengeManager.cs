@@ -48,6 +48,17 @@ namespace Alvario.Stonies.Modules.TimeChallenge
             }
         }
 
+        /// <summary>
+        /// Before the user manager (High): the user data's challenges are read with the templates.
+        /// </summary>
+        public override int PriorityNum
+        {
+            get
+            {
+                return (int)InitPriority.Immediate;
+            }
+        }
+
         private void OnStoryTaskDone(StoryTaskDoneMessage storyTaskDoneMessage)
         {
             var rewards = storyTaskDoneMessage.Task.Rewards;

@@ -2,11 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Animations;
 using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Input.ContextMenu;
 using GalsaNia.Quatatia.Modules.Employees.WorkingOptions;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.ValueObjects;
+using Quatatia.Modules.Boost;
 using UnityEngine;
 using static GalsaNia.Quatatia.Modules.Paths.PathNetwork;
 
@@ -131,8 +133,8 @@ namespace GalsaNia.Quatatia.Modules.Employees
         /// Sets the completion time for the given summed work bonus. Work already done is kept:
         /// the remaining time is scaled by old bonus / new bonus, e.g. 60 s left for one worker
         /// become 30 s when a second one joins. Without a running job the full duration (times
-        /// the working option's duration factor) starts now. A bonus of 0 or less means nobody
-        /// works, and the completion time is cleared.
+        /// the working option's duration factor and the boost of the place's kind) starts now.
+        /// A bonus of 0 or less means nobody works, and the completion time is cleared.
         /// </summary>
         public static void UpdateWorkTime(IWorkingPlace workingPlace, float workBonus, float duration)
         {
@@ -156,7 +158,8 @@ namespace GalsaNia.Quatatia.Modules.Employees
             }
             else
             {
-                remainingWork = duration * WorkingOption.GetDurationFactor(data.WorkingOption);
+                remainingWork = duration * WorkingOption.GetDurationFactor(data.WorkingOption)
+                    * ServiceLocator.Instance.GetService<IBoostManager>().GetBoostForWorkingPlace(workingPlace.WorkingPlaceType);
             }
 
             data.WorkBonus = workBonus;

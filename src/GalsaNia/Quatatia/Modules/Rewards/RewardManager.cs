@@ -65,6 +65,8 @@ namespace GalsaNia.Quatatia.Modules.Rewards
             _messageBus = messageBus;
             _userManager = ServiceLocator.Instance.GetService<IUserManager>();
             _productService = productService;
+            // A placed or confirmed pending reward leaves the user's pending rewards.
+            _messageBus.Subscribe<OnSubmitPendingRewardMessage>(m => _userManager.User.PendingRewards.Remove(m.Reward));
         }
 
         public void GrantRewards(IEnumerable<VOReward> rewards)
