@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Alvario.Stonies.UI;
+using GalsaNia.Quatatia.Modules.Settings;
+using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.Gifts;
+using GalsaNia.Quatatia.Modules.Gifts.Scripts;
+using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Modules.Rewards;
+using GalsaNia.Quatatia.Park.Simulation;
+using GalsaNia.Quatatia.User;
+using Quatatia.Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Quatatia.Tests.Jobs
+{
+    [Collection(StartedGameCollection.Name)]
+    public class MetaTests
+    {
+        private readonly StartedGame _game;
+
+        public MetaTests(StartedGame game)
+        {
+            _game = game;
+        }
+
+        private int Count(string productId)
+        {
+            return _game.Get<IProductManager>().GetProductCount(productId);
+        }
+
+        // Plays on (a second a frame) until the park's next simulation step is answered.
+        private void PlayOneSimulationStep()
+        {
+            var bus = _game.Get<IMessageBus>();
+            var answered = false;
+            var answer = bus.Subscribe<ParkBackendSimulationMessage>(m => answered = true);
+            var frameTime = Engine.FrameTime;
+            Engine.FrameTime = 1f;
+            try
+            {
+                _game.RunUntil(() => answered);
+            }
+            finally
+            {
+                Engine.FrameTime = frameTime;
+                bus.Unsubscribe(answer);
+            }
+        }
+
+        // Job 45: once the day's gift is due, the next simulation step brings it: the server grants it and
+        // names it, the game shows the daily gifts popup and grants the same rewards in the warehouse.
+        [Fact]
+        public void TheDailyGiftArrivesWithTheSimulationStepAndIsGrantedOnBothSides()
+        {
+            var state = _game.Server.State;
+            state.User["next_daily_gift"] = Quatatia.Server.GameState.Now - 1;
+            int berries = Count("product_berries"), serverBerries = state.ProductCount("product_berries");
+
+            var popups = Acts.Popups(_game, PlayOneSimulationStep, p => p.PopupType == typeof(DailyGiftsNotification));
+            Acts.CloseAllPopups(_game);
+
+            var granted = ((DailyGiftsNotificationData)popups.Single().Data).Granted.Single();
+            int amount = int.Parse(((VOGift)granted).Rewards.Single().Params["amount"]);
+            Assert.Equal(berries + amount, Count("product_berries"));
+            Assert.Equal(serverBerries + amount, state.ProductCount("product_berries"));
+            Assert.True((long)state.User["next_daily_gift"] > Quatatia.Server.GameState.Now);
+        }
+
+        // Job 44: a reward pet waits as a pending-reward button; pressing it and confirming the popup places the pet
+        // in the game and on the server, and the reward leaves the pending rewards on both sides.
+        [Fact]
+        public void APendingRewardPetIsPlacedFromItsButton()
+        {
+            var state = _game.Server.State;
+            var reward = new VOReward { Type = RewardType.Pets, Params = new Dictionary<string, string> { { "pets_id", "pets_dog" } } };
+            state.User["pending_rewards"].AsArray().Add(JsonNode.Parse("{\"type\":\"Pets\",\"params\":{\"pets_id\":\"pets_dog\"}}"));
+            int pets = state.Park["pets"].AsArray().Count;
+
+            _game.Get<IRewardManager>().GrantRewards(new[] { reward });
+            var button = Object.FindObjectsOfType<PendingRewardButton>().Single(b => b.GetData() == reward);
+            var popup = Acts.Popups(_game, button.Click, p => p.Sender is RewardManager).Single();
+            Acts.Press(_game, popup, 1);
+
+            _game.RunUntil(() => state.Park["pets"].AsArray().Count == pets + 1);
+            Assert.Equal("pets_dog", (string)state.Park["pets"].AsArray().Last()["pets_id"]);
+            Assert.DoesNotContain(reward, _game.Get<IUserManager>().User.PendingRewards);
+            Assert.DoesNotContain(Object.FindObjectsOfType<PendingRewardButton>(), b => b.GetData() == reward);
+            Acts.CloseAllPopups(_game);
+        }
+
+        // Job 52: when the device pauses the game, the play reminders the player's settings allow are handed
+        // to the device's notification module (the stand-in logs them): tomorrow at 20:00 for the 24h reminder.
+        [Fact]
+        public void PausingTheGameSchedulesTheEnabledPlayReminder()
+        {
+            var settings = _game.Get<ISettingsManager>().Settings;
+            settings.PlayReminder24Enabled = true;
+            var pause = typeof(Bootstrap).GetMethod("OnApplicationPause", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var bootstrap = Object.FindObjectsOfType<Bootstrap>().Single();
+            int logged = _game.Log.Count;
+            try
+            {
+                pause.Invoke(bootstrap, new object[] { true });
+            }
+            finally
+            {
+                pause.Invoke(bootstrap, new object[] { false });
+                settings.PlayReminder24Enabled = false;
+            }
+
+            var tomorrow = System.DateTime.Today.AddDays(1).AddHours(20);
+            Assert.Contains(_game.Log.Skip(logged), line => line.StartsWith("[Log] Local notification 1 at " + tomorrow));
+            Assert.DoesNotContain(_game.Log.Skip(logged), line => line.StartsWith("[Log] Local notification 2 "));
+        }
+    }
+}
