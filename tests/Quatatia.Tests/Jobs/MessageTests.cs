@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.Json.Nodes;
+using Alvario.Modules.NewsLetter.View;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Rating;
@@ -66,6 +67,23 @@ namespace Quatatia.Tests.Jobs
 
             Assert.Single(first);
             Assert.DoesNotContain(second, p => p.PopupType == typeof(RatingNotification));
+        }
+
+        // Job 51: news the server holds for the user are fetched at the tick and open the newsletter the module
+        // asks for; the player closes it, and the server marks the news fetched.
+        [Fact]
+        public void ServerNewsOpenTheNewsletterAndAreFetchedWhenItCloses()
+        {
+            var notifications = _game.Server.State.Data["notifications"].AsArray();
+            notifications.Add(JsonNode.Parse("{\"_id\":\"news_1\",\"type\":181,\"params\":{\"title\":\"T\",\"body\":\"B\",\"background\":\"\"}}"));
+            System.Func<NewsLetterView> popup = () => Object.FindObjectsOfType<NewsLetterView>().SingleOrDefault(v => v.isActiveAndEnabled && v.name.EndsWith("(Clone)"));
+
+            _game.Get<IBackendNotificationManager>().RefreshNotifications();
+            _game.RunUntil(() => popup() != null);
+            popup().ClickClose();
+
+            _game.RunUntil(() => notifications.Count == 0);
+            Assert.Null(popup());
         }
     }
 }

@@ -11,6 +11,7 @@ using GalsaNia.Quatatia.Modules.StoryTasks.Commands;
 using GalsaNia.Quatatia.Modules.Unlocking;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.User;
+using GalsaNia.Quatatia.WebServices.Batches;
 using Quatatia.Tests.Support;
 using UnityEngine;
 using Xunit;
@@ -138,6 +139,27 @@ namespace Quatatia.Tests.Jobs
             challenge.OnChallengeEndConfirmed();
             Assert.Equal(TimeChallengeState.STATE_SUCCESS, data.State);
             _game.RunUntil(() => (int)serverEvent()["state"] == TimeChallengeState.STATE_COLLECTED);
+        }
+
+        // Job 47: when the game loses focus it stops its clock and tells the server when it went away; when it
+        // regains focus it runs on and tells the server again, with the time it went away.
+        [Fact]
+        public void LosingAndRegainingFocusTellsTheServerWhenTheGameWentAway()
+        {
+            var focus = typeof(Bootstrap).GetMethod("OnApplicationFocus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var bootstrap = UnityEngine.Object.FindObjectsOfType<Bootstrap>().Single();
+            var batch = _game.Get<IBatchManager>().LazyBatch.Entries;
+            Func<System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>> sent =
+                () => batch.Select(e => e.Data).Where(d => ((string)d["command_name"]).StartsWith("focusChanged")).ToList();
+
+            focus.Invoke(bootstrap, new object[] { false });
+            Assert.Equal(0f, Time.timeScale);
+            focus.Invoke(bootstrap, new object[] { true });
+            Assert.Equal(1f, Time.timeScale);
+
+            Assert.Equal(new object[] { "focusChangedBackground", "focusChangedForeground" }, sent().Select(d => d["command_name"]));
+            Assert.Equal(sent()[0]["timestamp"], sent()[1]["timestamp"]);
+            _game.RunUntil(() => sent().Count == 0);
         }
     }
 }
