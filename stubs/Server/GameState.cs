@@ -535,7 +535,8 @@ namespace Quatatia.Server
                     return true;
                 case "buyWarehouseSpace":
                     JsonObject warehouse = User["warehouse"].AsObject();
-                    warehouse["space_bought"] = (int)warehouse["space_bought"] + (int)_data["constants"]["buy_warehouse_space_size"];
+                    warehouse["max_space"] = (int)warehouse["max_space"] + (int)_data["constants"]["buy_warehouse_space_size"];
+                    warehouse["space_bought"] = (int)warehouse["space_bought"] + 1;
                     return true;
                 case "buyRefillEnergy":
                     User["energy"] = Copy(User["max_energy"]);
