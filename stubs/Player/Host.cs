@@ -4,6 +4,7 @@
 // placeholder carrying the components the game looks up in its copies.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Alvario.Modules.CrossPromotion2;
@@ -11,15 +12,28 @@ using Alvario.Modules.NewsLetter;
 using Alvario.Scripts.Components;
 using Alvario.Stonies.Modules.Hints;
 using Alvario.Stonies.UI;
+using Alvario.Stonies.UI.TimeChallenge;
+using Galsania.Quatatia.Input.Scripts;
 using GalsaNia.Assets.Quatatia.Helper;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Effects;
+using GalsaNia.Quatatia.Modules.Employees.Inventory;
+using GalsaNia.Quatatia.Modules.Employees.Scripts;
+using GalsaNia.Quatatia.Modules.Energy;
+using GalsaNia.Quatatia.Modules.Energy.Scripts;
+using GalsaNia.Quatatia.Modules.Hints;
+using GalsaNia.Quatatia.Modules.Info;
+using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
+using GalsaNia.Quatatia.Modules.Items.Products.ToolTip;
+using GalsaNia.Quatatia.Modules.Needs.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Modules.Sound.Scripts;
+using GalsaNia.Quatatia.Modules.ToolTips;
+using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.User.Messages;
@@ -32,10 +46,17 @@ namespace Quatatia.Player
 {
     public static class Host
     {
+        // The objects of the scene, which wake together once the whole scene is there, Bootstrap first.
+        private static readonly List<GameObject> Scene = new List<GameObject>();
+        private static Transform _canvas;
+
         public static Bootstrap CreateScene()
         {
+            Scene.Clear();
+            _canvas = null;
             var bootstrapObject = new GameObject("Bootstrap");
             bootstrapObject.SetActive(false);
+            Scene.Add(bootstrapObject);
             bootstrapObject.AddComponent<UniWebMessageQueue>();
             bootstrapObject.AddComponent<LevelLoader>().Root = new GameObject("Levels").transform;
             bootstrapObject.AddComponent<WWWResourceLoader>();
@@ -45,31 +66,69 @@ namespace Quatatia.Player
             var bootstrap = bootstrapObject.AddComponent<Bootstrap>();
             bootstrap.AmbientLoopAudioSource = new GameObject("AmbientLoop").AddComponent<AudioSource>();
             bootstrap.DefaultAudioSource = new GameObject("DefaultAudio").AddComponent<AudioSource>();
-            bootstrapObject.SetActive(true);
             new GameObject("UICamera", typeof(Camera));
             // The UI's input dispatcher, which selects the buttons that popups add.
             new GameObject("EventSystem", typeof(EventSystem));
-            new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            // The camera rig, which moves the main camera under it.
+            var rig = SceneObject<CameraComponent>(c =>
+            {
+                var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+                camera.transform.SetParent(c.transform, false);
+                c.mainCamera = camera.GetComponent<Camera>();
+            }, false);
             var loadingScreen = SceneObject<LoadingScreen>();
             // The button that ends the intro is hidden until the intro is there; its click event holds SkipIntro.
             loadingScreen.SkipButton.gameObject.SetActive(false);
             loadingScreen.SkipButton.onClick.AddListener(loadingScreen.SkipIntro);
-            NotificationPrefabs();
+            Prefabs();
             SceneObject<PopupManager>();
-            SceneObject<HintManager>();
+            // The hints' renderers, one for each place a hint is shown.
+            SceneObject<HintManager>(m => m.Renderers = Array.ConvertAll((HintManager.RenderTypes[])Enum.GetValues(typeof(HintManager.RenderTypes)),
+                t => new HintManager.HintRendererRef { RenderType = t, Renderer = (HintsRenderer)Blank(m.transform, t + "HintRenderer", typeof(HintsRenderer), 3) }));
             SceneObject<SoundEnabler>();
-            SceneObject<MenuButtons>();
-            SceneObject<ActionButtons>();
+            // The HUD: its buttons call the menu's handlers; the time challenge button's time label has an outline.
+            HudButtons(SceneObject<MenuButtons>());
+            SceneObject<ActionButtons>(a =>
+            {
+                a.BtnTimeChallengePrefab = (TimeChallengeButton)Blank(a.transform, "BtnTimeChallenge", typeof(TimeChallengeButton), 3);
+                ((Component)typeof(TimeChallengeButton).GetField("LblTime", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(a.BtnTimeChallengePrefab)).gameObject.AddComponent<Outline>();
+            });
             SceneObject<CrossPromotion2Module>();
             SceneObject<PinUIRenderManager>(PinPrefabs);
+            // The HUD's widgets: the warehouse with a drop target for each category, the energy with its spells.
+            SceneObject<WarehouseWidget>(w => w.CategoryDropTargets = Enumerable.Range(0, 6).Select(i => (Transform)Blank(w.transform, "Category" + i, typeof(Transform), 1)).ToArray());
+            SceneObject<EnergyWidget>(e => e.Spells = ((SpellType[])Enum.GetValues(typeof(SpellType))).Select(t => new EnergyWidget.Spell
+            {
+                SpellType = t, Toggle = (Toggle)Blank(e.transform, t + "Toggle", typeof(Toggle), 2), Icon = (Transform)Blank(e.transform, t + "Icon", typeof(Transform), 1),
+                IconOverlay = (Transform)Blank(e.transform, t + "IconOverlay", typeof(Transform), 1), ScreenOverlay = (Transform)Blank(e.transform, t + "ScreenOverlay", typeof(Transform), 1),
+            }).ToList());
+            SceneObject<NeedsWidget>();
+            SceneObject<InventoryWidget>();
+            SceneObject<EmployeeContextMenu>();
+            SceneObject<ToolTipManager>();
+            // The park's input, which turns taps and drags on the park into the game's input.
+            SceneObject<ParkInputComponent>(p => p.CameraComponent = rig);
             // The canvases that pins and in-game infos are placed on, found by name.
             var infos = new GameObject("UI - Infos", typeof(RectTransform), typeof(Canvas));
             new GameObject("Pins", typeof(RectTransform), typeof(Canvas)).transform.SetParent(infos.transform, false);
             // The render components that mirror the park's entities are internal to the game's assembly.
-            SceneObject(typeof(Bootstrap).Assembly.GetType("ParkRenderComponent", true), RenderPrefabs);
-            SceneObject(typeof(Bootstrap).Assembly.GetType("GalsaNia.Quatatia.Modules.Agents.AgentRenderComponent", true), RenderPrefabs);
-
+            SceneObject(typeof(Bootstrap).Assembly.GetType("ParkRenderComponent", true), RenderPrefabs, false);
+            SceneObject(typeof(Bootstrap).Assembly.GetType("GalsaNia.Quatatia.Modules.Agents.AgentRenderComponent", true), RenderPrefabs, false);
+            foreach (var sceneObject in Scene)
+            {
+                sceneObject.SetActive(true);
+            }
             return bootstrap;
+        }
+
+        // A button of the HUD for each of the menu's handlers, named after it.
+        private static void HudButtons(MenuButtons menu)
+        {
+            foreach (var handler in typeof(MenuButtons).GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                var button = (Button)Blank(menu.transform, handler.Name, typeof(Button), 2);
+                button.onClick.AddListener((UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), menu, handler));
+            }
         }
 
         // The player's click on a button.
@@ -133,22 +192,28 @@ namespace Quatatia.Player
             return false;
         }
 
-        private static T SceneObject<T>(Action<Component> prefabs = null) where T : Component
+        private static T SceneObject<T>(Action<T> prepare = null, bool ui = true) where T : Component
         {
-            return (T)SceneObject(typeof(T), prefabs);
+            return (T)SceneObject(typeof(T), prepare == null ? (Action<Component>)null : c => prepare((T)c), ui);
         }
 
-        private static Component SceneObject(Type type, Action<Component> prefabs = null)
+        // A scene object, asleep until the whole scene is there; the UI's objects sit under its canvas.
+        private static Component SceneObject(Type type, Action<Component> prepare = null, bool ui = true)
         {
-            var gameObject = new GameObject(type.Name);
+            var gameObject = ui ? new GameObject(type.Name, typeof(RectTransform)) : new GameObject(type.Name);
             gameObject.SetActive(false);
-            var component = gameObject.AddComponent(type);
-            if (prefabs != null)
+            if (ui)
             {
-                prefabs(component);
+                _canvas = _canvas ?? new GameObject("UI", typeof(RectTransform), typeof(Canvas)).transform;
+                gameObject.transform.SetParent(_canvas, false);
+            }
+            var component = gameObject.AddComponent(type);
+            if (prepare != null)
+            {
+                prepare(component);
             }
             Wire(component);
-            gameObject.SetActive(true);
+            Scene.Add(gameObject);
             return component;
         }
 
@@ -190,30 +255,64 @@ namespace Quatatia.Player
             { "SwipeListPager.Prefab", typeof(PagerIconViewModel) },
         };
 
-        // The popups' prefabs, which PopupManager loads from Resources "Prefabs/UI/Notifications/<type name>": the
-        // engine's blank placeholder, inactive, carrying the notification; each of its serialized references is a
-        // blank part of the prefab (parts sit side by side under the prefab's root, as lists lay out every child
-        // of theirs).
-        private static void NotificationPrefabs()
+        // The folders of Resources that the game's managers load their prefabs from by type name (the popups, the
+        // windows that the navigator opens, the in-game infos, the context menus), with the kind of prefab there.
+        private static readonly Dictionary<string, Type> PrefabFolders = new Dictionary<string, Type>
+        {
+            { "Prefabs/UI/Notifications/", typeof(INotification) },
+            { "Prefabs/UI/Windows/", typeof(BaseWindow) },
+            { "Prefabs/UI/IngameInfos/", typeof(IngameInfo) },
+            { "Prefabs/UI/ContextMenus/", typeof(ContextMenuBase) },
+        };
+
+        // The prefabs that the game loads: the engine's blank placeholder, inactive, carrying the component; each of
+        // its serialized references is a blank part of the prefab (parts sit side by side under the prefab's root,
+        // as lists lay out every child of theirs). The tool tips are named by their configs.
+        private static void Prefabs()
         {
             foreach (var type in typeof(Bootstrap).Assembly.GetTypes())
             {
-                if (type.IsAbstract || type.ContainsGenericParameters || !typeof(INotification).IsAssignableFrom(type) || !typeof(Component).IsAssignableFrom(type))
+                foreach (var folder in PrefabFolders)
                 {
-                    continue;
+                    if (!type.IsAbstract && !type.ContainsGenericParameters && folder.Value.IsAssignableFrom(type) && typeof(Component).IsAssignableFrom(type))
+                    {
+                        Prefab(folder.Key + type.Name, type);
+                    }
                 }
-                var path = "Prefabs/UI/Notifications/" + type.Name;
-                var prefab = Resources.Load<GameObject>(path);
-                if (prefab.GetComponent(type) == null)
-                {
-                    prefab.SetActive(false);
-                    WirePrefab(prefab.AddComponent(type), prefab.transform, path, 5);
-                }
+            }
+            Prefab("Prefabs/UI/ToolTips/StandardToolTip", typeof(ToolTipView));
+            Prefab("Prefabs/UI/ToolTips/ProductToolTip", typeof(ProductToolTip));
+        }
+
+        private static void Prefab(string path, Type type)
+        {
+            var prefab = Resources.Load<GameObject>(path);
+            if (prefab.GetComponent(type) == null)
+            {
+                prefab.SetActive(false);
+                WirePrefab(prefab.AddComponent(type), prefab.transform, path, 5, new Type[0]);
             }
         }
 
-        private static void WirePrefab(Component component, Transform root, string path, int depth)
+        // The view models that a component's lists make of their item prefab: the components among the type
+        // arguments of its list providers.
+        private static Type[] ListItems(Component component)
         {
+            var items = new List<Type>();
+            foreach (var field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (field.FieldType.IsGenericType && field.FieldType.Name.Contains("Provider"))
+                {
+                    items.AddRange(field.FieldType.GetGenericArguments().Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract));
+                }
+            }
+            return items.ToArray();
+        }
+
+        private static void WirePrefab(Component component, Transform root, string path, int depth, Type[] listItems)
+        {
+            var items = ListItems(component);
+            listItems = items.Length > 0 ? items : listItems;
             foreach (var field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (depth == 0 || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.IsInitOnly || field.GetValue(component) != null)
@@ -222,17 +321,40 @@ namespace Quatatia.Player
                 }
                 var type = field.FieldType;
                 Type carried;
-                if (type == typeof(GameObject) && (PopupParts.TryGetValue(field.DeclaringType.Name + "." + field.Name, out carried) || PopupParts.TryGetValue(field.Name, out carried)))
+                if (type == typeof(GameObject) && field.Name == "Prefab" && field.DeclaringType.Name.EndsWith("Config") && listItems.Length > 0)
+                {
+                    // A list's item: a prefab carrying the view models that the list's owner makes of it.
+                    var item = Resources.Load<GameObject>(path + "/" + field.Name);
+                    item.transform.SetParent(root, false);
+                    foreach (var itemType in listItems)
+                    {
+                        WirePrefab(item.GetComponent(itemType) ?? item.AddComponent(itemType), root, path + "/" + field.Name, depth - 1, listItems);
+                    }
+                    field.SetValue(component, item);
+                }
+                else if (type == typeof(GameObject) && (PopupParts.TryGetValue(field.DeclaringType.Name + "." + field.Name, out carried) || PopupParts.TryGetValue(field.Name, out carried)))
                 {
                     var part = (Component)Resources.Load(path + "/" + field.Name, carried);
                     part.transform.SetParent(root, false);
-                    WirePrefab(part, root, path + "/" + field.Name, depth - 1);
+                    WirePrefab(part, root, path + "/" + field.Name, depth - 1, listItems);
                     field.SetValue(component, part.gameObject);
                 }
                 else if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(RectTransform))
                 {
                     var part = PrefabPart<RectTransform>(root, path + "/" + field.Name);
                     field.SetValue(component, type == typeof(GameObject) ? (object)part.gameObject : part);
+                }
+                else if (type.IsArray && (typeof(Component).IsAssignableFrom(type.GetElementType()) || type.GetElementType() == typeof(GameObject)))
+                {
+                    // An array of parts, which the code indexes (a rating's five stars).
+                    var parts = Array.CreateInstance(type.GetElementType(), 5);
+                    for (int i = 0; i < parts.Length; i++)
+                    {
+                        var part = PrefabPart<RectTransform>(root, path + "/" + field.Name + i);
+                        var element = type.GetElementType();
+                        parts.SetValue(element == typeof(GameObject) ? part.gameObject : element.IsAbstract ? null : (object)(part.GetComponent(element) ?? part.gameObject.AddComponent(element)), i);
+                    }
+                    field.SetValue(component, parts);
                 }
                 else if (typeof(Component).IsAssignableFrom(type))
                 {
@@ -245,9 +367,9 @@ namespace Quatatia.Player
                             continue;
                         }
                     }
-                    var part = (Component)Resources.Load(path + "/" + field.Name, type);
+                    var part = Filled((Component)Resources.Load(path + "/" + field.Name, type));
                     part.transform.SetParent(root, false);
-                    WirePrefab(part, root, path + "/" + field.Name, depth - 1);
+                    WirePrefab(part, root, path + "/" + field.Name, depth - 1, listItems);
                     field.SetValue(component, part);
                 }
             }
@@ -272,8 +394,15 @@ namespace Quatatia.Player
         }
 
         // Gives each unset serialized reference of a scene object a blank object of its type, and so on down
-        // to a few levels; the engine's own components get their references set the same way.
-        public static void Wire(Component component, int depth = 3)
+        // to a few levels; the engine's own components get their references set the same way. The parts sit side
+        // by side under the scene object, as lists lay out every child of theirs; a list's item carries the view
+        // models that the list's owner makes of it.
+        public static void Wire(Component component, int depth = 5)
+        {
+            Wire(component, component.transform, depth, new Type[0]);
+        }
+
+        private static void Wire(Component component, Transform root, int depth, Type[] listItems)
         {
             if (depth == 0)
             {
@@ -281,11 +410,16 @@ namespace Quatatia.Player
             }
             var type = component.GetType();
             var engine = type.Assembly == typeof(Component).Assembly;
+            var items = ListItems(component);
+            listItems = items.Length > 0 ? items : listItems;
             foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if ((field.IsPublic || field.GetCustomAttribute<SerializeField>() != null) && !field.IsInitOnly && field.GetValue(component) == null)
                 {
-                    var value = Blank(component, field.Name, field.FieldType, depth);
+                    Type carried;
+                    var carries = field.Name == "Prefab" && field.DeclaringType.Name.EndsWith("Config") ? listItems
+                        : PopupParts.TryGetValue(field.DeclaringType.Name + "." + field.Name, out carried) || PopupParts.TryGetValue(field.Name, out carried) ? new[] { carried } : new Type[0];
+                    var value = Blank(root, field.Name, field.FieldType, depth, carries);
                     if (value != null)
                     {
                         field.SetValue(component, value);
@@ -301,12 +435,23 @@ namespace Quatatia.Player
                 if (property.CanWrite && property.CanRead && property.GetIndexParameters().Length == 0
                     && typeof(Component).IsAssignableFrom(property.PropertyType) && property.GetValue(component) == null)
                 {
-                    property.SetValue(component, Blank(component, property.Name, property.PropertyType, depth));
+                    property.SetValue(component, Blank(root, property.Name, property.PropertyType, depth, new Type[0]));
                 }
             }
         }
 
-        private static object Blank(Component owner, string name, Type type, int depth)
+        // A progress bar of the scene fills its image, which it can do before it has woken.
+        private static Component Filled(Component part)
+        {
+            var bar = part as ProgressBar;
+            if (bar != null)
+            {
+                bar.FillType = ProgressBarFillType.FillImage;
+            }
+            return part;
+        }
+
+        private static object Blank(Transform root, string name, Type type, int depth, Type[] carries = null)
         {
             if (type.IsArray)
             {
@@ -320,9 +465,10 @@ namespace Quatatia.Player
             {
                 return null;
             }
-            var child = new GameObject(name);
+            // A part under a canvas is a UI object.
+            var child = root is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
             child.SetActive(false);
-            child.transform.SetParent(owner.transform);
+            child.transform.SetParent(root);
             object value = child;
             if (type == typeof(Transform))
             {
@@ -330,9 +476,13 @@ namespace Quatatia.Player
             }
             else if (type != typeof(GameObject))
             {
-                var component = child.AddComponent(type);
-                Wire(component, depth - 1);
+                var component = Filled(child.AddComponent(type));
+                Wire(component, root, depth - 1, new Type[0]);
                 value = component;
+            }
+            foreach (var carried in carries ?? new Type[0])
+            {
+                Wire(Filled(child.GetComponent(carried) ?? child.AddComponent(carried)), root, depth - 1, new Type[0]);
             }
             child.SetActive(true);
             return value;

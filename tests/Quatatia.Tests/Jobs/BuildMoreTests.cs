@@ -25,7 +25,6 @@ namespace Quatatia.Tests.Jobs
         public BuildMoreTests(StartedGame game)
         {
             _game = game;
-            game.WarehouseWidget();
         }
 
         // Job 12: a placed decoration is sped up for premium (as its in-game info's finish button does) and its

@@ -34,7 +34,6 @@ namespace Quatatia.Tests.Jobs
             // The HUD's energy and food bars, where the gained amounts fly to.
             EnergyWidget.ENERGY_WIDGET_TRANSFORM = EnergyWidget.ENERGY_WIDGET_TRANSFORM ?? new GameObject("EnergyWidget").transform;
             NeedsWidget.FOOD_WIDGET_TRANSFORM = NeedsWidget.FOOD_WIDGET_TRANSFORM ?? new GameObject("NeedsWidget").transform;
-            game.WarehouseWidget();
         }
 
 

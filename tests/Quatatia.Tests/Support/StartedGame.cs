@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Commands;
-using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
 using Quatatia.Player;
 using Quatatia.Server;
 using UnityEngine;
@@ -54,22 +53,6 @@ namespace Quatatia.Tests.Support
             bool done;
             try { done = Host.RunUntil(condition, TimeSpan.FromSeconds(10)); } catch (Exception e) { throw new Exception(RecentLog(), e); }
             Assert.True(done, "timed out\n" + RecentLog());
-        }
-
-        // The HUD's warehouse widget, where collected goods fly to, as the scene holds it: its references set, a
-        // drop target for each category.
-        public WarehouseWidget WarehouseWidget()
-        {
-            if (GalsaNia.Quatatia.Modules.Items.Products.Scripts.WarehouseWidget.Instance == null)
-            {
-                var widget = new GameObject("WarehouseWidget");
-                widget.SetActive(false);
-                var warehouse = widget.AddComponent<WarehouseWidget>();
-                warehouse.CategoryDropTargets = Enumerable.Range(0, 6).Select(i => new GameObject("Category" + i).transform).ToArray();
-                Host.Wire(warehouse);
-                widget.SetActive(true);
-            }
-            return GalsaNia.Quatatia.Modules.Items.Products.Scripts.WarehouseWidget.Instance;
         }
 
         private string RecentLog()
