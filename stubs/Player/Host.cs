@@ -14,6 +14,7 @@ using Alvario.Stonies.Modules.Hints;
 using Alvario.Stonies.UI;
 using Alvario.Stonies.UI.TimeChallenge;
 using Galsania.Quatatia.Input.Scripts;
+using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Assets.Quatatia.Helper;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
@@ -108,6 +109,8 @@ namespace Quatatia.Player
             SceneObject<ToolTipManager>();
             // The park's input, which turns taps and drags on the park into the game's input.
             SceneObject<ParkInputComponent>(p => p.CameraComponent = rig);
+            // The placement controls that a mode placing an entity is handed.
+            SceneObject<PlacementButtonProvider>();
             // The canvases that pins and in-game infos are placed on, found by name.
             var infos = new GameObject("UI - Infos", typeof(RectTransform), typeof(Canvas));
             new GameObject("Pins", typeof(RectTransform), typeof(Canvas)).transform.SetParent(infos.transform, false);
@@ -284,13 +287,16 @@ namespace Quatatia.Player
             Prefab("Prefabs/UI/ToolTips/ProductToolTip", typeof(ProductToolTip));
         }
 
+        // How deep the references of a scene object or prefab are followed.
+        private const int PartDepth = 8;
+
         private static void Prefab(string path, Type type)
         {
             var prefab = Resources.Load<GameObject>(path);
             if (prefab.GetComponent(type) == null)
             {
                 prefab.SetActive(false);
-                WirePrefab(prefab.AddComponent(type), prefab.transform, path, 5, new Type[0]);
+                WirePrefab(prefab.AddComponent(type), prefab.transform, path, PartDepth, new Type[0]);
             }
         }
 
@@ -397,7 +403,7 @@ namespace Quatatia.Player
         // to a few levels; the engine's own components get their references set the same way. The parts sit side
         // by side under the scene object, as lists lay out every child of theirs; a list's item carries the view
         // models that the list's owner makes of it.
-        public static void Wire(Component component, int depth = 5)
+        public static void Wire(Component component, int depth = PartDepth)
         {
             Wire(component, component.transform, depth, new Type[0]);
         }

@@ -6,7 +6,7 @@ namespace GalsaNia.Core.Game.Input
     // Runs one input mode at a time and hands it the park input. Starting a mode cancels the one
     // running; stopping a mode commits or cancels it as the reason says and then runs the default
     // mode again, unless the stopped mode started another one meanwhile. A mode that places
-    // something starts at the cell in the middle of the view.
+    // something starts at the cell in the middle of the view, with the scene's placement controls.
     public class InputManager : IInputManager
     {
         private IInputMode _currentInputMode;
@@ -58,6 +58,11 @@ namespace GalsaNia.Core.Game.Input
             if (placing != null && WorldView != null)
             {
                 placing.StartPosition = WorldView.GetCurrentWorldViewCell();
+            }
+            var committable = mode as GalsaNia.Quatatia.Input.ICommittableInputMode;
+            if (committable != null)
+            {
+                committable.ButtonProvider = UnityEngine.Object.FindObjectOfType<GalsaNia.Quatatia.Input.Scripts.PlacementButtonProvider>();
             }
 
             mode.Start();
