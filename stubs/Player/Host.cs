@@ -17,7 +17,11 @@ using Galsania.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Assets.Quatatia.Helper;
 using GalsaNia.Core.Application;
+using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
+using GalsaNia.Assets.Scripts.Actors;
+using GalsaNia.Quatatia.Modules.Employees;
+using PigeonCoopToolkit.Effects.Trails;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Effects;
@@ -142,6 +146,7 @@ namespace Quatatia.Player
             CreateScene();
             report("[Host] Bootstrap awake, services registered and loaded");
             var bus = ServiceLocator.Instance.GetService<IMessageBus>();
+            EntityPrefabs(bus);
             bool allInitialized = false, loadingScreenHidden = false;
             int initialized = 0;
             bus.Subscribe<GameVersionValidatedMessage>(m => report("[Host] game version valid: " + m.VersionValid));
@@ -227,6 +232,53 @@ namespace Quatatia.Player
             Prefab(render, "GameObjectBasePrefab", typeof(GameEntityComponent));
             Prefab(render, "VisualElementBase", typeof(VisualElementComponent));
             Prefab(render, "BuildingVisualBase", typeof(VisualBuildingElementComponent));
+            // An agent's object also carries its actor controller, whose animator plays its clips through an
+            // override of the model's controller, and its sound source.
+            if (render.GetType().Name == "AgentRenderComponent")
+            {
+                var agent = Resources.Load<GameObject>("Host/AgentRenderComponent/GameObjectBasePrefab");
+                agent.AddComponent<HumanActorController>().GetComponent<Animator>().runtimeAnimatorController = new AnimatorOverrideController(new RuntimeAnimatorController());
+                agent.AddComponent<AudioSource>();
+            }
+        }
+
+        // The park's entity visuals, which the content server's bundles would hold (its manifest here describes
+        // none): an entity that the park adds with a model gets a copy of the placeholder prefab of its kind, as
+        // the render component puts it in when its asset has loaded.
+        private static void EntityPrefabs(IMessageBus bus)
+        {
+            bus.Subscribe<EntitiesAddedMessage>(m =>
+            {
+                foreach (var entity in m.Entities)
+                {
+                    var renderer = entity.Renderer as MeshRenderModule;
+                    if (renderer != null && renderer.PrefabInstance == null)
+                    {
+                        var employee = entity.GetModule<EmployeeDataProvider>();
+                        renderer.PrefabInstance = UnityEngine.Object.Instantiate(EntityPrefab(employee == null ? "object" : "worker_" + employee.Data.Gender.ToString().ToLowerInvariant()));
+                    }
+                }
+            });
+        }
+
+        // An entity's prefab: its model; a worker (male or female) also with its body, selection particles, the
+        // friend buff's particles and its trail (which shows while the particles are off).
+        private static GameObject EntityPrefab(string name)
+        {
+            var path = "Host/Entities/" + name;
+            var prefab = Resources.Load<GameObject>(path);
+            if (prefab.transform.childCount == 0)
+            {
+                PrefabPart<MeshRenderer>(prefab.transform, path + "/model");
+                if (name.StartsWith("worker"))
+                {
+                    PrefabPart<SkinnedMeshRenderer>(prefab.transform, path + "/body").sharedMaterial = new Material(Shader.Find("Standard"));
+                    PrefabPart<ParticleSystem>(prefab.transform, path + "/selection").gameObject.SetActive(false);
+                    PrefabPart<ParticleSystem>(prefab.transform, path + "/friendBuffEffect");
+                    PrefabPart<SmoothTrail>(prefab.transform, path + "/friendBuffTrail");
+                }
+            }
+            return prefab;
         }
 
         // One pin prefab per base type: the object placed over its entity, and in it the pin that pops in and out.
@@ -395,7 +447,7 @@ namespace Quatatia.Player
             var field = owner.GetType().GetField(name);
             if (field != null)
             {
-                field.SetValue(owner, ((Component)Resources.Load("Host/" + name, component)).gameObject);
+                field.SetValue(owner, ((Component)Resources.Load("Host/" + owner.GetType().Name + "/" + name, component)).gameObject);
             }
         }
 

@@ -109,9 +109,11 @@ namespace UnityEngine
 		}
 
 		// A prefab that is not there: one blank, inactive-in-scene template a path, named after it, which carries
-		// each component that it is asked for.
+		// each component that it is asked for; a sprite that is not there is a blank sprite of its name.
 		private static Object Placeholder(string path, Type type)
 		{
+			// A sprite that is not there: a blank one of that name (missing art stays blank).
+			if (type == typeof(Sprite)) { var sprite = Blank(type); sprite.name = Path.GetFileName(path); return sprite; }
 			bool isComponent = typeof(Component).IsAssignableFrom(type);
 			if (type != typeof(GameObject) && type != typeof(Object) && !isComponent) return null;
 			GameObject go;

@@ -5,9 +5,6 @@ using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
 using GalsaNia.Quatatia.Modules.Employees.Commands;
-using GalsaNia.Core.Messages;
-using UnityEngine;
-using Quatatia.Player;
 using Quatatia.Tests.Support;
 using Xunit;
 
@@ -21,7 +18,6 @@ namespace Quatatia.Tests.Jobs
         public EmployeeTests(StartedGame game)
         {
             _game = game;
-            WorkerPrefabs(game);
         }
 
         // Job 22: when the park may take in an outsider, the next sim tick spawns one; the server stores it.
@@ -63,26 +59,6 @@ namespace Quatatia.Tests.Jobs
             Assert.False(employee.IsAssigned);
             Assert.Empty(tree.CurrentAssignedEmployees);
         }
-
-        // The worker's prefab as the render component puts it in when its asset has loaded (the manifest here
-        // describes no worker visuals): the new-employee popup portrays a copy of it, and the pins over it are
-        // ordered by its distance to the main camera, which the scene's camera component names.
-        private static void WorkerPrefabs(StartedGame game)
-        {
-            CameraComponent.MainCamera = CameraComponent.MainCamera ?? Camera.main;
-            if (_prefabs == null)
-            {
-                _prefabs = game.Get<IMessageBus>().Subscribe<EntitiesAddedMessage>(m =>
-                {
-                    foreach (var renderer in m.Entities.Where(e => e.HasModule<EmployeeDataProvider>()).Select(e => e.Renderer as MeshRenderModule))
-                    {
-                        renderer.PrefabInstance = renderer.PrefabInstance ?? new GameObject("worker");
-                    }
-                });
-            }
-        }
-
-        private static MessageSubscriptionToken _prefabs;
 
         private System.Text.Json.Nodes.JsonNode ServerEmployee(EmployeeDataProvider employee)
         {

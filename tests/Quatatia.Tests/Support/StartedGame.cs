@@ -74,7 +74,7 @@ namespace Quatatia.Tests.Support
 
         private void OnLog(string text, string stackTrace, LogType type)
         {
-            Log.Add("[" + type + "] " + text);
+            Log.Add("[" + type + "] " + text + (type == LogType.Exception ? "\n" + stackTrace : ""));
         }
     }
 }
