@@ -36,6 +36,7 @@ using GalsaNia.Quatatia.Modules.Items.Products.ToolTip;
 using GalsaNia.Quatatia.Modules.Needs.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Pins;
+using GalsaNia.Quatatia.Modules.PlayerHelp;
 using GalsaNia.Quatatia.Modules.Sound.Scripts;
 using GalsaNia.Quatatia.Modules.ToolTips;
 using GalsaNia.Quatatia.Modules.Windows;
@@ -337,6 +338,8 @@ namespace Quatatia.Player
             }
             Prefab("Prefabs/UI/ToolTips/StandardToolTip", typeof(ToolTipView));
             Prefab("Prefabs/UI/ToolTips/ProductToolTip", typeof(ProductToolTip));
+            // The help bubble's animation holds the clip it bursts with.
+            Resources.Load<PlayerHelpIngameInfo>("Prefabs/UI/IngameInfos/PlayerHelpIngameInfo").Animation.AddClip(new AnimationClip { name = "explodeAnim" }, "explodeAnim");
         }
 
         // How deep the references of a scene object or prefab are followed.
