@@ -1,7 +1,10 @@
 // The host's part (Unity's player): builds the objects of the start scene that the game's scripts look for
-// and runs frames. There are no scene files, so each serialized reference of a scene object that is not set
-// gets a blank object of its type, as a scene would hold it; a prefab the scene refers to is the engine's blank
-// placeholder carrying the components the game looks up in its copies.
+// and runs frames. The whole scene is there before any of its objects wakes (Bootstrap wakes first); the UI's
+// objects sit under a canvas. There are no scene files, so each serialized reference of a scene object that is
+// not set gets a blank object of its type, as a scene would hold it; a prefab the scene refers to or the game
+// loads by type name (popups, windows, in-game infos, context menus, tool tips), and the park's entity visuals
+// that the content server's bundles would hold, are the engine's blank placeholders carrying the components the
+// game looks up in their copies. Missing art stays blank.
 using System;
 using System.Collections.Generic;
 using System.Linq;
