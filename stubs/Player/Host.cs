@@ -1,6 +1,7 @@
 // The host's part (Unity's player): builds the objects of the start scene that the game's scripts look for
-// and runs frames. The whole scene is there before any of its objects wakes (Bootstrap wakes first); the UI's
-// objects sit under a canvas. There are no scene files, so each serialized reference of a scene object that is
+// and runs frames. All of the scene's objects are made before any of them wakes; they wake one by one,
+// Bootstrap first (so what Bootstrap's services look up while it wakes is not active yet); the UI's objects sit
+// under a canvas. There are no scene files, so each serialized reference of a scene object that is
 // not set gets a blank object of its type, as a scene would hold it; a prefab the scene refers to or the game
 // loads by type name (popups, windows, in-game infos, context menus, tool tips), and the park's entity visuals
 // that the content server's bundles would hold, are the engine's blank placeholders carrying the components the
@@ -55,7 +56,7 @@ namespace Quatatia.Player
 {
     public static class Host
     {
-        // The objects of the scene, which wake together once the whole scene is there, Bootstrap first.
+        // The objects of the scene, which wake once the whole scene is there, one by one, Bootstrap first.
         private static readonly List<GameObject> Scene = new List<GameObject>();
         private static Transform _canvas;
 
