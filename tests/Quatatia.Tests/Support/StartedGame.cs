@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Commands;
-using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
 using Quatatia.Player;
 using Quatatia.Server;
 using UnityEngine;
@@ -56,22 +55,6 @@ namespace Quatatia.Tests.Support
             Assert.True(done, "timed out\n" + RecentLog());
         }
 
-        // The HUD's warehouse widget, where collected goods fly to, as the scene holds it: its references set, a
-        // drop target for each category.
-        public WarehouseWidget WarehouseWidget()
-        {
-            if (GalsaNia.Quatatia.Modules.Items.Products.Scripts.WarehouseWidget.Instance == null)
-            {
-                var widget = new GameObject("WarehouseWidget");
-                widget.SetActive(false);
-                var warehouse = widget.AddComponent<WarehouseWidget>();
-                warehouse.CategoryDropTargets = Enumerable.Range(0, 6).Select(i => new GameObject("Category" + i).transform).ToArray();
-                Host.Wire(warehouse);
-                widget.SetActive(true);
-            }
-            return GalsaNia.Quatatia.Modules.Items.Products.Scripts.WarehouseWidget.Instance;
-        }
-
         private string RecentLog()
         {
             return string.Join("\n", Log.Skip(Math.Max(0, Log.Count - 60)));
@@ -91,7 +74,7 @@ namespace Quatatia.Tests.Support
 
         private void OnLog(string text, string stackTrace, LogType type)
         {
-            Log.Add("[" + type + "] " + text);
+            Log.Add("[" + type + "] " + text + (type == LogType.Exception ? "\n" + stackTrace : ""));
         }
     }
 }
