@@ -23,6 +23,7 @@ using GalsaNia.Assets.Quatatia.Helper;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
+using GalsaNia.Animations;
 using GalsaNia.Assets.Scripts.Actors;
 using GalsaNia.Quatatia.Modules.Employees;
 using PigeonCoopToolkit.Effects.Trails;
@@ -126,6 +127,7 @@ namespace Quatatia.Player
             // The render components that mirror the park's entities are internal to the game's assembly.
             SceneObject(typeof(Bootstrap).Assembly.GetType("ParkRenderComponent", true), RenderPrefabs, false);
             SceneObject(typeof(Bootstrap).Assembly.GetType("GalsaNia.Quatatia.Modules.Agents.AgentRenderComponent", true), RenderPrefabs, false);
+            EntityPrefabs();
             foreach (var sceneObject in Scene)
             {
                 sceneObject.SetActive(true);
@@ -151,7 +153,6 @@ namespace Quatatia.Player
             CreateScene();
             report("[Host] Bootstrap awake, services registered and loaded");
             var bus = ServiceLocator.Instance.GetService<IMessageBus>();
-            EntityPrefabs(bus);
             bool allInitialized = false, loadingScreenHidden = false;
             int initialized = 0;
             bus.Subscribe<GameVersionValidatedMessage>(m => report("[Host] game version valid: " + m.VersionValid));
@@ -237,51 +238,46 @@ namespace Quatatia.Player
             Prefab(render, "GameObjectBasePrefab", typeof(GameEntityComponent));
             Prefab(render, "VisualElementBase", typeof(VisualElementComponent));
             Prefab(render, "BuildingVisualBase", typeof(VisualBuildingElementComponent));
-            // An agent's object also carries its actor controller, whose animator plays its clips through an
-            // override of the model's controller, and its sound source.
-            if (render.GetType().Name == "AgentRenderComponent")
-            {
-                var agent = Resources.Load<GameObject>("Host/AgentRenderComponent/GameObjectBasePrefab");
-                agent.AddComponent<HumanActorController>().GetComponent<Animator>().runtimeAnimatorController = new AnimatorOverrideController(new RuntimeAnimatorController());
-                agent.AddComponent<AudioSource>();
-            }
         }
 
-        // The park's entity visuals, which the content server's bundles would hold (its manifest here describes
-        // none): an entity that the park adds with a model gets a copy of the placeholder prefab of its kind, as
-        // the render component puts it in when its asset has loaded.
-        private static void EntityPrefabs(IMessageBus bus)
+        // The park's entity visuals, which the content server's pack holds (its manifest names each kind's prefab):
+        // the placeholder prefab of each kind, by name; a worker's is named after its gender and life phase.
+        private static void EntityPrefabs()
         {
-            bus.Subscribe<EntitiesAddedMessage>(m =>
+            var names = new List<string> { "object", "animated", "worker" };
+            for (int phase = 1; phase <= 4; phase++)
             {
-                foreach (var entity in m.Entities)
-                {
-                    var renderer = entity.Renderer as MeshRenderModule;
-                    if (renderer != null && renderer.PrefabInstance == null)
-                    {
-                        var employee = entity.GetModule<EmployeeDataProvider>();
-                        renderer.PrefabInstance = UnityEngine.Object.Instantiate(EntityPrefab(employee == null ? "object" : "worker_" + employee.Data.Gender.ToString().ToLowerInvariant()));
-                    }
-                }
-            });
+                names.Add("maleLifePhase" + phase);
+                names.Add("femaleLifePhase" + phase);
+            }
+            names.ForEach(name => AssetBundle.Hold(EntityPrefab(name)));
         }
 
-        // An entity's prefab: its model; a worker (male or female) also with its body, selection particles, the
-        // friend buff's particles and its trail (which shows while the particles are off).
+        // An entity's prefab: its model; an animated one with its animation controller and player; a worker also
+        // with its actor controller, whose animator plays its clips through an override of the model's
+        // controller, its sound source, its body (one bone, the model), selection particles, the friend buff's
+        // particles and its trail (which shows while the particles are off).
         private static GameObject EntityPrefab(string name)
         {
             var path = "Host/Entities/" + name;
             var prefab = Resources.Load<GameObject>(path);
-            if (prefab.transform.childCount == 0)
+            var model = PrefabPart<MeshRenderer>(prefab.transform, path + "/model");
+            if (name == "animated")
             {
-                PrefabPart<MeshRenderer>(prefab.transform, path + "/model");
-                if (name.StartsWith("worker"))
-                {
-                    PrefabPart<SkinnedMeshRenderer>(prefab.transform, path + "/body").sharedMaterial = new Material(Shader.Find("Standard"));
-                    PrefabPart<ParticleSystem>(prefab.transform, path + "/selection").gameObject.SetActive(false);
-                    PrefabPart<ParticleSystem>(prefab.transform, path + "/friendBuffEffect");
-                    PrefabPart<SmoothTrail>(prefab.transform, path + "/friendBuffTrail");
-                }
+                prefab.AddComponent<AutoAnimationController>();
+                prefab.AddComponent<SimpleMecanimAnimationPlayer>();
+            }
+            else if (name != "object")
+            {
+                prefab.AddComponent<HumanActorController>().GetComponent<Animator>().runtimeAnimatorController = new AnimatorOverrideController(new RuntimeAnimatorController());
+                prefab.AddComponent<AudioSource>();
+                var body = PrefabPart<SkinnedMeshRenderer>(prefab.transform, path + "/body");
+                body.sharedMaterial = new Material(Shader.Find("Standard"));
+                body.sharedMesh = new Mesh { bindposes = new Matrix4x4[1] };
+                body.bones = new[] { model.transform };
+                PrefabPart<ParticleSystem>(prefab.transform, path + "/selection").gameObject.SetActive(false);
+                PrefabPart<ParticleSystem>(prefab.transform, path + "/friendBuffEffect");
+                PrefabPart<SmoothTrail>(prefab.transform, path + "/friendBuffTrail");
             }
             return prefab;
         }

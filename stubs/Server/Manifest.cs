@@ -1,4 +1,5 @@
 // Stand-in for the game's content server: writes manifest_all.xml from the "content" part of data.json.
+using System.Linq;
 using System.Text.Json.Nodes;
 using System.Xml.Linq;
 
@@ -6,7 +7,9 @@ namespace Quatatia.Server
 {
     /// <summary>
     /// The manifest root "manifest" holds one element per manifest loader of the client:
-    /// resources (files on this server), gameobjects (the cells each park object occupies),
+    /// resources (files on this server), gameobjects (the cells each park object occupies and its visual: one
+    /// component in every render state, of its kind's prefab in the park's pack), gamecomponents (each prefab's
+    /// visual element),
     /// extensions (the map area of each park extension), bodyparts (employee looks), tutorials
     /// (each tutorial's type and steps) and avatars (the user's avatar ids).
     /// </summary>
@@ -30,15 +33,28 @@ namespace Quatatia.Server
             manifest.Add(resources);
 
             var gameObjects = new XElement("gameobjects");
+            var gameComponents = new XElement("gamecomponents");
             foreach (JsonNode gameObject in content["gameobjects"].AsArray())
             {
+                // The kind's prefab ("object" unless visuals names another for its id or type) and component type.
+                JsonNode visual = content["visuals"][(string)gameObject["id"]] ?? content["visuals"][(string)gameObject["type"]];
+                string prefab = visual == null ? "object" : (string)visual["prefab"];
+                string type = visual == null ? "object" : (string)visual["type"];
                 gameObjects.Add(new XElement("gameobject",
                     new XAttribute("id", (string)gameObject["id"]),
                     new XAttribute("type", (string)gameObject["type"]),
                     new XElement("occupation", Rect(0, 0, (int)gameObject["width"], (int)gameObject["height"])),
-                    CellSet("validCells", gameObject["valid"]), CellSet("entranceCells", gameObject["entrance"])));
+                    CellSet("validCells", gameObject["valid"]), CellSet("entranceCells", gameObject["entrance"]),
+                    new XElement("component", new XAttribute("id", "base"), new XAttribute("compref", prefab),
+                        new XAttribute("type", type), new XAttribute("resourcepack", "prefabs_park"))));
+                if (gameComponents.Elements().All(e => (string)e.Attribute("id") != prefab))
+                {
+                    gameComponents.Add(new XElement("gamecomponent", new XAttribute("id", prefab), new XAttribute("type", type),
+                        new XElement("visualobject", new XAttribute("id", prefab),
+                            new XElement("element", new XElement("prefab", new XAttribute("offsetX", 0), new XAttribute("offsetY", 0))))));
+                }
             }
-            manifest.Add(gameObjects);
+            manifest.Add(gameObjects, gameComponents);
 
             var extensions = new XElement("extensions");
             foreach (JsonNode extension in content["extensions"].AsArray())

@@ -90,7 +90,7 @@ namespace UnityEngine.Networking
 		public static AudioClip GetContent(UnityWebRequest www) { return ((DownloadHandlerAudioClip)www.downloadHandler).audioClip; }
 	}
 
-	// The bundle is not read: a blank bundle that holds no assets.
+	// The bundle is not read: a bundle that gives the assets the host holds.
 	public sealed class DownloadHandlerAssetBundle : DownloadHandler
 	{
 		private AssetBundle _assetBundle;
