@@ -7,8 +7,8 @@ namespace Quatatia.Server
 {
     /// <summary>
     /// The manifest root "manifest" holds one element per manifest loader of the client:
-    /// resources (files on this server), gameobjects (the cells each park object occupies and its visual: one
-    /// component in every render state, of its kind's prefab in the park's pack), gamecomponents (each prefab's
+    /// resources (files on this server), gameobjects (the cells each park object occupies and its visual: a
+    /// component of its kind's prefab in the park's pack for each of its render states), gamecomponents (each prefab's
     /// visual element),
     /// extensions (the map area of each park extension), bodyparts (employee looks), tutorials
     /// (each tutorial's type and steps) and avatars (the user's avatar ids).
@@ -36,7 +36,8 @@ namespace Quatatia.Server
             var gameComponents = new XElement("gamecomponents");
             foreach (JsonNode gameObject in content["gameobjects"].AsArray())
             {
-                // The kind's prefab ("object" unless visuals names another for its id or type) and component type.
+                // The kind's prefab ("object" unless visuals names another for its id or type), component type and
+                // render states besides the default one.
                 JsonNode visual = content["visuals"][(string)gameObject["id"]] ?? content["visuals"][(string)gameObject["type"]];
                 string prefab = visual == null ? "object" : (string)visual["prefab"];
                 string type = visual == null ? "object" : (string)visual["type"];
@@ -45,8 +46,9 @@ namespace Quatatia.Server
                     new XAttribute("type", (string)gameObject["type"]),
                     new XElement("occupation", Rect(0, 0, (int)gameObject["width"], (int)gameObject["height"])),
                     CellSet("validCells", gameObject["valid"]), CellSet("entranceCells", gameObject["entrance"]),
-                    new XElement("component", new XAttribute("id", "base"), new XAttribute("compref", prefab),
-                        new XAttribute("type", type), new XAttribute("resourcepack", "prefabs_park"))));
+                    new[] { (string)null }.Concat(visual?["states"]?.AsArray().Select(state => (string)state) ?? Enumerable.Empty<string>()).Select(state =>
+                        new XElement("component", new XAttribute("id", "base"), new XAttribute("compref", prefab), new XAttribute("type", type),
+                            new XAttribute("resourcepack", "prefabs_park"), state == null ? null : new XAttribute("state", state)))));
                 if (gameComponents.Elements().All(e => (string)e.Attribute("id") != prefab))
                 {
                     gameComponents.Add(new XElement("gamecomponent", new XAttribute("id", prefab), new XAttribute("type", type),

@@ -194,7 +194,8 @@ namespace GalsaNia.Quatatia.Park.Factories
                     Animation = comp.animation,
                     NextState = comp.animationcompletestate,
                     Effect = comp.effect,
-                    WorkerActivity = comp.workeractivity
+                    WorkerActivity = comp.workeractivity,
+                    Interruptable = comp.interruptable
                 };
 
                 ((MeshRenderModule)entity.Renderer).AddStateInfo(def);
