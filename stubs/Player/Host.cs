@@ -261,23 +261,26 @@ namespace Quatatia.Player
         {
             var path = "Host/Entities/" + name;
             var prefab = Resources.Load<GameObject>(path);
-            var model = PrefabPart<MeshRenderer>(prefab.transform, path + "/model");
-            if (name == "animated")
+            if (prefab.transform.childCount == 0)
             {
-                prefab.AddComponent<AutoAnimationController>();
-                prefab.AddComponent<SimpleMecanimAnimationPlayer>();
-            }
-            else if (name != "object")
-            {
-                prefab.AddComponent<HumanActorController>().GetComponent<Animator>().runtimeAnimatorController = new AnimatorOverrideController(new RuntimeAnimatorController());
-                prefab.AddComponent<AudioSource>();
-                var body = PrefabPart<SkinnedMeshRenderer>(prefab.transform, path + "/body");
-                body.sharedMaterial = new Material(Shader.Find("Standard"));
-                body.sharedMesh = new Mesh { bindposes = new Matrix4x4[1] };
-                body.bones = new[] { model.transform };
-                PrefabPart<ParticleSystem>(prefab.transform, path + "/selection").gameObject.SetActive(false);
-                PrefabPart<ParticleSystem>(prefab.transform, path + "/friendBuffEffect");
-                PrefabPart<SmoothTrail>(prefab.transform, path + "/friendBuffTrail");
+                var model = PrefabPart<MeshRenderer>(prefab.transform, path + "/model");
+                if (name == "animated")
+                {
+                    prefab.AddComponent<AutoAnimationController>();
+                    prefab.AddComponent<SimpleMecanimAnimationPlayer>();
+                }
+                else if (name != "object")
+                {
+                    prefab.AddComponent<HumanActorController>().GetComponent<Animator>().runtimeAnimatorController = new AnimatorOverrideController(new RuntimeAnimatorController());
+                    prefab.AddComponent<AudioSource>();
+                    var body = PrefabPart<SkinnedMeshRenderer>(prefab.transform, path + "/body");
+                    body.sharedMaterial = new Material(Shader.Find("Standard"));
+                    body.sharedMesh = new Mesh { bindposes = new Matrix4x4[1] };
+                    body.bones = new[] { model.transform };
+                    PrefabPart<ParticleSystem>(prefab.transform, path + "/selection").gameObject.SetActive(false);
+                    PrefabPart<ParticleSystem>(prefab.transform, path + "/friendBuffEffect");
+                    PrefabPart<SmoothTrail>(prefab.transform, path + "/friendBuffTrail");
+                }
             }
             return prefab;
         }
