@@ -370,6 +370,7 @@ namespace Quatatia.Server
                 case "updateParkSimulation":
                     Park["last_sim_update"] = Now;
                     SimulateTimeAway(action);
+                    AgeEmployees(action);
                     data = new JsonObject { ["payments"] = new JsonArray(), ["gifts_info"] = DailyGift(), ["baby_info"] = null, ["time_challenges"] = Copy(User["time_challenges"]) };
                     return true;
                 case "timeChallengeUserNotified":
@@ -1246,6 +1247,48 @@ namespace Quatatia.Server
             family["baby_completion_time"] = null;
             Field(family, "Employees").AsArray().Add(Str(baby["_id"]));
             family["baby_name_id"] = null;
+        }
+
+        /// <summary>
+        /// The employees age by the time away as the client ages them (a minute for 50 to 120 seconds, the whole
+        /// time beyond; visitors without a home not at all); one whose age reached the life span and who does not
+        /// work dies: the client sends no command for it, the gear with durability left goes to the warehouse,
+        /// the employee leaves its house's family (a couple ends) and the park.
+        /// </summary>
+        private void AgeEmployees(JsonObject action)
+        {
+            int absent = action["absent_seconds"] != null ? (int)ToDouble(action["absent_seconds"]) : 0;
+            JsonArray employees = Park["employees"].AsArray();
+            foreach (JsonObject employee in employees.Cast<JsonObject>().ToList())
+            {
+                if (absent >= 50 && (employee["living_place_id"] != null || Str(employee["worker_type"]) != "External" && Str(employee["worker_type"]) != "1"))
+                {
+                    employee["age"] = (long)ToDouble(employee["age"]) + (absent > 120 ? absent : 60);
+                }
+                if (ToDouble(employee["age"]) < ToDouble(employee["life_span"]) || employee["working_place_id"] != null)
+                {
+                    continue;
+                }
+                foreach (JsonNode slot in Field(employee["inventory"], "Slots") as JsonArray ?? new JsonArray())
+                {
+                    if (Field(slot, "Equipment") != null)
+                    {
+                        MoveToWarehouse(Field(slot, "Equipment"));
+                    }
+                }
+                JsonObject house = employee["living_place_id"] != null ? FindObject("buildings", Str(employee["living_place_id"])) : null;
+                if (house != null)
+                {
+                    JsonArray members = Field(FamilyInfo(house), "Employees").AsArray();
+                    members.Remove(members.FirstOrDefault(m => Str(m) == Str(employee["_id"])));
+                    if (Field(FamilyInfo(house), "Couple").AsArray().Any(m => Str(m) == Str(employee["_id"])))
+                    {
+                        Field(FamilyInfo(house), "Couple").AsArray().Clear();
+                    }
+                }
+                employees.Remove(employee);
+                Park["current_population"] = (int)Park["current_population"] - 1;
+            }
         }
 
         /// <summary>

@@ -226,7 +226,7 @@ namespace GalsaNia.Quatatia.Modules.Family
 					ServiceLocator.Instance.GetService<IMessageBus>().Publish<ShowPopupMessage>(new ShowTextMessage(this, 
 						Loca.Get("hut_empty_content"), 
 						Loca.Get("hut_empty_title"),
-						"buildings/" + _dataprovider.Data.building_id, null));
+						"buildings/" + _dataprovider.Data.building_id));
 				}
 				// On the player's own park the click counts as handled whether or not the popup
 				// was shown.
