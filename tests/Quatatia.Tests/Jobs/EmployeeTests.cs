@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
 using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Game.Input;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
@@ -58,6 +61,21 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => ServerEmployee(employee)["working_place_id"] == null);
             Assert.False(employee.IsAssigned);
             Assert.Empty(tree.CurrentAssignedEmployees);
+        }
+
+        // Job 28: a tap on an empty hut (through the input manager) tells the player it is empty; its OK closes
+        // the popup, so later popups show; the hut stays without a family on the server.
+        [Fact]
+        public void ATapOnAnEmptyHutSaysItIsEmptyAndItsOkClosesIt()
+        {
+            var hut = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities()
+                .First(e => e.HasModule<BuildingDataProvider>() && e.GetModule<BuildingDataProvider>().Data.id == "b_hut_1");
+
+            var popup = Acts.Popups(_game, () => _game.Get<IInputManager>().InjectEntitySelected(hut), p => p.PopupType == typeof(StandardNotification)).Single();
+            Assert.Equal(Loca.Get("hut_empty_title"), ((StandardNotificationData)popup.Data).Title);
+            Acts.Press(_game, popup);
+            _game.RunUntil(() => !PopupManager.Instance.HasOpenPopup());
+            Assert.Null(_game.Server.State.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_hut_1")["family_info"]);
         }
 
         private System.Text.Json.Nodes.JsonNode ServerEmployee(EmployeeDataProvider employee)
