@@ -294,7 +294,9 @@ namespace Quatatia.Player
             foreach (PinBaseType type in Enum.GetValues(typeof(PinBaseType)))
             {
                 var prefab = Resources.Load<EntityInfoComponent>("Host/Pins/" + type).gameObject;
-                var pin = PrefabPart<Pin>(prefab.transform, "Host/Pins/" + type + "/Pin");
+                // A missing worker's pin is a pin of its own kind.
+                var pin = (Pin)Resources.Load("Host/Pins/" + type + "/Pin", type == PinBaseType.NotificationMissingWorker ? typeof(Pin).Assembly.GetType("GalsaNia.Quatatia.Modules.Pins.MissingWorkerPin") : typeof(Pin));
+                pin.transform.SetParent(prefab.transform, false);
                 if (pin.GetComponent<AppearingEffects>() == null)
                 {
                     pin.gameObject.AddComponent<AppearingEffects>();
@@ -388,9 +390,14 @@ namespace Quatatia.Player
                 Type carried;
                 if (type == typeof(GameObject) && field.Name == "Prefab" && field.DeclaringType.Name.EndsWith("Config") && listItems.Length > 0)
                 {
-                    // A list's item: a prefab carrying the view models that the list's owner makes of it.
+                    // A list's item: a prefab carrying the view models that the list's owner makes of it, and the
+                    // binder its buttons find their view model with.
                     var item = Resources.Load<GameObject>(path + "/" + field.Name);
                     item.transform.SetParent(root, false);
+                    if (item.GetComponent<GalsaNia.Core.DataBinding.Binder>() == null)
+                    {
+                        item.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+                    }
                     foreach (var itemType in listItems)
                     {
                         WirePrefab(item.GetComponent(itemType) ?? item.AddComponent(itemType), root, path + "/" + field.Name, depth - 1, listItems);
@@ -484,7 +491,7 @@ namespace Quatatia.Player
                     Type carried;
                     var carries = field.Name == "Prefab" && field.DeclaringType.Name.EndsWith("Config") ? listItems
                         : PopupParts.TryGetValue(field.DeclaringType.Name + "." + field.Name, out carried) || PopupParts.TryGetValue(field.Name, out carried) ? new[] { carried } : new Type[0];
-                    var value = Blank(root, field.Name, field.FieldType, depth, carries);
+                    var value = Blank(root, field.Name, field.FieldType, depth, carries, listItems);
                     if (value != null)
                     {
                         field.SetValue(component, value);
@@ -505,7 +512,8 @@ namespace Quatatia.Player
             }
         }
 
-        // A progress bar of the scene fills its image, which it can do before it has woken.
+        // A progress bar of the scene fills its image, which it can do before it has woken; a paged list shows a
+        // page of a few items.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
@@ -513,11 +521,21 @@ namespace Quatatia.Player
             {
                 bar.FillType = ProgressBarFillType.FillImage;
             }
+            var list = part as GalsaNia.Quatatia.Helper.PagedListConfig;
+            if (list != null && list.ItemsPerPage == 0)
+            {
+                list.ItemsPerPage = 4;
+            }
             return part;
         }
 
-        private static object Blank(Transform root, string name, Type type, int depth, Type[] carries = null)
+        private static object Blank(Transform root, string name, Type type, int depth, Type[] carries = null, Type[] listItems = null)
         {
+            // An abstract reference (a layout group) holds a kind of it.
+            if (type.IsAbstract && typeof(Component).IsAssignableFrom(type))
+            {
+                type = Array.Find(type.Assembly.GetTypes(), t => type.IsAssignableFrom(t) && !t.IsAbstract) ?? type;
+            }
             if (type.IsArray)
             {
                 return Array.CreateInstance(type.GetElementType(), 0);
@@ -542,12 +560,17 @@ namespace Quatatia.Player
             else if (type != typeof(GameObject))
             {
                 var component = Filled(child.AddComponent(type));
-                Wire(component, root, depth - 1, new Type[0]);
+                Wire(component, root, depth - 1, listItems ?? new Type[0]);
                 value = component;
             }
             foreach (var carried in carries ?? new Type[0])
             {
                 Wire(Filled(child.GetComponent(carried) ?? child.AddComponent(carried)), root, depth - 1, new Type[0]);
+            }
+            if (carries != null && carries.Length > 0 && name == "Prefab")
+            {
+                // A list's item: the binder its buttons find their view model with.
+                child.AddComponent<GalsaNia.Core.DataBinding.Binder>();
             }
             child.SetActive(true);
             return value;

@@ -3,6 +3,9 @@ using System.Linq;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Employees.Inventory;
+using GalsaNia.Quatatia.Modules.Employees.Scripts;
+using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Park;
@@ -63,6 +66,36 @@ namespace Quatatia.Tests.Jobs
             Assert.Empty(tree.CurrentAssignedEmployees);
         }
 
+        // Job 25: the player taps an employee; in its context menu's inventory the axe dropped from the warehouse
+        // goes into the free slot and the slot's remove button puts it back, in the game and on the server.
+        [Fact]
+        public void AnAxeGoesIntoTheInventoryOfATappedEmployeeAndBack()
+        {
+            var employee = Employee("emp_4");
+            var server = _game.Server.State;
+            int axes = server.ProductCount("product_axe");
+            _game.Get<IInputManager>().InjectEntitySelected(employee.Owner);
+            var menu = UnityEngine.Object.FindObjectOfType<EmployeeContextMenu>();
+            try
+            {
+                Assert.Same(employee.Data, menu.Inventory.Employee);
+                menu.Inventory.AssignEquipment(_game.Get<IProductManager>().GetWarehouse().Products.First(p => p.ProductTemplate.Id == "product_axe"));
+                _game.RunUntil(() => (string)ServerEmployee(employee)["inventory"]["Slots"][0]["Equipment"]?["equipment_id"] == "product_axe");
+                Assert.Equal(axes - 1, server.ProductCount("product_axe"));
+                var slot = menu.Inventory.InventorySlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot == employee.Data.Inventory.Slots.First());
+                Assert.Equal("product_axe", (string)slot.Slot.Equipment.EquipmentId);
+
+                menu.Inventory.OnRemoveEquipment(slot.gameObject);
+                _game.RunUntil(() => ServerEmployee(employee)["inventory"]["Slots"][0]["Equipment"] == null);
+                Assert.Equal(axes, server.ProductCount("product_axe"));
+                Assert.Null(employee.Data.Inventory.Slots.First().Equipment);
+            }
+            finally
+            {
+                menu.CloseContextMenu();
+            }
+        }
+
         // Job 28: a tap on an empty hut (through the input manager) tells the player it is empty; its OK closes
         // the popup, so later popups show; the hut stays without a family on the server.
         [Fact]
@@ -76,6 +109,11 @@ namespace Quatatia.Tests.Jobs
             Acts.Press(_game, popup);
             _game.RunUntil(() => !PopupManager.Instance.HasOpenPopup());
             Assert.Null(_game.Server.State.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_hut_1")["family_info"]);
+        }
+
+        private EmployeeDataProvider Employee(string id)
+        {
+            return _game.Get<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => e.Id == id);
         }
 
         private System.Text.Json.Nodes.JsonNode ServerEmployee(EmployeeDataProvider employee)
