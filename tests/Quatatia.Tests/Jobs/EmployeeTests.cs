@@ -3,6 +3,9 @@ using System.Linq;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Energy;
+using GalsaNia.Quatatia.Modules.Energy.Scripts;
+using GalsaNia.Assets.Quatatia.Modules.Family.Scripts;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;
 using GalsaNia.Quatatia.Modules.Employees.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
@@ -96,19 +99,36 @@ namespace Quatatia.Tests.Jobs
             }
         }
 
-        // Job 28: a tap on an empty hut (through the input manager) tells the player it is empty; its OK closes
-        // the popup, so later popups show; the hut stays without a family on the server.
+        // Job 28: a tap on the empty hut (through the input manager) says it is empty and its OK closes the popup;
+        // then the energy widget's love spell joins the two singles tapped into a couple living in the hut, in the
+        // game and on the server.
         [Fact]
-        public void ATapOnAnEmptyHutSaysItIsEmptyAndItsOkClosesIt()
+        public void TheLoveSpellMakesTheTwoSinglesACoupleInTheEmptyHut()
         {
+            var input = _game.Get<IInputManager>();
             var hut = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities()
                 .First(e => e.HasModule<BuildingDataProvider>() && e.GetModule<BuildingDataProvider>().Data.id == "b_hut_1");
-
-            var popup = Acts.Popups(_game, () => _game.Get<IInputManager>().InjectEntitySelected(hut), p => p.PopupType == typeof(StandardNotification)).Single();
-            Assert.Equal(Loca.Get("hut_empty_title"), ((StandardNotificationData)popup.Data).Title);
-            Acts.Press(_game, popup);
+            var empty = Acts.Popups(_game, () => input.InjectEntitySelected(hut), p => p.PopupType == typeof(StandardNotification)).Single();
+            Assert.Equal(Loca.Get("hut_empty_title"), ((StandardNotificationData)empty.Data).Title);
+            Acts.Press(_game, empty);
             _game.RunUntil(() => !PopupManager.Instance.HasOpenPopup());
-            Assert.Null(_game.Server.State.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_hut_1")["family_info"]);
+
+            var widget = UnityEngine.Object.FindObjectOfType<EnergyWidget>();
+            widget.ChangeToLove();
+            input.InjectEntitySelected(Employee("emp_1").Owner);
+            input.InjectEntitySelected(Employee("emp_2").Owner);
+            var partners = Acts.Popups(_game, () => input.InjectEntitySelected(hut), p => p.PopupType == typeof(EmployeePartnerNotification)).Single();
+            _game.RunUntil(() => ServerCouple()?.Count == 2);
+            Assert.Equal(new[] { "emp_1", "emp_2" }, ServerCouple().Select(id => (string)id));
+            Assert.Equal(new[] { "emp_1", "emp_2" }, hut.GetModule<BuildingDataProvider>().Data.FamilyInfo.Couple.Select(id => (string)id));
+            Assert.Equal("b_hut_1", (string)Employee("emp_2").Data.LivingPlaceId);
+            Acts.Press(_game, partners);
+            widget.ChangeSpell(SpellType.Default);
+        }
+
+        private System.Text.Json.Nodes.JsonArray ServerCouple()
+        {
+            return _game.Server.State.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_hut_1")["family_info"]?["Couple"]?.AsArray();
         }
 
         private EmployeeDataProvider Employee(string id)
