@@ -12,6 +12,9 @@ using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.Modules.EvoLevel;
+using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
 using GalsaNia.Quatatia.Modules.Employees.Commands;
 using Quatatia.Tests.Support;
@@ -47,6 +50,33 @@ namespace Quatatia.Tests.Jobs
             var added = manager.GetEmployees().Last();
             Assert.Equal(added.Id.ToString(), (string)Employees().Last()["_id"]);
             Assert.NotNull(manager.GetEmployeeEntity(added));
+        }
+
+        // Job 22: at the evo level's population limit no outsider comes, though the park may take one in.
+        [Fact]
+        public void NoNewEmployeeArrivesAtThePopulationLimit()
+        {
+            var park = _game.Get<IInstanceManager>().Own.ParkManager.ParkData;
+            int population = park.CurrentPopulation, onServer = Employees().Count, ticks = 0;
+            var bus = _game.Get<IMessageBus>();
+            var token = bus.Subscribe<SimTickMessage>(m => ticks++);
+            park.CurrentPopulation = _game.Get<IEvoLevelProvider>().EvoLevel.PopulationLimit;
+            park.MaySpawnExternalStoniesCounter = 1;
+            float frameTime = UnityEngine.Engine.FrameTime;
+            UnityEngine.Engine.FrameTime = 1f;
+            try
+            {
+                _game.RunUntil(() => ticks >= 2);
+                Assert.Equal(1, park.MaySpawnExternalStoniesCounter);
+            }
+            finally
+            {
+                UnityEngine.Engine.FrameTime = frameTime;
+                bus.Unsubscribe(token);
+                park.CurrentPopulation = population;
+                park.MaySpawnExternalStoniesCounter = 0;
+            }
+            Assert.Equal(onServer, Employees().Count);
         }
 
         // Job 23: an idle employee is sent to a tree (as the choose-job menu does) and called back from the
