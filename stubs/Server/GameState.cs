@@ -1259,7 +1259,8 @@ namespace Quatatia.Server
         {
             int absent = action["absent_seconds"] != null ? (int)ToDouble(action["absent_seconds"]) : 0;
             JsonArray employees = Park["employees"].AsArray();
-            foreach (JsonObject employee in employees.Cast<JsonObject>().ToList())
+            // An employee the client created carries no age the server knows of.
+            foreach (JsonObject employee in employees.Cast<JsonObject>().Where(e => e["age"] != null && e["life_span"] != null).ToList())
             {
                 if (absent >= 50 && (employee["living_place_id"] != null || Str(employee["worker_type"]) != "External" && Str(employee["worker_type"]) != "1"))
                 {
