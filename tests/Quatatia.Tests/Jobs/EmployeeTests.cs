@@ -1,8 +1,20 @@
 using System;
 using System.Linq;
 using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Game.Input;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Energy;
+using GalsaNia.Quatatia.Modules.Energy.Scripts;
+using GalsaNia.Assets.Quatatia.Modules.Family.Scripts;
+using GalsaNia.Quatatia.Modules.Employees.Inventory;
+using GalsaNia.Quatatia.Modules.Employees.Scripts;
+using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.Modules.EvoLevel;
+using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
 using GalsaNia.Quatatia.Modules.Employees.Commands;
 using Quatatia.Tests.Support;
@@ -40,6 +52,33 @@ namespace Quatatia.Tests.Jobs
             Assert.NotNull(manager.GetEmployeeEntity(added));
         }
 
+        // Job 22: at the evo level's population limit no outsider comes, though the park may take one in.
+        [Fact]
+        public void NoNewEmployeeArrivesAtThePopulationLimit()
+        {
+            var park = _game.Get<IInstanceManager>().Own.ParkManager.ParkData;
+            int population = park.CurrentPopulation, onServer = Employees().Count, ticks = 0;
+            var bus = _game.Get<IMessageBus>();
+            var token = bus.Subscribe<SimTickMessage>(m => ticks++);
+            park.CurrentPopulation = _game.Get<IEvoLevelProvider>().EvoLevel.PopulationLimit;
+            park.MaySpawnExternalStoniesCounter = 1;
+            float frameTime = UnityEngine.Engine.FrameTime;
+            UnityEngine.Engine.FrameTime = 1f;
+            try
+            {
+                _game.RunUntil(() => ticks >= 2);
+                Assert.Equal(1, park.MaySpawnExternalStoniesCounter);
+            }
+            finally
+            {
+                UnityEngine.Engine.FrameTime = frameTime;
+                bus.Unsubscribe(token);
+                park.CurrentPopulation = population;
+                park.MaySpawnExternalStoniesCounter = 0;
+            }
+            Assert.Equal(onServer, Employees().Count);
+        }
+
         // Job 23: an idle employee is sent to a tree (as the choose-job menu does) and called back from the
         // context menu; the server records the working place and clears it again.
         [Fact]
@@ -58,6 +97,73 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => ServerEmployee(employee)["working_place_id"] == null);
             Assert.False(employee.IsAssigned);
             Assert.Empty(tree.CurrentAssignedEmployees);
+        }
+
+        // Job 25: the player taps an employee; in its context menu's inventory the axe dropped from the warehouse
+        // goes into the free slot and the slot's remove button puts it back, in the game and on the server.
+        [Fact]
+        public void AnAxeGoesIntoTheInventoryOfATappedEmployeeAndBack()
+        {
+            var employee = Employee("emp_4");
+            var server = _game.Server.State;
+            int axes = server.ProductCount("product_axe");
+            _game.Get<IInputManager>().InjectEntitySelected(employee.Owner);
+            var menu = UnityEngine.Object.FindObjectOfType<EmployeeContextMenu>();
+            try
+            {
+                Assert.Same(employee.Data, menu.Inventory.Employee);
+                menu.Inventory.AssignEquipment(_game.Get<IProductManager>().GetWarehouse().Products.First(p => p.ProductTemplate.Id == "product_axe"));
+                _game.RunUntil(() => (string)ServerEmployee(employee)["inventory"]["Slots"][0]["Equipment"]?["equipment_id"] == "product_axe");
+                Assert.Equal(axes - 1, server.ProductCount("product_axe"));
+                var slot = menu.Inventory.InventorySlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot == employee.Data.Inventory.Slots.First());
+                Assert.Equal("product_axe", (string)slot.Slot.Equipment.EquipmentId);
+
+                menu.Inventory.OnRemoveEquipment(slot.gameObject);
+                _game.RunUntil(() => ServerEmployee(employee)["inventory"]["Slots"][0]["Equipment"] == null);
+                Assert.Equal(axes, server.ProductCount("product_axe"));
+                Assert.Null(employee.Data.Inventory.Slots.First().Equipment);
+            }
+            finally
+            {
+                menu.CloseContextMenu();
+            }
+        }
+
+        // Job 28: a tap on the empty hut (through the input manager) says it is empty and its OK closes the popup;
+        // then the energy widget's love spell joins the two singles tapped into a couple living in the hut, in the
+        // game and on the server.
+        [Fact]
+        public void TheLoveSpellMakesTheTwoSinglesACoupleInTheEmptyHut()
+        {
+            var input = _game.Get<IInputManager>();
+            var hut = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities()
+                .First(e => e.HasModule<BuildingDataProvider>() && e.GetModule<BuildingDataProvider>().Data.id == "b_hut_1");
+            var empty = Acts.Popups(_game, () => input.InjectEntitySelected(hut), p => p.PopupType == typeof(StandardNotification)).Single();
+            Assert.Equal(Loca.Get("hut_empty_title"), ((StandardNotificationData)empty.Data).Title);
+            Acts.Press(_game, empty);
+            _game.RunUntil(() => !PopupManager.Instance.HasOpenPopup());
+
+            var widget = UnityEngine.Object.FindObjectOfType<EnergyWidget>();
+            widget.ChangeToLove();
+            input.InjectEntitySelected(Employee("emp_1").Owner);
+            input.InjectEntitySelected(Employee("emp_2").Owner);
+            var partners = Acts.Popups(_game, () => input.InjectEntitySelected(hut), p => p.PopupType == typeof(EmployeePartnerNotification)).Single();
+            _game.RunUntil(() => ServerCouple()?.Count == 2);
+            Assert.Equal(new[] { "emp_1", "emp_2" }, ServerCouple().Select(id => (string)id));
+            Assert.Equal(new[] { "emp_1", "emp_2" }, hut.GetModule<BuildingDataProvider>().Data.FamilyInfo.Couple.Select(id => (string)id));
+            Assert.Equal("b_hut_1", (string)Employee("emp_2").Data.LivingPlaceId);
+            Acts.Press(_game, partners);
+            widget.ChangeSpell(SpellType.Default);
+        }
+
+        private System.Text.Json.Nodes.JsonArray ServerCouple()
+        {
+            return _game.Server.State.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_hut_1")["family_info"]?["Couple"]?.AsArray();
+        }
+
+        private EmployeeDataProvider Employee(string id)
+        {
+            return _game.Get<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => e.Id == id);
         }
 
         private System.Text.Json.Nodes.JsonNode ServerEmployee(EmployeeDataProvider employee)
