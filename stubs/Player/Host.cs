@@ -434,7 +434,8 @@ namespace Quatatia.Player
                     }
                     var part = Filled((Component)Resources.Load(path + "/" + field.Name, type));
                     part.transform.SetParent(root, false);
-                    WirePrefab(part, root, path + "/" + field.Name, depth - 1, listItems);
+                    // A view model panel of a window (its details) holds its own parts.
+                    WirePrefab(part, part is ViewModelBehavior ? part.transform : root, path + "/" + field.Name, depth - 1, listItems);
                     field.SetValue(component, part);
                 }
             }
@@ -505,13 +506,18 @@ namespace Quatatia.Player
             }
         }
 
-        // A progress bar of the scene fills its image, which it can do before it has woken.
+        // A progress bar of the scene fills its image, which it can do before it has woken; a button holds its
+        // caption as its first child.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
             if (bar != null)
             {
                 bar.FillType = ProgressBarFillType.FillImage;
+            }
+            if (part is Button && part.transform.childCount == 0)
+            {
+                new GameObject("Text", typeof(RectTransform), typeof(Text)).transform.SetParent(part.transform, false);
             }
             return part;
         }

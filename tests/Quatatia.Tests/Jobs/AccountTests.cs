@@ -3,17 +3,21 @@ using System.Linq;
 using System.Reflection;
 using Alvario.Languages;
 using Alvario.Scripts.UI;
+using Alvario.Stonies.Modules.Notifications;
 using Alvario.Stonies.Modules.User.Messages;
 using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Settings;
+using GalsaNia.Quatatia.Modules.Settings.Scripts;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.User.Messages;
 using Quatatia.Player;
 using Quatatia.Tests.Support;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -85,70 +89,127 @@ namespace Quatatia.Tests.Jobs
             UnityEngine.Object.Destroy(go);
         }
 
-        // Job 2: the account form's submit sets login and password on the server; its answer validates the name.
+        // A tap on a toggle of a window, as the player's.
+        private static void Tap(Toggle toggle)
+        {
+            toggle.OnPointerClick(new PointerEventData(EventSystem.current));
+        }
+
+        // The popup of type T that the action opens, once it is in front with its data; its OK is Acts.Press(shown).
+        private T Opened<T>(Action action, out ShowPopupMessage shown) where T : Component
+        {
+            var message = Acts.Popups(_game, action, p => p.PopupType == typeof(T)).Single();
+            _game.RunUntil(() => message.Buttons.First().Notification != null);
+            shown = message;
+            return (T)(Component)message.Buttons.First().Notification;
+        }
+
+        // Job 2: the friends window asks a user without a validated name for one; a taken name is refused by the
+        // server's check, a free one is set as the account's login on submit.
         [Fact]
-        public void CreatingAnAccountSetsLoginAndPasswordAndValidatesTheName()
+        public void TheFriendsWindowsFormChecksTheNameAndSetsTheAccount()
         {
             var users = _game.Get<IUserManager>();
             users.User.Settings.UsernameValidated = false;
+            var taken = (string)_game.Server.State.User["login"];
+            SetAccountNotification form = null;
+            Acts.Popups(_game, () => UnityEngine.Object.FindObjectOfType<MenuButtons>().ShowFriends(), p => p.PopupType == typeof(SetAccountNotification));
+            _game.RunUntil(() => (form = UnityEngine.Object.FindObjectOfType<SetAccountNotification>()) != null);
 
-            var answer = Await<ValidatedCredentialsMessage>(() => users.SetAccount("Grok", "flint"));
+            form.InUsername.text = taken;
+            form.SubmitName();
+            _game.RunUntil(() => form.TxtNameInvalid.gameObject.activeSelf);
+            Assert.Equal(string.Empty, form.InUsername.text);
+            form.InUsername.text = "Grok";
+            form.Submit();
 
-            Assert.Equal(ValidatedCredentialsMessage.Reason.AccountSet, answer.MessageReason);
+            _game.RunUntil(() => (string)_game.Server.State.User["login"] == "Grok");
             Assert.True(users.User.Settings.UsernameValidated);
-            Assert.Equal("Grok", (string)_game.Server.State.User["login"]);
-            Assert.Equal("flint", (string)_game.Server.State.Data["account"]["password"]);
+            Assert.True((bool)_game.Server.State.User["settings"]["UsernameValidated"]);
+            _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(FriendsWindow), NavigateAction.Close));
         }
 
-        // Job 3: a new user name goes to the server in the batch at once and becomes the user's name on its answer,
-        // and the stored login's from then on.
+        // Job 3: the settings window's user-name button opens the rename popup; its OK renames the user on the
+        // server and in the game, and the stored login follows, so the next start logs in with the new name.
         [Fact]
-        public void ChangingTheUserNameRenamesTheUserOnTheServerAndInTheGame()
+        public void TheSettingsWindowRenamesTheUserAndTheStoredLogin()
         {
-            var users = _game.Get<IUserManager>();
+            var server = _game.Server.State;
+            Bootstrap.SetNewLoginData((string)server.User["login"], (string)server.Data["account"]["password"]);
+            UnityEngine.Object.FindObjectOfType<MenuButtons>().ShowSettings();
+            var window = UnityEngine.Object.FindObjectOfType<SettingsWindow>();
             var name = "Ugg" + Environment.TickCount % 1000;
-            Bootstrap.SetNewLoginData((string)_game.Server.State.User["login"], (string)_game.Server.State.Data["account"]["password"]);
 
-            var changed = Await<UserNameChangedMessage>(() => ((UserManager)users).ChangeUserName(name));
+            ShowPopupMessage shown;
+            var popup = Opened<ChangeUserNameNotification>(() => Host.Click(window.ChangeUserNameButton), out shown);
+            popup.Input.text = name;
+            Acts.Press(_game, shown);
+            _game.RunUntil(() => _game.Get<IUserManager>().User.Username == name);
 
-            Assert.True(changed.Response.Success);
-            Assert.Equal(name, users.User.Username);
-            Assert.Equal(name, (string)_game.Server.State.User["login"]);
+            Assert.Equal(name, (string)server.User["login"]);
             Bootstrap.LoginData login;
             Assert.True(Bootstrap.HasOldLoginData(out login));
             Assert.Equal(name, login.Name);
+            Assert.Equal((string)server.Data["account"]["password"], login.Password);
+            window.OnCloseClicked();
         }
 
-        // Job 4: the portal sign-in service is not reached: linking a portal account ends in the connection error
-        // popup, and neither the portal login nor a link to the server is kept.
+        // Job 4: the settings window's portal login and register buttons open their forms; with the portal refusing,
+        // each ends in the game's connection-error popup, and no portal login is stored.
         [Fact]
-        public void LinkingAPortalAccountIsRefusedWithAConnectionError()
+        public void ThePortalLoginAndRegisterFormsEndInTheConnectionError()
         {
-            Popup<StandardNotification>();
+            UnityEngine.Object.FindObjectOfType<MenuButtons>().ShowSettings();
+            var window = UnityEngine.Object.FindObjectOfType<SettingsWindow>();
+            foreach (var button in new[] { window.PortalLoginButton, window.RegisterButton })
+            {
+                ShowPopupMessage shown;
+                var form = button == window.PortalLoginButton ? Opened<LoginNotification>(() => Host.Click(button), out shown) : Opened<RegisterNotification>(() => Host.Click(button), out shown);
+                form.InUsername.text = "caveman";
+                form.InPassword.text = "flint";
 
-            var popup = Await<ShowPopupMessage>(() => _game.Get<IUserManager>().ConnectPortalAccount("caveman", "flint"));
+                var error = Acts.Popups(_game, () => Acts.Press(_game, shown), p => p.Data.Title == "popup_portal_connection_error_title").Single();
 
-            Assert.Equal("popup_portal_connection_error_title", popup.Data.Title);
-            Assert.Equal("popup_portal_connection_FailedUnknown_content", popup.Data.Content);
-            Assert.False(global::Alvario.PortalConnectionHandler.PortalLoginData.Exists());
-            _game.Get<IMessageBus>().Publish(new CloseCurrentPopupMessage(this));
+                Assert.Equal("popup_portal_connection_FailedUnknown_content", error.Data.Content);
+                Assert.False(global::Alvario.PortalConnectionHandler.PortalLoginData.Exists());
+                Acts.CloseAllPopups(_game);
+            }
+            window.OnCloseClicked();
         }
 
-        // Job 5: saved settings reach the server and the game's listeners: sound off mutes the game.
+        // Job 5: the settings window: sound off mutes the game, the popup notifications switch lets mini quests
+        // through, the avatar button takes the manifest's next avatar, all saved on the server; its e-mail button's
+        // popup changes the account's e-mail there.
         [Fact]
-        public void SavingSettingsStoresThemOnTheServerAndTurnsTheSoundOff()
+        public void TheSettingsWindowSavesItsSwitchesAvatarAndEmail()
         {
-            var settings = _game.Get<ISettingsManager>();
-            settings.Settings.SoundEnabled = false;
+            var server = _game.Server.State;
+            UnityEngine.Object.FindObjectOfType<MenuButtons>().ShowSettings();
+            var window = UnityEngine.Object.FindObjectOfType<SettingsWindow>();
+            var avatars = _game.Get<ISettingsManager>().GetAvatars().ToList();
+            var next = avatars[(avatars.IndexOf((string)server.User["settings"]["AvatarId"]) + 1) % avatars.Count];
 
-            settings.SaveSettings(settings.Settings);
-            _game.RunUntil(() => !(bool)_game.Server.State.User["settings"]["SoundEnabled"]);
+            Tap(window.SoundToggle);
+            Tap(window.PopupNotificationsToggle);
+            Host.Click(window.NextAvatarButton);
+            _game.RunUntil(() => (string)server.User["settings"]["AvatarId"] == next);
 
+            Assert.False((bool)server.User["settings"]["SoundEnabled"]);
+            Assert.Equal(1, (int)server.User["settings"]["PopupNotificationFilterLevel"]);
             Assert.Equal(0f, AudioListener.volume);
-            settings.Settings.SoundEnabled = true;
-            settings.SaveSettings(settings.Settings);
-            _game.RunUntil(() => (bool)_game.Server.State.User["settings"]["SoundEnabled"]);
+            ShowPopupMessage shown;
+            var popup = Opened<ChangeEmailNotification>(() => Host.Click(window.ChangeEmailButton), out shown);
+            popup.Email.text = "grok@cave.example";
+            popup.Password.text = (string)server.Data["account"]["password"];
+            Acts.Press(_game, shown);
+            _game.RunUntil(() => (string)server.Data["account"]["email"] == "grok@cave.example");
+
+            Tap(window.SoundToggle);
+            Tap(window.PopupNotificationsToggle);
+            _game.RunUntil(() => (bool)server.User["settings"]["SoundEnabled"]);
             Assert.Equal(1f, AudioListener.volume);
+            Acts.CloseAllPopups(_game);
+            window.OnCloseClicked();
         }
 
         // Job 6: a sound of the manifest is loaded from the content server and played on the source it is asked for;
