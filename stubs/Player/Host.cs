@@ -133,12 +133,15 @@ namespace Quatatia.Player
             return bootstrap;
         }
 
-        // A button of the HUD for each of the menu's handlers, named after it.
+        // A button of the HUD for each of the menu's handlers, named after it, that sounds "menu_open" when clicked.
         private static void HudButtons(MenuButtons menu)
         {
             foreach (var handler in typeof(MenuButtons).GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
                 var button = (Button)Blank(menu.transform, handler.Name, typeof(Button), 2);
+                var sound = button.gameObject.AddComponent<GalsaNia.Quatatia.Modules.Sound.Scripts.PlayUISound>();
+                sound.Sound = "menu_open";
+                button.onClick.AddListener(sound.PlaySound);
                 button.onClick.AddListener((UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), menu, handler));
             }
         }

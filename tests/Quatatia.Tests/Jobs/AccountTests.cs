@@ -123,8 +123,8 @@ namespace Quatatia.Tests.Jobs
             form.InUsername.text = "Grok";
             form.Submit();
 
-            _game.RunUntil(() => (string)_game.Server.State.User["login"] == "Grok");
-            Assert.True(users.User.Settings.UsernameValidated);
+            _game.RunUntil(() => users.User.Settings.UsernameValidated);
+            Assert.Equal("Grok", (string)_game.Server.State.User["login"]);
             Assert.True((bool)_game.Server.State.User["settings"]["UsernameValidated"]);
             _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(FriendsWindow), NavigateAction.Close));
         }
@@ -210,22 +210,6 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(1f, AudioListener.volume);
             Acts.CloseAllPopups(_game);
             window.OnCloseClicked();
-        }
-
-        // Job 6: a sound of the manifest is loaded from the content server and played on the source it is asked for;
-        // the ambient loop already plays on its own source since the start.
-        [Fact]
-        public void ASoundOfTheManifestIsLoadedAndPlayedOnItsSource()
-        {
-            var source = new GameObject("Source").AddComponent<AudioSource>();
-
-            _game.Get<ISoundManager>().PlaySound("Introtheme_p2", 5f, source, false);
-            _game.RunUntil(() => source.isPlaying);
-
-            var sounds = _game.Get<SoundRepository>();
-            Assert.Same(sounds.GetEntry("Introtheme_p2"), source.clip);
-            Assert.Same(sounds.GetEntry("atmo_loop_neu"), UnityEngine.Object.FindObjectOfType<Bootstrap>().AmbientLoopAudioSource.clip);
-            UnityEngine.Object.Destroy(source.gameObject);
         }
     }
 }

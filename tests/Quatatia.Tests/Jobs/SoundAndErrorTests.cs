@@ -1,5 +1,8 @@
 using System.Linq;
+using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Settings.Scripts;
+using GalsaNia.Quatatia.Modules.Sound;
 using Quatatia.Player;
 using Quatatia.Tests.Support;
 using UnityEngine;
@@ -16,6 +19,21 @@ namespace Quatatia.Tests.Jobs
         public SoundAndErrorTests(StartedGame game)
         {
             _game = game;
+        }
+
+        // Job 6: a HUD button's click sound is not loaded at the start: its first click loads it from the content
+        // server and plays it on the game's default source, until the clip ends.
+        [Fact]
+        public void AHudClickLoadsItsSoundAndPlaysItToItsEnd()
+        {
+            var source = Object.FindObjectOfType<Bootstrap>().DefaultAudioSource;
+            Assert.False(_game.Get<SoundRepository>().Contains("menu_open"));
+
+            Host.Click(Object.FindObjectsOfType<Button>().Single(b => b.name == "ShowSettings"));
+            _game.RunUntil(() => source.isPlaying && source.clip == _game.Get<SoundRepository>().GetEntry("menu_open"));
+
+            _game.RunUntil(() => !source.isPlaying);
+            _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(SettingsWindow), NavigateAction.Close));
         }
 
         // Job 7: the player presses Esc; the game asks whether to quit, and its "no" button closes the question
