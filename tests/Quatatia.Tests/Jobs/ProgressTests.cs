@@ -7,7 +7,8 @@ using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.StoryTasks;
-using GalsaNia.Quatatia.Modules.StoryTasks.Commands;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.StoryTasks.Scripts;
 using GalsaNia.Quatatia.Modules.Unlocking;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.User;
@@ -79,24 +80,25 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(serverWood + 3, _game.Server.State.ProductCount("product_wood"));
         }
 
-        // Job 43: closing an epoch raises the evo level and unlocks its objects, in the game and on
-        // the server. The story task manager shows the next epoch's popup then, whose prefab is not
-        // here, so the test runs the command the manager runs for the done epoch task.
+        // Job 43: the epoch's last quest done (an amber collected) closes the epoch: the evo level rises and its
+        // objects unlock, in the game and on the server; its popup's "go to epoch view" opens the story task window.
         [Fact]
-        public void ClosingAnEpochRaisesTheEvoLevelAndUnlocksObjects()
+        public void ClosingAnEpochRaisesTheEvoLevelAndShowsTheEpochView()
         {
             var user = _game.Get<IUserManager>().User;
             int level = user.EvoLevel, serverLevel = (int)_game.Server.State.User["evolevel"];
-            var epoch = _game.Get<IStoryTaskManager>().GetUserStoryTasks().Single(t => t.StoryTaskId == "story_01");
 
-            new StoryTaskDoneCommand(epoch).Execute();
+            var popup = Acts.Popups(_game, () => _game.Get<IStatistics>().IncrementStat("product_amber_collected", 1), p => p.PopupType == typeof(NewEpochUnlockedNotification)).Single();
             _game.RunUntil(() => ServerStoryTask("story_01")["finished_time"] != null);
 
-            Assert.True(_game.Get<IStoryTaskManager>().IsStoryTaskDone("story_01"));
             Assert.Equal(level + 1, user.EvoLevel);
             Assert.Equal(serverLevel + 1, (int)_game.Server.State.User["evolevel"]);
             Assert.True(_game.Get<IUnlockManager>().IsObjectUnlocked("building_totem"));
             Assert.Contains(_game.Server.State.User["unlocked_objects"].AsArray(), o => (string)o == "building_totem");
+            Acts.Press(_game, popup, 1);
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<StoryTaskWindow>() != null);
+            UnityEngine.Object.FindObjectOfType<StoryTaskWindow>().OnCloseClicked();
+            Acts.CloseAllPopups(_game);
         }
 
         // Job 47: every minute of play the park's simulation step goes to the server, which keeps
@@ -146,15 +148,13 @@ namespace Quatatia.Tests.Jobs
         [Fact]
         public void LosingAndRegainingFocusTellsTheServerWhenTheGameWentAway()
         {
-            var focus = typeof(Bootstrap).GetMethod("OnApplicationFocus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            var bootstrap = UnityEngine.Object.FindObjectsOfType<Bootstrap>().Single();
             var batch = _game.Get<IBatchManager>().LazyBatch.Entries;
             Func<System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>> sent =
                 () => batch.Select(e => e.Data).Where(d => ((string)d["command_name"]).StartsWith("focusChanged")).ToList();
 
-            focus.Invoke(bootstrap, new object[] { false });
+            Engine.SendApplicationFocus(false);
             Assert.Equal(0f, Time.timeScale);
-            focus.Invoke(bootstrap, new object[] { true });
+            Engine.SendApplicationFocus(true);
             Assert.Equal(1f, Time.timeScale);
 
             Assert.Equal(new object[] { "focusChangedBackground", "focusChangedForeground" }, sent().Select(d => d["command_name"]));
