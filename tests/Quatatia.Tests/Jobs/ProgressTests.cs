@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Alvario.Stonies.Modules.TimeChallenge;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.StoryTasks;
@@ -119,28 +118,24 @@ namespace Quatatia.Tests.Jobs
             Assert.True(long.Parse(state.Park["last_sim_update"].ToJsonString()) >= DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60);
         }
 
-        // Job 46: a gift event: once the player is told, the server grants its start reward; the
-        // event's OK collects it. The event comes with the simulation step and opens a popup whose
-        // prefab is not here, so the test runs the commands below it: the manager's notice and the
-        // popup button's handler.
+        // Job 46: a gift event the server starts comes with the simulation step: the player is told with its popup,
+        // its start reward arrives in the game and on the server, and the popup's OK collects the event there.
         [Fact]
-        public void AGiftEventGrantsItsStartRewardAndIsCollected()
+        public void AGiftEventComesWithTheSimulationStepGrantsItsStartRewardAndIsCollected()
         {
             var state = _game.Server.State;
-            var data = new VOTimeChallenge { TemplateId = "tc_gift", State = TimeChallengeState.STATE_RUNNING, RemainingTime = 3600 };
             Func<JsonObject> serverEvent = () => (JsonObject)state.User["time_challenges"].AsArray().SingleOrDefault(c => (string)c["template_id"] == "tc_gift");
-            int berries = state.ProductCount("product_berries");
+            state.User["time_challenges"].AsArray().Add(JsonNode.Parse("{\"template_id\":\"tc_gift\",\"state\":0,\"time_left\":3600,\"user_notified\":false}"));
+            int berries = Count("product_berries"), serverBerries = state.ProductCount("product_berries");
 
-            // The notice is internal to the game's assembly.
-            var notified = typeof(TimedGiftChallenge).Assembly.GetType("Alvario.Stonies.Modules.TimeChallenge.TimeChallengeNotifiedCommand");
-            ((AbstractCommand)Activator.CreateInstance(notified, "tc_gift")).Execute();
-            _game.RunUntil(() => serverEvent() != null && (bool)serverEvent()["user_notified"]);
-            Assert.Equal(berries + 5, state.ProductCount("product_berries"));
+            var popup = Acts.Popups(_game, PlayOneSimulationStep, p => p.PopupType == typeof(TimedGiftChallengeInfoNotification)).Single();
+            _game.RunUntil(() => (bool)serverEvent()["user_notified"] && Count("product_berries") == berries + 5);
+            Assert.Equal(serverBerries + 5, state.ProductCount("product_berries"));
 
-            var challenge = new TimedGiftChallenge(_game.Get<ITimeChallengeManager>().GetTemplate("tc_gift"), data);
-            challenge.OnChallengeEndConfirmed();
-            Assert.Equal(TimeChallengeState.STATE_SUCCESS, data.State);
+            Acts.Press(_game, popup);
             _game.RunUntil(() => (int)serverEvent()["state"] == TimeChallengeState.STATE_COLLECTED);
+            Assert.Equal(TimeChallengeState.STATE_SUCCESS, _game.Get<ITimeChallengeManager>().GetChallenge("tc_gift").Data.State);
+            Acts.CloseAllPopups(_game);
         }
 
         // Job 47: when the game loses focus it stops its clock and tells the server when it went away; when it
