@@ -8,6 +8,7 @@ using GalsaNia.Quatatia.Modules.Gifts;
 using GalsaNia.Quatatia.Modules.Gifts.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Rewards;
+using GalsaNia.Quatatia.Modules.Rewards.Commands;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.User;
 using Quatatia.Tests.Support;
@@ -88,6 +89,26 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal("pets_dog", (string)state.Park["pets"].AsArray().Last()["pets_id"]);
             Assert.DoesNotContain(reward, _game.Get<IUserManager>().User.PendingRewards);
             Assert.DoesNotContain(Object.FindObjectsOfType<PendingRewardButton>(), b => b.GetData() == reward);
+            Acts.CloseAllPopups(_game);
+        }
+
+        // Job 44: a gift's reward under a running reward multiplier offers to multiply it; the player pays its
+        // price in premium and the reward is granted once more (factor 2), in the game and on the server.
+        [Fact]
+        public void AMultipliedGiftRewardIsGrantedAgainForItsPrice()
+        {
+            var state = _game.Server.State;
+            state.User["next_daily_gift"] = Quatatia.Server.GameState.Now - 1;
+            state.User["daily_gifts_received"] = 1;
+            int premium = state.ProductCount("product_currency_premium");
+
+            var offer = Acts.Popups(_game, PlayOneSimulationStep, p => p.Sender is MultiplyRewardRequest).Single();
+            int berries = Count("product_berries"), serverBerries = state.ProductCount("product_berries");
+            Acts.Press(_game, offer);
+
+            _game.RunUntil(() => state.ProductCount("product_currency_premium") == premium - 5);
+            Assert.Equal(serverBerries + 6, state.ProductCount("product_berries"));
+            Assert.Equal(berries + 6, Count("product_berries"));
             Acts.CloseAllPopups(_game);
         }
 
