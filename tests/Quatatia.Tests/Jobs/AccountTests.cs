@@ -1,17 +1,13 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Alvario.Languages;
 using Alvario.Scripts.UI;
 using Alvario.Stonies.Modules.Notifications;
-using Alvario.Stonies.Modules.User.Messages;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
-using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Settings;
 using GalsaNia.Quatatia.Modules.Settings.Scripts;
-using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.User.Messages;
 using Quatatia.Player;
@@ -31,26 +27,6 @@ namespace Quatatia.Tests.Jobs
         public AccountTests(StartedGame game)
         {
             _game = game;
-        }
-
-        // The popup of type T under the popup manager, as its prefab's copy would stand there: the notification
-        // with its serialized parts as blank objects (the host's wiring) and a button prefab that holds a Button.
-        internal static T Popup<T>() where T : Component
-        {
-            var manager = UnityEngine.Object.FindObjectOfType<PopupManager>();
-            var popup = manager.GetComponentInChildren<T>(true);
-            if (popup != null)
-            {
-                return popup;
-            }
-            var go = new GameObject(typeof(T).Name, typeof(RectTransform));
-            go.SetActive(false);
-            go.transform.SetParent(manager.transform, false);
-            popup = go.AddComponent<T>();
-            Host.Wire(popup);
-            var buttonPrefab = (GameObject)typeof(T).GetField("ButtonPrefab").GetValue(popup);
-            buttonPrefab.AddComponent<Button>();
-            return popup;
         }
 
         private TMessage Await<TMessage>(Action act, Func<TMessage, bool> match = null) where TMessage : class, IMessage
