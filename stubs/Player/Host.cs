@@ -135,12 +135,15 @@ namespace Quatatia.Player
             return bootstrap;
         }
 
-        // A button of the HUD for each of the menu's handlers, named after it.
+        // A button of the HUD for each of the menu's handlers, named after it, that sounds "menu_open" when clicked.
         private static void HudButtons(MenuButtons menu)
         {
             foreach (var handler in typeof(MenuButtons).GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
                 var button = (Button)Blank(menu.transform, handler.Name, typeof(Button), 2);
+                var sound = button.gameObject.AddComponent<GalsaNia.Quatatia.Modules.Sound.Scripts.PlayUISound>();
+                sound.Sound = "menu_open";
+                button.onClick.AddListener(sound.PlaySound);
                 button.onClick.AddListener((UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), menu, handler));
             }
         }
@@ -440,7 +443,8 @@ namespace Quatatia.Player
                     }
                     var part = Filled((Component)Resources.Load(path + "/" + field.Name, type));
                     part.transform.SetParent(root, false);
-                    WirePrefab(part, root, path + "/" + field.Name, depth - 1, listItems);
+                    // A view model panel of a window (its details) holds its own parts.
+                    WirePrefab(part, part is ViewModelBehavior ? part.transform : root, path + "/" + field.Name, depth - 1, listItems);
                     field.SetValue(component, part);
                 }
             }
@@ -512,7 +516,7 @@ namespace Quatatia.Player
         }
 
         // A progress bar of the scene fills its image, which it can do before it has woken; a paged list shows a
-        // page of a few items.
+        // page of a few items; a button holds its caption as its first child.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
@@ -524,6 +528,10 @@ namespace Quatatia.Player
             if (list != null && list.ItemsPerPage == 0)
             {
                 list.ItemsPerPage = 4;
+            }
+            if (part is Button && part.transform.childCount == 0)
+            {
+                new GameObject("Text", typeof(RectTransform), typeof(Text)).transform.SetParent(part.transform, false);
             }
             return part;
         }

@@ -3,11 +3,11 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Alvario.Stonies.Modules.TimeChallenge;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Modules.Commands;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.StoryTasks;
-using GalsaNia.Quatatia.Modules.StoryTasks.Commands;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.StoryTasks.Scripts;
 using GalsaNia.Quatatia.Modules.Unlocking;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.User;
@@ -79,24 +79,25 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(serverWood + 3, _game.Server.State.ProductCount("product_wood"));
         }
 
-        // Job 43: closing an epoch raises the evo level and unlocks its objects, in the game and on
-        // the server. The story task manager shows the next epoch's popup then, whose prefab is not
-        // here, so the test runs the command the manager runs for the done epoch task.
+        // Job 43: the epoch's last quest done (an amber collected) closes the epoch: the evo level rises and its
+        // objects unlock, in the game and on the server; its popup's "go to epoch view" opens the story task window.
         [Fact]
-        public void ClosingAnEpochRaisesTheEvoLevelAndUnlocksObjects()
+        public void ClosingAnEpochRaisesTheEvoLevelAndShowsTheEpochView()
         {
             var user = _game.Get<IUserManager>().User;
             int level = user.EvoLevel, serverLevel = (int)_game.Server.State.User["evolevel"];
-            var epoch = _game.Get<IStoryTaskManager>().GetUserStoryTasks().Single(t => t.StoryTaskId == "story_01");
 
-            new StoryTaskDoneCommand(epoch).Execute();
+            var popup = Acts.Popups(_game, () => _game.Get<IStatistics>().IncrementStat("product_amber_collected", 1), p => p.PopupType == typeof(NewEpochUnlockedNotification)).Single();
             _game.RunUntil(() => ServerStoryTask("story_01")["finished_time"] != null);
 
-            Assert.True(_game.Get<IStoryTaskManager>().IsStoryTaskDone("story_01"));
             Assert.Equal(level + 1, user.EvoLevel);
             Assert.Equal(serverLevel + 1, (int)_game.Server.State.User["evolevel"]);
             Assert.True(_game.Get<IUnlockManager>().IsObjectUnlocked("building_totem"));
             Assert.Contains(_game.Server.State.User["unlocked_objects"].AsArray(), o => (string)o == "building_totem");
+            Acts.Press(_game, popup, 1);
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<StoryTaskWindow>() != null);
+            UnityEngine.Object.FindObjectOfType<StoryTaskWindow>().OnCloseClicked();
+            Acts.CloseAllPopups(_game);
         }
 
         // Job 47: every minute of play the park's simulation step goes to the server, which keeps
@@ -117,28 +118,24 @@ namespace Quatatia.Tests.Jobs
             Assert.True(long.Parse(state.Park["last_sim_update"].ToJsonString()) >= DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60);
         }
 
-        // Job 46: a gift event: once the player is told, the server grants its start reward; the
-        // event's OK collects it. The event comes with the simulation step and opens a popup whose
-        // prefab is not here, so the test runs the commands below it: the manager's notice and the
-        // popup button's handler.
+        // Job 46: a gift event the server starts comes with the simulation step: the player is told with its popup,
+        // its start reward arrives in the game and on the server, and the popup's OK collects the event there.
         [Fact]
-        public void AGiftEventGrantsItsStartRewardAndIsCollected()
+        public void AGiftEventComesWithTheSimulationStepGrantsItsStartRewardAndIsCollected()
         {
             var state = _game.Server.State;
-            var data = new VOTimeChallenge { TemplateId = "tc_gift", State = TimeChallengeState.STATE_RUNNING, RemainingTime = 3600 };
             Func<JsonObject> serverEvent = () => (JsonObject)state.User["time_challenges"].AsArray().SingleOrDefault(c => (string)c["template_id"] == "tc_gift");
-            int berries = state.ProductCount("product_berries");
+            state.User["time_challenges"].AsArray().Add(JsonNode.Parse("{\"template_id\":\"tc_gift\",\"state\":0,\"time_left\":3600,\"user_notified\":false}"));
+            int berries = Count("product_berries"), serverBerries = state.ProductCount("product_berries");
 
-            // The notice is internal to the game's assembly.
-            var notified = typeof(TimedGiftChallenge).Assembly.GetType("Alvario.Stonies.Modules.TimeChallenge.TimeChallengeNotifiedCommand");
-            ((AbstractCommand)Activator.CreateInstance(notified, "tc_gift")).Execute();
-            _game.RunUntil(() => serverEvent() != null && (bool)serverEvent()["user_notified"]);
-            Assert.Equal(berries + 5, state.ProductCount("product_berries"));
+            var popup = Acts.Popups(_game, PlayOneSimulationStep, p => p.PopupType == typeof(TimedGiftChallengeInfoNotification)).Single();
+            _game.RunUntil(() => (bool)serverEvent()["user_notified"] && Count("product_berries") == berries + 5);
+            Assert.Equal(serverBerries + 5, state.ProductCount("product_berries"));
 
-            var challenge = new TimedGiftChallenge(_game.Get<ITimeChallengeManager>().GetTemplate("tc_gift"), data);
-            challenge.OnChallengeEndConfirmed();
-            Assert.Equal(TimeChallengeState.STATE_SUCCESS, data.State);
+            Acts.Press(_game, popup);
             _game.RunUntil(() => (int)serverEvent()["state"] == TimeChallengeState.STATE_COLLECTED);
+            Assert.Equal(TimeChallengeState.STATE_SUCCESS, _game.Get<ITimeChallengeManager>().GetChallenge("tc_gift").Data.State);
+            Acts.CloseAllPopups(_game);
         }
 
         // Job 47: when the game loses focus it stops its clock and tells the server when it went away; when it
@@ -146,15 +143,13 @@ namespace Quatatia.Tests.Jobs
         [Fact]
         public void LosingAndRegainingFocusTellsTheServerWhenTheGameWentAway()
         {
-            var focus = typeof(Bootstrap).GetMethod("OnApplicationFocus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            var bootstrap = UnityEngine.Object.FindObjectsOfType<Bootstrap>().Single();
             var batch = _game.Get<IBatchManager>().LazyBatch.Entries;
             Func<System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>> sent =
                 () => batch.Select(e => e.Data).Where(d => ((string)d["command_name"]).StartsWith("focusChanged")).ToList();
 
-            focus.Invoke(bootstrap, new object[] { false });
+            Engine.SendApplicationFocus(false);
             Assert.Equal(0f, Time.timeScale);
-            focus.Invoke(bootstrap, new object[] { true });
+            Engine.SendApplicationFocus(true);
             Assert.Equal(1f, Time.timeScale);
 
             Assert.Equal(new object[] { "focusChangedBackground", "focusChangedForeground" }, sent().Select(d => d["command_name"]));
