@@ -79,11 +79,14 @@ namespace Quatatia.Player
             new GameObject("UICamera", typeof(Camera));
             // The UI's input dispatcher, which selects the buttons that popups add.
             new GameObject("EventSystem", typeof(EventSystem));
-            // The camera rig, which moves the main camera under it.
+            // The camera rig, which moves the main camera under it; the camera looks down on the park's middle.
             var rig = SceneObject<CameraComponent>(c =>
             {
                 var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
                 camera.transform.SetParent(c.transform, false);
+                c.transform.position = new Vector3(70, 0, -90);
+                camera.transform.localPosition = new Vector3(0, 30, 0);
+                camera.transform.localRotation = Quaternion.Euler(90, 0, 0);
                 c.mainCamera = camera.GetComponent<Camera>();
             }, false);
             var loadingScreen = SceneObject<LoadingScreen>();
@@ -393,7 +396,7 @@ namespace Quatatia.Player
                     item.transform.SetParent(root, false);
                     foreach (var itemType in listItems)
                     {
-                        WirePrefab(item.GetComponent(itemType) ?? item.AddComponent(itemType), root, path + "/" + field.Name, depth - 1, listItems);
+                        WirePrefab(item.GetComponent(itemType) ?? item.AddComponent(itemType), item.transform, path + "/" + field.Name, depth - 1, listItems);
                     }
                     field.SetValue(component, item);
                 }
@@ -505,13 +508,25 @@ namespace Quatatia.Player
             }
         }
 
-        // A progress bar of the scene fills its image, which it can do before it has woken.
+        // A progress bar of the scene fills its image, which it can do before it has woken; a button carries its
+        // label and the binder that finds the view model it belongs to; a swipe list shows six items a page.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
             if (bar != null)
             {
                 bar.FillType = ProgressBarFillType.FillImage;
+            }
+            var button = part as Button;
+            if (button != null && button.GetComponent<GalsaNia.Core.DataBinding.Binder>() == null)
+            {
+                button.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+                new GameObject("Label", typeof(RectTransform), typeof(Text)).transform.SetParent(button.transform, false);
+            }
+            var list = part as GalsaNia.Quatatia.Helper.SwipeListConfig;
+            if (list != null)
+            {
+                list.ItemsPerPage = 6;
             }
             return part;
         }
