@@ -347,6 +347,8 @@ namespace Quatatia.Player
             Prefab("Prefabs/UI/ToolTips/ProductToolTip", typeof(ProductToolTip));
             // The help bubble's animation holds the clip it bursts with.
             Resources.Load<PlayerHelpIngameInfo>("Prefabs/UI/IngameInfos/PlayerHelpIngameInfo").Animation.AddClip(new AnimationClip { name = "explodeAnim" }, "explodeAnim");
+            // The construction window's list shows six plans a page.
+            Resources.Load<GalsaNia.Quatatia.Modules.Construction.Scripts.ConstructionWindow>("Prefabs/UI/Windows/ConstructionWindow").SwipeListConfig.ItemsPerPage = 6;
         }
 
         // How deep the references of a scene object or prefab are followed.
@@ -509,7 +511,7 @@ namespace Quatatia.Player
         }
 
         // A progress bar of the scene fills its image, which it can do before it has woken; a button carries its
-        // label and the binder that finds the view model it belongs to; a swipe list shows six items a page.
+        // label and the binder that finds the view model it belongs to.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
@@ -522,11 +524,6 @@ namespace Quatatia.Player
             {
                 button.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>();
                 new GameObject("Label", typeof(RectTransform), typeof(Text)).transform.SetParent(button.transform, false);
-            }
-            var list = part as GalsaNia.Quatatia.Helper.SwipeListConfig;
-            if (list != null)
-            {
-                list.ItemsPerPage = 6;
             }
             return part;
         }

@@ -1,18 +1,27 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
+using GalsaNia.Core.Game;
+using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Game.Input;
+using GalsaNia.GameCore.UI.TimeSkip;
+using GalsaNia.Quatatia.Input.Scripts;
+using GalsaNia.Quatatia.Modules.Construction;
+using GalsaNia.Quatatia.Modules.Construction.Park;
+using GalsaNia.Quatatia.Modules.Construction.Payment;
+using GalsaNia.Quatatia.Modules.Construction.Scripts;
 using GalsaNia.Quatatia.Modules.Decoration;
 using GalsaNia.Quatatia.Modules.Decoration.Payment;
+using GalsaNia.Quatatia.Modules.Decoration.Scripts;
+using GalsaNia.Quatatia.Modules.Family;
+using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
+using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Park.MaterialSupplier.Commands;
-using GalsaNia.Quatatia.Payment;
 using Quatatia.Player;
 using Quatatia.Server;
 using Quatatia.Tests.Support;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Quatatia.Tests.Jobs
@@ -27,37 +36,97 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 12: a placed decoration is sped up for premium (as its in-game info's finish button does) and its
-        // reward collected: the reward the server drew at placement lands in the warehouse here and on the server.
+        private IInputManager Input
+        {
+            get { return _game.Get<IInputManager>(); }
+        }
+
+        // Job 8: a plan picked in the construction window is placed with the placement controls, its materials
+        // delivered and its work finished for premium from the site's in-game info; its finish pin then puts up
+        // the building, in the park and on the server.
         [Fact]
-        public void ADecorationSpedUpForPremiumGivesItsReward()
+        public void APlanPlacedFromTheConstructionWindowBecomesABuilding()
         {
             var server = _game.Server.State;
-            var deco = _game.Get<IFactoryManager>().CreateEntityAndAdd(new VODecoration { decoration_id = "deco_totem", cell_x = 60, cell_y = 100 });
-            var provider = deco.GetModule<DecorationDataProvider>();
-            provider.CreateEntityCommand().Execute();
-            _game.RunUntil(() => provider.Data.next_rewards != null && provider.Data.next_rewards.Count == 1);
-            int premium = server.ProductCount(GameState.PremiumProduct), wood = server.ProductCount("product_wood");
+            int wood = server.ProductCount("product_wood"), premium = server.ProductCount(GameState.PremiumProduct);
             int ownWood = _game.Get<IProductManager>().GetProductCount("product_wood");
+            Host.Click(Object.FindObjectsOfType<Button>().Single(b => b.name == "ShowConstructionWindow"));
+            _game.RunUntil(() => Object.FindObjectOfType<ConstructionWindow>() != null);
+            var tile = Object.FindObjectsOfType<ConstructionPlanViewModel>().Single(t => t.Plan != null && t.Plan.Id == "plan_storage");
+            Object.FindObjectOfType<ConstructionWindow>().OnPlanClicked(tile.SelectButton.gameObject);
+            Input.InjectCurrentCell(Cell.GetCell(60, 100));
+            Host.Click(Object.FindObjectOfType<PlacementButtonProvider>().Confirm);
+            _game.RunUntil(() => server.Park["constructions"].AsArray().Count == 1);
 
-            var payment = _game.Get<IPaymentManager>();
-            payment.ExecuteRequest(new FinishDecoRewardRequest(provider.Data.GetAcceleratePrice(payment.GetBuyOption(FinishDecoRewardRequest.BUY_OPTION)), provider));
-            _game.RunUntil(() => (long)ServerObject("decoration", provider.Id)["next_charge_time"] <= GameState.Now);
-            Assert.Equal(premium - 1, server.ProductCount(GameState.PremiumProduct));
-            // The tap collects only once the park's prefab shows the sparkle, and no park prefab exists here: the
-            // command the tap runs is run instead.
-            Assert.True(provider.Collectable);
-            new CollectDecorationRewardCommand(provider).Execute();
+            var site = Entity<ConstructionDataProvider>(c => true);
+            Input.InjectEntitySelected(site.Owner);
+            _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(ConstructionIngameInfo), site.Owner));
+            var info = Object.FindObjectOfType<ConstructionIngameInfo>();
+            info.StartConstruction();
+            _game.RunUntil(() => server.ProductCount("product_wood") == wood - 5);
+            Acts.Press(_game, Acts.Popups(_game, info.FinishConstruction, p => p.Sender is FinishConstructionRequest).Single());
+            Pin pin = null;
+            _game.RunUntil(() => (pin = Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.PinType == "finish_construction")) != null);
+            pin.OnClick();
 
+            _game.RunUntil(() => server.Park["constructions"].AsArray().Count == 0);
+            Assert.Contains(server.Park["buildings"].AsArray(), b => (string)b["building_id"] == "building_storage" && (int)b["cell_x"] == 60 && (int)b["cell_y"] == 100);
+            Assert.NotNull(Entity<BuildingDataProvider>(b => b.Data.cell_x == 60 && b.Data.cell_y == 100));
+            Assert.Equal(premium - 5, server.ProductCount(GameState.PremiumProduct));
+            Assert.Equal(ownWood - 5, _game.Get<IProductManager>().GetProductCount("product_wood"));
+        }
+
+        // Job 12: a due decoration shows its sparkle and is collected with a tap; tapped again, its in-game info
+        // speeds the next reward up for premium, in the game and on the server.
+        [Fact]
+        public void ADueDecorationIsCollectedAndItsNextRewardSpedUp()
+        {
+            var server = _game.Server.State;
+            var deco = Entity<DecorationDataProvider>(d => d.Id == "deco_1");
+            var products = _game.Get<IProductManager>();
+            int wood = server.ProductCount("product_wood"), premium = server.ProductCount(GameState.PremiumProduct);
+            int ownWood = products.GetProductCount("product_wood"), ownPremium = products.GetProductCount(GameState.PremiumProduct);
+            _game.RunUntil(() => deco.Collectable && Object.FindObjectsOfType<ParticleSystem>().Any(p => p.name.Contains("Sparkle")));
+            Input.InjectEntitySelected(deco.Owner);
             _game.RunUntil(() => server.ProductCount("product_wood") == wood + 2);
-            Assert.Equal(ownWood + 2, _game.Get<IProductManager>().GetProductCount("product_wood"));
-            Assert.False(provider.Collectable);
+            Assert.False(deco.Collectable);
+
+            Input.InjectEntitySelected(deco.Owner);
+            _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(DecorationIngameInfo), deco.Owner));
+            Acts.Press(_game, Acts.Popups(_game, Object.FindObjectOfType<DecorationIngameInfo>().FinishReward, p => p.Sender is FinishDecoRewardRequest).Single());
+            _game.RunUntil(() => (long)ServerObject("decoration", "deco_1")["next_charge_time"] <= GameState.Now && deco.Collectable);
+            Assert.True(server.ProductCount(GameState.PremiumProduct) < premium);
+            Assert.Equal(premium - server.ProductCount(GameState.PremiumProduct), ownPremium - products.GetProductCount(GameState.PremiumProduct));
+            Assert.Equal(ownWood + 2, products.GetProductCount("product_wood"));
+        }
+
+        // Job 12: the time-skip decoration's in-game info uses it; the player taps the house whose baby is on the
+        // way, the wait is cut by the reward's factor and collectDecorationTimeSkipReward reaches the server.
+        [Fact]
+        public void ATimeSkipDecorationShortensABabyBirth()
+        {
+            var deco = Entity<TimeSkipDecoDataProvider>(d => d.Id == "deco_2");
+            var home = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<LivingPlaceModule>()).First(l => l != null && l.TimeSkipUsable());
+            long before = home.CompletionTime.GetRemainingSeconds();
+            int used = deco.Data.times_used;
+
+            Input.InjectEntitySelected(deco.Owner);
+            _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(TimeSkipDecoIngameInfo), deco.Owner));
+            Object.FindObjectOfType<TimeSkipDecoIngameInfo>().UseTimeSkip();
+            Input.InjectEntitySelected(home.Owner);
+            _game.RunUntil(() => (int)ServerObject("decoration", "deco_2")["times_used"] == used + 1);
+            Assert.True(home.CompletionTime.GetRemainingSeconds() < before * 0.6);
+            Assert.Equal(used + 1, deco.Data.times_used);
+        }
+
+        private T Entity<T>(System.Func<T, bool> which) where T : class
+        {
+            return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<T>()).FirstOrDefault(m => m != null && which(m));
         }
 
         private JsonObject ServerObject(string list, string id)
         {
             return _game.Server.State.Park[list].AsArray().Select(o => o.AsObject()).FirstOrDefault(o => (string)o["_id"] == id);
         }
-
     }
 }

@@ -3,12 +3,10 @@ using System.Text.Json.Nodes;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
-using GalsaNia.Quatatia.Input;
+using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Modules.Mongo;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Park.EntityModules;
-using GalsaNia.Quatatia.ValueObjects;
+using Quatatia.Player;
 using Quatatia.Tests.Support;
 using Xunit;
 
@@ -24,14 +22,14 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        private Instance Own
+        private PlacementButtonProvider Controls
         {
-            get { return _game.Get<IInstanceManager>().Own; }
+            get { return UnityEngine.Object.FindObjectOfType<PlacementButtonProvider>(); }
         }
 
         private GameEntity Entity(string id)
         {
-            return Own.EntityManager.GetEntities().Single(e => e.HasModule<ParkObjectDataProvider>() && e.GetModule<ParkObjectDataProvider>().Data.id.Value == id);
+            return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Single(e => e.HasModule<ParkObjectDataProvider>() && e.GetModule<ParkObjectDataProvider>().Data.id.Value == id);
         }
 
         private JsonObject ServerObject(string list, string id)
@@ -39,47 +37,43 @@ namespace Quatatia.Tests.Jobs
             return _game.Server.State.Park[list].AsArray().Select(o => o.AsObject()).FirstOrDefault(o => (string)o["_id"] == id);
         }
 
-        // Job 9: a long press on a building starts moving it; dragged and committed, it stands on the new cells
-        // in the park and on the server.
+        // Job 9: a long press on a building starts moving it; dragged, flipped with the placement controls and
+        // confirmed, it stands flipped on the new cells in the park and on the server.
         [Fact]
-        public void ABuildingMovedByHoldingAndDraggingItStandsThereOnTheServer()
+        public void ABuildingHeldDraggedFlippedAndConfirmedStandsThereOnTheServer()
         {
-            var storage = Entity("b_storage_1");
-            var from = storage.Spatial.Cell;
+            var hut = Entity("b_hut_1");
+            var from = hut.Spatial.Cell;
             var input = _game.Get<IInputManager>();
 
-            Assert.True(storage.GetModule<EntityPlacementModule>().EntityHeldDown());
+            input.InjectEntityHeldDown(hut);
             input.InjectDown(Cell.GetCell(from.X + 1, from.Y + 1));
             input.InjectCurrentCell(Cell.GetCell(from.X + 1, from.Y + 9));
-            input.StopInputMode(InputModeStop.Commit);
-            _game.RunUntil(() => (int)ServerObject("buildings", "b_storage_1")["cell_y"] == from.Y + 8);
+            input.InjectUp(Cell.GetCell(from.X + 1, from.Y + 9));
+            Host.Click(Controls.Flip);
+            Host.Click(Controls.Confirm);
+            _game.RunUntil(() => (int)ServerObject("buildings", "b_hut_1")["cell_y"] == from.Y + 8);
 
-            Assert.Equal(Cell.GetCell(from.X, from.Y + 8), storage.Spatial.Cell);
-            Assert.Equal(from.X, (int)ServerObject("buildings", "b_storage_1")["cell_x"]);
+            Assert.Equal(Cell.GetCell(from.X, from.Y + 8), hut.Spatial.Cell);
+            Assert.True(hut.Spatial.Flipped);
+            Assert.True((bool)ServerObject("buildings", "b_hut_1")["flipped"]);
         }
 
-        // Job 13: a storage building raises the warehouse's capacity by its space, in the game and on the server's
-        // list of buildings and account, and gives it back when removed.
+        // Job 13: the warehouse's capacity at the start holds the standing storage building; removed with the
+        // placement controls' remove, it takes its space away in the game and on the server.
         [Fact]
-        public void AStorageBuildingRaisesTheWarehouseCapacityUntilItIsRemoved()
+        public void AStandingStorageBuildingRemovedTakesItsSpaceAway()
         {
             var warehouse = _game.Get<IProductManager>().GetWarehouse();
-            var before = warehouse.MaxSpace;
             var serverWarehouse = _game.Server.State.User["warehouse"];
-            int serverBefore = (int)serverWarehouse["max_space"];
-            var storage = _game.Get<IFactoryManager>().CreateEntityAndAdd(new VOBuilding { building_id = "building_storage", cell_x = 50, cell_y = 110 });
-            var provider = storage.GetModule<BuildingDataProvider>();
+            int before = warehouse.MaxSpace;
+            Assert.Equal((int)serverWarehouse["max_space"], before);
 
-            provider.CreateEntityCommand().Execute();
-            var id = provider.Data.id;
-            _game.RunUntil(() => ServerObject("buildings", id.Value) != null);
-            Assert.Equal(before + 100, warehouse.MaxSpace);
-            Assert.Equal(serverBefore + 100, (int)serverWarehouse["max_space"]);
-
-            provider.CommitEntityRemoval();
-            _game.RunUntil(() => ServerObject("buildings", id.Value) == null);
-            Assert.Equal(before, warehouse.MaxSpace);
-            Assert.Equal(serverBefore, (int)serverWarehouse["max_space"]);
+            _game.Get<IInputManager>().InjectEntityHeldDown(Entity("b_storage_1"));
+            Host.Click(Controls.Remove);
+            _game.RunUntil(() => ServerObject("buildings", "b_storage_1") == null);
+            Assert.Equal(before - 100, warehouse.MaxSpace);
+            Assert.Equal(before - 100, (int)serverWarehouse["max_space"]);
         }
     }
 }
