@@ -347,8 +347,11 @@ namespace Quatatia.Player
             Prefab("Prefabs/UI/ToolTips/ProductToolTip", typeof(ProductToolTip));
             // The help bubble's animation holds the clip it bursts with.
             Resources.Load<PlayerHelpIngameInfo>("Prefabs/UI/IngameInfos/PlayerHelpIngameInfo").Animation.AddClip(new AnimationClip { name = "explodeAnim" }, "explodeAnim");
-            // The construction window's list shows six plans a page.
+            // The construction window's list shows six plans a page, the upgrade window's list three upgrades.
             Resources.Load<GalsaNia.Quatatia.Modules.Construction.Scripts.ConstructionWindow>("Prefabs/UI/Windows/ConstructionWindow").SwipeListConfig.ItemsPerPage = 6;
+            Resources.Load<GalsaNia.Quatatia.Modules.Upgrade.UpgradeWindow>("Prefabs/UI/Windows/UpgradeWindow").UpgradeView.SwipeListConfig.ItemsPerPage = 3;
+            // The living place's context menu shows its upgrade view only when asked to.
+            Resources.Load<GalsaNia.Quatatia.Modules.Family.LivingPlaceContextMenu>("Prefabs/UI/ContextMenus/LivingPlaceContextMenu").UpgradeView.gameObject.SetActive(false);
         }
 
         // How deep the references of a scene object or prefab are followed.

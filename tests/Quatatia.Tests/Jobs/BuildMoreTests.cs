@@ -65,9 +65,7 @@ namespace Quatatia.Tests.Jobs
             info.StartConstruction();
             _game.RunUntil(() => server.ProductCount("product_wood") == wood - 5);
             Acts.Press(_game, Acts.Popups(_game, info.FinishConstruction, p => p.Sender is FinishConstructionRequest).Single());
-            Pin pin = null;
-            _game.RunUntil(() => (pin = Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.PinType == "finish_construction")) != null);
-            pin.OnClick();
+            ShownPin(_game, "finish_construction").OnClick();
 
             _game.RunUntil(() => server.Park["constructions"].AsArray().Count == 0);
             Assert.Contains(server.Park["buildings"].AsArray(), b => (string)b["building_id"] == "building_storage" && (int)b["cell_x"] == 60 && (int)b["cell_y"] == 100);
@@ -117,6 +115,22 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => (int)ServerObject("decoration", "deco_2")["times_used"] == used + 1);
             Assert.True(home.CompletionTime.GetRemainingSeconds() < before * 0.6);
             Assert.Equal(used + 1, deco.Data.times_used);
+        }
+
+        // The pin of that type once it shows, with the popups that came in front of the park (a daily gift ...)
+        // closed.
+        internal static Pin ShownPin(StartedGame game, string type)
+        {
+            Pin pin = null;
+            game.RunUntil(() =>
+            {
+                if (PopupManager.Instance.HasOpenPopup())
+                {
+                    game.Get<GalsaNia.Core.Messages.IMessageBus>().Publish(new GalsaNia.Quatatia.Modules.Notifications.Messages.CloseCurrentPopupMessage(game));
+                }
+                return (pin = Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.PinType == type)) != null;
+            });
+            return pin;
         }
 
         private T Entity<T>(System.Func<T, bool> which) where T : class

@@ -4,11 +4,17 @@ using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Input.Scripts;
+using GalsaNia.Quatatia.Modules.Family;
+using GalsaNia.Quatatia.Modules.Info;
+using GalsaNia.Quatatia.Modules.Upgrade;
+using GalsaNia.Quatatia.Modules.Upgrades.Commands;
+using GalsaNia.Quatatia.Modules.Upgrades.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Park;
 using Quatatia.Player;
 using Quatatia.Tests.Support;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Quatatia.Tests.Jobs
 {
@@ -74,6 +80,39 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => ServerObject("buildings", "b_storage_1") == null);
             Assert.Equal(before - 100, warehouse.MaxSpace);
             Assert.Equal(before - 100, (int)serverWarehouse["max_space"]);
+        }
+
+        // Job 11: the house's context menu opens the upgrade window; the upgrade picked there is planned, started
+        // and sped up for premium from the house's in-game info, and its finish pin raises the house's stage, in
+        // the game and on the server.
+        [Fact]
+        public void AnUpgradePickedInTheUpgradeWindowRaisesTheBuildingsStage()
+        {
+            var hut = Entity("b_hut_2");
+            var input = _game.Get<IInputManager>();
+            input.InjectEntitySelected(hut);
+            _game.RunUntil(() => Object.FindObjectOfType<LivingPlaceContextMenu>() != null);
+            Object.FindObjectOfType<LivingPlaceContextMenu>().OnShowUpgradeWindow();
+            _game.RunUntil(() => Object.FindObjectOfType<UpgradeWindow>() != null);
+            var tile = Object.FindObjectsOfType<UpgradeViewModel>().Single(t => t.UpgradeInfo != null);
+            Object.FindObjectOfType<UpgradeWindow>().UpgradeView.OnUpgradeClicked(tile.UpgradeButton.gameObject);
+            _game.RunUntil(() => ServerObject("buildings", "b_hut_2")["upgrades"].AsArray().Count == 1);
+
+            UpgradeInfo(hut).StartUpgrade();
+            _game.RunUntil(() => (bool)ServerObject("buildings", "b_hut_2")["upgrades"][0]["Started"]);
+            Acts.Press(_game, Acts.Popups(_game, UpgradeInfo(hut).FinishUpgrade, p => p.Sender is AccelerateUpgradeRequest).Single());
+            BuildMoreTests.ShownPin(_game, "icon_finish_upgrade").OnClick();
+
+            _game.RunUntil(() => (int)ServerObject("buildings", "b_hut_2")["upgrade_stage"] == 1);
+            Assert.Equal(1, hut.GetModule<BuildingDataProvider>().UpgradeStage);
+        }
+
+        // The upgrade's in-game info, which a tap on the upgrading building opens.
+        private UpgradeIngameInfo UpgradeInfo(GameEntity building)
+        {
+            _game.Get<IInputManager>().InjectEntitySelected(building);
+            _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(UpgradeIngameInfo), building));
+            return Object.FindObjectOfType<UpgradeIngameInfo>();
         }
     }
 }
