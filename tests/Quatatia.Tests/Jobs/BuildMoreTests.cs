@@ -48,6 +48,7 @@ namespace Quatatia.Tests.Jobs
         public void APlanPlacedFromTheConstructionWindowBecomesABuilding()
         {
             var server = _game.Server.State;
+            GivePremium(_game, 10);
             int wood = server.ProductCount("product_wood"), premium = server.ProductCount(GameState.PremiumProduct);
             int ownWood = _game.Get<IProductManager>().GetProductCount("product_wood");
             Host.Click(Object.FindObjectsOfType<Button>().Single(b => b.name == "ShowConstructionWindow"));
@@ -82,6 +83,7 @@ namespace Quatatia.Tests.Jobs
             var server = _game.Server.State;
             var deco = Entity<DecorationDataProvider>(d => d.Id == "deco_1");
             var products = _game.Get<IProductManager>();
+            GivePremium(_game, 10);
             int wood = server.ProductCount("product_wood"), premium = server.ProductCount(GameState.PremiumProduct);
             int ownWood = products.GetProductCount("product_wood"), ownPremium = products.GetProductCount(GameState.PremiumProduct);
             _game.RunUntil(() => deco.Collectable && Object.FindObjectsOfType<ParticleSystem>().Any(p => p.name.Contains("Sparkle")));
@@ -115,6 +117,14 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => (int)ServerObject("decoration", "deco_2")["times_used"] == used + 1);
             Assert.True(home.CompletionTime.GetRemainingSeconds() < before * 0.6);
             Assert.Equal(used + 1, deco.Data.times_used);
+        }
+
+        // Premium for the speed-ups, on the server and in the game, whatever earlier jobs spent.
+        internal static void GivePremium(StartedGame game, int amount)
+        {
+            var products = game.Get<IProductManager>();
+            game.Server.State.AddProduct(GameState.PremiumProduct, amount);
+            products.AddProduct(products.GetTemplate(GameState.PremiumProduct), amount);
         }
 
         // The pin of that type once it shows, with the popups that came in front of the park (a daily gift ...)

@@ -98,6 +98,7 @@ namespace Quatatia.Tests.Jobs
             Object.FindObjectOfType<UpgradeWindow>().UpgradeView.OnUpgradeClicked(tile.UpgradeButton.gameObject);
             _game.RunUntil(() => ServerObject("buildings", "b_hut_2")["upgrades"].AsArray().Count == 1);
 
+            BuildMoreTests.GivePremium(_game, 10);
             UpgradeInfo(hut).StartUpgrade();
             _game.RunUntil(() => (bool)ServerObject("buildings", "b_hut_2")["upgrades"][0]["Started"]);
             Acts.Press(_game, Acts.Popups(_game, UpgradeInfo(hut).FinishUpgrade, p => p.Sender is AccelerateUpgradeRequest).Single());
