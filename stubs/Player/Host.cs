@@ -396,7 +396,7 @@ namespace Quatatia.Player
                 Type carried;
                 if (type == typeof(GameObject) && field.Name == "Prefab" && field.DeclaringType.Name.EndsWith("Config") && listItems.Length > 0)
                 {
-                    // A list's item: a prefab carrying the view models that the list's owner makes of it.
+                    // A list's item: a prefab carrying the view models that the list's owner makes of it, and their parts.
                     var item = Resources.Load<GameObject>(path + "/" + field.Name);
                     item.transform.SetParent(root, false);
                     foreach (var itemType in listItems)
