@@ -80,11 +80,14 @@ namespace Quatatia.Player
             new GameObject("UICamera", typeof(Camera));
             // The UI's input dispatcher, which selects the buttons that popups add.
             new GameObject("EventSystem", typeof(EventSystem));
-            // The camera rig, which moves the main camera under it.
+            // The camera rig, which moves the main camera under it; the camera looks down on the park's middle.
             var rig = SceneObject<CameraComponent>(c =>
             {
                 var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
                 camera.transform.SetParent(c.transform, false);
+                c.transform.position = new Vector3(70, 0, -90);
+                camera.transform.localPosition = new Vector3(0, 30, 0);
+                camera.transform.localRotation = Quaternion.Euler(90, 0, 0);
                 c.mainCamera = camera.GetComponent<Camera>();
             }, false);
             var loadingScreen = SceneObject<LoadingScreen>();
@@ -348,6 +351,11 @@ namespace Quatatia.Player
             Prefab("Prefabs/UI/ToolTips/ProductToolTip", typeof(ProductToolTip));
             // The help bubble's animation holds the clip it bursts with.
             Resources.Load<PlayerHelpIngameInfo>("Prefabs/UI/IngameInfos/PlayerHelpIngameInfo").Animation.AddClip(new AnimationClip { name = "explodeAnim" }, "explodeAnim");
+            // The construction window's list shows six plans a page, the upgrade window's list three upgrades.
+            Resources.Load<GalsaNia.Quatatia.Modules.Construction.Scripts.ConstructionWindow>("Prefabs/UI/Windows/ConstructionWindow").SwipeListConfig.ItemsPerPage = 6;
+            Resources.Load<GalsaNia.Quatatia.Modules.Upgrade.UpgradeWindow>("Prefabs/UI/Windows/UpgradeWindow").UpgradeView.SwipeListConfig.ItemsPerPage = 3;
+            // The living place's context menu shows its upgrade view only when asked to.
+            Resources.Load<GalsaNia.Quatatia.Modules.Family.LivingPlaceContextMenu>("Prefabs/UI/ContextMenus/LivingPlaceContextMenu").UpgradeView.gameObject.SetActive(false);
         }
 
         // How deep the references of a scene object or prefab are followed.
@@ -392,8 +400,8 @@ namespace Quatatia.Player
                 Type carried;
                 if (type == typeof(GameObject) && field.Name == "Prefab" && field.DeclaringType.Name.EndsWith("Config") && listItems.Length > 0)
                 {
-                    // A list's item: a prefab carrying the view models that the list's owner makes of it, and the
-                    // binder its buttons find their view model with.
+                    // A list's item: a prefab carrying the view models that the list's owner makes of it, their parts,
+                    // and the binder its buttons find their view model with.
                     var item = Resources.Load<GameObject>(path + "/" + field.Name);
                     item.transform.SetParent(root, false);
                     if (item.GetComponent<GalsaNia.Core.DataBinding.Binder>() == null)
@@ -402,7 +410,7 @@ namespace Quatatia.Player
                     }
                     foreach (var itemType in listItems)
                     {
-                        WirePrefab(item.GetComponent(itemType) ?? item.AddComponent(itemType), root, path + "/" + field.Name, depth - 1, listItems);
+                        WirePrefab(item.GetComponent(itemType) ?? item.AddComponent(itemType), item.transform, path + "/" + field.Name, depth - 1, listItems);
                     }
                     field.SetValue(component, item);
                 }
@@ -516,7 +524,8 @@ namespace Quatatia.Player
         }
 
         // A progress bar of the scene fills its image, which it can do before it has woken; a paged list shows a
-        // page of a few items; a button holds its caption as its first child.
+        // page of a few items; a button holds its caption as its first child and the binder that finds the view
+        // model it belongs to.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
@@ -529,9 +538,14 @@ namespace Quatatia.Player
             {
                 list.ItemsPerPage = 4;
             }
-            if (part is Button && part.transform.childCount == 0)
+            var button = part as Button;
+            if (button != null && button.GetComponent<GalsaNia.Core.DataBinding.Binder>() == null)
             {
-                new GameObject("Text", typeof(RectTransform), typeof(Text)).transform.SetParent(part.transform, false);
+                button.gameObject.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+            }
+            if (button != null && button.transform.childCount == 0)
+            {
+                new GameObject("Text", typeof(RectTransform), typeof(Text)).transform.SetParent(button.transform, false);
             }
             return part;
         }
