@@ -79,13 +79,23 @@ namespace Quatatia.Player
             new GameObject("UICamera", typeof(Camera));
             // The UI's input dispatcher, which selects the buttons that popups add.
             new GameObject("EventSystem", typeof(EventSystem));
-            // The camera rig, which moves the main camera under it.
+            // The camera rig over the first level's focus, which moves the main camera under it; the camera is raised
+            // above the rig and tilted down onto the ground at the rig's point.
             var rig = SceneObject<CameraComponent>(c =>
             {
+                c.transform.position = new Vector3(80, 0, -100);
                 var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
                 camera.transform.SetParent(c.transform, false);
+                camera.transform.localPosition = new Vector3(0, 20, -20);
+                camera.transform.localRotation = Quaternion.Euler(45, 0, 0);
                 c.mainCamera = camera.GetComponent<Camera>();
             }, false);
+            // The first level's scene: where the camera focuses and the first workers come in.
+            var level = Resources.Load<FocusAndSpawnComponent>("Scenes/Level01");
+            level.FocusPosition = PrefabPart<Transform>(level.transform, "Scenes/Level01/Focus");
+            level.FocusPosition.position = new Vector3(80, 0, -100);
+            level.SpawnPosition = PrefabPart<Transform>(level.transform, "Scenes/Level01/Spawn");
+            level.SpawnPosition.position = new Vector3(80, 0, -104);
             var loadingScreen = SceneObject<LoadingScreen>();
             // The button that ends the intro is hidden until the intro is there; its click event holds SkipIntro.
             loadingScreen.SkipButton.gameObject.SetActive(false);

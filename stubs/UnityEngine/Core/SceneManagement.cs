@@ -1,4 +1,5 @@
-// Part of the Unity engine stand-in: SceneManager; there are no scene files, so a loaded scene is an empty root object named after it.
+// Part of the Unity engine stand-in: SceneManager; there are no scene files, so a loaded scene is a copy of the scene asset
+// of its name that the host holds under Resources' Scenes/ (an empty root where it holds none), named after it.
 namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
@@ -13,7 +14,7 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
 			Debug.Log("SceneManager.LoadScene: " + sceneName);
-			new GameObject(sceneName);
+			Object.Instantiate(Resources.Load<GameObject>("Scenes/" + sceneName)).name = sceneName;
 		}
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)

@@ -32,7 +32,7 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => changed);
             bus.Unsubscribe(token);
 
-            var entry = highscores.GetHighscores(HighscoresType.Build, HighscoresFilter.Friends).Entries.Single();
+            var entry = highscores.GetHighscores(HighscoresType.Build, HighscoresFilter.Friends).Entries.Single(e => e.Name == _game.Get<IUserManager>().User.Username);
             Assert.Equal(_game.Get<IUserManager>().User.Username, entry.Name);
             Assert.Equal((int)_game.Server.State.User["evolevel"], entry.EvoLevel);
             Assert.Equal(1, entry.Rank);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Alvario.Stonies.UI.Starterpack;
+using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Friends.Payment;
@@ -55,40 +56,39 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(energy.MaxEnergy, energy.Energy);
         }
 
-        // Job 57: a coin package of the bank is bought for real money; billing answers unpaid, so the store never
-        // opens and nothing is granted in the game or on the server.
+        // Job 57: a coin package of the bank is bought for real money (what its buy button does); the store has set
+        // up with the packages of the payment config, billing declines the purchase, the game says so and nothing is
+        // granted in the game or on the server.
         [Fact]
         public void ABankPackageIsNotPaidAndGrantsNothing()
         {
-            var payment = _game.Get<global::Alvario.Stonies.Payment.PaymentManager>();
             var server = _game.Server.State;
             int premium = server.ProductCount(Premium), ownPremium = _game.Get<IProductManager>().GetProductCount(Premium);
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<global::Alvario.Modules.Payment.PaymentModule>().IsInitialized);
 
-            var popups = Acts.Popups(_game, () =>
-            {
-                payment.BuyPaymentItem("com.alvario.stonies.p1");
-                Quatatia.Player.Host.RunUntil(() => false, TimeSpan.FromSeconds(0.5));
-            });
+            var popups = Acts.Popups(_game, () => _game.Get<global::Alvario.Stonies.Payment.PaymentManager>().BuyPaymentItem("com.alvario.stonies.p1"), p => p.Sender is global::Alvario.Stonies.Payment.PaymentManager);
+            Acts.CloseAllPopups(_game);
 
-            Assert.DoesNotContain(popups, p => p.Sender is global::Alvario.Stonies.Payment.PaymentManager);
-            Assert.False(UnityEngine.Object.FindObjectOfType<global::Alvario.Modules.Payment.PaymentModule>().IsInitialized);
+            Assert.Equal(Loca("popup_payment_error_description"), ((GalsaNia.Quatatia.Modules.Error.ErrorNotificationData)popups.Single().Data).Content);
             Assert.Equal(premium, server.ProductCount(Premium));
             Assert.Equal(ownPremium, _game.Get<IProductManager>().GetProductCount(Premium));
         }
 
-        // Job 58: the new user is offered the starter pack; buying it is a real-money purchase that stays unpaid,
-        // so the offer stays and nothing is granted.
+        // Job 58: the new user is offered the starter pack; its button shows the offer, whose buy button is a
+        // real-money purchase that billing declines, so the offer stays and nothing is granted.
         [Fact]
         public void TheStarterPackIsOfferedAndItsPurchaseIsNotPaid()
         {
             var server = _game.Server.State;
             int premium = server.ProductCount(Premium);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<StarterpackButton>());
 
-            _game.Get<global::Alvario.Stonies.Payment.PaymentManager>().BuyPaymentItem("com.alvario.stonies.pstarter");
-            Quatatia.Player.Host.RunUntil(() => false, TimeSpan.FromSeconds(0.5));
+            Acts.Popups(_game, Shown<StarterpackButton>().Click, p => p.PopupType == typeof(StarterpackNotification));
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<StarterpackNotification>() != null);
+            var declined = Acts.Popups(_game, UnityEngine.Object.FindObjectOfType<StarterpackNotification>().OnButtonClicked, p => p.PopupType == typeof(GalsaNia.Quatatia.Modules.Error.ErrorNotification));
+            Acts.CloseAllPopups(_game);
 
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<StarterpackButton>());
+            Assert.Single(declined);
+            Assert.NotNull(Shown<StarterpackButton>());
             Assert.NotEqual(1, PlayerPrefs.GetInt("payment_has_starterpack", 0));
             Assert.Equal(premium, server.ProductCount(Premium));
         }
@@ -115,8 +115,7 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 60: a premium spend the balance does not cover is refused by the game before anything is sent; the
-        // balance and the thing to buy stay as they are. The popup's "to bank" button turns to the bank's store,
-        // which has no payment config to sell, so nothing is paid.
+        // balance and the thing to buy stay as they are. The popup's "to bank" button opens the bank.
         [Fact]
         public void APremiumSpendAboveTheBalanceIsRefused()
         {
@@ -127,9 +126,9 @@ namespace Quatatia.Tests.Jobs
 
             var popups = Acts.Popups(_game, () => _game.Get<IPaymentManager>().ExecuteRequest(new ExtendMaxFriendSlotsCommand(friends, price)), p => p.Sender is IPriceValidator);
             Acts.Press(_game, popups.Single());
-            Quatatia.Player.Host.RunUntil(() => false, TimeSpan.FromSeconds(0.5));
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<BankWindow>() != null);
+            _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(BankWindow), NavigateAction.Close));
 
-            Assert.False(UnityEngine.Object.FindObjectOfType<global::Alvario.Modules.Payment.PaymentModule>().IsInitialized);
             Assert.Equal(slots, friends.MaxFriendSlots);
             Assert.Equal(premium, server.ProductCount(Premium));
             Assert.Equal(slots, (int)server.User["max_friends"]);
@@ -150,6 +149,12 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(shards, server.ProductCount("product_premium_shard"));
             Assert.Equal(ownShards, _game.Get<IProductManager>().GetProductCount("product_premium_shard"));
             Acts.CloseAllPopups(_game);
+        }
+
+        // The copy of a button's prefab that the game shows.
+        private static T Shown<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name.EndsWith("(Clone)"));
         }
 
         private static string Loca(string key)

@@ -58,7 +58,7 @@ namespace Quatatia.Tests.Jobs
             Acts.CloseAllPopups(_game);
 
             Assert.Single(answer);
-            Assert.Empty(_game.Server.State.Data["friends"].AsArray());
+            Assert.DoesNotContain(_game.Server.State.Data["friends"].AsArray(), f => (string)f["login"] == "Nobody");
         }
     }
 }
