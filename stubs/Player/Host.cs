@@ -352,6 +352,8 @@ namespace Quatatia.Player
             }
             Prefab("Prefabs/UI/ToolTips/StandardToolTip", typeof(ToolTipView));
             Prefab("Prefabs/UI/ToolTips/ProductToolTip", typeof(ProductToolTip));
+            // The advert's area, whose press triggers the advert drops.
+            PrefabPart<EventTrigger>(Resources.Load<GameObject>("Prefabs/UI/Notifications/CrossPromotionNotification").transform, "Prefabs/UI/Notifications/CrossPromotionNotification/Advert");
             // The help bubble's animation holds the clip it bursts with.
             Resources.Load<PlayerHelpIngameInfo>("Prefabs/UI/IngameInfos/PlayerHelpIngameInfo").Animation.AddClip(new AnimationClip { name = "explodeAnim" }, "explodeAnim");
         }

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.Json.Nodes;
 using Alvario.Modules.NewsLetter.View;
+using Alvario.Stonies.Tracking.CrossPromotion;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Rating;
@@ -84,6 +85,28 @@ namespace Quatatia.Tests.Jobs
 
             _game.RunUntil(() => notifications.Count == 0);
             Assert.Null(popup());
+        }
+
+        // Job 62: an advert the server holds for the user is fetched at the tick and opens as the cross promotion
+        // popup with its background from the content server; the player closes it, and the server marks it fetched.
+        [Fact]
+        public void AServerAdvertOpensWithItsBackground()
+        {
+            var notifications = _game.Server.State.Data["notifications"].AsArray();
+            notifications.Add(JsonNode.Parse("{\"_id\":\"advert_1\",\"type\":183,\"params\":{\"title\":\"T\",\"advert_background\":\"adverts/a.png\",\"advert_linktarget\":\"action:Shop\",\"advert_bgcolor\":\"#336699\"}}"));
+            int logged = _game.Log.Count;
+            try
+            {
+                _game.Get<IBackendNotificationManager>().RefreshNotifications();
+                _game.RunUntil(() => Object.FindObjectOfType<CrossPromotionNotification>() != null && Object.FindObjectOfType<CrossPromotionNotification>().Background.activeSelf);
+                Object.FindObjectOfType<CrossPromotionNotification>().OnClose();
+                _game.RunUntil(() => Object.FindObjectOfType<CrossPromotionNotification>() == null && notifications.Count == 0);
+            }
+            finally
+            {
+                notifications.Clear();
+            }
+            Assert.DoesNotContain(_game.Log.Skip(logged), l => l.StartsWith("[Exception]"));
         }
     }
 }
