@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using Alvario.GameCore.UI.PrimeDayOffers;
 using Alvario.Stonies.UI.Starterpack;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Core.Messages;
@@ -93,17 +94,34 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(premium, server.ProductCount(Premium));
         }
 
-        // Job 59: the server offers no prime day offers, and an offer it does not hold is refused by it: the
-        // premium on the server stays and the player sees the failure.
+        // Job 59: the server's prime day offer shows its button; the player opens the offer and buys it: its price
+        // is taken from the premium balance and its products are granted, in the game and on the server.
+        [Fact]
+        public void APrimeDayOfferIsBoughtWithPremiumAndGrantsItsProducts()
+        {
+            var server = _game.Server.State;
+            var products = _game.Get<IProductManager>();
+            int premium = server.ProductCount(Premium), wood = server.ProductCount("product_wood"), ownWood = products.GetProductCount("product_wood");
+
+            Acts.Popups(_game, Shown<PrimeDayOfferButton>().Click, p => p.PopupType == typeof(PrimeDayOfferNotification));
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PrimeDayOfferNotification>() != null);
+            UnityEngine.Object.FindObjectOfType<PrimeDayOfferNotification>().Buy();
+
+            _game.RunUntil(() => server.ProductCount("product_wood") == wood + 5 && products.GetProductCount("product_wood") == ownWood + 5);
+            Assert.Equal(premium - 3, server.ProductCount(Premium));
+            Acts.CloseAllPopups(_game);
+        }
+
+        // Job 59: an offer the server does not hold is refused by it: the premium on the server stays and the
+        // player sees the failure.
         [Fact]
         public void APrimeDayOfferTheServerDoesNotHoldIsRefused()
         {
-            Assert.Empty(_game.Server.State.Data["payment_config"]["primeday_items"].AsArray());
             var server = _game.Server.State;
             int premium = server.ProductCount(Premium);
             var offer = new VOPrimeDayOfferTemplate
             {
-                Id = "primeday_1", Price = 3, OriginalPrice = 10, StartTimeStamp = DateTime.UtcNow.AddDays(-1), EndTimeStamp = DateTime.UtcNow.AddDays(1),
+                Id = "primeday_unknown", Price = 3, OriginalPrice = 10, StartTimeStamp = DateTime.UtcNow.AddDays(-1), EndTimeStamp = DateTime.UtcNow.AddDays(1),
                 EvolevelRewards = new List<VOPrimeDayEvoRewards> { new VOPrimeDayEvoRewards { MinEvolevel = 0, MaxEvolevel = 99, Rewards = new List<IReward>() } }
             };
 
