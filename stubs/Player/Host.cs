@@ -423,11 +423,11 @@ namespace Quatatia.Player
                 }
                 else if (type.IsArray && (typeof(Component).IsAssignableFrom(type.GetElementType()) || type.GetElementType() == typeof(GameObject)))
                 {
-                    // An array of parts, which the code indexes (a rating's five stars).
+                    // An array of parts, which the code indexes (a rating's five stars, each an image).
                     var parts = Array.CreateInstance(type.GetElementType(), 5);
                     for (int i = 0; i < parts.Length; i++)
                     {
-                        var part = PrefabPart<RectTransform>(root, path + "/" + field.Name + i);
+                        var part = type.GetElementType() == typeof(GameObject) ? PrefabPart<Image>(root, path + "/" + field.Name + i).rectTransform : PrefabPart<RectTransform>(root, path + "/" + field.Name + i);
                         var element = type.GetElementType();
                         parts.SetValue(element == typeof(GameObject) ? part.gameObject : element.IsAbstract ? null : (object)(part.GetComponent(element) ?? part.gameObject.AddComponent(element)), i);
                     }

@@ -54,19 +54,22 @@ namespace Quatatia.Tests.Jobs
             }
         }
 
-        // Job 54: the rating popup shows until the player rates the game; afterwards it is not asked again.
+        // Job 54: the rating popup shows; the player gives five stars and rates the game, and afterwards it is not
+        // asked again.
         [Fact]
         public void TheRatingPopupIsNotShownAgainOnceThePlayerRated()
         {
             var rating = _game.Get<RatingManager>();
             PlayerPrefs.DeleteKey("Stonies_Rating_hide");
 
-            var first = Acts.Popups(_game, rating.Show, p => p.PopupType == typeof(RatingNotification));
+            Acts.Popups(_game, rating.Show, p => p.PopupType == typeof(RatingNotification));
+            _game.RunUntil(() => Object.FindObjectOfType<RatingNotification>() != null);
+            var popup = Object.FindObjectOfType<RatingNotification>();
+            popup.RateFive();
+            popup.OnOkay();
             Acts.CloseAllPopups(_game);
-            rating.Rate(5);
             var second = Acts.Popups(_game, rating.Show);
 
-            Assert.Single(first);
             Assert.DoesNotContain(second, p => p.PopupType == typeof(RatingNotification));
         }
 
