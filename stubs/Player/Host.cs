@@ -72,7 +72,11 @@ namespace Quatatia.Player
             bootstrapObject.AddComponent<WWWResourceLoader>();
             bootstrapObject.AddComponent<ResourcesResourceLoader>();
             bootstrapObject.AddComponent<AllResourcesResourceLoader>();
-            Wire(bootstrapObject.AddComponent<NewsLetterModule>());
+            // The newsletter's popup is the game's own.
+            var newsLetter = bootstrapObject.AddComponent<NewsLetterModule>();
+            typeof(NewsLetterModule).GetField("NewsfeedPopupPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(newsLetter, Blank(bootstrapObject.transform, "NewsfeedPopupPrefab", typeof(StoniesNewsLetterPopup), PartDepth));
+            Wire(newsLetter);
             var bootstrap = bootstrapObject.AddComponent<Bootstrap>();
             bootstrap.AmbientLoopAudioSource = new GameObject("AmbientLoop").AddComponent<AudioSource>();
             bootstrap.DefaultAudioSource = new GameObject("DefaultAudio").AddComponent<AudioSource>();

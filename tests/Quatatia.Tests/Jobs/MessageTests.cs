@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Text.Json.Nodes;
-using Alvario.Modules.NewsLetter.View;
+using Alvario.Stonies.UI;
 using Alvario.Stonies.Tracking.CrossPromotion;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Notifications;
@@ -80,7 +80,7 @@ namespace Quatatia.Tests.Jobs
         {
             var notifications = _game.Server.State.Data["notifications"].AsArray();
             notifications.Add(JsonNode.Parse("{\"_id\":\"news_1\",\"type\":181,\"params\":{\"title\":\"T\",\"body\":\"B\",\"background\":\"\"}}"));
-            System.Func<NewsLetterView> popup = () => Object.FindObjectsOfType<NewsLetterView>().SingleOrDefault(v => v.isActiveAndEnabled && v.name.EndsWith("(Clone)"));
+            System.Func<StoniesNewsLetterPopup> popup = () => Object.FindObjectsOfType<StoniesNewsLetterPopup>().SingleOrDefault(v => v.isActiveAndEnabled && v.name.EndsWith("(Clone)"));
 
             _game.Get<IBackendNotificationManager>().RefreshNotifications();
             _game.RunUntil(() => popup() != null);
