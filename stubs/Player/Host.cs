@@ -73,23 +73,34 @@ namespace Quatatia.Player
             bootstrapObject.AddComponent<WWWResourceLoader>();
             bootstrapObject.AddComponent<ResourcesResourceLoader>();
             bootstrapObject.AddComponent<AllResourcesResourceLoader>();
-            Wire(bootstrapObject.AddComponent<NewsLetterModule>());
+            // The newsletter's popup is the game's own.
+            var newsLetter = bootstrapObject.AddComponent<NewsLetterModule>();
+            typeof(NewsLetterModule).GetField("NewsfeedPopupPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(newsLetter, Blank(bootstrapObject.transform, "NewsfeedPopupPrefab", typeof(StoniesNewsLetterPopup), PartDepth));
+            Wire(newsLetter);
             var bootstrap = bootstrapObject.AddComponent<Bootstrap>();
             bootstrap.AmbientLoopAudioSource = new GameObject("AmbientLoop").AddComponent<AudioSource>();
             bootstrap.DefaultAudioSource = new GameObject("DefaultAudio").AddComponent<AudioSource>();
             new GameObject("UICamera", typeof(Camera));
             // The UI's input dispatcher, which selects the buttons that popups add.
             new GameObject("EventSystem", typeof(EventSystem));
-            // The camera rig, which moves the main camera under it; the camera looks down on the park's middle.
+            // The camera rig over the first level's focus, which moves the main camera under it; the camera is raised
+            // above the rig and tilted down onto the ground at the rig's point.
             var rig = SceneObject<CameraComponent>(c =>
             {
+                c.transform.position = new Vector3(80, 0, -100);
                 var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
                 camera.transform.SetParent(c.transform, false);
-                c.transform.position = new Vector3(70, 0, -90);
-                camera.transform.localPosition = new Vector3(0, 30, 0);
-                camera.transform.localRotation = Quaternion.Euler(90, 0, 0);
+                camera.transform.localPosition = new Vector3(0, 20, -20);
+                camera.transform.localRotation = Quaternion.Euler(45, 0, 0);
                 c.mainCamera = camera.GetComponent<Camera>();
             }, false);
+            // The first level's scene: where the camera focuses and the first workers come in.
+            var level = Resources.Load<FocusAndSpawnComponent>("Scenes/Level01");
+            level.FocusPosition = PrefabPart<Transform>(level.transform, "Scenes/Level01/Focus");
+            level.FocusPosition.position = new Vector3(80, 0, -100);
+            level.SpawnPosition = PrefabPart<Transform>(level.transform, "Scenes/Level01/Spawn");
+            level.SpawnPosition.position = new Vector3(80, 0, -104);
             var loadingScreen = SceneObject<LoadingScreen>();
             // The button that ends the intro is hidden until the intro is there; its click event holds SkipIntro.
             loadingScreen.SkipButton.gameObject.SetActive(false);
@@ -349,6 +360,8 @@ namespace Quatatia.Player
             }
             Prefab("Prefabs/UI/ToolTips/StandardToolTip", typeof(ToolTipView));
             Prefab("Prefabs/UI/ToolTips/ProductToolTip", typeof(ProductToolTip));
+            // The advert's area, whose press triggers the advert drops.
+            PrefabPart<EventTrigger>(Resources.Load<GameObject>("Prefabs/UI/Notifications/CrossPromotionNotification").transform, "Prefabs/UI/Notifications/CrossPromotionNotification/Advert");
             // The help bubble's animation holds the clip it bursts with.
             Resources.Load<PlayerHelpIngameInfo>("Prefabs/UI/IngameInfos/PlayerHelpIngameInfo").Animation.AddClip(new AnimationClip { name = "explodeAnim" }, "explodeAnim");
             // The construction window's list shows six plans a page, the upgrade window's list three upgrades.
@@ -428,11 +441,11 @@ namespace Quatatia.Player
                 }
                 else if (type.IsArray && (typeof(Component).IsAssignableFrom(type.GetElementType()) || type.GetElementType() == typeof(GameObject)))
                 {
-                    // An array of parts, which the code indexes (a rating's five stars).
+                    // An array of parts, which the code indexes (a rating's five stars, each an image).
                     var parts = Array.CreateInstance(type.GetElementType(), 5);
                     for (int i = 0; i < parts.Length; i++)
                     {
-                        var part = PrefabPart<RectTransform>(root, path + "/" + field.Name + i);
+                        var part = type.GetElementType() == typeof(GameObject) ? PrefabPart<Image>(root, path + "/" + field.Name + i).rectTransform : PrefabPart<RectTransform>(root, path + "/" + field.Name + i);
                         var element = type.GetElementType();
                         parts.SetValue(element == typeof(GameObject) ? part.gameObject : element.IsAbstract ? null : (object)(part.GetComponent(element) ?? part.gameObject.AddComponent(element)), i);
                     }

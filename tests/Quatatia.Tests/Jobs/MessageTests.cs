@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.Json.Nodes;
-using Alvario.Modules.NewsLetter.View;
+using Alvario.Stonies.UI;
+using Alvario.Stonies.Tracking.CrossPromotion;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Rating;
@@ -53,19 +54,22 @@ namespace Quatatia.Tests.Jobs
             }
         }
 
-        // Job 54: the rating popup shows until the player rates the game; afterwards it is not asked again.
+        // Job 54: the rating popup shows; the player gives five stars and rates the game, and afterwards it is not
+        // asked again.
         [Fact]
         public void TheRatingPopupIsNotShownAgainOnceThePlayerRated()
         {
             var rating = _game.Get<RatingManager>();
             PlayerPrefs.DeleteKey("Stonies_Rating_hide");
 
-            var first = Acts.Popups(_game, rating.Show, p => p.PopupType == typeof(RatingNotification));
+            Acts.Popups(_game, rating.Show, p => p.PopupType == typeof(RatingNotification));
+            _game.RunUntil(() => Object.FindObjectOfType<RatingNotification>() != null);
+            var popup = Object.FindObjectOfType<RatingNotification>();
+            popup.RateFive();
+            popup.OnOkay();
             Acts.CloseAllPopups(_game);
-            rating.Rate(5);
             var second = Acts.Popups(_game, rating.Show);
 
-            Assert.Single(first);
             Assert.DoesNotContain(second, p => p.PopupType == typeof(RatingNotification));
         }
 
@@ -76,7 +80,7 @@ namespace Quatatia.Tests.Jobs
         {
             var notifications = _game.Server.State.Data["notifications"].AsArray();
             notifications.Add(JsonNode.Parse("{\"_id\":\"news_1\",\"type\":181,\"params\":{\"title\":\"T\",\"body\":\"B\",\"background\":\"\"}}"));
-            System.Func<NewsLetterView> popup = () => Object.FindObjectsOfType<NewsLetterView>().SingleOrDefault(v => v.isActiveAndEnabled && v.name.EndsWith("(Clone)"));
+            System.Func<StoniesNewsLetterPopup> popup = () => Object.FindObjectsOfType<StoniesNewsLetterPopup>().SingleOrDefault(v => v.isActiveAndEnabled && v.name.EndsWith("(Clone)"));
 
             _game.Get<IBackendNotificationManager>().RefreshNotifications();
             _game.RunUntil(() => popup() != null);
@@ -84,6 +88,28 @@ namespace Quatatia.Tests.Jobs
 
             _game.RunUntil(() => notifications.Count == 0);
             Assert.Null(popup());
+        }
+
+        // Job 62: an advert the server holds for the user is fetched at the tick and opens as the cross promotion
+        // popup with its background from the content server; the player closes it, and the server marks it fetched.
+        [Fact]
+        public void AServerAdvertOpensWithItsBackground()
+        {
+            var notifications = _game.Server.State.Data["notifications"].AsArray();
+            notifications.Add(JsonNode.Parse("{\"_id\":\"advert_1\",\"type\":183,\"params\":{\"title\":\"T\",\"advert_background\":\"adverts/a.png\",\"advert_linktarget\":\"action:Shop\",\"advert_bgcolor\":\"#336699\"}}"));
+            int logged = _game.Log.Count;
+            try
+            {
+                _game.Get<IBackendNotificationManager>().RefreshNotifications();
+                _game.RunUntil(() => Object.FindObjectOfType<CrossPromotionNotification>() != null && Object.FindObjectOfType<CrossPromotionNotification>().Background.activeSelf);
+                Object.FindObjectOfType<CrossPromotionNotification>().OnClose();
+                _game.RunUntil(() => Object.FindObjectOfType<CrossPromotionNotification>() == null && notifications.Count == 0);
+            }
+            finally
+            {
+                notifications.Clear();
+            }
+            Assert.DoesNotContain(_game.Log.Skip(logged), l => l.StartsWith("[Exception]"));
         }
     }
 }
