@@ -20,6 +20,7 @@ using Alvario.Stonies.UI.TimeChallenge;
 using Galsania.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Assets.Quatatia.Helper;
+using GalsaNia.Quatatia.Helper;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
@@ -388,9 +389,14 @@ namespace Quatatia.Player
                 Type carried;
                 if (type == typeof(GameObject) && field.Name == "Prefab" && field.DeclaringType.Name.EndsWith("Config") && listItems.Length > 0)
                 {
-                    // A list's item: a prefab carrying the view models that the list's owner makes of it.
+                    // A list's item: a prefab carrying the view models that the list's owner makes of it, and the
+                    // binder its buttons' clicks find the view model with.
                     var item = Resources.Load<GameObject>(path + "/" + field.Name);
                     item.transform.SetParent(root, false);
+                    if (item.GetComponent<GalsaNia.Core.DataBinding.Binder>() == null)
+                    {
+                        item.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+                    }
                     foreach (var itemType in listItems)
                     {
                         WirePrefab(item.GetComponent(itemType) ?? item.AddComponent(itemType), root, path + "/" + field.Name, depth - 1, listItems);
@@ -408,6 +414,10 @@ namespace Quatatia.Player
                 {
                     var part = PrefabPart<RectTransform>(root, path + "/" + field.Name);
                     field.SetValue(component, type == typeof(GameObject) ? (object)part.gameObject : part);
+                }
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    field.SetValue(component, Activator.CreateInstance(type));
                 }
                 else if (type.IsArray && (typeof(Component).IsAssignableFrom(type.GetElementType()) || type.GetElementType() == typeof(GameObject)))
                 {
@@ -505,13 +515,19 @@ namespace Quatatia.Player
             }
         }
 
-        // A progress bar of the scene fills its image, which it can do before it has woken.
+        // A progress bar of the scene fills its image, which it can do before it has woken; a swipe list shows
+        // pages of six.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
             if (bar != null)
             {
                 bar.FillType = ProgressBarFillType.FillImage;
+            }
+            var swipeList = part as SwipeListConfig;
+            if (swipeList != null)
+            {
+                swipeList.ItemsPerPage = 6;
             }
             return part;
         }
