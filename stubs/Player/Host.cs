@@ -314,6 +314,7 @@ namespace Quatatia.Player
             { "PricePrefab", typeof(GalsaNia.Quatatia.Modules.Notifications.Scripts.PriceDisplayConfig) },
             { "PagePrefab", typeof(GridLayoutGroup) },
             { "SwipeListPager.Prefab", typeof(PagerIconViewModel) },
+            { "PaintingPartPrefab", typeof(Quatatia.Modules.CavePaintings.UI.PaintingPartViewModel) },
         };
 
         // The folders of Resources that the game's managers load their prefabs from by type name (the popups, the
@@ -397,6 +398,12 @@ namespace Quatatia.Player
                     {
                         item.AddComponent<GalsaNia.Core.DataBinding.Binder>();
                     }
+                    // A swipe list shows pages of six items, or of one painting.
+                    var swipeList = component as SwipeListConfig;
+                    if (swipeList != null)
+                    {
+                        swipeList.ItemsPerPage = listItems.Contains(typeof(Quatatia.Modules.CavePaintings.UI.PaintingViewModel)) ? 1 : 6;
+                    }
                     foreach (var itemType in listItems)
                     {
                         WirePrefab(item.GetComponent(itemType) ?? item.AddComponent(itemType), root, path + "/" + field.Name, depth - 1, listItems);
@@ -415,21 +422,23 @@ namespace Quatatia.Player
                     var part = PrefabPart<RectTransform>(root, path + "/" + field.Name);
                     field.SetValue(component, type == typeof(GameObject) ? (object)part.gameObject : part);
                 }
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                else if ((type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && Element(type).Assembly == typeof(Component).Assembly)
+                    && (typeof(Component).IsAssignableFrom(Element(type)) || Element(type) == typeof(GameObject)))
                 {
-                    field.SetValue(component, Activator.CreateInstance(type));
-                }
-                else if (type.IsArray && (typeof(Component).IsAssignableFrom(type.GetElementType()) || type.GetElementType() == typeof(GameObject)))
-                {
-                    // An array of parts, which the code indexes (a rating's five stars).
-                    var parts = Array.CreateInstance(type.GetElementType(), 5);
+                    // An array of parts, or a list of the engine's parts, which the code indexes (a rating's five
+                    // stars, a tile's borders); a list of the game's own parts starts empty.
+                    var element = Element(type);
+                    var parts = Array.CreateInstance(element, 5);
                     for (int i = 0; i < parts.Length; i++)
                     {
                         var part = PrefabPart<RectTransform>(root, path + "/" + field.Name + i);
-                        var element = type.GetElementType();
                         parts.SetValue(element == typeof(GameObject) ? part.gameObject : element.IsAbstract ? null : (object)(part.GetComponent(element) ?? part.gameObject.AddComponent(element)), i);
                     }
-                    field.SetValue(component, parts);
+                    field.SetValue(component, type.IsArray ? parts : Activator.CreateInstance(type, parts));
+                }
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    field.SetValue(component, Activator.CreateInstance(type));
                 }
                 else if (typeof(Component).IsAssignableFrom(type))
                 {
@@ -448,6 +457,11 @@ namespace Quatatia.Player
                     field.SetValue(component, part);
                 }
             }
+        }
+
+        private static Type Element(Type collection)
+        {
+            return collection.IsArray ? collection.GetElementType() : collection.GetGenericArguments()[0];
         }
 
         // A part of a prefab: the engine's blank placeholder with the component, put under its parent.
@@ -515,19 +529,13 @@ namespace Quatatia.Player
             }
         }
 
-        // A progress bar of the scene fills its image, which it can do before it has woken; a swipe list shows
-        // pages of six.
+        // A progress bar of the scene fills its image, which it can do before it has woken.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
             if (bar != null)
             {
                 bar.FillType = ProgressBarFillType.FillImage;
-            }
-            var swipeList = part as SwipeListConfig;
-            if (swipeList != null)
-            {
-                swipeList.ItemsPerPage = 6;
             }
             return part;
         }

@@ -1,5 +1,7 @@
 using System.Linq;
 using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Game.Input;
+using GalsaNia.Quatatia.Modules.EventBuildings;
 using GalsaNia.Quatatia.Modules.Animals.Feed;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Park;
@@ -21,6 +23,24 @@ namespace Quatatia.Tests.Jobs
         private GameEntity Entity<T>()
         {
             return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<T>());
+        }
+
+        // Job 35: once the event building's sparkle shows its reward is due, the player taps the building: the
+        // berries reach the warehouse in the game and on the server, which draws the next reward and charge time.
+        [Fact]
+        public void ADueEventBuildingRewardIsCollectedByATap()
+        {
+            var server = _game.Server.State;
+            var building = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Single(e => e.HasModule<BuildingDataProvider>() && e.GetModule<BuildingDataProvider>().Id == "b_event_1");
+            int berries = server.ProductCount("product_berries"), ownBerries = _game.Get<IProductManager>().GetProductCount("product_berries");
+            _game.RunUntil(() => ((MeshRenderModule)building.Renderer).PrefabInstance.GetComponentInChildren<UnityEngine.ParticleSystem>() != null);
+
+            _game.Get<IInputManager>().InjectEntitySelected(building);
+            _game.RunUntil(() => server.ProductCount("product_berries") == berries + 3);
+            Assert.Equal(ownBerries + 3, _game.Get<IProductManager>().GetProductCount("product_berries"));
+            var slot = server.Park["buildings"].AsArray().Single(b => (string)b["_id"] == "b_event_1")["event_building_data"];
+            Assert.Equal("product_fruit", (string)slot["next_rewards"][0]["params"]["product_id"]);
+            Assert.False(building.GetModule<EventBuildingModule>().Collectable);
         }
 
         // Job 33: the products of the animal food category are the food an animal's feed types name; other

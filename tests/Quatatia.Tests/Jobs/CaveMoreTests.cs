@@ -1,9 +1,12 @@
 using System.Linq;
+using GalsaNia.Core.Game.Input;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.User;
-using Quatatia.Modules.Container.highscores;
-using Quatatia.Modules.Container.highscores.messages;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.EntityModules;
+using Quatatia.Modules.Container.highscores.ui;
+using Quatatia.Modules.Container.ui;
 using Quatatia.Tests.Support;
+using UnityEngine;
 using Xunit;
 
 namespace Quatatia.Tests.Jobs
@@ -18,24 +21,35 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 39: the highscores chamber asks for a ranking; the server's rankings arrive and the user stands in
-        // the ranking among the friends, with the name and evolevel of the server.
-        [Fact]
-        public void TheHighscoresOfTheServerArriveAndHoldTheUser()
+        // The player taps the cave and, in its window, the chamber's tile (the tile's button hands itself to the
+        // window); the chamber's window opens.
+        internal static T OpenChamber<T>(StartedGame game, string chamberId) where T : Component
         {
-            var highscores = _game.Get<IHighscoresManager>();
-            bool changed = false;
-            var bus = _game.Get<IMessageBus>();
-            var token = bus.Subscribe<HighscoresChangedMessage>(m => changed = true);
+            var cave = game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Single(e => e.HasModule<ParkObjectDataProvider>() && e.GetModule<ParkObjectDataProvider>().Data.id.Value == "container_1");
+            game.Get<IInputManager>().InjectEntitySelected(cave);
+            game.RunUntil(() => Object.FindObjectOfType<ContainerWindow>() != null);
+            var tile = Object.FindObjectsOfType<ContainerChamberViewModel>().Single(t => t.Data != null && t.Data.ChamberId == chamberId);
+            Object.FindObjectOfType<ContainerWindow>().OnRoomSelected(tile.gameObject);
+            game.RunUntil(() => Object.FindObjectOfType<T>() != null);
+            return Object.FindObjectOfType<T>();
+        }
 
-            highscores.GetHighscores(HighscoresType.Build, HighscoresFilter.Friends);
-            _game.RunUntil(() => changed);
-            bus.Unsubscribe(token);
+        // Job 39: the highscores chamber (which the start created on the server) shows the server's ranking: the
+        // user with the server's name and evolevel, first; its back button returns to the cave's window.
+        [Fact]
+        public void TheHighscoresChamberShowsTheServersRanking()
+        {
+            var window = OpenChamber<HighscoresChamberWindow>(_game, "chamber_highscores");
+            window.SwitchHighscoresFilter(1);
+            _game.RunUntil(() => Object.FindObjectsOfType<HighscoreEntryViewModel>().Any(r => r.Data != null));
 
-            var entry = highscores.GetHighscores(HighscoresType.Build, HighscoresFilter.Friends).Entries.Single();
-            Assert.Equal(_game.Get<IUserManager>().User.Username, entry.Name);
+            var entry = Object.FindObjectsOfType<HighscoreEntryViewModel>().Single(r => r.Data != null).Data;
+            Assert.Equal((string)_game.Server.State.User["login"], entry.Name);
             Assert.Equal((int)_game.Server.State.User["evolevel"], entry.EvoLevel);
             Assert.Equal(1, entry.Rank);
+            window.OnBackButtonClicked();
+            _game.RunUntil(() => Object.FindObjectOfType<HighscoresChamberWindow>() == null && Object.FindObjectOfType<ContainerWindow>() != null);
+            _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(ContainerWindow), NavigateAction.Close));
         }
     }
 }

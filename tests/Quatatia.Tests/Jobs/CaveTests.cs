@@ -8,6 +8,13 @@ using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
 using Quatatia.Modules.Boost;
+using Assets.Quatatia.Modules.Container.ui;
+using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.Items.Products;
+using Quatatia.Modules.Container;
+using Quatatia.Modules.Container.commands;
+using Quatatia.Modules.Container.ui;
+using UnityEngine;
 using Quatatia.Tests.Support;
 using Xunit;
 
@@ -47,6 +54,56 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => Employee(employee)["working_place_id"] != null);
             new UnassignEmployeeCommand(place, employee).Execute();
             _game.RunUntil(() => Employee(employee)["working_place_id"] == null);
+        }
+
+        // Job 36: the cave's window lists the chamber the start created on the server; in the deco storage the
+        // player buys a slot for premium: the chamber has one more slot in the game and on the server.
+        [Fact]
+        public void TheCaveShowsItsChambersAndADecoSlotIsBought()
+        {
+            var server = _game.Server.State;
+            _game.RunUntil(() => Chambers().Any(c => (string)c["chamber_id"] == "chamber_highscores"));
+            int premium = server.ProductCount("product_currency_premium"), slots = (int)Chamber("chamber_deco")["deco_slots_max"];
+
+            var window = CaveMoreTests.OpenChamber<DecoStorageChamberWindow>(_game, "chamber_deco");
+            Acts.Press(_game, Acts.Popups(_game, window.BuyDecoSlot, p => p.Sender is BuyContainerChamberSlotRequest).Single());
+            _game.RunUntil(() => (int)Chamber("chamber_deco")["deco_slots_max"] == slots + 1);
+            Assert.Equal(slots + 1, ((VODecoStorageChamber)Cave().Owner.GetModule<DecoStorageChamberModule>().Data).MaxSlots);
+            Assert.Equal(premium - 5, server.ProductCount("product_currency_premium"));
+            _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(DecoStorageChamberWindow), NavigateAction.Close));
+        }
+
+        // Job 37: the stored decoration's tile collects its due reward: the wood reaches the warehouse and the
+        // decoration's use counts, in the game and on the server.
+        [Fact]
+        public void AStoredDecorationsRewardIsCollectedFromItsTile()
+        {
+            var server = _game.Server.State;
+            int wood = server.ProductCount("product_wood");
+            int ownWood = _game.Get<IProductManager>().GetProductCount("product_wood");
+            var window = CaveMoreTests.OpenChamber<DecoStorageChamberWindow>(_game, "chamber_deco");
+
+            window.OnDecoClicked(Object.FindObjectsOfType<ChamberDecoViewModel>().Single(t => t.Data != null && t.Data.Count > 0));
+            _game.RunUntil(() => server.ProductCount("product_wood") == wood + 2);
+            Assert.Equal(ownWood + 2, _game.Get<IProductManager>().GetProductCount("product_wood"));
+            Assert.Equal(1, (int)Chamber("chamber_deco")["decorations"][0]["times_used"]);
+            Assert.Equal(1, ((VODecoStorageChamber)Cave().Owner.GetModule<DecoStorageChamberModule>().Data).Decorations.Single().times_used);
+            _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(DecoStorageChamberWindow), NavigateAction.Close));
+        }
+
+        private ContainerModule Cave()
+        {
+            return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<ContainerModule>()).First(c => c != null);
+        }
+
+        private System.Text.Json.Nodes.JsonArray Chambers()
+        {
+            return _game.Server.State.Park["containers"][0]["chambers"].AsArray();
+        }
+
+        private System.Text.Json.Nodes.JsonNode Chamber(string id)
+        {
+            return Chambers().First(c => (string)c["chamber_id"] == id);
         }
 
         private System.Text.Json.Nodes.JsonNode Employee(EmployeeDataProvider employee)
