@@ -317,6 +317,15 @@ namespace Quatatia.Player
             { "PaintingPartPrefab", typeof(Quatatia.Modules.CavePaintings.UI.PaintingPartViewModel) },
         };
 
+        // The page sizes of swipe lists by their item's view model: the cave's chambers and stored decorations six
+        // a page, the paintings one.
+        private static readonly Dictionary<Type, int> PageSizes = new Dictionary<Type, int>
+        {
+            { typeof(Quatatia.Modules.Container.ui.ContainerChamberViewModel), 6 },
+            { typeof(Quatatia.Modules.Container.ui.ChamberDecoViewModel), 6 },
+            { typeof(Quatatia.Modules.CavePaintings.UI.PaintingViewModel), 1 },
+        };
+
         // The folders of Resources that the game's managers load their prefabs from by type name (the popups, the
         // windows that the navigator opens, the in-game infos, the context menus), with the kind of prefab there.
         private static readonly Dictionary<string, Type> PrefabFolders = new Dictionary<string, Type>
@@ -362,11 +371,16 @@ namespace Quatatia.Player
         }
 
         // The view models that a component's lists make of their item prefab: the components among the type
-        // arguments of its list providers.
+        // arguments of its list providers (its base classes' too).
         private static Type[] ListItems(Component component)
         {
             var items = new List<Type>();
-            foreach (var field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            var fields = new List<FieldInfo>();
+            for (var type = component.GetType(); type != null; type = type.BaseType)
+            {
+                fields.AddRange(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
+            }
+            foreach (var field in fields)
             {
                 if (field.FieldType.IsGenericType && field.FieldType.Name.Contains("Provider"))
                 {
@@ -398,11 +412,12 @@ namespace Quatatia.Player
                     {
                         item.AddComponent<GalsaNia.Core.DataBinding.Binder>();
                     }
-                    // A swipe list shows pages of six items, or of one painting.
+                    // The items a page of a swipe list shows, where the scene's list has its page size.
                     var swipeList = component as SwipeListConfig;
-                    if (swipeList != null)
+                    int perPage;
+                    if (swipeList != null && PageSizes.TryGetValue(listItems[0], out perPage))
                     {
-                        swipeList.ItemsPerPage = listItems.Contains(typeof(Quatatia.Modules.CavePaintings.UI.PaintingViewModel)) ? 1 : 6;
+                        swipeList.ItemsPerPage = perPage;
                     }
                     foreach (var itemType in listItems)
                     {
