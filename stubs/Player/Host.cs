@@ -405,9 +405,11 @@ namespace Quatatia.Player
                 if (type == typeof(GameObject) && field.Name == "Prefab" && field.DeclaringType.Name.EndsWith("Config") && listItems.Length > 0)
                 {
                     // A list's item: a prefab carrying the view models that the list's owner makes of it, and the
-                    // binder its buttons' clicks find the view model with.
+                    // binder its buttons' clicks find the view model with; it waits asleep in the prefab's copies.
                     var item = Resources.Load<GameObject>(path + "/" + field.Name);
-                    item.transform.SetParent(root, false);
+                    var asleep = root.Find("ListItems") ?? PrefabPart<RectTransform>(root, path + "/ListItems");
+                    asleep.gameObject.SetActive(false);
+                    item.transform.SetParent(asleep, false);
                     if (item.GetComponent<GalsaNia.Core.DataBinding.Binder>() == null)
                     {
                         item.AddComponent<GalsaNia.Core.DataBinding.Binder>();

@@ -14,6 +14,8 @@ using GalsaNia.Quatatia.Modules.Items.Products;
 using Quatatia.Modules.Container;
 using Quatatia.Modules.Container.commands;
 using Quatatia.Modules.Container.ui;
+using Quatatia.Modules.CavePaintings.Commands;
+using Quatatia.Modules.CavePaintings.UI;
 using UnityEngine;
 using Quatatia.Tests.Support;
 using Xunit;
@@ -89,6 +91,24 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(1, (int)Chamber("chamber_deco")["decorations"][0]["times_used"]);
             Assert.Equal(1, ((VODecoStorageChamber)Cave().Owner.GetModule<DecoStorageChamberModule>().Data).Decorations.Single().times_used);
             _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(DecoStorageChamberWindow), NavigateAction.Close));
+        }
+
+        // Job 38: in the paintings chamber the player buys a missing part of the painting for premium: the part is
+        // added in the window and on the server.
+        [Fact]
+        public void APaintingPartIsBoughtInThePaintingsChamber()
+        {
+            var server = _game.Server.State;
+            int premium = server.ProductCount("product_currency_premium");
+            var window = CaveMoreTests.OpenChamber<PaintingsChamberWindow>(_game, "chamber_paintings");
+            System.Func<PaintingPartViewModel> part = () => Object.FindObjectsOfType<PaintingPartViewModel>().First(p => p.Data != null && p.Data.PartId == "part_hunt_2");
+
+            Acts.Press(_game, Acts.Popups(_game, part().OnBuyPart, p => p.Sender is BuyPaintingPartRequest).Single());
+            _game.RunUntil(() => Chamber("chamber_paintings")["paintings"][0]["parts_collected"].AsArray().Any(p => (string)p == "part_hunt_2"));
+            Assert.Equal(premium - 5, server.ProductCount("product_currency_premium"));
+            Assert.True(part().Data.AlreadyAdded);
+            window.OnBackButtonClicked();
+            _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(ContainerWindow), NavigateAction.Close));
         }
 
         private ContainerModule Cave()
