@@ -538,9 +538,9 @@ namespace Quatatia.Server
                     AddProduct(Str(action["product_id"]), -(int)action["amount"]);
                     return true;
                 case "convertProductToFood":
-                    AddProduct(Str(action["product_id"]), -(int)action["amount"]);
                     double food = ToDouble(Park["current_food"]) + ToDouble(ProductTemplate(Str(action["product_id"]))["food_value"]) * (int)action["amount"];
                     Park["current_food"] = Math.Min(food, ToDouble(Park["max_food"]));
+                    AddProduct(Str(action["product_id"]), -(int)action["amount"]);
                     return true;
                 case "usePotion":
                     AddProduct(Str(action["product_id"]), -(int)action["amount"]);

@@ -2,6 +2,10 @@ using System.Linq;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.EventBuildings;
+using GalsaNia.Quatatia.Helper;
+using GalsaNia.Quatatia.Modules.Animals.Park;
+using GalsaNia.Quatatia.Modules.Pins;
+using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Modules.Animals.Feed;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Park;
@@ -41,6 +45,26 @@ namespace Quatatia.Tests.Jobs
             var slot = server.Park["buildings"].AsArray().Single(b => (string)b["_id"] == "b_event_1")["event_building_data"];
             Assert.Equal("product_fruit", (string)slot["next_rewards"][0]["params"]["product_id"]);
             Assert.False(building.GetModule<EventBuildingModule>().Collectable);
+        }
+
+        // Job 31: once the hungry animal's collect time has passed, its finish pin shows; the player taps it and the
+        // animal's products reach the warehouse in the game and on the server.
+        [Fact]
+        public void AnAnimalsProductsAreCollectedFromItsFinishPin()
+        {
+            var server = _game.Server.State;
+            var animal = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<AnimalDataProvider>()).First(a => a != null && a.Id == "animal_2");
+            int fur = server.ProductCount("product_fur"), ownFur = _game.Get<IProductManager>().GetProductCount("product_fur");
+            animal.Data.CurrentJob = AnimalJob.Collect;
+            animal.Data.HungerValue = 0;
+            animal.Data.CompletionTime = EpochTime.FromDelta(-1);
+            System.Func<Pin> pin = () => UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.Config != null && p.Config.PinProvider == animal.Owner.GetModule<PinModule>() && p.PinType.StartsWith("icon_finish"));
+            _game.RunUntil(() => pin() != null);
+
+            pin().OnClick();
+            _game.RunUntil(() => server.ProductCount("product_fur") == fur + 2);
+            Assert.Equal(ownFur + 2, _game.Get<IProductManager>().GetProductCount("product_fur"));
+            Assert.Null(animal.Data.CompletionTime);
         }
 
         // Job 33: the products of the animal food category are the food an animal's feed types name; other
