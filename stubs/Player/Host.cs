@@ -20,6 +20,7 @@ using Alvario.Stonies.UI.TimeChallenge;
 using Galsania.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Assets.Quatatia.Helper;
+using GalsaNia.Quatatia.Helper;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
@@ -331,6 +332,16 @@ namespace Quatatia.Player
             { "PricePrefab", typeof(GalsaNia.Quatatia.Modules.Notifications.Scripts.PriceDisplayConfig) },
             { "PagePrefab", typeof(GridLayoutGroup) },
             { "SwipeListPager.Prefab", typeof(PagerIconViewModel) },
+            { "PaintingPartPrefab", typeof(Quatatia.Modules.CavePaintings.UI.PaintingPartViewModel) },
+        };
+
+        // The page sizes of swipe lists by their item's view model: the cave's chambers and stored decorations six
+        // a page, the paintings one.
+        private static readonly Dictionary<Type, int> PageSizes = new Dictionary<Type, int>
+        {
+            { typeof(Quatatia.Modules.Container.ui.ContainerChamberViewModel), 6 },
+            { typeof(Quatatia.Modules.Container.ui.ChamberDecoViewModel), 6 },
+            { typeof(Quatatia.Modules.CavePaintings.UI.PaintingViewModel), 1 },
         };
 
         // The folders of Resources that the game's managers load their prefabs from by type name (the popups, the
@@ -385,11 +396,16 @@ namespace Quatatia.Player
         }
 
         // The view models that a component's lists make of their item prefab: the components among the type
-        // arguments of its list providers.
+        // arguments of its list providers (its base classes' too).
         private static Type[] ListItems(Component component)
         {
             var items = new List<Type>();
-            foreach (var field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            var fields = new List<FieldInfo>();
+            for (var type = component.GetType(); type != null; type = type.BaseType)
+            {
+                fields.AddRange(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
+            }
+            foreach (var field in fields)
             {
                 if (field.FieldType.IsGenericType && field.FieldType.Name.Contains("Provider"))
                 {
@@ -413,13 +429,22 @@ namespace Quatatia.Player
                 Type carried;
                 if (type == typeof(GameObject) && field.Name == "Prefab" && field.DeclaringType.Name.EndsWith("Config") && listItems.Length > 0)
                 {
-                    // A list's item: a prefab carrying the view models that the list's owner makes of it, their parts,
-                    // and the binder its buttons find their view model with.
+                    // A list's item: a prefab carrying the view models that the list's owner makes of it, and the
+                    // binder its buttons' clicks find the view model with; it waits asleep in the prefab's copies.
                     var item = Resources.Load<GameObject>(path + "/" + field.Name);
-                    item.transform.SetParent(root, false);
+                    var asleep = root.Find("ListItems") ?? PrefabPart<RectTransform>(root, path + "/ListItems");
+                    asleep.gameObject.SetActive(false);
+                    item.transform.SetParent(asleep, false);
                     if (item.GetComponent<GalsaNia.Core.DataBinding.Binder>() == null)
                     {
                         item.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+                    }
+                    // The items a page of a swipe list shows, where the scene's list has its page size.
+                    var swipeList = component as SwipeListConfig;
+                    int perPage;
+                    if (swipeList != null && PageSizes.TryGetValue(listItems[0], out perPage))
+                    {
+                        swipeList.ItemsPerPage = perPage;
                     }
                     foreach (var itemType in listItems)
                     {
@@ -439,17 +464,23 @@ namespace Quatatia.Player
                     var part = PrefabPart<RectTransform>(root, path + "/" + field.Name);
                     field.SetValue(component, type == typeof(GameObject) ? (object)part.gameObject : part);
                 }
-                else if (type.IsArray && (typeof(Component).IsAssignableFrom(type.GetElementType()) || type.GetElementType() == typeof(GameObject)))
+                else if ((type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && Element(type).Assembly == typeof(Component).Assembly)
+                    && (typeof(Component).IsAssignableFrom(Element(type)) || Element(type) == typeof(GameObject)))
                 {
-                    // An array of parts, which the code indexes (a rating's five stars, each an image).
-                    var parts = Array.CreateInstance(type.GetElementType(), 5);
+                    // An array of parts, or a list of the engine's parts, which the code indexes (a rating's five
+                    // stars, each an image; a tile's borders); a list of the game's own parts starts empty.
+                    var element = Element(type);
+                    var parts = Array.CreateInstance(element, 5);
                     for (int i = 0; i < parts.Length; i++)
                     {
-                        var part = type.GetElementType() == typeof(GameObject) ? PrefabPart<Image>(root, path + "/" + field.Name + i).rectTransform : PrefabPart<RectTransform>(root, path + "/" + field.Name + i);
-                        var element = type.GetElementType();
+                        var part = element == typeof(GameObject) ? PrefabPart<Image>(root, path + "/" + field.Name + i).rectTransform : PrefabPart<RectTransform>(root, path + "/" + field.Name + i);
                         parts.SetValue(element == typeof(GameObject) ? part.gameObject : element.IsAbstract ? null : (object)(part.GetComponent(element) ?? part.gameObject.AddComponent(element)), i);
                     }
-                    field.SetValue(component, parts);
+                    field.SetValue(component, type.IsArray ? parts : Activator.CreateInstance(type, parts));
+                }
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    field.SetValue(component, Activator.CreateInstance(type));
                 }
                 else if (typeof(Component).IsAssignableFrom(type))
                 {
@@ -469,6 +500,11 @@ namespace Quatatia.Player
                     field.SetValue(component, part);
                 }
             }
+        }
+
+        private static Type Element(Type collection)
+        {
+            return collection.IsArray ? collection.GetElementType() : collection.GetGenericArguments()[0];
         }
 
         // A part of a prefab: the engine's blank placeholder with the component, put under its parent.
