@@ -388,9 +388,14 @@ namespace Quatatia.Player
                 Type carried;
                 if (type == typeof(GameObject) && field.Name == "Prefab" && field.DeclaringType.Name.EndsWith("Config") && listItems.Length > 0)
                 {
-                    // A list's item: a prefab carrying the view models that the list's owner makes of it.
+                    // A list's item: a prefab carrying the view models that the list's owner makes of it, and the
+                    // binder by which its buttons name the item they belong to.
                     var item = Resources.Load<GameObject>(path + "/" + field.Name);
                     item.transform.SetParent(root, false);
+                    if (item.GetComponent<GalsaNia.Core.DataBinding.Binder>() == null)
+                    {
+                        item.AddComponent<GalsaNia.Core.DataBinding.Binder>();
+                    }
                     foreach (var itemType in listItems)
                     {
                         WirePrefab(item.GetComponent(itemType) ?? item.AddComponent(itemType), root, path + "/" + field.Name, depth - 1, listItems);
@@ -505,13 +510,19 @@ namespace Quatatia.Player
             }
         }
 
-        // A progress bar of the scene fills its image, which it can do before it has woken.
+        // A progress bar of the scene fills its image, which it can do before it has woken; a swipe list shows a
+        // few items a page.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
             if (bar != null)
             {
                 bar.FillType = ProgressBarFillType.FillImage;
+            }
+            var list = part as GalsaNia.Quatatia.Helper.SwipeListConfig;
+            if (list != null)
+            {
+                list.ItemsPerPage = 4;
             }
             return part;
         }

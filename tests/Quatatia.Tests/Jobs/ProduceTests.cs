@@ -3,7 +3,9 @@ using System.Linq;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Items.Production;
-using GalsaNia.Quatatia.Modules.Items.Production.Commands;
+using GalsaNia.Quatatia.Modules.Items.Production.Payment;
+using GalsaNia.Quatatia.Modules.Items.Production.Scripts;
+using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
 using GalsaNia.Quatatia.Modules.Info;
@@ -20,72 +22,78 @@ namespace Quatatia.Tests.Jobs
     [Collection(StartedGameCollection.Name)]
     public class ProduceTests
     {
+        private const string Premium = "product_currency_premium";
         private readonly StartedGame _game;
 
         public ProduceTests(StartedGame game)
         {
             _game = game;
-            ProductionInfoPrefab();
         }
 
-        // Job 14: the workshop's slot is planned (as the production window does on a choice), started and
-        // cancelled; the server takes the sources and keeps the slot's plan until the cancel.
+        // Job 14: from the window the workshop's tap opens, a production is planned, started, sped up for premium
+        // and collected; planned again, it is cancelled. The server takes the sources and the premium, gives the
+        // goods and keeps the slot's plan until the collect and the cancel.
         [Fact]
-        public void AProductionIsPlannedStartedAndCancelled()
+        public void AProductionIsPlannedStartedSpedUpCollectedAndCancelledFromTheWorkshopsWindow()
         {
             var workshop = Entity<ProductionEntityModule>();
-            var data = workshop.GetModule<BuildingDataProvider>();
             var slot = workshop.GetModule<ProductionEntityModule>().ProductionSlot;
-            var manager = _game.Get<IProductionManager>();
-            var conversion = manager.GetProductConversionsForBuilding(data.Data.building_id).Single();
             var server = _game.Server.State;
-            int wood = server.ProductCount("product_wood"), stone = server.ProductCount("product_stone");
+            int wood = server.ProductCount("product_wood"), tools = server.ProductCount("product_tools"), premium = server.ProductCount(Premium);
 
-            new PlanProductionCommand(slot, conversion, data, 2).Execute();
-            _game.RunUntil(() => (string)ServerSlot(data)["product_conversion_id"] == conversion.Id);
-            // The player closes the slot's in-game info and starts from the production window.
-            _game.Get<IMessageBus>().Publish(new HideIngameInfoMessage(this, typeof(ProductionIngameInfo), workshop, true));
-            manager.StartProduction(slot, workshop);
-            _game.RunUntil(() => server.ProductCount("product_wood") == wood - 4);
-            Assert.Equal(stone - 2, server.ProductCount("product_stone"));
-            Assert.Equal(wood - 4, _game.Get<IProductManager>().GetProductCount("product_wood"));
+            var window = OpenWindow(workshop);
+            window.OnProductionChosen(Tile(window));
+            _game.RunUntil(() => (string)ServerSlot(workshop)["product_conversion_id"] == "conversion_tools");
+            OpenWindow(workshop).OnStartProduction(Tile(window = OpenWindow(workshop)));
+            _game.RunUntil(() => server.ProductCount("product_wood") == wood - 2);
+            Assert.True(slot.Started);
 
-            manager.CancelProduction(slot, workshop, false);
-            _game.RunUntil(() => ServerSlot(data)["product_conversion_id"] == null);
-            Assert.False(slot.Started);
+            Acts.Press(_game, Acts.Popups(_game, () => (window = OpenWindow(workshop)).OnAccelerateProduction(Tile(window)), p => p.Sender is FinishProductionRequest).Single());
+            _game.RunUntil(() => server.ProductCount(Premium) < premium && slot.CompletionTime.GetRemainingSeconds() <= 0);
+            window.OnCollectProduction(Tile(window));
+            _game.RunUntil(() => server.ProductCount("product_tools") == tools + 1);
+            Assert.Null(ServerSlot(workshop)["product_conversion_id"]);
+            Assert.Equal(tools + 1, _game.Get<IProductManager>().GetProductCount("product_tools"));
+            Assert.Equal(server.ProductCount(Premium), _game.Get<IProductManager>().GetProductCount(Premium));
+
+            (window = OpenWindow(workshop)).OnProductionChosen(Tile(window));
+            _game.RunUntil(() => ServerSlot(workshop)["product_conversion_id"] != null);
+            (window = OpenWindow(workshop)).OnCancelProduction(Tile(window));
+            _game.RunUntil(() => ServerSlot(workshop)["product_conversion_id"] == null);
             Assert.Null(slot.ProductConversion);
+            window.OnCloseClicked();
         }
 
-        // The production in-game info's prefab as the scene's asset holds it: its references set and its list of
-        // goods laid out in a row of product tiles.
-        private static void ProductionInfoPrefab()
+        // The production window as a tap on the workshop opens it (a tap while its in-game info shows).
+        private ProductionWindow OpenWindow(GameEntity workshop)
         {
-            var info = (ProductionIngameInfo)Resources.Load("Prefabs/UI/IngameInfos/" + nameof(ProductionIngameInfo), typeof(ProductionIngameInfo));
-            if (info.ToProductsList == null)
+            _game.RunUntil(() =>
             {
-                Wire(info);
-                info.ToProductsList.LayoutGroup = info.ToProductsList.gameObject.AddComponent<HorizontalLayoutGroup>();
-                info.ToProductsList.Prefab = Wire(Resources.Load<ProductQuantity>("Prefabs/UI/" + nameof(ProductQuantity))).gameObject;
-            }
+                if (UnityEngine.Object.FindObjectOfType<ProductionWindow>() != null)
+                {
+                    return true;
+                }
+                _game.Get<IInputManager>().InjectEntitySelected(workshop);
+                return false;
+            });
+            return UnityEngine.Object.FindObjectOfType<ProductionWindow>();
         }
 
-        // The host's wiring of a scene object's unset references with blank objects.
-        private static T Wire<T>(T component) where T : Component
+        // The window's tile of the workshop's one conversion, whose buttons name it.
+        private static GameObject Tile(Component window)
         {
-            Host.Wire(component);
-            return component;
+            return window.GetComponentsInChildren<ProductionViewModel>().Single(t => t.Production != null).gameObject;
         }
-
 
         private GameEntity Entity<T>()
         {
             return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<T>());
         }
 
-        private System.Text.Json.Nodes.JsonNode ServerSlot(BuildingDataProvider building)
+        private System.Text.Json.Nodes.JsonNode ServerSlot(GameEntity building)
         {
             var buildings = _game.Server.State.Park["buildings"].AsArray();
-            return buildings.First(b => (string)b["_id"] == building.Data.id)["production_slots"][0];
+            return buildings.First(b => (string)b["_id"] == building.GetModule<BuildingDataProvider>().Data.id)["production_slots"][0];
         }
     }
 }
