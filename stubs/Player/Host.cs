@@ -389,9 +389,11 @@ namespace Quatatia.Player
                 if (type == typeof(GameObject) && field.Name == "Prefab" && field.DeclaringType.Name.EndsWith("Config") && listItems.Length > 0)
                 {
                     // A list's item: a prefab carrying the view models that the list's owner makes of it, and the
-                    // binder by which its buttons name the item they belong to.
+                    // binder by which its buttons name the item they belong to; an asset, asleep in the prefab.
                     var item = Resources.Load<GameObject>(path + "/" + field.Name);
-                    item.transform.SetParent(root, false);
+                    var asset = PrefabPart<RectTransform>(root, path + "/" + field.Name + "Asset").gameObject;
+                    asset.SetActive(false);
+                    item.transform.SetParent(asset.transform, false);
                     if (item.GetComponent<GalsaNia.Core.DataBinding.Binder>() == null)
                     {
                         item.AddComponent<GalsaNia.Core.DataBinding.Binder>();
@@ -511,7 +513,7 @@ namespace Quatatia.Player
         }
 
         // A progress bar of the scene fills its image, which it can do before it has woken; a swipe list shows a
-        // few items a page.
+        // few items a page; a button holds its label.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
@@ -523,6 +525,12 @@ namespace Quatatia.Player
             if (list != null)
             {
                 list.ItemsPerPage = 4;
+            }
+            if (part is Button && part.GetComponentInChildren<Text>(true) == null)
+            {
+                var label = new GameObject("Text", typeof(RectTransform));
+                label.AddComponent<Text>();
+                label.transform.SetParent(part.transform, false);
             }
             return part;
         }

@@ -9,6 +9,8 @@ using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
 using GalsaNia.Quatatia.Modules.Info;
+using GalsaNia.Quatatia.Modules.Research;
+using GalsaNia.Quatatia.Modules.Research.Scripts;
 using GalsaNia.Quatatia.Park;
 using System.Reflection;
 using Quatatia.Player;
@@ -64,6 +66,33 @@ namespace Quatatia.Tests.Jobs
             window.OnCloseClicked();
         }
 
+        // Job 17: the research window a tap on the idle lab opens plans and starts a research from its tile (the
+        // wood is spent); the lab's in-game info, which a tap then shows, cancels it after the player's yes.
+        [Fact]
+        public void AResearchIsStartedFromTheLabsWindowAndCancelledFromItsInfo()
+        {
+            var lab = Entity<ResearchEntityModule>();
+            var slot = lab.GetModule<BuildingDataProvider>().Data.research_slots[0];
+            var server = _game.Server.State;
+            int wood = server.ProductCount("product_wood");
+            var input = _game.Get<IInputManager>();
+
+            input.InjectEntitySelected(lab);
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResearchWindow>() != null);
+            var window = UnityEngine.Object.FindObjectOfType<ResearchWindow>();
+            window.OnSlotClicked(window.GetComponentsInChildren<ResearchSlotViewModel>().Single(t => t.Research != null).gameObject);
+            _game.RunUntil(() => server.ProductCount("product_wood") == wood - 2);
+            Assert.Equal("research_fields", (string)ServerSlot(lab, "research_slots")["research_id"]);
+            Assert.True(slot.Started);
+
+            input.InjectEntitySelected(lab);
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResearchIngameInfo>() != null);
+            Acts.Press(_game, Acts.Popups(_game, UnityEngine.Object.FindObjectOfType<ResearchIngameInfo>().OnCancelResearch, p => p.Sender is IResearchManager).Single());
+            _game.RunUntil(() => ServerSlot(lab, "research_slots")["research_id"] == null);
+            Assert.False(slot.Started);
+            Assert.False(_game.Get<IResearchManager>().IsResearchFinished("research_fields"));
+        }
+
         // The production window as a tap on the workshop opens it (a tap while its in-game info shows).
         private ProductionWindow OpenWindow(GameEntity workshop)
         {
@@ -90,10 +119,10 @@ namespace Quatatia.Tests.Jobs
             return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<T>());
         }
 
-        private System.Text.Json.Nodes.JsonNode ServerSlot(GameEntity building)
+        private System.Text.Json.Nodes.JsonNode ServerSlot(GameEntity building, string slots = "production_slots")
         {
             var buildings = _game.Server.State.Park["buildings"].AsArray();
-            return buildings.First(b => (string)b["_id"] == building.GetModule<BuildingDataProvider>().Data.id)["production_slots"][0];
+            return buildings.First(b => (string)b["_id"] == building.GetModule<BuildingDataProvider>().Data.id)[slots][0];
         }
     }
 }
