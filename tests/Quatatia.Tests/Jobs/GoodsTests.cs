@@ -31,9 +31,6 @@ namespace Quatatia.Tests.Jobs
         public GoodsTests(StartedGame game)
         {
             _game = game;
-            // The HUD's energy and food bars, where the gained amounts fly to.
-            EnergyWidget.ENERGY_WIDGET_TRANSFORM = EnergyWidget.ENERGY_WIDGET_TRANSFORM ?? new GameObject("EnergyWidget").transform;
-            NeedsWidget.FOOD_WIDGET_TRANSFORM = NeedsWidget.FOOD_WIDGET_TRANSFORM ?? new GameObject("NeedsWidget").transform;
         }
 
 
@@ -72,6 +69,28 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(50 - quarries, (int)server.User["energy"]);
             Assert.Equal(50 - quarries, _game.Get<IEnergyProvider>().EnergyInfo.Energy);
             Assert.Equal(0, (int)server.Park["material_suppliers"].AsArray().Single(m => (string)m["_id"] == rock.Id)["quarries_left"]);
+        }
+
+        // Job 16: from the warehouse widget the player throws away part of a stack (the count popup's ok) and buys
+        // more space for premium; the server drops the products and raises its max_space, as the game does.
+        [Fact]
+        public void ProductsAreThrownAwayAndSpaceIsBoughtFromTheWarehouse()
+        {
+            var widget = WarehouseWidget.Instance;
+            var warehouse = Products.GetWarehouse();
+            var server = _game.Server.State;
+            int stone = server.ProductCount("product_stone"), premium = server.ProductCount(Premium), space = warehouse.MaxSpace;
+            int serverSpace = (int)server.User["warehouse"]["max_space"];
+
+            Acts.Press(_game, Acts.Popups(_game, () => widget.OnRemoveProduct(Stack("product_stone")), p => p.Sender == widget).Single());
+            _game.RunUntil(() => server.ProductCount("product_stone") == stone - stone / 2);
+            Assert.Equal(stone - stone / 2, Products.GetProductCount("product_stone"));
+
+            Acts.Press(_game, Acts.Popups(_game, widget.BuyWarehouseSpace, p => p.Sender is BuyWarehouseSpacePaymentRequest).Single());
+            _game.RunUntil(() => (int)server.User["warehouse"]["max_space"] == serverSpace + 50);
+            Assert.Equal(space + 50, warehouse.MaxSpace);
+            Assert.Equal(premium - 2, server.ProductCount(Premium));
+            Assert.Equal(premium - 2, Products.GetProductCount(Premium));
         }
 
         // Job 19: fruit dropped on the food bar feeds the population by its food value, and a refill bought for
