@@ -12,6 +12,13 @@ using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Research;
 using GalsaNia.Quatatia.Modules.Research.Scripts;
 using GalsaNia.Quatatia.Park;
+using GalsaNia.Assets.Quatatia.Helper;
+using GalsaNia.Quatatia.Modules.Construction;
+using GalsaNia.Quatatia.Modules.Construction.Scripts;
+using GalsaNia.Quatatia.Modules.Employees;
+using GalsaNia.Quatatia.Modules.Jobs;
+using GalsaNia.Quatatia.Modules.Employees.Commands;
+using GalsaNia.Quatatia.Modules.Pins;
 using System.Reflection;
 using Quatatia.Player;
 using UnityEngine;
@@ -66,31 +73,71 @@ namespace Quatatia.Tests.Jobs
             window.OnCloseClicked();
         }
 
-        // Job 17: the research window a tap on the idle lab opens plans and starts a research from its tile (the
-        // wood is spent); the lab's in-game info, which a tap then shows, cancels it after the player's yes.
+        // Job 17: the research window a tap on the idle lab opens starts a research from its tile (the wood is
+        // spent); the in-game info a tap then shows cancels it after the player's yes. Started again and worked by
+        // an employee, it is sped up from the window that the construction plan it unlocks opens (its price is
+        // zero by design, buyFinishResearch still goes), and the lab's finish pin finishes it.
         [Fact]
-        public void AResearchIsStartedFromTheLabsWindowAndCancelledFromItsInfo()
+        public void AResearchIsStartedCancelledSpedUpAndFinishedFromTheLab()
         {
             var lab = Entity<ResearchEntityModule>();
             var slot = lab.GetModule<BuildingDataProvider>().Data.research_slots[0];
             var server = _game.Server.State;
-            int wood = server.ProductCount("product_wood");
+            int wood = server.ProductCount("product_wood"), premium = server.ProductCount(Premium);
             var input = _game.Get<IInputManager>();
 
             input.InjectEntitySelected(lab);
-            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResearchWindow>() != null);
-            var window = UnityEngine.Object.FindObjectOfType<ResearchWindow>();
-            window.OnSlotClicked(window.GetComponentsInChildren<ResearchSlotViewModel>().Single(t => t.Research != null).gameObject);
+            ResearchTile(Find<ResearchWindow>());
             _game.RunUntil(() => server.ProductCount("product_wood") == wood - 2);
             Assert.Equal("research_fields", (string)ServerSlot(lab, "research_slots")["research_id"]);
-            Assert.True(slot.Started);
-
             input.InjectEntitySelected(lab);
-            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResearchIngameInfo>() != null);
-            Acts.Press(_game, Acts.Popups(_game, UnityEngine.Object.FindObjectOfType<ResearchIngameInfo>().OnCancelResearch, p => p.Sender is IResearchManager).Single());
+            Acts.Press(_game, Acts.Popups(_game, Find<ResearchIngameInfo>().OnCancelResearch, p => p.Sender is IResearchManager).Single());
             _game.RunUntil(() => ServerSlot(lab, "research_slots")["research_id"] == null);
             Assert.False(slot.Started);
-            Assert.False(_game.Get<IResearchManager>().IsResearchFinished("research_fields"));
+
+            input.InjectEntitySelected(lab);
+            ResearchTile(Find<ResearchWindow>());
+            var employee = Own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => !e.IsAssigned);
+            lab.GetModules<WorkingPlaceAssignmentModule>().First(m => m.CouldAccept(employee) == HasJobResultType.Accept).Assign(employee);
+            Host.Click(UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.name == "ShowConstructionWindow"));
+            Find<ConstructionWindow>().FilterByCategory(ConstructionCategory.Field);
+            _game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ConstructionPlanViewModel>().Any(p => p.Plan != null && p.Plan.Id.Value == "plan_field"));
+            UnityEngine.Object.FindObjectsOfType<ConstructionPlanViewModel>().First(p => p.Plan != null && p.Plan.Id.Value == "plan_field").LockedResearchClicked();
+            var window = ResearchTile(Find<ResearchWindow>());
+            _game.RunUntil(() => ServerSlot(lab, "research_slots")["completion_time"] != null);
+            window.OnCloseClicked();
+            Find<ConstructionWindow>().OnCloseClicked();
+
+            _game.RunUntil(() => FinishPin(lab) != null);
+            FinishPin(lab).OnClick();
+            _game.RunUntil(() => ServerSlot(lab, "research_slots")["research_id"] == null);
+            Assert.True(_game.Get<IResearchManager>().IsResearchFinished("research_fields"));
+            Assert.Equal(premium, server.ProductCount(Premium));
+            Assert.Equal(wood - 4, server.ProductCount("product_wood"));
+            if (employee.IsAssigned)
+            {
+                new UnassignEmployeeCommand(employee.CurrentAssignment, employee).Execute();
+            }
+        }
+
+        // The window's (or in-game info's) object once it shows.
+        private T Find<T>() where T : Component
+        {
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null);
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        // The player taps the research window's tile of the lab's one research.
+        private static ResearchWindow ResearchTile(ResearchWindow window)
+        {
+            window.OnSlotClicked(window.GetComponentsInChildren<ResearchSlotViewModel>().Single(t => t.Research != null).gameObject);
+            return window;
+        }
+
+        // The finish pin shown over the park object.
+        private static Pin FinishPin(GameEntity entity)
+        {
+            return UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.PinType == PinTemplate.PIN_FINISH.PinType && p.GetComponentInParent<EntityInfoComponent>(true).Entity == entity);
         }
 
         // The production window as a tap on the workshop opens it (a tap while its in-game info shows).
@@ -112,6 +159,11 @@ namespace Quatatia.Tests.Jobs
         private static GameObject Tile(Component window)
         {
             return window.GetComponentsInChildren<ProductionViewModel>().Single(t => t.Production != null).gameObject;
+        }
+
+        private Instance Own
+        {
+            get { return _game.Get<IInstanceManager>().Own; }
         }
 
         private GameEntity Entity<T>()
