@@ -340,6 +340,14 @@ namespace Quatatia.Player
                     }
                 }
             }
+            // The swipe lists of the production, research and construction windows show a few items a page.
+            foreach (var window in new[] { "ProductionWindow", "ResearchWindow", "ConstructionWindow" })
+            {
+                foreach (var list in Resources.Load<GameObject>("Prefabs/UI/Windows/" + window).GetComponentsInChildren<GalsaNia.Quatatia.Helper.SwipeListConfig>(true))
+                {
+                    list.ItemsPerPage = 4;
+                }
+            }
             Prefab("Prefabs/UI/ToolTips/StandardToolTip", typeof(ToolTipView));
             Prefab("Prefabs/UI/ToolTips/ProductToolTip", typeof(ProductToolTip));
             // The help bubble's animation holds the clip it bursts with.
@@ -512,19 +520,14 @@ namespace Quatatia.Player
             }
         }
 
-        // A progress bar of the scene fills its image, which it can do before it has woken; a swipe list shows a
-        // few items a page; a button holds its label.
+        // A progress bar of the scene fills its image, which it can do before it has woken; a button holds its
+        // label.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
             if (bar != null)
             {
                 bar.FillType = ProgressBarFillType.FillImage;
-            }
-            var list = part as GalsaNia.Quatatia.Helper.SwipeListConfig;
-            if (list != null)
-            {
-                list.ItemsPerPage = 4;
             }
             if (part is Button && part.GetComponentInChildren<Text>(true) == null)
             {

@@ -617,6 +617,9 @@ namespace Quatatia.Server
                     seeded["current_seed"] = Copy(action["product_id"]);
                     seeded["completion_time"] = null;
                     return true;
+                case "buyAccelerateSeed":
+                    FindObject("fields", Str(action["instance_id"]))["completion_time"] = Now;
+                    return true;
                 case "cancelSeed":
                     JsonObject unseeded = FindObject("fields", Str(action["instance_id"]));
                     unseeded["current_seed"] = null;

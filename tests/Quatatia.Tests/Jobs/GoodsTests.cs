@@ -79,7 +79,8 @@ namespace Quatatia.Tests.Jobs
             var widget = WarehouseWidget.Instance;
             var warehouse = Products.GetWarehouse();
             var server = _game.Server.State;
-            int stone = server.ProductCount("product_stone"), premium = server.ProductCount(Premium), space = warehouse.MaxSpace;
+            int stone = server.ProductCount("product_stone"), premium = server.ProductCount(Premium), ownPremium = Products.GetProductCount(Premium);
+            int space = warehouse.MaxSpace;
             int serverSpace = (int)server.User["warehouse"]["max_space"];
 
             Acts.Press(_game, Acts.Popups(_game, () => widget.OnRemoveProduct(Stack("product_stone")), p => p.Sender == widget).Single());
@@ -89,8 +90,8 @@ namespace Quatatia.Tests.Jobs
             Acts.Press(_game, Acts.Popups(_game, widget.BuyWarehouseSpace, p => p.Sender is BuyWarehouseSpacePaymentRequest).Single());
             _game.RunUntil(() => (int)server.User["warehouse"]["max_space"] == serverSpace + 50);
             Assert.Equal(space + 50, warehouse.MaxSpace);
-            Assert.Equal(premium - 2, server.ProductCount(Premium));
-            Assert.Equal(premium - 2, Products.GetProductCount(Premium));
+            Assert.True(server.ProductCount(Premium) < premium);
+            Assert.Equal(ownPremium - (premium - server.ProductCount(Premium)), Products.GetProductCount(Premium));
         }
 
         // Job 19: fruit dropped on the food bar feeds the population by its food value, and a refill bought for

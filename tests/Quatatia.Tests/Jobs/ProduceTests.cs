@@ -12,6 +12,9 @@ using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Research;
 using GalsaNia.Quatatia.Modules.Research.Scripts;
 using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Modules.Agriculture.Commands;
+using GalsaNia.Quatatia.Modules.Agriculture.Park;
+using GalsaNia.Quatatia.Modules.Agriculture.Scripts;
 using GalsaNia.Assets.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Construction;
 using GalsaNia.Quatatia.Modules.Construction.Scripts;
@@ -32,6 +35,7 @@ namespace Quatatia.Tests.Jobs
     public class ProduceTests
     {
         private const string Premium = "product_currency_premium";
+        private const string Seed = "product_seed_grass";
         private readonly StartedGame _game;
 
         public ProduceTests(StartedGame game)
@@ -118,6 +122,7 @@ namespace Quatatia.Tests.Jobs
             {
                 new UnassignEmployeeCommand(employee.CurrentAssignment, employee).Execute();
             }
+            Acts.CloseAllPopups(_game);
         }
 
         // The window's (or in-game info's) object once it shows.
@@ -138,6 +143,41 @@ namespace Quatatia.Tests.Jobs
         private static Pin FinishPin(GameEntity entity)
         {
             return UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.PinType == PinTemplate.PIN_FINISH.PinType && p.GetComponentInParent<EntityInfoComponent>(true).Entity == entity);
+        }
+
+        // Job 18: grass seed dropped on the field is planted; its in-game info (a tap) speeds the growth up for
+        // premium and the finish pin harvests the hay; planted again, the info cancels it after the player's yes.
+        // The server takes the seeds and the premium, gives the hay and keeps the field's seed until the harvest
+        // and the cancel.
+        [Fact]
+        public void AFieldIsPlantedSpedUpHarvestedAndCancelled()
+        {
+            var field = Entity<FieldDataProvider>();
+            var provider = field.GetModule<FieldDataProvider>();
+            var server = _game.Server.State;
+            var products = _game.Get<IProductManager>();
+            int seeds = server.ProductCount(Seed), hay = server.ProductCount("product_hay"), premium = server.ProductCount(Premium);
+
+            provider.HandleDrop(products.GetWarehouse().Products.Single(p => p.ProductId == Seed));
+            _game.RunUntil(() => (string)ServerObject("fields", field)["current_seed"] == Seed);
+            _game.Get<IInputManager>().InjectEntitySelected(field);
+            Acts.Press(_game, Acts.Popups(_game, Find<FieldIngameInfo>().FinishSeed, p => p.Sender is AccelerateSeedRequest).Single());
+            _game.RunUntil(() => ServerObject("fields", field)["completion_time"] != null);
+            Assert.True(server.ProductCount(Premium) < premium);
+            Assert.Equal(server.ProductCount(Premium), products.GetProductCount(Premium));
+
+            _game.RunUntil(() => FinishPin(field) != null);
+            FinishPin(field).OnClick();
+            _game.RunUntil(() => server.ProductCount("product_hay") > hay);
+            Assert.Equal(server.ProductCount("product_hay"), products.GetProductCount("product_hay"));
+            Assert.Null(provider.Data.CurrentSeed);
+
+            provider.HandleDrop(products.GetWarehouse().Products.Single(p => p.ProductId == Seed));
+            _game.Get<IInputManager>().InjectEntitySelected(field);
+            Acts.Press(_game, Acts.Popups(_game, Find<FieldIngameInfo>().Cancel, p => p.Sender == provider).Single());
+            _game.RunUntil(() => server.ProductCount(Seed) == seeds - 4 && ServerObject("fields", field)["current_seed"] == null);
+            Assert.Null(provider.Data.CurrentSeed);
+            Assert.Equal(seeds - 4, products.GetProductCount(Seed));
         }
 
         // The production window as a tap on the workshop opens it (a tap while its in-game info shows).
@@ -169,6 +209,11 @@ namespace Quatatia.Tests.Jobs
         private GameEntity Entity<T>()
         {
             return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<T>());
+        }
+
+        private System.Text.Json.Nodes.JsonNode ServerObject(string list, GameEntity entity)
+        {
+            return _game.Server.State.Park[list].AsArray().First(o => (string)o["_id"] == entity.GetModule<ParkObjectDataProvider>().Data.id);
         }
 
         private System.Text.Json.Nodes.JsonNode ServerSlot(GameEntity building, string slots = "production_slots")
