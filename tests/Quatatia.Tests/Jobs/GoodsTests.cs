@@ -14,6 +14,11 @@ using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Needs.Scripts;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
 using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Modules.Employees;
+using GalsaNia.Quatatia.Modules.Employees.Commands;
+using GalsaNia.Quatatia.Modules.Items.Production;
+using GalsaNia.Quatatia.Modules.Items.Production.Commands;
+using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Payment;
 using Quatatia.Player;
 using Quatatia.Tests.Support;
@@ -141,6 +146,37 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(60, (int)server.User["energy"]);
             Assert.Equal(60, energy.EnergyInfo.Energy);
             Assert.Equal(potions - 1, Products.GetProductCount("product_potion_energy"));
+        }
+
+        // Job 20: a time-skip potion, chosen in the warehouse (its potion mode) and put on a workshop whose
+        // production an employee works, shortens the production by its seconds and is used up: convertPotion
+        // reaches the server.
+        [Fact]
+        public void ATimeSkipPotionShortensAWorkedProduction()
+        {
+            var own = _game.Get<IInstanceManager>().Own;
+            var workshop = own.EntityManager.GetEntities().First(e => e.HasModule<ProductionEntityModule>());
+            var slot = workshop.GetModule<ProductionEntityModule>().ProductionSlot;
+            var production = _game.Get<IProductionManager>();
+            var server = _game.Server.State;
+            int potions = server.ProductCount("product_potion_timeskip");
+            new PlanProductionCommand(slot, production.GetProductConversionsForBuilding("building_workshop").Single(), workshop.GetModule<BuildingDataProvider>(), 1).Execute();
+            production.StartProduction(slot, workshop);
+            var employee = own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => !e.IsAssigned);
+            workshop.GetModules<WorkingPlaceAssignmentModule>().First(m => m.CouldAccept(employee) == HasJobResultType.Accept).Assign(employee);
+            _game.RunUntil(() => slot.CompletionTime != null);
+            long before = slot.CompletionTime.GetRemainingSeconds();
+
+            var input = _game.Get<IInputManager>();
+            input.StartInputMode(new PotionEffectInputMode(input, _game.Get<IMessageBus>(), Stack("product_potion_timeskip")));
+            input.InjectEntitySelected(workshop);
+            _game.RunUntil(() => server.ProductCount("product_potion_timeskip") == potions - 1);
+            Assert.True(slot.CompletionTime.GetRemainingSeconds() <= before - 30);
+            Assert.Equal(potions - 1, Products.GetProductCount("product_potion_timeskip"));
+
+            new UnassignEmployeeCommand(employee.CurrentAssignment, employee).Execute();
+            production.CancelProduction(slot, workshop, false);
+            _game.RunUntil(() => server.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_workshop_1")["production_slots"][0]["product_conversion_id"] == null);
         }
     }
 }
