@@ -61,9 +61,6 @@ namespace Quatatia.Tests.Jobs
             var input = _game.Get<IInputManager>();
             server.User["energy"] = 50;
             _game.Get<IEnergyProvider>().EnergyInfo.Energy = 50;
-            // The rock's model, which the content server's bundle does not hold, where the mana strike is shown.
-            var model = (MeshRenderModule)rock.Owner.Renderer;
-            model.PrefabInstance = model.PrefabInstance ?? new GameObject("ms_rock");
 
             input.StartInputMode(new UseEnergyInputMode(_game.Get<IMessageBus>()));
             input.InjectEntitySelected(rock.Owner);

@@ -48,7 +48,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
             if (Title != null)
             {
                 // The title comes from the localization key built from the building template id.
-                Title.text = _loca.GetString(string.Format("building_{0}_name", _windowAction.BuildingData.Template.id));
+                Title.text = _loca.GetString(string.Format("building_{0}_name", (string)_windowAction.BuildingData.Template.id));
             }
                 
             if (UpgradeButton != null)
