@@ -12,6 +12,8 @@ using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Research;
 using GalsaNia.Quatatia.Modules.Research.Scripts;
 using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Helper;
+using GalsaNia.Quatatia.Modules.Praying;
 using GalsaNia.Quatatia.Modules.Agriculture.Commands;
 using GalsaNia.Quatatia.Modules.Agriculture.Park;
 using GalsaNia.Quatatia.Modules.Agriculture.Scripts;
@@ -178,6 +180,46 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => server.ProductCount(Seed) == seeds - 4 && ServerObject("fields", field)["current_seed"] == null);
             Assert.Null(provider.Data.CurrentSeed);
             Assert.Equal(seeds - 4, products.GetProductCount(Seed));
+        }
+
+        // Job 21: an employee sent to the lab prays; once the prayer's hour has passed, the finish pin grants the
+        // pray_reward premium shards (finishPraying); sent again, the in-game info a tap shows cancels the prayer
+        // after the player's yes (cancelPraying), in the game and on the server.
+        [Fact]
+        public void PrayingAtTheLabIsFinishedForShardsAndCancelled()
+        {
+            var lab = Entity<PrayingEntityModule>();
+            var slot = lab.GetModule<BuildingDataProvider>().Data.PrayingSlot;
+            var server = _game.Server.State;
+            int shards = server.ProductCount("product_premium_shard");
+            var place = lab.GetModules<WorkingPlaceAssignmentModule>().Single(m => m.WorkingPlaceId == slot.Id);
+
+            place.Assign(FreeEmployee());
+            _game.RunUntil(() => slot.CompletionTime != null);
+            slot.CompletionTime = EpochTime.NOW();
+            _game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Pin>().Any(p => p.PinType == "finish_praying"));
+            UnityEngine.Object.FindObjectsOfType<Pin>().First(p => p.PinType == "finish_praying").OnClick();
+            _game.RunUntil(() => server.ProductCount("product_premium_shard") == shards + (int)server.Data["constants"]["pray_reward"]);
+            Assert.Equal(server.ProductCount("product_premium_shard"), _game.Get<IProductManager>().GetProductCount("product_premium_shard"));
+
+            if (!place.CurrentAssignedEmployees.Any())
+            {
+                place.Assign(FreeEmployee());
+            }
+            _game.RunUntil(() => slot.CompletionTime != null);
+            _game.Get<IInputManager>().InjectEntitySelected(lab);
+            Acts.Press(_game, Acts.Popups(_game, Find<PrayingIngameInfo>().CancelPraying, p => p.Sender is PrayingIngameInfo).Single());
+            _game.RunUntil(() => slot.CompletionTime == null && server.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_research_1")["praying_slot"]["completion_time"] == null);
+            foreach (var employee in place.CurrentAssignedEmployees.ToList())
+            {
+                new UnassignEmployeeCommand(place, employee).Execute();
+            }
+            Acts.CloseAllPopups(_game);
+        }
+
+        private EmployeeDataProvider FreeEmployee()
+        {
+            return Own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => !e.IsAssigned);
         }
 
         // The production window as a tap on the workshop opens it (a tap while its in-game info shows).
