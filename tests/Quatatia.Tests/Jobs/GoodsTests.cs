@@ -104,6 +104,7 @@ namespace Quatatia.Tests.Jobs
             var food = _game.Get<IFoodManager>();
             var server = _game.Server.State;
             int fruit = server.ProductCount("product_fruit"), premium = server.ProductCount(Premium);
+            server.Park["max_food"] = (double)food.MaxFood;
             server.Park["current_food"] = (double)food.MaxFood - 20;
             food.UpdateFood(new ProductsChanged { CurrentFood = food.MaxFood - 20 });
 
