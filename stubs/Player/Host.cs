@@ -369,6 +369,14 @@ namespace Quatatia.Player
                     }
                 }
             }
+            // The swipe lists of the production and research windows show a few items a page.
+            foreach (var window in new[] { "ProductionWindow", "ResearchWindow" })
+            {
+                foreach (var list in Resources.Load<GameObject>("Prefabs/UI/Windows/" + window).GetComponentsInChildren<GalsaNia.Quatatia.Helper.SwipeListConfig>(true))
+                {
+                    list.ItemsPerPage = 4;
+                }
+            }
             Prefab("Prefabs/UI/ToolTips/StandardToolTip", typeof(ToolTipView));
             Prefab("Prefabs/UI/ToolTips/ProductToolTip", typeof(ProductToolTip));
             // The advert's area, whose press triggers the advert drops.

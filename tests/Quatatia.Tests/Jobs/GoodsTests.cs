@@ -14,6 +14,11 @@ using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Needs.Scripts;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
 using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Modules.Employees;
+using GalsaNia.Quatatia.Modules.Employees.Commands;
+using GalsaNia.Quatatia.Modules.Items.Production;
+using GalsaNia.Quatatia.Modules.Items.Production.Commands;
+using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Payment;
 using Quatatia.Player;
 using Quatatia.Tests.Support;
@@ -31,9 +36,6 @@ namespace Quatatia.Tests.Jobs
         public GoodsTests(StartedGame game)
         {
             _game = game;
-            // The HUD's energy and food bars, where the gained amounts fly to.
-            EnergyWidget.ENERGY_WIDGET_TRANSFORM = EnergyWidget.ENERGY_WIDGET_TRANSFORM ?? new GameObject("EnergyWidget").transform;
-            NeedsWidget.FOOD_WIDGET_TRANSFORM = NeedsWidget.FOOD_WIDGET_TRANSFORM ?? new GameObject("NeedsWidget").transform;
         }
 
 
@@ -59,9 +61,6 @@ namespace Quatatia.Tests.Jobs
             var input = _game.Get<IInputManager>();
             server.User["energy"] = 50;
             _game.Get<IEnergyProvider>().EnergyInfo.Energy = 50;
-            // The rock's model, which the content server's bundle does not hold, where the mana strike is shown.
-            var model = (MeshRenderModule)rock.Owner.Renderer;
-            model.PrefabInstance = model.PrefabInstance ?? new GameObject("ms_rock");
 
             input.StartInputMode(new UseEnergyInputMode(_game.Get<IMessageBus>()));
             input.InjectEntitySelected(rock.Owner);
@@ -74,6 +73,29 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(0, (int)server.Park["material_suppliers"].AsArray().Single(m => (string)m["_id"] == rock.Id)["quarries_left"]);
         }
 
+        // Job 16: from the warehouse widget the player throws away part of a stack (the count popup's ok) and buys
+        // more space for premium; the server drops the products and raises its max_space, as the game does.
+        [Fact]
+        public void ProductsAreThrownAwayAndSpaceIsBoughtFromTheWarehouse()
+        {
+            var widget = WarehouseWidget.Instance;
+            var warehouse = Products.GetWarehouse();
+            var server = _game.Server.State;
+            int stone = server.ProductCount("product_stone"), premium = server.ProductCount(Premium), ownPremium = Products.GetProductCount(Premium);
+            int space = warehouse.MaxSpace;
+            int serverSpace = (int)server.User["warehouse"]["max_space"];
+
+            Acts.Press(_game, Acts.Popups(_game, () => widget.OnRemoveProduct(Stack("product_stone")), p => p.Sender == widget).Single());
+            _game.RunUntil(() => server.ProductCount("product_stone") == stone - stone / 2);
+            Assert.Equal(stone - stone / 2, Products.GetProductCount("product_stone"));
+
+            Acts.Press(_game, Acts.Popups(_game, widget.BuyWarehouseSpace, p => p.Sender is BuyWarehouseSpacePaymentRequest).Single());
+            _game.RunUntil(() => (int)server.User["warehouse"]["max_space"] == serverSpace + 50);
+            Assert.Equal(space + 50, warehouse.MaxSpace);
+            Assert.True(server.ProductCount(Premium) < premium);
+            Assert.Equal(ownPremium - (premium - server.ProductCount(Premium)), Products.GetProductCount(Premium));
+        }
+
         // Job 19: fruit dropped on the food bar feeds the population by its food value, and a refill bought for
         // premium fills the bar, in the game and on the server.
         [Fact]
@@ -82,6 +104,7 @@ namespace Quatatia.Tests.Jobs
             var food = _game.Get<IFoodManager>();
             var server = _game.Server.State;
             int fruit = server.ProductCount("product_fruit"), premium = server.ProductCount(Premium);
+            server.Park["max_food"] = (double)food.MaxFood;
             server.Park["current_food"] = (double)food.MaxFood - 20;
             food.UpdateFood(new ProductsChanged { CurrentFood = food.MaxFood - 20 });
 
@@ -121,6 +144,37 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(60, (int)server.User["energy"]);
             Assert.Equal(60, energy.EnergyInfo.Energy);
             Assert.Equal(potions - 1, Products.GetProductCount("product_potion_energy"));
+        }
+
+        // Job 20: a time-skip potion, chosen in the warehouse (its potion mode) and put on a workshop whose
+        // production an employee works, shortens the production by its seconds and is used up: convertPotion
+        // reaches the server.
+        [Fact]
+        public void ATimeSkipPotionShortensAWorkedProduction()
+        {
+            var own = _game.Get<IInstanceManager>().Own;
+            var workshop = own.EntityManager.GetEntities().First(e => e.HasModule<ProductionEntityModule>());
+            var slot = workshop.GetModule<ProductionEntityModule>().ProductionSlot;
+            var production = _game.Get<IProductionManager>();
+            var server = _game.Server.State;
+            int potions = server.ProductCount("product_potion_timeskip");
+            new PlanProductionCommand(slot, production.GetProductConversionsForBuilding("building_workshop").Single(), workshop.GetModule<BuildingDataProvider>(), 1).Execute();
+            production.StartProduction(slot, workshop);
+            var employee = own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => !e.IsAssigned);
+            workshop.GetModules<WorkingPlaceAssignmentModule>().First(m => m.CouldAccept(employee) == HasJobResultType.Accept).Assign(employee);
+            _game.RunUntil(() => slot.CompletionTime != null);
+            long before = slot.CompletionTime.GetRemainingSeconds();
+
+            var input = _game.Get<IInputManager>();
+            input.StartInputMode(new PotionEffectInputMode(input, _game.Get<IMessageBus>(), Stack("product_potion_timeskip")));
+            input.InjectEntitySelected(workshop);
+            _game.RunUntil(() => server.ProductCount("product_potion_timeskip") == potions - 1);
+            Assert.True(slot.CompletionTime.GetRemainingSeconds() <= before - 30);
+            Assert.Equal(potions - 1, Products.GetProductCount("product_potion_timeskip"));
+
+            new UnassignEmployeeCommand(employee.CurrentAssignment, employee).Execute();
+            production.CancelProduction(slot, workshop, false);
+            _game.RunUntil(() => server.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_workshop_1")["production_slots"][0]["product_conversion_id"] == null);
         }
     }
 }
