@@ -61,8 +61,6 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
 	{
 		base.OnAwake();
 		_buttons = new List<NotificationButton>();
-		// Any open popup closes when a CloseCurrentPopupMessage is published.
-		_bus.Subscribe<CloseCurrentPopupMessage>(OnCloseMessage);
 		
     _animator = GetComponent<Animator>();
 	}
@@ -114,6 +112,8 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
 		// Starts at zero scale so nothing shows before the animation starts.
 		transform.localScale = Vector3.zero;
 		StartCoroutine(_DelayedShow());
+		// The open popup closes when a CloseCurrentPopupMessage is published (until it is deactivated).
+		AddSubscribtionForCleanup(_bus.Subscribe<CloseCurrentPopupMessage>(OnCloseMessage));
 		_bus.Publish(new PopupOpenedMessage(this, GetType()));
 	}
 

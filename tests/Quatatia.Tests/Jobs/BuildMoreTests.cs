@@ -114,7 +114,7 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(TimeSkipDecoIngameInfo), deco.Owner));
             Object.FindObjectOfType<TimeSkipDecoIngameInfo>().UseTimeSkip();
             Input.InjectEntitySelected(home.Owner);
-            _game.RunUntil(() => (int)ServerObject("decoration", "deco_2")["times_used"] == used + 1);
+            _game.RunUntil(() => (int)ServerObject("decoration", "deco_2")["times_used"] == used + 1 && !GalsaNia.Quatatia.Helper.EpochTime.EpochTimeTweening);
             Assert.True(home.CompletionTime.GetRemainingSeconds() < before * 0.6);
             Assert.Equal(used + 1, deco.Data.times_used);
         }

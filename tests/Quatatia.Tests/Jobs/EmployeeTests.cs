@@ -41,7 +41,17 @@ namespace Quatatia.Tests.Jobs
             int before = manager.GetEmployees().Count(), onServer = Employees().Count, population = park.CurrentPopulation;
 
             park.MaySpawnExternalStoniesCounter++;
-            var popups = Acts.Popups(_game, () => _game.RunUntil(() => Employees().Count == onServer + 1), p => p.PopupType == typeof(NewEmployeeNotification));
+            float frameTime = UnityEngine.Engine.FrameTime;
+            UnityEngine.Engine.FrameTime = 1f; // a second a frame, for the park's minute step
+            System.Collections.Generic.List<GalsaNia.Quatatia.Modules.Notifications.Messages.ShowPopupMessage> popups;
+            try
+            {
+                popups = Acts.Popups(_game, () => _game.RunUntil(() => Employees().Count == onServer + 1), p => p.PopupType == typeof(NewEmployeeNotification));
+            }
+            finally
+            {
+                UnityEngine.Engine.FrameTime = frameTime;
+            }
             Acts.CloseAllPopups(_game);
             Assert.Same(manager.GetEmployees().Last(), ((NewEmployeeNotifcationData)popups.Single().Data).Employee);
             Assert.Equal(before + 1, manager.GetEmployees().Count());
