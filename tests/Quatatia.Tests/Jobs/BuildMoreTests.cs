@@ -12,6 +12,10 @@ using GalsaNia.Quatatia.Modules.Construction.Scripts;
 using GalsaNia.Quatatia.Modules.Decoration;
 using GalsaNia.Quatatia.Modules.Decoration.Payment;
 using GalsaNia.Quatatia.Modules.Decoration.Scripts;
+using GalsaNia.Quatatia.Modules.Energy;
+using GalsaNia.Quatatia.Modules.Energy.Scripts;
+using GalsaNia.Quatatia.Modules.Extension;
+using GalsaNia.Quatatia.Modules.Extension.Scripts;
 using GalsaNia.Quatatia.Modules.Family;
 using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Items.Products;
@@ -117,6 +121,30 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => (int)ServerObject("decoration", "deco_2")["times_used"] == used + 1);
             Assert.True(home.CompletionTime.GetRemainingSeconds() < before * 0.6);
             Assert.Equal(used + 1, deco.Data.times_used);
+        }
+
+        // Job 10: the extension building, charged by a tap with the energy widget's lightning, opens its area from
+        // its in-game info: extendPark reaches the server, the area and its objects arrive in the game.
+        [Fact]
+        public void AChargedExtensionBuildingOpensItsArea()
+        {
+            var building = Entity<ExtensionBuildingDataProvider>(e => true);
+            var widget = Object.FindObjectOfType<EnergyWidget>();
+            var server = _game.Server.State;
+            server.User["energy"] = 50;
+            _game.Get<IEnergyProvider>().EnergyInfo.Energy = 50;
+            widget.ChangeToLightning();
+            Input.InjectEntitySelected(building.Owner);
+            widget.ToggleInputMode();
+            _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(ExtensionIngameInfo), building.Owner));
+            Object.FindObjectOfType<ExtensionIngameInfo>().FinishConstruction();
+
+            _game.RunUntil(() => _game.Get<IExtensionManager>().IsPositionUnlocked(110, 80));
+            Assert.Contains(server.Park["unlocked_extensions"].AsArray(), e => (string)e == "Level02");
+            Assert.True((bool)ServerObject("buildings", "b_extension_1")["charged"]);
+            Assert.Equal(40, (int)server.User["energy"]);
+            Assert.Equal(40, _game.Get<IEnergyProvider>().EnergyInfo.Energy);
+            Assert.NotNull(Entity<ParkObjectDataProvider>(o => o.Data.id.Value == "ms_inst_3"));
         }
 
         // Premium for the speed-ups, on the server and in the game, whatever earlier jobs spent.
