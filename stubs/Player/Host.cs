@@ -1,6 +1,6 @@
 // The host's part (Unity's player): builds the objects of the start scene that the game's scripts look for
-// and runs frames. All of the scene's objects are made before any of them wakes; they wake one by one,
-// Bootstrap first (so what Bootstrap's services look up while it wakes is not active yet); the UI's objects sit
+// and runs frames. The whole scene is there and active before any of its objects wakes, as when Unity loads a
+// scene; they wake one by one, Bootstrap first; the UI's objects sit
 // under a canvas. There are no scene files, so each serialized reference of a scene object that is
 // not set gets a blank object of its type, as a scene would hold it; a prefab the scene refers to or the game
 // loads by type name (popups, windows, in-game infos, context menus, tool tips), and the park's entity visuals
@@ -58,7 +58,7 @@ namespace Quatatia.Player
 {
     public static class Host
     {
-        // The objects of the scene, which wake once the whole scene is there, one by one, Bootstrap first.
+        // The objects of the scene, which wake once the whole scene is there and active, one by one, Bootstrap first.
         private static readonly List<GameObject> Scene = new List<GameObject>();
         private static Transform _canvas;
 
@@ -119,7 +119,8 @@ namespace Quatatia.Player
                 a.BtnTimeChallengePrefab = (TimeChallengeButton)Blank(a.transform, "BtnTimeChallenge", typeof(TimeChallengeButton), 3);
                 ((Component)typeof(TimeChallengeButton).GetField("LblTime", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(a.BtnTimeChallengePrefab)).gameObject.AddComponent<Outline>();
             });
-            SceneObject<CrossPromotion2Module>();
+            // The cross promotion's HUD button is the module's object.
+            SceneObject<CrossPromotion2Module>(m => m.gameObject.AddComponent<Button>());
             SceneObject<PinUIRenderManager>(PinPrefabs);
             // The HUD's widgets: the warehouse with a drop target for each category, the energy with its spells.
             SceneObject<WarehouseWidget>(w => w.CategoryDropTargets = Enumerable.Range(0, 6).Select(i => (Transform)Blank(w.transform, "Category" + i, typeof(Transform), 1)).ToArray());
@@ -143,10 +144,7 @@ namespace Quatatia.Player
             SceneObject(typeof(Bootstrap).Assembly.GetType("ParkRenderComponent", true), RenderPrefabs, false);
             SceneObject(typeof(Bootstrap).Assembly.GetType("GalsaNia.Quatatia.Modules.Agents.AgentRenderComponent", true), RenderPrefabs, false);
             EntityPrefabs();
-            foreach (var sceneObject in Scene)
-            {
-                sceneObject.SetActive(true);
-            }
+            Engine.LoadScene(Scene);
             return bootstrap;
         }
 
@@ -168,6 +166,9 @@ namespace Quatatia.Player
         // the intro; true once all services are initialized and the loading screen is hidden.
         public static bool StartGame(TimeSpan timeout, Action<string> report)
         {
+            // The machine's host settings point the cross promotion's ad host at the configured game server.
+            UnityEngine.Networking.UnityWebRequest.HostAddresses["crosspromo.example"] = new Uri(System.Xml.Linq.XElement.Parse(
+                Resources.Load<TextAsset>("config").text).Element("remote").Element("baseurl").Value).Authority;
             CreateScene();
             report("[Host] Bootstrap awake, services registered and loaded");
             var bus = ServiceLocator.Instance.GetService<IMessageBus>();

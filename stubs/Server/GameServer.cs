@@ -14,7 +14,7 @@ namespace Quatatia.Server
     /// POST, any path: one call {"id":..,"service":..,"method":..,"params":[..]}, answered by
     /// {"id":..,"result":..} or {"id":..,"error":{"code":..,"message":..}}.
     /// GET /assets/Manifests/manifest_all.xml: the manifest; any other GET under /assets/: a blank
-    /// placeholder file. Each call and each GET is written to the console as one line.
+    /// placeholder file; GET /crosspromo/: the promoted games. Each call and each GET is written to the console as one line.
     /// </summary>
     public class GameServer
     {
@@ -214,6 +214,11 @@ namespace Quatatia.Server
                 string extension = Path.GetExtension(path).ToLowerInvariant();
                 bool image = extension == ".png" || extension == ".jpg" || extension == ".jpeg";
                 Send(context, 200, image ? "image/png" : "application/octet-stream", image ? BlankPng : new byte[0]);
+            }
+            else if (path == "/crosspromo/")
+            {
+                // The cross promotion's ad server: the games it promotes.
+                Send(context, 200, "application/json", Encoding.UTF8.GetBytes(State.Data["crosspromo"].ToJsonString()));
             }
             else
             {

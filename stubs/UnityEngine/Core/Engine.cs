@@ -171,6 +171,16 @@ namespace UnityEngine
 
 		// Life cycle
 
+		// A scene loads whole, as Unity loads one: its objects (made inactive) are all active before any of them
+		// wakes; then they wake one by one, in the order given.
+		public static void LoadScene(IList<GameObject> roots)
+		{
+			foreach (var go in roots)
+				go._activeSelf = true;
+			foreach (var go in roots)
+				RefreshActive(go);
+		}
+
 		internal static void RefreshActive(GameObject go)
 		{
 			if (go._destroyed) return;

@@ -23,6 +23,9 @@ namespace UnityEngine.Networking
 			AutomaticDecompression = DecompressionMethods.None
 		}) { Timeout = Timeout.InfiniteTimeSpan };
 
+		// This machine's host settings (as a hosts file): a host name and the address (host:port) it reaches instead.
+		public static readonly Dictionary<string, string> HostAddresses = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
 		private readonly Dictionary<string, string> _requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		private CancellationTokenSource _cancel;
 		private UnityWebRequestAsyncOperation _operation;
@@ -128,7 +131,10 @@ namespace UnityEngine.Networking
 		{
 			var target = url ?? "";
 			if (!target.Contains("://")) target = "http://" + target;
-			var message = new HttpRequestMessage(new HttpMethod(string.IsNullOrEmpty(method) ? kHttpVerbGET : method), new Uri(target));
+			var uri = new Uri(target);
+			string address;
+			if (HostAddresses.TryGetValue(uri.Host, out address)) uri = new Uri("http://" + address + uri.PathAndQuery);
+			var message = new HttpRequestMessage(new HttpMethod(string.IsNullOrEmpty(method) ? kHttpVerbGET : method), uri);
 			var body = uploadHandler != null ? uploadHandler.data : null;
 			if (body != null)
 			{

@@ -1,13 +1,16 @@
 using System.Linq;
 using System.Text.Json.Nodes;
+using Alvario.Modules.CrossPromotion2;
 using Alvario.Stonies.UI;
 using Alvario.Stonies.Tracking.CrossPromotion;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Rating;
 using GalsaNia.Quatatia.User;
+using Quatatia.Player;
 using Quatatia.Tests.Support;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Quatatia.Tests.Jobs
@@ -88,6 +91,22 @@ namespace Quatatia.Tests.Jobs
 
             _game.RunUntil(() => notifications.Count == 0);
             Assert.Null(popup());
+        }
+
+        // Job 62: the HUD's cross promotion button (the server's constants enable it) opens the promotion; when it
+        // closes, the games the ad server promotes are fetched again and one of them is not installed yet.
+        [Fact]
+        public void TheCrossPromotionButtonOpensThePromotion()
+        {
+            var module = Object.FindObjectOfType<CrossPromotion2Module>();
+            bool opened = false, available = false;
+            module.EventOpen += () => opened = true;
+            module.EventInstallAvailable += () => available = true;
+
+            Host.Click(module.GetComponent<Button>());
+            Assert.True(opened);
+            module.Close();
+            _game.RunUntil(() => available);
         }
 
         // Job 62: an advert the server holds for the user is fetched at the tick and opens as the cross promotion
