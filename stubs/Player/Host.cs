@@ -257,6 +257,12 @@ namespace Quatatia.Player
             Prefab(render, "GameObjectBasePrefab", typeof(GameEntityComponent));
             Prefab(render, "VisualElementBase", typeof(VisualElementComponent));
             Prefab(render, "BuildingVisualBase", typeof(VisualBuildingElementComponent));
+            // The effect over an idle worker is a prefab too, not a part of the scene's render object.
+            var idleEffect = render.GetType().GetField("FXDudeHasNothingToDo");
+            if (idleEffect != null)
+            {
+                idleEffect.SetValue(render, Resources.Load("Host/" + render.GetType().Name + "/FXDudeHasNothingToDo", typeof(ParticleSystem)));
+            }
         }
 
         // The park's entity visuals, which the content server's pack holds (its manifest names each kind's prefab):
@@ -337,12 +343,13 @@ namespace Quatatia.Player
         };
 
         // The page sizes of swipe lists by their item's view model: the cave's chambers and stored decorations six
-        // a page, the paintings one.
+        // a page, the paintings one, the friends six.
         private static readonly Dictionary<Type, int> PageSizes = new Dictionary<Type, int>
         {
             { typeof(Quatatia.Modules.Container.ui.ContainerChamberViewModel), 6 },
             { typeof(Quatatia.Modules.Container.ui.ChamberDecoViewModel), 6 },
             { typeof(Quatatia.Modules.CavePaintings.UI.PaintingViewModel), 1 },
+            { typeof(GalsaNia.Quatatia.Modules.Friends.FriendViewModel), 6 },
         };
 
         // The folders of Resources that the game's managers load their prefabs from by type name (the popups, the

@@ -213,6 +213,9 @@ namespace Quatatia.Server
                     // FriendMessageResult.MESSAGE_RESULT_SUCCESS
                     return 1;
                 case "friends.jobDone":
+                    // The user's entry of the relation records the help.
+                    _data["friends"].AsArray().Select(f => f["Relation"]).First(r => Str(r["_id"]) == Text(args, 0))["Friends"].AsArray()
+                        .First(e => Str(e["user_id"]) == Str(User["_id"]))["job_done_date"] = Now;
                     return new JsonObject { ["granted_points"] = 0, ["invite_id"] = Text(args, 0) };
                 case "highscores.getUserHighscores":
                     return Highscores();

@@ -73,9 +73,11 @@ namespace UnityEngine
 			foreach (var mb in _behaviours.ToArray())
 				if (ShouldRun(mb) && mb._started) Call(mb, MessagesOf(mb).LateUpdate);
 
+			// Objects destroyed in the frame go before the end of the frame, as in Unity.
+			RunDestroys();
+
 			ResumeCoroutines(Coroutine.Wait.EndOfFrame);
 
-			RunDestroys();
 			_behaviours.RemoveAll(b => b._destroyed);
 		}
 

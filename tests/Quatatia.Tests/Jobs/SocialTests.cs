@@ -1,11 +1,16 @@
 using System.Linq;
+using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Friends.Payment;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment;
+using Quatatia.Player;
 using Quatatia.Tests.Support;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Quatatia.Tests.Jobs
@@ -19,6 +24,30 @@ namespace Quatatia.Tests.Jobs
         public SocialTests(StartedGame game)
         {
             _game = game;
+        }
+
+        // Job 49: the player picks the friend in the friends window and visits; the friend's park loads with a task
+        // on each of the friend's workers, the player taps it, the popup's OK goes home and the server records the help.
+        [Fact]
+        public void AFriendVisitedFromTheFriendsWindowIsHelped()
+        {
+            Acts.CloseAllPopups(_game);
+            var instances = _game.Get<IInstanceManager>();
+            Host.Click(Object.FindObjectsOfType<Button>().Single(b => b.name == "ShowFriends"));
+            FriendViewModel slot = null;
+            _game.RunUntil(() => (slot = Object.FindObjectsOfType<FriendViewModel>().FirstOrDefault(v => v.FriendSlot != null && v.FriendSlot.Friend != null)) != null);
+            var window = Object.FindObjectOfType<FriendsWindow>();
+            window.OnSlotClicked(slot.gameObject);
+            var friend = window.Details.Friend;
+            window.OnVisitFriend();
+            _game.RunUntil(() => instances.Friend != null && instances.Friend.EntityManager.GetEntities().Any());
+
+            var done = Acts.Popups(_game, () => _game.Get<IInputManager>().InjectEntitySelected(instances.Friend.EntityManager.GetEntities().Single()), p => p.PopupType.Name == "HelpedFriendNotification");
+            Acts.Press(_game, done.Single());
+
+            _game.RunUntil(() => instances.Friend == null && _game.Server.State.Data["friends"][0]["Relation"]["Friends"][0]["job_done_date"] != null);
+            Assert.True(friend.Relation.HelpedFriend(friend.Id));
+            Assert.Same(instances.Own, instances.Current);
         }
 
         // Job 48: the player opens a closed friend slot of the friend list (as FriendsWindow does) and confirms;
