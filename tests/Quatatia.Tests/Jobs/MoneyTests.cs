@@ -14,13 +14,16 @@ using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Modules.Shop;
 using GalsaNia.Quatatia.Modules.Shop.Commands;
+using GalsaNia.Quatatia.Modules.Shop.Scripts;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Modules.Energy;
 using Quatatia.Alvario.Ads;
 using Quatatia.Alvario.PrimeDay;
+using Quatatia.Player;
 using Quatatia.Tests.Support;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Quatatia.Tests.Jobs
@@ -36,20 +39,24 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 56: the player buys a shop item (an energy refill) and confirms; its price is taken from the premium
-        // balance and the energy is refilled, in the game and on the server.
+        // Job 56: the player opens the shop from the HUD, presses a shop item's (an energy refill's) buy button and
+        // confirms; its price is taken from the premium balance and the energy is refilled, in the game and on the server.
         [Fact]
         public void AShopItemCostsItsPriceAndGrantsItsReward()
         {
-            var shop = _game.Get<IShopManager>();
             var energy = _game.Get<IEnergyProvider>().EnergyInfo;
             var server = _game.Server.State;
-            var item = shop.GetItems().Single(i => i.Id == "shop_item_energy");
             int premium = server.ProductCount(Premium), ownPremium = _game.Get<IProductManager>().GetProductCount(Premium);
             server.User["energy"] = 10;
             energy.Energy = 10;
+            Acts.CloseAllPopups(_game);
+            Host.Click(UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.name == "ShowShop"));
+            ShopItemViewModel item = null;
+            _game.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<ShopItemViewModel>().SingleOrDefault(i => i.Item != null && i.Item.Id == "shop_item_energy")) != null);
+            var window = UnityEngine.Object.FindObjectOfType<ShopWindow>();
 
-            Acts.Press(_game, Acts.Popups(_game, () => shop.BuyItem(item), p => p.Sender is BuyItemCommand).Single());
+            Acts.Press(_game, Acts.Popups(_game, () => window.OnBuyItemClicked(item.ButtonBuy.gameObject), p => p.Sender is BuyItemCommand).Single());
+            window.OnCloseClicked();
 
             _game.RunUntil(() => (int)server.User["energy"] == (int)server.User["max_energy"]);
             Assert.Equal(premium - 5, server.ProductCount(Premium));
