@@ -62,6 +62,6 @@ public class MenuButtons : MonoBehaviour
 
 	public void ShowBank()
 	{
-		ServiceLocator.Instance.GetService<IMessageBus>().Publish( new Navigate( this, typeof( BankWindow ), NavigateAction.Show, WindowMode.RessourcesUsable, null, true ) );
+		ServiceLocator.Instance.GetService<Alvario.Stonies.Payment.PaymentManager>().ShowPaymentWindow();
 	}
 }

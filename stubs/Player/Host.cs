@@ -343,7 +343,7 @@ namespace Quatatia.Player
         };
 
         // The page sizes of swipe lists by their item's view model: the cave's chambers and stored decorations six
-        // a page, the paintings one, the friends and the shop's items six.
+        // a page, the paintings one, the friends, the shop's and the bank's items six.
         private static readonly Dictionary<Type, int> PageSizes = new Dictionary<Type, int>
         {
             { typeof(Quatatia.Modules.Container.ui.ContainerChamberViewModel), 6 },
@@ -351,6 +351,7 @@ namespace Quatatia.Player
             { typeof(Quatatia.Modules.CavePaintings.UI.PaintingViewModel), 1 },
             { typeof(GalsaNia.Quatatia.Modules.Friends.FriendViewModel), 6 },
             { typeof(GalsaNia.Quatatia.Modules.Shop.Scripts.ShopItemWrapperViewModel), 6 },
+            { typeof(global::Alvario.Stonies.Payment.PaymentStoreItemViewModel), 6 },
         };
 
         // The folders of Resources that the game's managers load their prefabs from by type name (the popups, the
