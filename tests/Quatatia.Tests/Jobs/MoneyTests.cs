@@ -64,7 +64,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(energy.MaxEnergy, energy.Energy);
         }
 
-        // Job 57: a coin package of the bank is bought for real money (what its buy button does); the store has set
+        // Job 57: the player opens the bank from the HUD and presses a coin package's buy button; the store has set
         // up with the packages of the payment config, billing declines the purchase, the game says so and nothing is
         // granted in the game or on the server.
         [Fact]
@@ -74,8 +74,15 @@ namespace Quatatia.Tests.Jobs
             int premium = server.ProductCount(Premium), ownPremium = _game.Get<IProductManager>().GetProductCount(Premium);
             _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<global::Alvario.Modules.Payment.PaymentModule>().IsInitialized);
 
-            var popups = Acts.Popups(_game, () => _game.Get<global::Alvario.Stonies.Payment.PaymentManager>().BuyPaymentItem("com.alvario.stonies.p1"), p => p.Sender is global::Alvario.Stonies.Payment.PaymentManager);
             Acts.CloseAllPopups(_game);
+            Host.Click(UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.name == "ShowBank"));
+            global::Alvario.Stonies.Payment.PaymentStoreItemViewModel package = null;
+            _game.RunUntil(() => (package = UnityEngine.Object.FindObjectsOfType<global::Alvario.Stonies.Payment.PaymentStoreItemViewModel>().FirstOrDefault()) != null);
+
+            var popups = Acts.Popups(_game, package.OnClickBuy, p => p.Sender is global::Alvario.Stonies.Payment.PaymentManager);
+            Acts.CloseAllPopups(_game);
+            UnityEngine.Object.FindObjectOfType<BankWindow>().OnCloseClicked();
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<BankWindow>() == null);
 
             Assert.Equal(Loca("popup_payment_error_description"), ((GalsaNia.Quatatia.Modules.Error.ErrorNotificationData)popups.Single().Data).Content);
             Assert.Equal(premium, server.ProductCount(Premium));
