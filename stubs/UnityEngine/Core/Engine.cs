@@ -73,9 +73,11 @@ namespace UnityEngine
 			foreach (var mb in _behaviours.ToArray())
 				if (ShouldRun(mb) && mb._started) Call(mb, MessagesOf(mb).LateUpdate);
 
+			// Objects destroyed in the frame go before the end of the frame, as in Unity.
+			RunDestroys();
+
 			ResumeCoroutines(Coroutine.Wait.EndOfFrame);
 
-			RunDestroys();
 			_behaviours.RemoveAll(b => b._destroyed);
 		}
 
@@ -170,6 +172,16 @@ namespace UnityEngine
 		}
 
 		// Life cycle
+
+		// A scene loads whole, as Unity loads one: its objects (made inactive) are all active before any of them
+		// wakes; then they wake one by one, in the order given.
+		public static void LoadScene(IList<GameObject> roots)
+		{
+			foreach (var go in roots)
+				go._activeSelf = true;
+			foreach (var go in roots)
+				RefreshActive(go);
+		}
 
 		internal static void RefreshActive(GameObject go)
 		{
