@@ -271,7 +271,9 @@ namespace Quatatia.Player
                 }
                 else if (name != "object")
                 {
-                    prefab.AddComponent<HumanActorController>().GetComponent<Animator>().runtimeAnimatorController = new AnimatorOverrideController(new RuntimeAnimatorController());
+                    var animator = prefab.AddComponent<HumanActorController>().GetComponent<Animator>();
+                    animator.runtimeAnimatorController = new AnimatorOverrideController(WorkerController());
+                    animator.applyRootMotion = true;
                     prefab.AddComponent<AudioSource>();
                     var body = PrefabPart<SkinnedMeshRenderer>(prefab.transform, path + "/body");
                     body.sharedMaterial = new Material(Shader.Find("Standard"));
@@ -283,6 +285,27 @@ namespace Quatatia.Player
                 }
             }
             return prefab;
+        }
+
+        // A worker's animator controller (placeholder art): it stands (Idle), turns on the spot (StandTurn), walks 1 m/s
+        // bending up to 180 degrees/s by its Direction (Walk), turns around on the way (TurnAround).
+        private static UnityEditor.Animations.AnimatorController WorkerController()
+        {
+            var controller = new UnityEditor.Animations.AnimatorController();
+            var states = controller.layers[0].stateMachine;
+            var walkTree = new UnityEditor.Animations.BlendTree { blendParameter = "Direction" };
+            for (int side = -1; side <= 1; side++)
+                walkTree.AddChild(new AnimationClip { averageSpeed = Vector3.forward, averageAngularSpeed = 180f * side }, side);
+            UnityEditor.Animations.AnimatorState idle = states.AddState("Idle"), walk = states.AddState("Walk"), standTurn = states.AddState("StandTurn"), turnAround = states.AddState("TurnAround");
+            walk.motion = walkTree;
+            turnAround.motion = new AnimationClip { averageAngularSpeed = 180f };
+            idle.AddTransition(walk).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, "Walk");
+            idle.AddTransition(standTurn).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, "StandTurn");
+            walk.AddTransition(idle).AddCondition(UnityEditor.Animations.AnimatorConditionMode.IfNot, 0f, "Walk");
+            walk.AddTransition(turnAround).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, "TurnAround");
+            standTurn.AddTransition(idle).hasExitTime = true;
+            turnAround.AddTransition(walk).hasExitTime = true;
+            return controller;
         }
 
         // One pin prefab per base type: the object placed over its entity, and in it the pin that pops in and out.

@@ -1,13 +1,24 @@
-// Part of the Unity engine stand-in: the legacy Animation component and AnimationClip; nothing moves, the play state is kept.
+// Part of the Unity engine stand-in: the legacy Animation component, Motion and AnimationClip (its root motion as average
+// speeds); the legacy component moves nothing, the play state is kept.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
-	public sealed class AnimationClip : Object
+	// A motion of an animator's state; with root motion its object moves by its average speeds (per second).
+	public class Motion : Object
+	{
+		internal virtual void Average(Animator animator, out Vector3 speed, out float angularSpeed) { speed = Vector3.zero; angularSpeed = 0f; }
+	}
+
+	public sealed class AnimationClip : Motion
 	{
 		public float length { get; set; }
+		public Vector3 averageSpeed { get; set; }
+		public float averageAngularSpeed { get; set; }
+
+		internal override void Average(Animator animator, out Vector3 speed, out float angularSpeed) { speed = averageSpeed; angularSpeed = averageAngularSpeed; }
 
 		public void SampleAnimation(GameObject go, float time) { }
 	}

@@ -1,10 +1,13 @@
 // Part of the Unity engine stand-in: Animator and its controller types; states and parameters are kept, state time follows Time.time and Update.
+// With an animator controller (under any overrides) it starts in its first state, follows the state's transitions and,
+// with root motion applied, moves and turns its object by the state's motion as time passes.
 // An animator without a controller is a blank prefab's, which has no animation art: its clips take no time, and the
 // events that the art's clips send at their end (animation events, SendMessage to the object) go out in the frame's
 // animation step.
 using System;
 using System.Collections.Generic;
 using System.Text;
+using UnityEditor.Animations;
 
 namespace UnityEngine
 {
@@ -105,6 +108,7 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
+		public bool applyRootMotion { get; set; }
 
 		// Unity hashes names with CRC32.
 		public static int StringToHash(string name)
@@ -183,7 +187,7 @@ namespace UnityEngine
 		public void Update(float deltaTime)
 		{
 			Sync();
-			_stateTime += deltaTime * speed;
+			Advance(deltaTime * speed);
 		}
 
 		public void Rebind()
@@ -227,8 +231,42 @@ namespace UnityEngine
 		private void Sync()
 		{
 			float now = Time.time;
-			if (!float.IsNaN(_lastClock) && now > _lastClock && isActiveAndEnabled) _stateTime += (now - _lastClock) * speed;
+			float passed = !float.IsNaN(_lastClock) && now > _lastClock && isActiveAndEnabled ? (now - _lastClock) * speed : 0f;
 			_lastClock = now;
+			if (passed > 0f) Advance(passed); else CurrentState();
+		}
+
+		// The state's time moves on (and its root motion moves the object), then its transitions are followed.
+		private void Advance(float time)
+		{
+			var state = CurrentState();
+			if (state != null && state.motion != null && applyRootMotion && time > 0f)
+			{
+				Vector3 velocity;
+				float angularSpeed;
+				state.motion.Average(this, out velocity, out angularSpeed);
+				transform.position += transform.rotation * velocity * time;
+				transform.rotation = transform.rotation * Quaternion.Euler(0f, angularSpeed * time, 0f);
+			}
+			_stateTime += time;
+			for (int step = 0; state != null && step < 8; step++)
+			{
+				float normalized = _stateTime / StateLength(state.name);
+				var next = state.transitions.Find(t => (!t.hasExitTime || normalized >= t.exitTime) && t.conditions.TrueForAll(c => GetBool(c.parameter) == (c.mode == AnimatorConditionMode.If)));
+				if (next == null) break;
+				Enter(next.destinationState.name, 0, 0f);
+				state = next.destinationState;
+			}
+		}
+
+		private AnimatorState CurrentState()
+		{
+			var controller = runtimeAnimatorController;
+			while (controller is AnimatorOverrideController) controller = ((AnimatorOverrideController)controller).runtimeAnimatorController;
+			var states = controller is AnimatorController ? ((AnimatorController)controller).layers[0].stateMachine.states : null;
+			if (states == null || states.Count == 0) return null;
+			if (_stateHash == 0) { _state = states[0].name; _stateHash = StringToHash(_state); _stateTime = 0f; }
+			return states.Find(s => StringToHash(s.name) == _stateHash);
 		}
 
 		// A clip set on the override controller under the state's name gives the length; otherwise one second.

@@ -79,19 +79,26 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(onServer, Employees().Count);
         }
 
-        // Job 23: an idle employee is sent to a tree (as the choose-job menu does) and called back from the
-        // context menu; the server records the working place and clears it again.
+        // Job 23: the player taps an idle employee with a home (which starts the assignment mode) and then a
+        // tree: the employee walks there (root motion of its animator) and starts working; the server records the
+        // working place. The context menu's unassign command (the menu opens for idle employees only) calls it back
+        // and the server clears it again.
         [Fact]
-        public void AnEmployeeIsAssignedToATreeAndCalledBack()
+        public void AnEmployeeTappedAndThenATreeWalksThereAndIsCalledBack()
         {
             var own = _game.Get<IInstanceManager>().Own;
+            var input = _game.Get<IInputManager>();
             var tree = own.EntityManager.GetEntities().First(e => e.HasModule<MaterialSupplierDataProvider>()).GetModule<WorkingPlaceAssignmentModule>();
-            var employee = own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => !e.IsAssigned);
+            var employee = Employee("emp_3");
+            var start = employee.Owner.Spatial.Cell;
 
-            tree.Assign(employee);
+            input.InjectEntitySelected(employee.Owner);
+            Assert.IsType<EmployeeAssignmentInputMode>(input.GetCurrentInputMode());
+            input.InjectEntitySelected(tree.Owner);
+            Assert.True(employee.WalkingToAssignment);
             _game.RunUntil(() => (string)ServerEmployee(employee)["working_place_id"] == tree.WorkingPlaceId);
             Assert.Same(tree, employee.CurrentAssignment);
-            Assert.Contains(employee, tree.CurrentAssignedEmployees);
+            Assert.NotEqual(start, employee.Owner.Spatial.Cell);
 
             new UnassignEmployeeCommand(employee.CurrentAssignment, employee).Execute();
             _game.RunUntil(() => ServerEmployee(employee)["working_place_id"] == null);
