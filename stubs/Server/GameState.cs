@@ -452,6 +452,9 @@ namespace Quatatia.Server
                     employee.Remove("forced_id");
                     employee.Remove("skill_points");
                     employee["_id"] = Copy(action["forced_id"]);
+                    // As the client does, the newcomer is given its life phase's start age and the longest life span.
+                    employee["age"] = Copy(_data["constants"]["employee_life_phase_" + (long)action["lifePhase"] + "_start"]);
+                    employee["life_span"] = Copy(_data["constants"]["employee_max_lifespan"]);
                     Park["employees"].AsArray().Add(employee);
                     Park["current_population"] = (int)Park["current_population"] + 1;
                     if (name == "birthBaby")

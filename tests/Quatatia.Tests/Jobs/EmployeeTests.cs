@@ -17,6 +17,8 @@ using GalsaNia.Quatatia.Modules.EvoLevel;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
 using GalsaNia.Quatatia.Modules.Employees.Commands;
+using GalsaNia.Quatatia.Modules.Employees.Lifespan;
+using GalsaNia.Quatatia.Park.Simulation;
 using Quatatia.Tests.Support;
 using Xunit;
 
@@ -161,6 +163,53 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal("b_hut_1", (string)Employee("emp_2").Data.LivingPlaceId);
             Acts.Press(_game, partners);
             widget.ChangeSpell(SpellType.Default);
+        }
+
+        // Job 29: an employee (a newcomer, so the park's others stay) whose life span is over is mourned with the
+        // next simulation step; the death popup's OK removes it in the game and the server drops it.
+        [Fact]
+        public void AnEmployeeWhoseLifeEndedIsMournedAndRemovedOnBothSides()
+        {
+            var manager = _game.Get<IEmployeeManager>();
+            var employee = NewEmployee();
+            employee.Data.Age = employee.Data.LifeSpan;
+            ServerEmployee(employee)["age"] = (long)ServerEmployee(employee)["life_span"];
+
+            var popup = Acts.Popups(_game, PlayOneSimulationStep, p => p.PopupType == typeof(EmployeeDeathNotification)).First();
+            Acts.Press(_game, popup);
+
+            Assert.DoesNotContain(manager.GetEmployees(), e => e.Id == employee.Id);
+            _game.RunUntil(() => Employees().All(e => (string)e["_id"] != employee.Id));
+            Acts.CloseAllPopups(_game);
+        }
+
+        // An outsider comes to the park (as in job 22) for a test that must not touch the park's own employees.
+        private EmployeeDataProvider NewEmployee()
+        {
+            int onServer = Employees().Count;
+            _game.Get<IInstanceManager>().Own.ParkManager.ParkData.MaySpawnExternalStoniesCounter++;
+            Acts.Popups(_game, () => _game.RunUntil(() => Employees().Count == onServer + 1), p => p.PopupType == typeof(NewEmployeeNotification));
+            Acts.CloseAllPopups(_game);
+            return Employee((string)Employees().Last()["_id"]);
+        }
+
+        // Plays on (a second a frame) until the park's next simulation step has gone out and its answer is back.
+        private void PlayOneSimulationStep()
+        {
+            var bus = _game.Get<IMessageBus>();
+            var answered = false;
+            var answer = bus.Subscribe<ParkBackendSimulationMessage>(m => answered = true);
+            var frameTime = UnityEngine.Engine.FrameTime;
+            UnityEngine.Engine.FrameTime = 1f;
+            try
+            {
+                _game.RunUntil(() => answered);
+            }
+            finally
+            {
+                UnityEngine.Engine.FrameTime = frameTime;
+                bus.Unsubscribe(answer);
+            }
         }
 
         private System.Text.Json.Nodes.JsonArray ServerCouple()
