@@ -368,6 +368,8 @@ namespace Quatatia.Player
             Prefab("Prefabs/UI/ToolTips/ProductToolTip", typeof(ProductToolTip));
             // The help bubble's animation holds the clip it bursts with.
             Resources.Load<PlayerHelpIngameInfo>("Prefabs/UI/IngameInfos/PlayerHelpIngameInfo").Animation.AddClip(new AnimationClip { name = "explodeAnim" }, "explodeAnim");
+            // The skill popup's swiped list shows a page of a few skills.
+            Resources.Load<GalsaNia.Quatatia.Modules.Employees.Skills.Scripts.ChooseSkillNotification>("Prefabs/UI/Notifications/ChooseSkillNotification").SwipeListConfig.ItemsPerPage = 4;
         }
 
         // How deep the references of a scene object or prefab are followed.

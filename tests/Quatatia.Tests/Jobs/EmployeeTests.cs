@@ -18,6 +18,7 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
 using GalsaNia.Quatatia.Modules.Employees.Commands;
 using GalsaNia.Quatatia.Modules.Employees.Lifespan;
+using GalsaNia.Quatatia.Modules.Employees.Skills.Scripts;
 using GalsaNia.Quatatia.Park.Simulation;
 using Quatatia.Tests.Support;
 using Xunit;
@@ -97,7 +98,11 @@ namespace Quatatia.Tests.Jobs
             input.InjectEntitySelected(employee.Owner);
             Assert.IsType<EmployeeAssignmentInputMode>(input.GetCurrentInputMode());
             input.InjectEntitySelected(tree.Owner);
-            Assert.True(employee.WalkingToAssignment);
+            if (!employee.WalkingToAssignment && input.GetCurrentInputMode() is EmployeeAssignmentInputMode)
+            {
+                input.StopInputMode(InputModeStop.Cancel);
+            }
+            Assert.True(employee.WalkingToAssignment, "job check " + tree.CouldAccept(employee).InternalType + ", validator " + employee.Owner.GetModules<IEmployeeAssignmentValidator>().Single().MayAssignTo(tree).InternalType + " path " + own.PathNetwork.FindPath(employee.Owner.Spatial.Cell, tree.GetWorkingCell(employee.Owner.Spatial.Cell), tree.AllowedPathGroups).Count + " at " + employee.Owner.Spatial.Cell.X + "," + employee.Owner.Spatial.Cell.Y + " " + employee.WalkingToAssignment + employee.IsAssigned);
             _game.RunUntil(() => (string)ServerEmployee(employee)["working_place_id"] == tree.WorkingPlaceId);
             Assert.Same(tree, employee.CurrentAssignment);
             Assert.NotEqual(start, employee.Owner.Spatial.Cell);
@@ -106,6 +111,40 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => ServerEmployee(employee)["working_place_id"] == null);
             Assert.False(employee.IsAssigned);
             Assert.Empty(tree.CurrentAssignedEmployees);
+        }
+
+        // Job 24: the player taps an employee with skill points and opens its skill popup from the context menu; one
+        // improvement more than its points is refused; the confirm button sends the skill to the server.
+        [Fact]
+        public void ASkillPointIsSpentInTheSkillPopupOfATappedEmployee()
+        {
+            var employee = Employee("emp_4");
+            ulong points = employee.Data.Experience.Points;
+            _game.Get<IInputManager>().InjectEntitySelected(employee.Owner);
+            var menu = UnityEngine.Object.FindObjectOfType<EmployeeContextMenu>();
+            try
+            {
+                var popup = Acts.Popups(_game, menu.ShowSkillPopup, p => p.PopupType == typeof(ChooseSkillNotification)).Single();
+                var notification = UnityEngine.Object.FindObjectOfType<ChooseSkillNotification>();
+                _game.RunUntil(() => notification.GetComponentsInChildren<SkillViewModel>().Any(s => s.Skill != null));
+                var skill = notification.GetComponentsInChildren<SkillViewModel>().First(s => s.Skill != null);
+
+                for (ulong point = 0; point <= points; point++)
+                {
+                    notification.ImproveSkill(skill.gameObject);
+                }
+                Assert.Equal(points, notification.UsedPointsAmount);
+                Acts.Press(_game, popup);
+                _game.RunUntil(() => (int?)ServerEmployee(employee)["skills"]?.AsArray().FirstOrDefault()?["level"] == (int)points);
+                Assert.Equal("skill_construct", (string)ServerEmployee(employee)["skills"][0]["skill_id"]);
+                Assert.Equal(0, (int)ServerEmployee(employee)["experience"]["points"]);
+                Assert.Equal(points, (ulong)employee.Data.Skills.Single().Level);
+                Assert.Equal(0ul, employee.Data.Experience.Points);
+            }
+            finally
+            {
+                menu.CloseContextMenu();
+            }
         }
 
         // Job 25: the player taps an employee; in its context menu's inventory the axe dropped from the warehouse
@@ -183,10 +222,15 @@ namespace Quatatia.Tests.Jobs
             Acts.CloseAllPopups(_game);
         }
 
-        // An outsider comes to the park (as in job 22) for a test that must not touch the park's own employees.
+        // An outsider (one that came in job 22, else one that comes now) for a test that must not touch the park's own
+        // employees.
         private EmployeeDataProvider NewEmployee()
         {
             int onServer = Employees().Count;
+            if (onServer > 4)
+            {
+                return Employee((string)Employees().Last()["_id"]);
+            }
             _game.Get<IInstanceManager>().Own.ParkManager.ParkData.MaySpawnExternalStoniesCounter++;
             Acts.Popups(_game, () => _game.RunUntil(() => Employees().Count == onServer + 1), p => p.PopupType == typeof(NewEmployeeNotification));
             Acts.CloseAllPopups(_game);
