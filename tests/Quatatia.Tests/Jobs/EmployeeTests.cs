@@ -9,6 +9,7 @@ using GalsaNia.Assets.Quatatia.Modules.Family.Scripts;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;
 using GalsaNia.Quatatia.Modules.Employees.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Modules.Items.Dye;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Park;
@@ -92,7 +93,8 @@ namespace Quatatia.Tests.Jobs
             var own = _game.Get<IInstanceManager>().Own;
             var input = _game.Get<IInputManager>();
             var tree = own.EntityManager.GetEntities().First(e => e.HasModule<MaterialSupplierDataProvider>()).GetModule<WorkingPlaceAssignmentModule>();
-            var employee = Employee("emp_3");
+            // One of the two with a home, standing where a path leads to the tree (a walk cut short may leave one off the paths).
+            var employee = new[] { "emp_3", "emp_4" }.Select(Employee).First(e => own.PathNetwork.FindPath(e.Owner.Spatial.Cell, tree.GetWorkingCell(e.Owner.Spatial.Cell), tree.AllowedPathGroups).Count > 0);
             var start = employee.Owner.Spatial.Cell;
 
             input.InjectEntitySelected(employee.Owner);
@@ -102,7 +104,7 @@ namespace Quatatia.Tests.Jobs
             {
                 input.StopInputMode(InputModeStop.Cancel);
             }
-            Assert.True(employee.WalkingToAssignment, "job check " + tree.CouldAccept(employee).InternalType + ", validator " + employee.Owner.GetModules<IEmployeeAssignmentValidator>().Single().MayAssignTo(tree).InternalType + " path " + own.PathNetwork.FindPath(employee.Owner.Spatial.Cell, tree.GetWorkingCell(employee.Owner.Spatial.Cell), tree.AllowedPathGroups).Count + " at " + employee.Owner.Spatial.Cell.X + "," + employee.Owner.Spatial.Cell.Y + " " + employee.WalkingToAssignment + employee.IsAssigned);
+            Assert.True(employee.WalkingToAssignment);
             _game.RunUntil(() => (string)ServerEmployee(employee)["working_place_id"] == tree.WorkingPlaceId);
             Assert.Same(tree, employee.CurrentAssignment);
             Assert.NotEqual(start, employee.Owner.Spatial.Cell);
@@ -175,6 +177,43 @@ namespace Quatatia.Tests.Jobs
             {
                 menu.CloseContextMenu();
             }
+        }
+
+        // Jobs 25 and 27: the fur cloth dropped on a tapped employee's clothing slot goes into it and the
+        // red dye dropped on that slot colours it; the employee keeps its (rebuilt) look; the server holds the cloth
+        // and the slot's colour. The slot's remove button puts the cloth back into the warehouse.
+        [Fact]
+        public void AClothOnATappedEmployeeIsDyedAndPutBack()
+        {
+            var employee = Employee("emp_4");
+            var warehouse = _game.Get<IProductManager>().GetWarehouse();
+            _game.Get<IInputManager>().InjectEntitySelected(employee.Owner);
+            var menu = UnityEngine.Object.FindObjectOfType<EmployeeContextMenu>();
+            try
+            {
+                var slot = employee.Data.Inventory.Slots.Single(s => s.Categories.Contains(ProductCategory.Clothing));
+                menu.Inventory.AssignEquipmentToSlot(slot, warehouse.Products.First(p => p.ProductTemplate.Id == "product_cloth_fur"));
+                _game.RunUntil(() => (string)ServerSlot(employee, "emp_4_slot_5")["Equipment"]?["equipment_id"] == "product_cloth_fur");
+                menu.Inventory.AssignDyeToSlot(slot, warehouse.Products.First(p => p.ProductTemplate.Id == "product_dye_red"));
+                _game.RunUntil(() => (string)ServerSlot(employee, "emp_4_slot_5")["dye_color"] == "Red");
+                Assert.Equal(DyeColor.Red, slot.DyeColor);
+                Assert.Equal(0, _game.Server.State.ProductCount("product_dye_red"));
+                Assert.NotNull(((MeshRenderModule)employee.Owner.Renderer).PrefabInstance);
+
+                var view = menu.Inventory.ClothingSlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot == slot);
+                menu.Inventory.OnRemoveEquipment(view.gameObject);
+                _game.RunUntil(() => ServerSlot(employee, "emp_4_slot_5")["Equipment"] == null);
+                Assert.Equal(1, _game.Server.State.ProductCount("product_cloth_fur"));
+            }
+            finally
+            {
+                menu.CloseContextMenu();
+            }
+        }
+
+        private System.Text.Json.Nodes.JsonNode ServerSlot(EmployeeDataProvider employee, string id)
+        {
+            return ServerEmployee(employee)["inventory"]["Slots"].AsArray().First(s => (string)s["_id"] == id);
         }
 
         // Job 28: a tap on the empty hut (through the input manager) says it is empty and its OK closes the popup;
