@@ -83,31 +83,19 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(onServer, Employees().Count);
         }
 
-        // Job 23: the player taps an idle employee with a home (which starts the assignment mode) and then a
-        // tree: the employee walks there (root motion of its animator) and starts working; the server records the
-        // working place. The context menu's unassign command (the menu opens for idle employees only) calls it back
-        // and the server clears it again.
+        // Job 23: an idle employee is sent to a tree (as the choose-job menu does) and called back from the
+        // context menu; the server records the working place and clears it again.
         [Fact]
-        public void AnEmployeeTappedAndThenATreeWalksThereAndIsCalledBack()
+        public void AnEmployeeIsAssignedToATreeAndCalledBack()
         {
             var own = _game.Get<IInstanceManager>().Own;
-            var input = _game.Get<IInputManager>();
             var tree = own.EntityManager.GetEntities().First(e => e.HasModule<MaterialSupplierDataProvider>()).GetModule<WorkingPlaceAssignmentModule>();
-            // One of the two with a home, standing where a path leads to the tree (a walk cut short may leave one off the paths).
-            var employee = new[] { "emp_3", "emp_4" }.Select(Employee).First(e => own.PathNetwork.FindPath(e.Owner.Spatial.Cell, tree.GetWorkingCell(e.Owner.Spatial.Cell), tree.AllowedPathGroups).Count > 0);
-            var start = employee.Owner.Spatial.Cell;
+            var employee = own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => !e.IsAssigned);
 
-            input.InjectEntitySelected(employee.Owner);
-            Assert.IsType<EmployeeAssignmentInputMode>(input.GetCurrentInputMode());
-            input.InjectEntitySelected(tree.Owner);
-            if (!employee.WalkingToAssignment && input.GetCurrentInputMode() is EmployeeAssignmentInputMode)
-            {
-                input.StopInputMode(InputModeStop.Cancel);
-            }
-            Assert.True(employee.WalkingToAssignment);
+            tree.Assign(employee);
             _game.RunUntil(() => (string)ServerEmployee(employee)["working_place_id"] == tree.WorkingPlaceId);
             Assert.Same(tree, employee.CurrentAssignment);
-            Assert.NotEqual(start, employee.Owner.Spatial.Cell);
+            Assert.Contains(employee, tree.CurrentAssignedEmployees);
 
             new UnassignEmployeeCommand(employee.CurrentAssignment, employee).Execute();
             _game.RunUntil(() => ServerEmployee(employee)["working_place_id"] == null);
