@@ -296,7 +296,9 @@ namespace Quatatia.Player
                 }
                 else if (name != "object")
                 {
-                    prefab.AddComponent<HumanActorController>().GetComponent<Animator>().runtimeAnimatorController = new AnimatorOverrideController(new RuntimeAnimatorController());
+                    var animator = prefab.AddComponent<HumanActorController>().GetComponent<Animator>();
+                    animator.runtimeAnimatorController = new AnimatorOverrideController(WorkerController());
+                    animator.applyRootMotion = true;
                     prefab.AddComponent<AudioSource>();
                     var body = PrefabPart<SkinnedMeshRenderer>(prefab.transform, path + "/body");
                     body.sharedMaterial = new Material(Shader.Find("Standard"));
@@ -308,6 +310,27 @@ namespace Quatatia.Player
                 }
             }
             return prefab;
+        }
+
+        // A worker's animator controller (placeholder art): it stands (Idle), turns on the spot (StandTurn), walks 1 m/s
+        // bending up to 180 degrees/s by its Direction (Walk), turns around on the way (TurnAround).
+        private static UnityEditor.Animations.AnimatorController WorkerController()
+        {
+            var controller = new UnityEditor.Animations.AnimatorController();
+            var states = controller.layers[0].stateMachine;
+            var walkTree = new UnityEditor.Animations.BlendTree { blendParameter = "Direction" };
+            for (int side = -1; side <= 1; side++)
+                walkTree.AddChild(new AnimationClip { averageSpeed = Vector3.forward, averageAngularSpeed = 180f * side }, side);
+            UnityEditor.Animations.AnimatorState idle = states.AddState("Idle"), walk = states.AddState("Walk"), standTurn = states.AddState("StandTurn"), turnAround = states.AddState("TurnAround");
+            walk.motion = walkTree;
+            turnAround.motion = new AnimationClip { averageAngularSpeed = 180f };
+            idle.AddTransition(walk).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, "Walk");
+            idle.AddTransition(standTurn).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, "StandTurn");
+            walk.AddTransition(idle).AddCondition(UnityEditor.Animations.AnimatorConditionMode.IfNot, 0f, "Walk");
+            walk.AddTransition(turnAround).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, "TurnAround");
+            standTurn.AddTransition(idle).hasExitTime = true;
+            turnAround.AddTransition(walk).hasExitTime = true;
+            return controller;
         }
 
         // One pin prefab per base type: the object placed over its entity, and in it the pin that pops in and out.
@@ -398,6 +421,8 @@ namespace Quatatia.Player
             Resources.Load<GalsaNia.Quatatia.Modules.Upgrade.UpgradeWindow>("Prefabs/UI/Windows/UpgradeWindow").UpgradeView.SwipeListConfig.ItemsPerPage = 3;
             // The living place's context menu shows its upgrade view only when asked to.
             Resources.Load<GalsaNia.Quatatia.Modules.Family.LivingPlaceContextMenu>("Prefabs/UI/ContextMenus/LivingPlaceContextMenu").UpgradeView.gameObject.SetActive(false);
+            // The skill popup's swiped list shows a page of a few skills.
+            Resources.Load<GalsaNia.Quatatia.Modules.Employees.Skills.Scripts.ChooseSkillNotification>("Prefabs/UI/Notifications/ChooseSkillNotification").SwipeListConfig.ItemsPerPage = 4;
         }
 
         // How deep the references of a scene object or prefab are followed.

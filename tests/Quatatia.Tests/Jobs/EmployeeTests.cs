@@ -9,6 +9,7 @@ using GalsaNia.Assets.Quatatia.Modules.Family.Scripts;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;
 using GalsaNia.Quatatia.Modules.Employees.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Modules.Items.Dye;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Park;
@@ -17,6 +18,9 @@ using GalsaNia.Quatatia.Modules.EvoLevel;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
 using GalsaNia.Quatatia.Modules.Employees.Commands;
+using GalsaNia.Quatatia.Modules.Employees.Lifespan;
+using GalsaNia.Quatatia.Modules.Employees.Skills.Scripts;
+using GalsaNia.Quatatia.Park.Simulation;
 using Quatatia.Tests.Support;
 using Xunit;
 
@@ -109,6 +113,40 @@ namespace Quatatia.Tests.Jobs
             Assert.Empty(tree.CurrentAssignedEmployees);
         }
 
+        // Job 24: the player taps an employee with skill points and opens its skill popup from the context menu; one
+        // improvement more than its points is refused; the confirm button sends the skill to the server.
+        [Fact]
+        public void ASkillPointIsSpentInTheSkillPopupOfATappedEmployee()
+        {
+            var employee = Employee("emp_4");
+            ulong points = employee.Data.Experience.Points;
+            _game.Get<IInputManager>().InjectEntitySelected(employee.Owner);
+            var menu = UnityEngine.Object.FindObjectOfType<EmployeeContextMenu>();
+            try
+            {
+                var popup = Acts.Popups(_game, menu.ShowSkillPopup, p => p.PopupType == typeof(ChooseSkillNotification)).Single();
+                var notification = UnityEngine.Object.FindObjectOfType<ChooseSkillNotification>();
+                _game.RunUntil(() => notification.GetComponentsInChildren<SkillViewModel>().Any(s => s.Skill != null));
+                var skill = notification.GetComponentsInChildren<SkillViewModel>().First(s => s.Skill != null);
+
+                for (ulong point = 0; point <= points; point++)
+                {
+                    notification.ImproveSkill(skill.gameObject);
+                }
+                Assert.Equal(points, notification.UsedPointsAmount);
+                Acts.Press(_game, popup);
+                _game.RunUntil(() => (int?)ServerEmployee(employee)["skills"]?.AsArray().FirstOrDefault()?["level"] == (int)points);
+                Assert.Equal("skill_construct", (string)ServerEmployee(employee)["skills"][0]["skill_id"]);
+                Assert.Equal(0, (int)ServerEmployee(employee)["experience"]["points"]);
+                Assert.Equal(points, (ulong)employee.Data.Skills.Single().Level);
+                Assert.Equal(0ul, employee.Data.Experience.Points);
+            }
+            finally
+            {
+                menu.CloseContextMenu();
+            }
+        }
+
         // Job 25: the player taps an employee; in its context menu's inventory the axe dropped from the warehouse
         // goes into the free slot and the slot's remove button puts it back, in the game and on the server.
         [Fact]
@@ -139,6 +177,43 @@ namespace Quatatia.Tests.Jobs
             }
         }
 
+        // Jobs 25 and 27: the fur cloth dropped on a tapped employee's clothing slot goes into it and the
+        // red dye dropped on that slot colours it; the employee keeps its (rebuilt) look; the server holds the cloth
+        // and the slot's colour. The slot's remove button puts the cloth back into the warehouse.
+        [Fact]
+        public void AClothOnATappedEmployeeIsDyedAndPutBack()
+        {
+            var employee = Employee("emp_4");
+            var warehouse = _game.Get<IProductManager>().GetWarehouse();
+            _game.Get<IInputManager>().InjectEntitySelected(employee.Owner);
+            var menu = UnityEngine.Object.FindObjectOfType<EmployeeContextMenu>();
+            try
+            {
+                var slot = employee.Data.Inventory.Slots.Single(s => s.Categories.Contains(ProductCategory.Clothing));
+                menu.Inventory.AssignEquipmentToSlot(slot, warehouse.Products.First(p => p.ProductTemplate.Id == "product_cloth_fur"));
+                _game.RunUntil(() => (string)ServerSlot(employee, "emp_4_slot_5")["Equipment"]?["equipment_id"] == "product_cloth_fur");
+                menu.Inventory.AssignDyeToSlot(slot, warehouse.Products.First(p => p.ProductTemplate.Id == "product_dye_red"));
+                _game.RunUntil(() => (string)ServerSlot(employee, "emp_4_slot_5")["dye_color"] == "Red");
+                Assert.Equal(DyeColor.Red, slot.DyeColor);
+                Assert.Equal(0, _game.Server.State.ProductCount("product_dye_red"));
+                Assert.NotNull(((MeshRenderModule)employee.Owner.Renderer).PrefabInstance);
+
+                var view = menu.Inventory.ClothingSlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot == slot);
+                menu.Inventory.OnRemoveEquipment(view.gameObject);
+                _game.RunUntil(() => ServerSlot(employee, "emp_4_slot_5")["Equipment"] == null);
+                Assert.Equal(1, _game.Server.State.ProductCount("product_cloth_fur"));
+            }
+            finally
+            {
+                menu.CloseContextMenu();
+            }
+        }
+
+        private System.Text.Json.Nodes.JsonNode ServerSlot(EmployeeDataProvider employee, string id)
+        {
+            return ServerEmployee(employee)["inventory"]["Slots"].AsArray().First(s => (string)s["_id"] == id);
+        }
+
         // Job 28: a tap on the empty hut (through the input manager) says it is empty and its OK closes the popup;
         // then the energy widget's love spell joins the two singles tapped into a couple living in the hut, in the
         // game and on the server.
@@ -164,6 +239,58 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal("b_hut_1", (string)Employee("emp_2").Data.LivingPlaceId);
             Acts.Press(_game, partners);
             widget.ChangeSpell(SpellType.Default);
+        }
+
+        // Job 29: an employee (a newcomer, so the park's others stay) whose life span is over is mourned with the
+        // next simulation step; the death popup's OK removes it in the game and the server drops it.
+        [Fact]
+        public void AnEmployeeWhoseLifeEndedIsMournedAndRemovedOnBothSides()
+        {
+            var manager = _game.Get<IEmployeeManager>();
+            var employee = NewEmployee();
+            employee.Data.Age = employee.Data.LifeSpan;
+            ServerEmployee(employee)["age"] = (long)ServerEmployee(employee)["life_span"];
+
+            var popup = Acts.Popups(_game, PlayOneSimulationStep, p => p.PopupType == typeof(EmployeeDeathNotification)).First();
+            Acts.Press(_game, popup);
+
+            Assert.DoesNotContain(manager.GetEmployees(), e => e.Id == employee.Id);
+            _game.RunUntil(() => Employees().All(e => (string)e["_id"] != employee.Id));
+            Acts.CloseAllPopups(_game);
+        }
+
+        // An outsider (one that came in job 22, else one that comes now) for a test that must not touch the park's own
+        // employees.
+        private EmployeeDataProvider NewEmployee()
+        {
+            int onServer = Employees().Count;
+            if (onServer > 4)
+            {
+                return Employee((string)Employees().Last()["_id"]);
+            }
+            _game.Get<IInstanceManager>().Own.ParkManager.ParkData.MaySpawnExternalStoniesCounter++;
+            Acts.Popups(_game, () => _game.RunUntil(() => Employees().Count == onServer + 1), p => p.PopupType == typeof(NewEmployeeNotification));
+            Acts.CloseAllPopups(_game);
+            return Employee((string)Employees().Last()["_id"]);
+        }
+
+        // Plays on (a second a frame) until the park's next simulation step has gone out and its answer is back.
+        private void PlayOneSimulationStep()
+        {
+            var bus = _game.Get<IMessageBus>();
+            var answered = false;
+            var answer = bus.Subscribe<ParkBackendSimulationMessage>(m => answered = true);
+            var frameTime = UnityEngine.Engine.FrameTime;
+            UnityEngine.Engine.FrameTime = 1f;
+            try
+            {
+                _game.RunUntil(() => answered);
+            }
+            finally
+            {
+                UnityEngine.Engine.FrameTime = frameTime;
+                bus.Unsubscribe(answer);
+            }
         }
 
         private System.Text.Json.Nodes.JsonArray ServerCouple()
