@@ -251,7 +251,7 @@ namespace Quatatia.Tests.Jobs
             employee.Data.Age = employee.Data.LifeSpan;
             ServerEmployee(employee)["age"] = (long)ServerEmployee(employee)["life_span"];
 
-            var popup = Acts.Popups(_game, PlayOneSimulationStep, p => p.PopupType == typeof(EmployeeDeathNotification)).First();
+            var popup = Acts.Popups(_game, _game.PlayOneSimulationStep, p => p.PopupType == typeof(EmployeeDeathNotification)).First();
             Acts.Press(_game, popup);
 
             Assert.DoesNotContain(manager.GetEmployees(), e => e.Id == employee.Id);
@@ -272,25 +272,6 @@ namespace Quatatia.Tests.Jobs
             Acts.Popups(_game, () => _game.RunUntil(() => Employees().Count == onServer + 1), p => p.PopupType == typeof(NewEmployeeNotification));
             Acts.CloseAllPopups(_game);
             return Employee((string)Employees().Last()["_id"]);
-        }
-
-        // Plays on (a second a frame) until the park's next simulation step has gone out and its answer is back.
-        private void PlayOneSimulationStep()
-        {
-            var bus = _game.Get<IMessageBus>();
-            var answered = false;
-            var answer = bus.Subscribe<ParkBackendSimulationMessage>(m => answered = true);
-            var frameTime = UnityEngine.Engine.FrameTime;
-            UnityEngine.Engine.FrameTime = 1f;
-            try
-            {
-                _game.RunUntil(() => answered);
-            }
-            finally
-            {
-                UnityEngine.Engine.FrameTime = frameTime;
-                bus.Unsubscribe(answer);
-            }
         }
 
         private System.Text.Json.Nodes.JsonArray ServerCouple()

@@ -32,25 +32,6 @@ namespace Quatatia.Tests.Jobs
             return _game.Get<IProductManager>().GetProductCount(productId);
         }
 
-        // Plays on (a second a frame) until the park's next simulation step is answered.
-        private void PlayOneSimulationStep()
-        {
-            var bus = _game.Get<IMessageBus>();
-            var answered = false;
-            var answer = bus.Subscribe<ParkBackendSimulationMessage>(m => answered = true);
-            var frameTime = Engine.FrameTime;
-            Engine.FrameTime = 1f;
-            try
-            {
-                _game.RunUntil(() => answered);
-            }
-            finally
-            {
-                Engine.FrameTime = frameTime;
-                bus.Unsubscribe(answer);
-            }
-        }
-
         // Job 45: once the day's gift is due, the next simulation step brings it: the server grants it and
         // names it, the game shows the daily gifts popup and grants the same rewards in the warehouse.
         [Fact]
@@ -60,7 +41,7 @@ namespace Quatatia.Tests.Jobs
             state.User["next_daily_gift"] = Quatatia.Server.GameState.Now - 1;
             int berries = Count("product_berries"), serverBerries = state.ProductCount("product_berries");
 
-            var popups = Acts.Popups(_game, PlayOneSimulationStep, p => p.PopupType == typeof(DailyGiftsNotification));
+            var popups = Acts.Popups(_game, _game.PlayOneSimulationStep, p => p.PopupType == typeof(DailyGiftsNotification));
             Acts.CloseAllPopups(_game);
 
             var granted = ((DailyGiftsNotificationData)popups.Single().Data).Granted.Single();
@@ -102,7 +83,7 @@ namespace Quatatia.Tests.Jobs
             state.User["daily_gifts_received"] = 1;
             int premium = state.ProductCount("product_currency_premium");
 
-            var offer = Acts.Popups(_game, PlayOneSimulationStep, p => p.Sender is MultiplyRewardRequest).Single();
+            var offer = Acts.Popups(_game, _game.PlayOneSimulationStep, p => p.Sender is MultiplyRewardRequest).Single();
             int berries = Count("product_berries"), serverBerries = state.ProductCount("product_berries");
             Acts.Press(_game, offer);
 

@@ -39,26 +39,6 @@ namespace Quatatia.Tests.Jobs
                 .Single(t => (string)t["story_task_id"] == id).AsObject();
         }
 
-        // Plays on (a second a frame) until the park's next simulation step has gone out and the
-        // server's answer is back.
-        private void PlayOneSimulationStep()
-        {
-            var bus = _game.Get<IMessageBus>();
-            var answered = false;
-            var answer = bus.Subscribe<ParkBackendSimulationMessage>(m => answered = true);
-            var frameTime = Engine.FrameTime;
-            Engine.FrameTime = 1f;
-            try
-            {
-                _game.RunUntil(() => answered);
-            }
-            finally
-            {
-                Engine.FrameTime = frameTime;
-                bus.Unsubscribe(answer);
-            }
-        }
-
         // Job 42: a quest of an epoch is done once its goal is met (two flints collected); the server
         // records it and its reward arrives in the warehouse on both sides.
         [Fact]
@@ -108,11 +88,11 @@ namespace Quatatia.Tests.Jobs
             var state = _game.Server.State;
             state.Park["last_sim_update"] = 0;
 
-            PlayOneSimulationStep();
+            _game.PlayOneSimulationStep();
             // An answer to a step sent before the reset may come first: then the next step is the test's.
             if (state.Park["last_sim_update"].ToJsonString() == "0")
             {
-                PlayOneSimulationStep();
+                _game.PlayOneSimulationStep();
             }
 
             Assert.True(long.Parse(state.Park["last_sim_update"].ToJsonString()) >= DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60);
@@ -128,7 +108,7 @@ namespace Quatatia.Tests.Jobs
             state.User["time_challenges"].AsArray().Add(JsonNode.Parse("{\"template_id\":\"tc_gift\",\"state\":0,\"time_left\":3600,\"user_notified\":false}"));
             int berries = Count("product_berries"), serverBerries = state.ProductCount("product_berries");
 
-            var popup = Acts.Popups(_game, PlayOneSimulationStep, p => p.PopupType == typeof(TimedGiftChallengeInfoNotification)).Single();
+            var popup = Acts.Popups(_game, _game.PlayOneSimulationStep, p => p.PopupType == typeof(TimedGiftChallengeInfoNotification)).Single();
             _game.RunUntil(() => (bool)serverEvent()["user_notified"] && Count("product_berries") == berries + 5);
             Assert.Equal(serverBerries + 5, state.ProductCount("product_berries"));
 

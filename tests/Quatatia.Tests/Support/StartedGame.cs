@@ -55,6 +55,25 @@ namespace Quatatia.Tests.Support
             Assert.True(done, "timed out\n" + RecentLog());
         }
 
+        // Plays on (a second a frame) until the park's next simulation step has gone out and its answer is back.
+        public void PlayOneSimulationStep()
+        {
+            var bus = Get<GalsaNia.Core.Messages.IMessageBus>();
+            var answered = false;
+            var answer = bus.Subscribe<GalsaNia.Quatatia.Park.Simulation.ParkBackendSimulationMessage>(m => answered = true);
+            var frameTime = Engine.FrameTime;
+            Engine.FrameTime = 1f;
+            try
+            {
+                RunUntil(() => answered);
+            }
+            finally
+            {
+                Engine.FrameTime = frameTime;
+                bus.Unsubscribe(answer);
+            }
+        }
+
         private string RecentLog()
         {
             return string.Join("\n", Log.Skip(Math.Max(0, Log.Count - 60)));
