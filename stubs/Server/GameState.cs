@@ -355,9 +355,9 @@ namespace Quatatia.Server
                     data = new JsonObject { ["result"] = PaymentFault, ["error_reason"] = FailureBalance, ["exception"] = "premium balance too low" };
                     return true;
                 }
+                AddProduct(PremiumProduct, -price);
                 JsonNode ignored;
                 Apply(name, action, out ignored);
-                AddProduct(PremiumProduct, -price);
                 data = new JsonObject { ["result"] = 0 };
                 return true;
             }
