@@ -402,6 +402,11 @@ namespace Quatatia.Player
                     }
                 }
             }
+            // The popups whose prefabs are saved active: a copy wakes at once, before its data comes.
+            foreach (var popup in new[] { "PaintingPartNotification", "ChamberDecoNotification" })
+            {
+                Resources.Load<GameObject>("Prefabs/UI/Notifications/" + popup).SetActive(true);
+            }
             // The swipe lists of the production and research windows show a few items a page.
             foreach (var window in new[] { "ProductionWindow", "ResearchWindow" })
             {

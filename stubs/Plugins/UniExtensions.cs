@@ -25,11 +25,17 @@ namespace UnityEngine
 {
     public static class UnityExtensionMethods
     {
+        // The children leave the parent at once (its callers fill it afresh or look for the next child in it
+        // right away); the objects themselves go at the end of the frame.
         public static void DestroyChildren(this Transform transform)
         {
             var children = new List<GameObject>();
             foreach (Transform child in transform) children.Add(child.gameObject);
-            foreach (var child in children) Object.Destroy(child);
+            foreach (var child in children)
+            {
+                child.transform.SetParent(null, false);
+                Object.Destroy(child);
+            }
         }
 
         public static void SetActiveWithCheck(this GameObject gameObject, bool active)

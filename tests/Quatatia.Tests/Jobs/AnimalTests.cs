@@ -7,6 +7,8 @@ using GalsaNia.Quatatia.Modules.Animals.Park;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Modules.Animals.Feed;
+using GalsaNia.Quatatia.Modules.Enclosures;
+using GalsaNia.Quatatia.Modules.Pets;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Park;
 using Quatatia.Tests.Support;
@@ -47,6 +49,23 @@ namespace Quatatia.Tests.Jobs
             Assert.False(building.GetModule<EventBuildingModule>().Collectable);
         }
 
+        // Job 34: once the pet's sparkle shows its reward is due, the player taps it: the berries reach the warehouse
+        // in the game and on the server; the next tap shows the pet's info.
+        [Fact]
+        public void APetsRewardIsCollectedThroughItsSparkleAndTheNextTapShowsItsInfo()
+        {
+            var server = _game.Server.State;
+            var pet = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Single(e => e.HasModule<PetsDataProvider>() && e.GetModule<PetsDataProvider>().Data.id.Value == "pets_1");
+            int berries = server.ProductCount("product_berries"), ownBerries = _game.Get<IProductManager>().GetProductCount("product_berries");
+            _game.RunUntil(() => ((MeshRenderModule)pet.Renderer).PrefabInstance.GetComponentInChildren<UnityEngine.ParticleSystem>() != null);
+
+            _game.Get<IInputManager>().InjectEntitySelected(pet);
+            _game.RunUntil(() => server.ProductCount("product_berries") == berries + 2);
+            Assert.Equal(ownBerries + 2, _game.Get<IProductManager>().GetProductCount("product_berries"));
+            _game.Get<IInputManager>().InjectEntitySelected(pet);
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PetsIngameInfo>() != null);
+        }
+
         // Job 31: once the hungry animal's collect time has passed, its finish pin shows; the player taps it and the
         // animal's products reach the warehouse in the game and on the server.
         [Fact]
@@ -65,6 +84,25 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => server.ProductCount("product_fur") == fur + 2);
             Assert.Equal(ownFur + 2, _game.Get<IProductManager>().GetProductCount("product_fur"));
             Assert.Null(animal.Data.CompletionTime);
+        }
+
+        // Job 30: once the wild animal's tame time has passed, the player taps its finish pin: it is tamed and the
+        // enclosure assignment starts; the tap on the enclosure puts it in, in the game and on the server.
+        [Fact]
+        public void AWildAnimalIsTamedFromItsFinishPinAndPutInTheEnclosure()
+        {
+            var server = _game.Server.State;
+            var animal = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<AnimalDataProvider>()).First(a => a != null && a.Id == "animal_1");
+            var enclosure = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<EnclosureDataProvider>());
+            animal.Data.CurrentJob = AnimalJob.Tame;
+            animal.Data.CompletionTime = EpochTime.FromDelta(-1);
+            System.Func<Pin> pin = () => UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.Config != null && p.Config.PinProvider == animal.Owner.GetModule<PinModule>() && p.PinType.StartsWith("icon_finish"));
+            _game.RunUntil(() => pin() != null);
+
+            pin().OnClick();
+            _game.Get<IInputManager>().InjectEntitySelected(enclosure);
+            _game.RunUntil(() => (server.Park["enclosures"][0]["animals"] as System.Text.Json.Nodes.JsonArray ?? new System.Text.Json.Nodes.JsonArray()).Any(a => (string)a["_id"] == "animal_1" && (bool)a["in_enclosure"]));
+            Assert.True(animal.Data.InEnclosure);
         }
 
         // Job 33: the products of the animal food category are the food an animal's feed types name; other

@@ -76,7 +76,7 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 37: the stored decoration's tile collects its due reward: the wood reaches the warehouse and the
-        // decoration's use counts, in the game and on the server.
+        // decoration's use counts, in the game and on the server; then the player deletes it from its popup.
         [Fact]
         public void AStoredDecorationsRewardIsCollectedFromItsTile()
         {
@@ -90,16 +90,26 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(ownWood + 2, _game.Get<IProductManager>().GetProductCount("product_wood"));
             Assert.Equal(1, (int)Chamber("chamber_deco")["decorations"][0]["times_used"]);
             Assert.Equal(1, ((VODecoStorageChamber)Cave().Owner.GetModule<DecoStorageChamberModule>().Data).Decorations.Single().times_used);
+
+            // Not due any more, its tile opens its popup, whose remove button asks before the decoration goes.
+            Acts.Popups(_game, () => window.OnDecoClicked(Object.FindObjectsOfType<ChamberDecoViewModel>().Single(t => t.Data != null && t.Data.Count > 0)), p => p.PopupType == typeof(ChamberDecoNotification));
+            _game.RunUntil(() => Object.FindObjectOfType<ChamberDecoNotification>() != null);
+            Acts.Press(_game, Acts.Popups(_game, Object.FindObjectOfType<ChamberDecoNotification>().OnRemoveClicked, p => p.Sender is DecoStorageChamberModule).Single());
+            _game.RunUntil(() => Chamber("chamber_deco")["decorations"].AsArray().Count == 0);
+            Assert.Empty(((VODecoStorageChamber)Cave().Owner.GetModule<DecoStorageChamberModule>().Data).Decorations);
             _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(DecoStorageChamberWindow), NavigateAction.Close));
         }
 
         // Job 38: in the paintings chamber the player buys a missing part of the painting for premium: the part is
-        // added in the window and on the server.
+        // added in the window and on the server; a received box's part is recycled from its popup.
         [Fact]
         public void APaintingPartIsBoughtInThePaintingsChamber()
         {
             var server = _game.Server.State;
             int premium = server.ProductCount("product_currency_premium");
+            // A painting box received as a reward waits in the chamber.
+            _game.Get<IRewardManager>().GrantRewards(new List<VOReward> { new VOReward { Type = RewardType.PaintingBox, Params = new Dictionary<string, string> { { "painting_box_id", "product_box_hunt" }, { "amount", "1" } } } });
+            _game.RunUntil(() => Chamber("chamber_paintings")["boxes"].AsArray().Count == 1);
             var window = CaveMoreTests.OpenChamber<PaintingsChamberWindow>(_game, "chamber_paintings");
             System.Func<PaintingPartViewModel> part = () => Object.FindObjectsOfType<PaintingPartViewModel>().First(p => p.Data != null && p.Data.PartId == "part_hunt_2");
 
@@ -107,6 +117,14 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => Chamber("chamber_paintings")["paintings"][0]["parts_collected"].AsArray().Any(p => (string)p == "part_hunt_2"));
             Assert.Equal(premium - 5, server.ProductCount("product_currency_premium"));
             Assert.True(part().Data.AlreadyAdded);
+
+            // The box received shows in the warehouse; its tile's popup recycles its part.
+            _game.RunUntil(() => Object.FindObjectsOfType<PaintingBoxViewModel>().Any(b => b.Data != null));
+            var box = Object.FindObjectsOfType<PaintingBoxViewModel>().First(b => b.Data != null);
+            Acts.Popups(_game, () => Object.FindObjectOfType<BoxesWarehouseViewModel>().OnPaintingBoxClicked(box.gameObject), p => p.PopupType == typeof(PaintingPartNotification));
+            _game.RunUntil(() => Object.FindObjectOfType<PaintingPartNotification>() != null);
+            Object.FindObjectOfType<PaintingPartNotification>().OnRecyclePaintingPart();
+            _game.RunUntil(() => Chamber("chamber_paintings")["boxes"].AsArray().Count == 0);
             window.OnBackButtonClicked();
             _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(ContainerWindow), NavigateAction.Close));
         }
