@@ -84,6 +84,8 @@ namespace UnityEngine
 		public static void SendApplicationFocus(bool hasFocus) { SendToAll("OnApplicationFocus", hasFocus); }
 		public static void SendApplicationPause(bool paused) { SendToAll("OnApplicationPause", paused); }
 		public static void PressKey(KeyCode key) { Input.Press(key); }
+		// Real time that passes while no frame runs (the device asleep, the player away).
+		public static void PassRealTime(float seconds) { Time._realTimePassed += seconds; }
 
 		private static void SendToAll(string message, bool value)
 		{

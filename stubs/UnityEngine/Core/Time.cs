@@ -9,6 +9,7 @@ namespace UnityEngine
 		private static readonly Stopwatch _clock = Stopwatch.StartNew();
 		private static float _time, _deltaTime, _unscaledTime, _unscaledDeltaTime;
 		private static int _frameCount;
+		internal static double _realTimePassed;
 		internal static float _fixedTime;
 		internal static bool _inFixedStep;
 
@@ -20,7 +21,7 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get { return _frameCount; } }
-		public static float realtimeSinceStartup { get { return (float)_clock.Elapsed.TotalSeconds; } }
+		public static float realtimeSinceStartup { get { return (float)(_clock.Elapsed.TotalSeconds + _realTimePassed); } }
 
 		internal static void BeginFrame(float frameTime)
 		{

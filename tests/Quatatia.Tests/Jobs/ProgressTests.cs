@@ -9,9 +9,12 @@ using GalsaNia.Quatatia.Modules.StoryTasks;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.StoryTasks.Scripts;
 using GalsaNia.Quatatia.Modules.Unlocking;
+using GalsaNia.Quatatia.Modules.Windows.Scripts;
+using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.WebServices.Batches;
+using Quatatia.Player;
 using Quatatia.Tests.Support;
 using UnityEngine;
 using Xunit;
@@ -155,6 +158,31 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(new object[] { "focusChangedBackground", "focusChangedForeground" }, sent().Select(d => d["command_name"]));
             Assert.Equal(sent()[0]["timestamp"], sent()[1]["timestamp"]);
             _game.RunUntil(() => sent().Count == 0);
+        }
+
+        // Job 47: back after more than half an hour away, the game starts afresh: the loading screen shows, the user
+        // and the park come again from the server with what changed there meanwhile, and the player starts the game
+        // with the loading screen's button as at the first start.
+        [Fact]
+        public void AfterALongAbsenceTheGameStartsAfreshFromTheServer()
+        {
+            var bus = _game.Get<IMessageBus>();
+            var loaded = false;
+            var token = bus.Subscribe<CompleteParkHandledMessage>(m => loaded = true);
+            int wood = Count("product_wood");
+
+            Engine.SendApplicationFocus(false);
+            Engine.PassRealTime(31 * 60);
+            _game.Server.State.AddProduct("product_wood", 2);
+            Engine.SendApplicationFocus(true);
+
+            var loadingScreen = UnityEngine.Object.FindObjectOfType<LoadingScreen>();
+            _game.RunUntil(() => loaded && loadingScreen.SkipButton.gameObject.activeInHierarchy);
+            Host.Click(loadingScreen.SkipButton);
+            _game.RunUntil(() => !loadingScreen.gameObject.activeSelf);
+            bus.Unsubscribe(token);
+            Assert.Equal(wood + 2, Count("product_wood"));
+            Assert.Equal(_game.Server.State.ProductCount("product_wood"), Count("product_wood"));
         }
     }
 }

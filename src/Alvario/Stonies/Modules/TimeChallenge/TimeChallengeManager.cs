@@ -35,8 +35,6 @@ namespace Alvario.Stonies.Modules.TimeChallenge
             messageBus.Subscribe<UserDataReceivedMessage>(OnGetUser);
             messageBus.Subscribe<StoryTaskDoneMessage>(OnStoryTaskDone);
 
-            // Only this subscription is stored for cleanup; the three above it are not.
-            AddSubscribtionForCleanup(_bus.Subscribe<ParkBackendSimulationMessage>(OnBackendSimulation));
             _activeTimeChallenges = new List<BaseTimeChallenge>();
         }
 
@@ -223,6 +221,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
 
         protected override void InitializeSelf()
         {
+            AddSubscribtionForCleanup(_bus.Subscribe<ParkBackendSimulationMessage>(OnBackendSimulation));
             _service.GetTimeChallenges();
         }
         
