@@ -135,12 +135,16 @@ namespace Quatatia.Player
             return bootstrap;
         }
 
-        // A button of the HUD for each of the menu's handlers, named after it, that sounds "menu_open" when clicked.
+        // A button of the HUD for each of the menu's handlers, named after it, that sounds "menu_open" when clicked and
+        // is a tutorial's button of that id.
         private static void HudButtons(MenuButtons menu)
         {
             foreach (var handler in typeof(MenuButtons).GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
                 var button = (Button)Blank(menu.transform, handler.Name, typeof(Button), 2);
+                var tutorialButton = button.gameObject.AddComponent<GalsaNia.Quatatia.Modules.Tutorial.Scripts.TutorialButton>();
+                tutorialButton.Id = handler.Name;
+                tutorialButton.SubId = new GalsaNia.Quatatia.Modules.Tutorial.Scripts.PropertyReference();
                 var sound = button.gameObject.AddComponent<GalsaNia.Quatatia.Modules.Sound.Scripts.PlayUISound>();
                 sound.Sound = "menu_open";
                 button.onClick.AddListener(sound.PlaySound);

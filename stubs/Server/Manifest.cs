@@ -11,7 +11,7 @@ namespace Quatatia.Server
     /// component of its kind's prefab in the park's pack for each of its render states), gamecomponents (each prefab's
     /// visual element),
     /// extensions (the map area of each park extension), bodyparts (employee looks), tutorials
-    /// (each tutorial's type and steps) and avatars (the user's avatar ids).
+    /// (each tutorial's type and steps, each with the condition that fulfils it) and avatars (the user's avatar ids).
     /// </summary>
     public static class Manifest
     {
@@ -91,7 +91,10 @@ namespace Quatatia.Server
                 var element = new XElement("tutorial", new XAttribute("type", (string)tutorial["type"]));
                 foreach (JsonNode step in tutorial["steps"].AsArray())
                 {
-                    element.Add(new XElement("tutorialstep", new XElement("stepID", (string)step)));
+                    // A step's condition (its type, numbered after the step, and its params) fulfils it.
+                    element.Add(new XElement("tutorialstep", new XElement("stepID", (string)step["id"]),
+                        new XElement("condition", new XElement("type", (string)step["condition"]), new XElement("id", element.Elements().Count() + 1),
+                            step["params"].AsObject().Select(p => new XElement("param", new XAttribute("name", p.Key), new XAttribute("value", (string)p.Value))))));
                 }
                 tutorials.Add(element);
             }

@@ -30,13 +30,19 @@ namespace Quatatia.Tests.Support
         public readonly bool Started;
         public readonly List<string> Log = new List<string>();
 
-        public StartedGame()
+        public StartedGame() : this(null)
+        {
+        }
+
+        // A start-level test's own game: the server's data as the test changes it before the start.
+        internal StartedGame(Action<GameState> prepare)
         {
             Engine.Reset();
             PlayerPrefs.DeleteAll();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "Quatatia.Tests", Guid.NewGuid().ToString("N"));
             Application.logMessageReceived += OnLog;
             Server = new GameServer(GameServer.ReadPort(null), GameServer.DefaultDataFile);
+            prepare?.Invoke(Server.State);
             Server.Start();
             Started = Host.StartGame(TimeSpan.FromSeconds(60), Log.Add);
         }
