@@ -3,12 +3,17 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Alvario.Stonies.UI;
 using GalsaNia.Quatatia.Modules.Settings;
+using GalsaNia.Core.Game.Input;
 using GalsaNia.Core.Messages;
+using GalsaNia.GameCore.UI.TimeSkip;
+using GalsaNia.Quatatia.Modules.Decoration;
+using GalsaNia.Quatatia.Modules.Family;
 using GalsaNia.Quatatia.Modules.Gifts;
 using GalsaNia.Quatatia.Modules.Gifts.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Modules.Rewards.Commands;
+using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.User;
 using Quatatia.Tests.Support;
@@ -135,6 +140,31 @@ namespace Quatatia.Tests.Jobs
             var tomorrow = System.DateTime.Today.AddDays(1).AddHours(20);
             Assert.Contains(_game.Log.Skip(logged), line => line.StartsWith("[Log] Local notification 1 at " + tomorrow));
             Assert.DoesNotContain(_game.Log.Skip(logged), line => line.StartsWith("[Log] Local notification 2 "));
+        }
+
+        // Job 44: a tap on the time skip decoration shows its in-game info, whose use button lets the player tap the hut
+        // whose baby is on its way: the birth comes sooner and the decoration has a skip less, in the game and on the server.
+        [Fact]
+        public void ATimeSkipFromTheDecorationBringsTheTappedHutsBabyBirthSooner()
+        {
+            var entities = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities();
+            var deco = entities.Select(e => e.GetModule<TimeSkipDecoDataProvider>()).Single(d => d?.Id == "deco_2");
+            var hut = entities.Single(e => e.GetModule<ParkObjectDataProvider>()?.Id == "b_hut_2");
+            var input = _game.Get<IInputManager>();
+            var park = _game.Server.State.Park;
+            var family = park["buildings"].AsArray().Single(b => (string)b["_id"] == "b_hut_2")["family_info"];
+            long birth = hut.GetModule<LivingPlaceModule>().CompletionTime.ToLong(), serverBirth = (long)family["baby_completion_time"];
+            int used = deco.Data.times_used;
+
+            input.InjectEntitySelected(deco.Owner);
+            _game.RunUntil(() => Object.FindObjectOfType<TimeSkipDecoIngameInfo>() != null);
+            Object.FindObjectOfType<TimeSkipDecoIngameInfo>().UseTimeSkip();
+            input.InjectEntitySelected(hut);
+
+            _game.RunUntil(() => (long)family["baby_completion_time"] < serverBirth);
+            Assert.True(hut.GetModule<LivingPlaceModule>().CompletionTime.ToLong() < birth);
+            Assert.Equal(used + 1, deco.Data.times_used);
+            Assert.Equal(used + 1, (int)park["decoration"].AsArray().Single(d => (string)d["_id"] == "deco_2")["times_used"]);
         }
     }
 }
