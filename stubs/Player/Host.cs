@@ -406,6 +406,8 @@ namespace Quatatia.Player
                     }
                 }
             }
+            // A popup's close clip ends with its event to the popup.
+            Animator.BlankClipEvents = new[] { Tuple.Create("IsOpen", false, "OnCloseAnimFinished") };
             // The popups whose prefabs are saved active: a copy wakes at once, before its data comes.
             foreach (var popup in new[] { "PaintingPartNotification", "ChamberDecoNotification" })
             {
