@@ -100,16 +100,14 @@ namespace Quatatia.Tests.Jobs
         {
             var settings = _game.Get<ISettingsManager>().Settings;
             settings.PlayReminder24Enabled = true;
-            var pause = typeof(Bootstrap).GetMethod("OnApplicationPause", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            var bootstrap = Object.FindObjectsOfType<Bootstrap>().Single();
             int logged = _game.Log.Count;
             try
             {
-                pause.Invoke(bootstrap, new object[] { true });
+                Engine.SendApplicationPause(true);
             }
             finally
             {
-                pause.Invoke(bootstrap, new object[] { false });
+                Engine.SendApplicationPause(false);
                 settings.PlayReminder24Enabled = false;
             }
 
