@@ -270,7 +270,8 @@ namespace Quatatia.Player
         }
 
         // The park's entity visuals, which the content server's pack holds (its manifest names each kind's prefab):
-        // the placeholder prefab of each kind, by name; a worker's is named after its gender and life phase.
+        // the placeholder prefab of each kind, by name; a worker's is named after its gender and life phase; and
+        // the equipment a worker holds.
         private static void EntityPrefabs()
         {
             var names = new List<string> { "object", "animated", "worker" };
@@ -280,6 +281,8 @@ namespace Quatatia.Player
                 names.Add("femaleLifePhase" + phase);
             }
             names.ForEach(name => AssetBundle.Hold(EntityPrefab(name)));
+            // The weapon a hunter holds while hunting, named after its product.
+            AssetBundle.Hold(Resources.Load<GameObject>("Host/Entities/product_spear"));
         }
 
         // An entity's prefab: its model; an animated one with its animation controller and player; a worker also

@@ -47,11 +47,14 @@ namespace Quatatia.Server
                     // The hunted animal is killed and holds the products of its template's loot.
                     JsonObject hunted = FindAnimal(Str(action["instance_id"]));
                     JsonObject animalTemplate = FindById(_data["prototypes"]["animals"] as JsonArray, Str(hunted["animal_id"]));
-                    JsonArray loot = animalTemplate["loot_info"] != null ? animalTemplate["loot_info"]["loot"] as JsonArray : null;
-                    hunted["loot"] = new JsonArray((loot ?? new JsonArray()).Select(l => (JsonNode)Str(l["product_id"])).ToArray());
-                    hunted["alive"] = false;
+                    JsonArray loot = animalTemplate["loot_info"] != null ? animalTemplate["loot_info"]["Loot"] as JsonArray : null;
+                    hunted["Loot"] = new JsonArray((loot ?? new JsonArray()).Select(l => (JsonNode)Str(l["product_id"])).ToArray());
+                    hunted["Alive"] = false;
                     hunted["cell_x"] = Copy(action["cell_x"]);
                     hunted["cell_y"] = Copy(action["cell_y"]);
+                    return true;
+                case "buyAccelerateLoot":
+                    FindAnimal(Str(action["instance_id"]))["completion_time"] = Now;
                     return true;
                 case "collectEventbuildingReward":
                     data = CollectEventBuildingReward(FindObject("buildings", Str(action["instance_id"])), true);

@@ -531,6 +531,7 @@ namespace Quatatia.Server
                     return true;
                 case "collectLoot":
                     AddProducts(action["granted_loot"] as JsonArray, 1);
+                    FindAnimal(Str(action["instance_id"]))["Loot"] = null;
                     return true;
                 case "startProduction":
                     AddProducts(action["spent_products"] as JsonArray, -1);

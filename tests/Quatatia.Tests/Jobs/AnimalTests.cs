@@ -9,6 +9,10 @@ using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Modules.Animals.Feed;
 using GalsaNia.Quatatia.Modules.Enclosures;
 using GalsaNia.Quatatia.Modules.Pets;
+using GalsaNia.Quatatia.Modules.Animals.Hunt;
+using GalsaNia.Quatatia.Modules.Employees;
+using GalsaNia.Quatatia.Modules.Info;
+using GalsaNia.Quatatia.Modules.Info.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Park;
 using Quatatia.Tests.Support;
@@ -29,6 +33,11 @@ namespace Quatatia.Tests.Jobs
         private GameEntity Entity<T>()
         {
             return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<T>());
+        }
+
+        private T Module<T>(System.Func<T, bool> which) where T : class
+        {
+            return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<T>()).First(m => m != null && which(m));
         }
 
         // Job 35: once the event building's sparkle shows its reward is due, the player taps the building: the
@@ -103,6 +112,44 @@ namespace Quatatia.Tests.Jobs
             _game.Get<IInputManager>().InjectEntitySelected(enclosure);
             _game.RunUntil(() => (server.Park["enclosures"][0]["animals"] as System.Text.Json.Nodes.JsonArray ?? new System.Text.Json.Nodes.JsonArray()).Any(a => (string)a["_id"] == "animal_1" && (bool)a["in_enclosure"]));
             Assert.True(animal.Data.InEnclosure);
+        }
+
+        // Job 32: the player taps the hunter (who carries a spear), then the wild deer: the hunter walks there and
+        // kills it, in the game and on the server. Tapped again, then the dead deer, the hunter loots it; the loot is
+        // sped up for premium from the deer's in-game info and its finish pin brings the meat to the warehouse.
+        [Fact]
+        public void AHunterSentToADeerKillsAndLootsIt()
+        {
+            var server = _game.Server.State;
+            var input = _game.Get<IInputManager>();
+            var deer = Module<AnimalDataProvider>(a => a.Id == "animal_3");
+            var hunter = Module<EmployeeDataProvider>(e => e.Id == "emp_3");
+            var onServer = server.Park["animals"].AsArray().Single(a => (string)a["_id"] == "animal_3");
+            input.InjectEntitySelected(hunter.Owner);
+            input.InjectEntitySelected(deer.Owner);
+            _game.RunUntil(() => !(bool)onServer["Alive"]);
+            Assert.False(deer.Alive);
+            Assert.Equal(new[] { "product_meat", "product_fur" }, deer.Data.Loot);
+
+            int meat = server.ProductCount("product_meat"), ownMeat = _game.Get<IProductManager>().GetProductCount("product_meat");
+            input.InjectEntitySelected(hunter.Owner);
+            input.InjectEntitySelected(deer.Owner);
+            _game.RunUntil(() => hunter.IsAssigned);
+            BuildMoreTests.GivePremium(_game, 10);
+            int premium = server.ProductCount(Quatatia.Server.GameState.PremiumProduct);
+            input.InjectEntitySelected(deer.Owner);
+            _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(AccelerateIngameInfo), deer.Owner));
+            Acts.Press(_game, Acts.Popups(_game, UnityEngine.Object.FindObjectOfType<AccelerateIngameInfo>().Accelerate, p => p.Sender is AccelerateLootRequest).Single());
+            System.Func<Pin> pin = () => UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.Config != null && p.Config.PinProvider == deer.Owner.GetModule<PinModule>() && p.PinType == "icon_finish");
+            _game.RunUntil(() => pin() != null);
+
+            pin().OnClick();
+            _game.RunUntil(() => server.ProductCount("product_meat") == meat + 2);
+            Assert.Equal(ownMeat + 2, _game.Get<IProductManager>().GetProductCount("product_meat"));
+            Assert.True(server.ProductCount(Quatatia.Server.GameState.PremiumProduct) < premium);
+            Assert.Null(onServer["Loot"]);
+            Assert.Null(deer.Data.Loot);
+            Assert.False(hunter.IsAssigned);
         }
 
         // Job 33: the products of the animal food category are the food an animal's feed types name; other
