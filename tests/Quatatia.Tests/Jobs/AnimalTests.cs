@@ -56,6 +56,16 @@ namespace Quatatia.Tests.Jobs
             var slot = server.Park["buildings"].AsArray().Single(b => (string)b["_id"] == "b_event_1")["event_building_data"];
             Assert.Equal("product_fruit", (string)slot["next_rewards"][0]["params"]["product_id"]);
             Assert.False(building.GetModule<EventBuildingModule>().Collectable);
+
+            // Once the next reward's charge time has passed, its sparkle shows again and the next tap collects it.
+            var data = building.GetModule<BuildingDataProvider>().Data.EventBuildingSlot;
+            int fruit = server.ProductCount("product_fruit"), ownFruit = _game.Get<IProductManager>().GetProductCount("product_fruit");
+            _game.RunUntil(() => data.next_rewards[0].Params["product_id"] == "product_fruit");
+            data.next_charge_time = EpochTime.FromDelta(-1);
+            _game.RunUntil(() => ((MeshRenderModule)building.Renderer).PrefabInstance.GetComponentInChildren<UnityEngine.ParticleSystem>(true).gameObject.activeSelf);
+            _game.Get<IInputManager>().InjectEntitySelected(building);
+            _game.RunUntil(() => server.ProductCount("product_fruit") == fruit + 2);
+            Assert.Equal(ownFruit + 2, _game.Get<IProductManager>().GetProductCount("product_fruit"));
         }
 
         // Job 34: once the pet's sparkle shows its reward is due, the player taps it: the berries reach the warehouse

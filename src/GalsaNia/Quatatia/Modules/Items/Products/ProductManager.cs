@@ -432,8 +432,8 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
 
 		public void RegisterProductInfoHandler(IProductTemplateExtender handler)
 		{
-			// Duplicate registrations are ignored. If templates are already loaded, the new
-			// handler is applied to them at once.
+			// Duplicate registrations are ignored. If templates (and the warehouse) are already
+			// loaded, the new handler is applied to them at once.
 			if (!_handler.Contains(handler))
 			{
 				_handler.Add(handler);
@@ -442,6 +442,8 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
 				if (_templates != null)
 				{
 					_templates.ForEach((VOProductTemplate t) => t.AddExtensionData(handler.GetExtensionData(t, t.ExtensionInfoToken)));
+					if (_warehouseData != null)
+						_warehouseData.Products.ForEach((VOUserProduct p) => p.AddExtensionData(handler.GetExtensionData(p, p.ExtensionInfoToken)));
 				}
 			}
 		}
