@@ -6,7 +6,7 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Animals.Park;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park.EntityModules;
-using GalsaNia.Quatatia.Modules.Animals.Feed;
+using GalsaNia.Quatatia.Modules.Animals.Collect;
 using GalsaNia.Quatatia.Modules.Enclosures;
 using GalsaNia.Quatatia.Modules.Pets;
 using GalsaNia.Quatatia.Modules.Animals.Hunt;
@@ -162,18 +162,35 @@ namespace Quatatia.Tests.Jobs
             Assert.False(hunter.IsAssigned);
         }
 
-        // Job 33: the products of the animal food category are the food an animal's feed types name; other
-        // products are no food.
+        // Job 33: the player taps the employee who carries hay (animal food), then the hungry mammoth in the
+        // enclosure: the employee feeds it; sped up for premium, its finish pin brings the fur to the warehouse in the
+        // game and on the server, and the hay wears by the feeding's units (not by the time worked).
         [Fact]
-        public void AnimalFoodIsTheProductsOfTheFeedTypes()
+        public void AHungryAnimalIsFedWithTheAnimalFoodAnEmployeeCarries()
         {
-            var food = _game.Get<IAnimalFoodManager>();
-            var products = _game.Get<IProductManager>();
+            var server = _game.Server.State;
+            var input = _game.Get<IInputManager>();
+            var animal = Module<AnimalDataProvider>(a => a.Id == "animal_2");
+            var feeder = Module<EmployeeDataProvider>(e => e.Id == "emp_3");
+            var hay = feeder.Data.Inventory.Slots.Single(s => s.Equipment != null && s.Equipment.EquipmentId == "product_hay").Equipment;
+            float durability = hay.Durability;
+            int fur = server.ProductCount("product_fur"), ownFur = _game.Get<IProductManager>().GetProductCount("product_fur");
+            animal.Data.HungerValue = 0;
+            input.InjectEntitySelected(feeder.Owner);
+            input.InjectEntitySelected(animal.Owner);
+            _game.RunUntil(() => feeder.IsAssigned);
+            BuildMoreTests.GivePremium(_game, 10);
+            input.InjectEntitySelected(animal.Owner);
+            _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(AccelerateIngameInfo), animal.Owner));
+            Acts.Press(_game, Acts.Popups(_game, UnityEngine.Object.FindObjectOfType<AccelerateIngameInfo>().Accelerate, p => p.Sender is AccelerateCollectRequest).Single());
+            System.Func<Pin> pin = () => UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.Config != null && p.Config.PinProvider == animal.Owner.GetModule<PinModule>() && p.PinType == "icon_finish_3");
+            _game.RunUntil(() => pin() != null);
 
-            Assert.Equal(new[] { "product_hay" }, food.GetTemplatesForFoodTypes(new[] { "straw", "meat" }).Select(t => (string)((VOAnimalFoodTemplate)t).Id));
-            Assert.Empty(food.GetTemplatesForFoodTypes(new[] { "meat" }));
-            Assert.True(food.IsAnimalFood(products.GetTemplate("product_hay")));
-            Assert.False(food.IsAnimalFood(products.GetTemplate("product_berries")));
+            pin().OnClick();
+            _game.RunUntil(() => server.ProductCount("product_fur") == fur + 2);
+            Assert.Equal(ownFur + 2, _game.Get<IProductManager>().GetProductCount("product_fur"));
+            Assert.False(feeder.IsAssigned);
+            Assert.Equal(durability - 1, hay.Durability);
         }
     }
 }
