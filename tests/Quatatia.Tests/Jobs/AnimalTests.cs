@@ -6,9 +6,13 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Animals.Park;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park.EntityModules;
-using GalsaNia.Quatatia.Modules.Animals.Feed;
+using GalsaNia.Quatatia.Modules.Animals.Collect;
 using GalsaNia.Quatatia.Modules.Enclosures;
 using GalsaNia.Quatatia.Modules.Pets;
+using GalsaNia.Quatatia.Modules.Animals.Hunt;
+using GalsaNia.Quatatia.Modules.Employees;
+using GalsaNia.Quatatia.Modules.Info;
+using GalsaNia.Quatatia.Modules.Info.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Park;
 using Quatatia.Tests.Support;
@@ -31,6 +35,11 @@ namespace Quatatia.Tests.Jobs
             return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<T>());
         }
 
+        private T Module<T>(System.Func<T, bool> which) where T : class
+        {
+            return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<T>()).First(m => m != null && which(m));
+        }
+
         // Job 35: once the event building's sparkle shows its reward is due, the player taps the building: the
         // berries reach the warehouse in the game and on the server, which draws the next reward and charge time.
         [Fact]
@@ -47,6 +56,16 @@ namespace Quatatia.Tests.Jobs
             var slot = server.Park["buildings"].AsArray().Single(b => (string)b["_id"] == "b_event_1")["event_building_data"];
             Assert.Equal("product_fruit", (string)slot["next_rewards"][0]["params"]["product_id"]);
             Assert.False(building.GetModule<EventBuildingModule>().Collectable);
+
+            // Once the next reward's charge time has passed, its sparkle shows again and the next tap collects it.
+            var data = building.GetModule<BuildingDataProvider>().Data.EventBuildingSlot;
+            int fruit = server.ProductCount("product_fruit"), ownFruit = _game.Get<IProductManager>().GetProductCount("product_fruit");
+            _game.RunUntil(() => data.next_rewards[0].Params["product_id"] == "product_fruit");
+            data.next_charge_time = EpochTime.FromDelta(-1);
+            _game.RunUntil(() => ((MeshRenderModule)building.Renderer).PrefabInstance.GetComponentInChildren<UnityEngine.ParticleSystem>(true).gameObject.activeSelf);
+            _game.Get<IInputManager>().InjectEntitySelected(building);
+            _game.RunUntil(() => server.ProductCount("product_fruit") == fruit + 2);
+            Assert.Equal(ownFruit + 2, _game.Get<IProductManager>().GetProductCount("product_fruit"));
         }
 
         // Job 34: once the pet's sparkle shows its reward is due, the player taps it: the berries reach the warehouse
@@ -105,18 +124,73 @@ namespace Quatatia.Tests.Jobs
             Assert.True(animal.Data.InEnclosure);
         }
 
-        // Job 33: the products of the animal food category are the food an animal's feed types name; other
-        // products are no food.
+        // Job 32: the player taps the hunter (who carries a spear), then the wild deer: the hunter walks there and
+        // kills it, in the game and on the server. Tapped again, then the dead deer, the hunter loots it; the loot is
+        // sped up for premium from the deer's in-game info and its finish pin brings the meat to the warehouse.
         [Fact]
-        public void AnimalFoodIsTheProductsOfTheFeedTypes()
+        public void AHunterSentToADeerKillsAndLootsIt()
         {
-            var food = _game.Get<IAnimalFoodManager>();
-            var products = _game.Get<IProductManager>();
+            var server = _game.Server.State;
+            var input = _game.Get<IInputManager>();
+            var deer = Module<AnimalDataProvider>(a => a.Id == "animal_3");
+            var hunter = Module<EmployeeDataProvider>(e => e.Id == "emp_3");
+            var onServer = server.Park["animals"].AsArray().Single(a => (string)a["_id"] == "animal_3");
+            input.InjectEntitySelected(hunter.Owner);
+            input.InjectEntitySelected(deer.Owner);
+            _game.RunUntil(() => !(bool)onServer["Alive"]);
+            Assert.False(deer.Alive);
+            Assert.Equal(new[] { "product_meat", "product_fur" }, deer.Data.Loot);
 
-            Assert.Equal(new[] { "product_hay" }, food.GetTemplatesForFoodTypes(new[] { "straw", "meat" }).Select(t => (string)((VOAnimalFoodTemplate)t).Id));
-            Assert.Empty(food.GetTemplatesForFoodTypes(new[] { "meat" }));
-            Assert.True(food.IsAnimalFood(products.GetTemplate("product_hay")));
-            Assert.False(food.IsAnimalFood(products.GetTemplate("product_berries")));
+            int meat = server.ProductCount("product_meat"), ownMeat = _game.Get<IProductManager>().GetProductCount("product_meat");
+            input.InjectEntitySelected(hunter.Owner);
+            input.InjectEntitySelected(deer.Owner);
+            _game.RunUntil(() => hunter.IsAssigned);
+            BuildMoreTests.GivePremium(_game, 10);
+            int premium = server.ProductCount(Quatatia.Server.GameState.PremiumProduct);
+            input.InjectEntitySelected(deer.Owner);
+            _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(AccelerateIngameInfo), deer.Owner));
+            Acts.Press(_game, Acts.Popups(_game, UnityEngine.Object.FindObjectOfType<AccelerateIngameInfo>().Accelerate, p => p.Sender is AccelerateLootRequest).Single());
+            System.Func<Pin> pin = () => UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.Config != null && p.Config.PinProvider == deer.Owner.GetModule<PinModule>() && p.PinType == "icon_finish");
+            _game.RunUntil(() => pin() != null);
+
+            pin().OnClick();
+            _game.RunUntil(() => server.ProductCount("product_meat") == meat + 2);
+            Assert.Equal(ownMeat + 2, _game.Get<IProductManager>().GetProductCount("product_meat"));
+            Assert.True(server.ProductCount(Quatatia.Server.GameState.PremiumProduct) < premium);
+            Assert.Null(onServer["Loot"]);
+            Assert.Null(deer.Data.Loot);
+            Assert.False(hunter.IsAssigned);
+        }
+
+        // Job 33: the player taps the employee who carries hay (animal food), then the hungry mammoth in the
+        // enclosure: the employee feeds it; sped up for premium, its finish pin brings the fur to the warehouse in the
+        // game and on the server, and the hay wears by the feeding's units (not by the time worked).
+        [Fact]
+        public void AHungryAnimalIsFedWithTheAnimalFoodAnEmployeeCarries()
+        {
+            var server = _game.Server.State;
+            var input = _game.Get<IInputManager>();
+            var animal = Module<AnimalDataProvider>(a => a.Id == "animal_2");
+            var feeder = Module<EmployeeDataProvider>(e => e.Id == "emp_3");
+            var hay = feeder.Data.Inventory.Slots.Single(s => s.Equipment != null && s.Equipment.EquipmentId == "product_hay").Equipment;
+            float durability = hay.Durability;
+            int fur = server.ProductCount("product_fur"), ownFur = _game.Get<IProductManager>().GetProductCount("product_fur");
+            animal.Data.HungerValue = 0;
+            input.InjectEntitySelected(feeder.Owner);
+            input.InjectEntitySelected(animal.Owner);
+            _game.RunUntil(() => feeder.IsAssigned);
+            BuildMoreTests.GivePremium(_game, 10);
+            input.InjectEntitySelected(animal.Owner);
+            _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(AccelerateIngameInfo), animal.Owner));
+            Acts.Press(_game, Acts.Popups(_game, UnityEngine.Object.FindObjectOfType<AccelerateIngameInfo>().Accelerate, p => p.Sender is AccelerateCollectRequest).Single());
+            System.Func<Pin> pin = () => UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.Config != null && p.Config.PinProvider == animal.Owner.GetModule<PinModule>() && p.PinType == "icon_finish_3");
+            _game.RunUntil(() => pin() != null);
+
+            pin().OnClick();
+            _game.RunUntil(() => server.ProductCount("product_fur") == fur + 2);
+            Assert.Equal(ownFur + 2, _game.Get<IProductManager>().GetProductCount("product_fur"));
+            Assert.False(feeder.IsAssigned);
+            Assert.Equal(durability - 1, hay.Durability);
         }
     }
 }
