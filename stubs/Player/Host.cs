@@ -367,6 +367,7 @@ namespace Quatatia.Player
             { "PagePrefab", typeof(GridLayoutGroup) },
             { "SwipeListPager.Prefab", typeof(PagerIconViewModel) },
             { "PaintingPartPrefab", typeof(Quatatia.Modules.CavePaintings.UI.PaintingPartViewModel) },
+            { "EmployeeChooseJobMenu.ButtonPrefab", typeof(GalsaNia.Quatatia.Input.Scripts.ContextMenuButton) },
         };
 
         // The page sizes of swipe lists by their item's view model: the cave's chambers and stored decorations six
@@ -508,7 +509,8 @@ namespace Quatatia.Player
                 {
                     var part = (Component)Resources.Load(path + "/" + field.Name, carried);
                     part.transform.SetParent(root, false);
-                    WirePrefab(part, root, path + "/" + field.Name, depth - 1, listItems);
+                    // Its own parts inside it, so that each copy of it has its own (a button's button).
+                    WirePrefab(part, part.transform, path + "/" + field.Name, depth - 1, listItems);
                     field.SetValue(component, part.gameObject);
                 }
                 else if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(RectTransform))

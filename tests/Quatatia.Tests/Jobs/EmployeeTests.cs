@@ -21,6 +21,11 @@ using GalsaNia.Quatatia.Modules.Employees.Commands;
 using GalsaNia.Quatatia.Modules.Employees.Lifespan;
 using GalsaNia.Quatatia.Modules.Employees.Skills.Scripts;
 using GalsaNia.Quatatia.Park.Simulation;
+using GalsaNia.Quatatia.Input.Scripts;
+using GalsaNia.Quatatia.Modules.Employees.Living;
+using GalsaNia.Quatatia.Modules.Info.Scripts;
+using Quatatia.Player;
+using Quatatia.Server;
 using Quatatia.Tests.Support;
 using Xunit;
 
@@ -93,21 +98,34 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(onServer, Employees().Count);
         }
 
-        // Job 23: an idle employee is sent to a tree (as the choose-job menu does) and called back from the
-        // context menu; the server records the working place and clears it again.
+        // Job 23: the player taps an idle employee (its context menu starts the assignment mode) and then the tree,
+        // chooses the premium working option in the options menu and buys it; the employee walks to the tree and works
+        // there, on the server too. A tap on the working employee opens the tree's info, whose cancel calls it back.
         [Fact]
-        public void AnEmployeeIsAssignedToATreeAndCalledBack()
+        public void AnEmployeeIsAssignedToATreeWithAPremiumOptionAndCalledBack()
         {
             var own = _game.Get<IInstanceManager>().Own;
+            var input = _game.Get<IInputManager>();
             var tree = own.EntityManager.GetEntities().First(e => e.HasModule<MaterialSupplierDataProvider>()).GetModule<WorkingPlaceAssignmentModule>();
-            var employee = own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => !e.IsAssigned);
+            var employee = own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>())
+                .First(e => !e.IsAssigned && !e.Owner.GetModule<EmployeeLivingPlaceModule>().HasNeed());
+            int premium = _game.Server.State.ProductCount(GameState.PremiumProduct);
 
-            tree.Assign(employee);
+            _game.RunUntil(() => ((MeshRenderModule)employee.Owner.Renderer).PrefabInstance != null); // tapped where it shows
+            input.InjectEntitySelected(employee.Owner);
+            Assert.IsType<EmployeeAssignmentInputMode>(input.GetCurrentInputMode());
+            input.InjectEntitySelected(tree.Owner);
+            var option = UnityEngine.Object.FindObjectOfType<ChooseWorkingOptionMenu>().GetComponentsInChildren<ContextMenuButton>().Where(b => b.Config != null).ElementAt(1);
+            var buy = Acts.Popups(_game, () => Host.Click(option.Button), p => p.Sender is EmployeeAssignmentInputMode).Single();
+            Acts.Press(_game, buy);
+            Assert.True(employee.WalkingToAssignment);
             _game.RunUntil(() => (string)ServerEmployee(employee)["working_place_id"] == tree.WorkingPlaceId);
             Assert.Same(tree, employee.CurrentAssignment);
-            Assert.Contains(employee, tree.CurrentAssignedEmployees);
+            Assert.Equal(1, tree.WorkingPlace.WorkingPlaceData.WorkingOption);
+            Assert.Equal(premium - 2, _game.Server.State.ProductCount(GameState.PremiumProduct));
 
-            new UnassignEmployeeCommand(employee.CurrentAssignment, employee).Execute();
+            input.InjectEntitySelected(employee.Owner);
+            UnityEngine.Object.FindObjectOfType<AccelerateIngameInfo>().Cancel();
             _game.RunUntil(() => ServerEmployee(employee)["working_place_id"] == null);
             Assert.False(employee.IsAssigned);
             Assert.Empty(tree.CurrentAssignedEmployees);

@@ -10,6 +10,8 @@ namespace GalsaNia.Quatatia.Payment {
     /// </summary>
     IPrice GetBuyOption(string identifier);
 
+    bool HasBuyOption(string identifier);
+
     /// <summary>
     /// The price depends on elapsed time and duration, and the amount defaults to a single item.
     /// </summary>

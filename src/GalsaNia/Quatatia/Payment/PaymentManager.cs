@@ -86,6 +86,11 @@ namespace GalsaNia.Quatatia.Payment
             return _buyOptions[identifier].Price;
         }
 
+        public bool HasBuyOption(string identifier)
+        {
+            return _buyOptions != null && _buyOptions.ContainsKey(identifier);
+        }
+
         /// <summary>
         /// Charges the unfinished share, rounded up. Example: duration 100, elapsed 30, price 10,
         /// amount 2 gives 0.7*20 = 14. Elapsed past duration clamps to 0; duration 0 divides by

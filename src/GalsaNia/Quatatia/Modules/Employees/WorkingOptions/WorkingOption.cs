@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using GalsaNia.Core.Service;
+using GalsaNia.Quatatia.Payment;
 using Newtonsoft.Json;
 
 namespace GalsaNia.Quatatia.Modules.Employees.WorkingOptions
@@ -19,10 +21,22 @@ namespace GalsaNia.Quatatia.Modules.Employees.WorkingOptions
                 {
                     Option = option,
                     ResultFactor = GetFactor(option),
-                    Duration = (int)GetDuration(duration, option)
+                    Duration = (int)GetDuration(duration, option),
+                    Premuim = GetPremium(option)
                 });
             }
             return options;
+        }
+
+        /// <summary>
+        /// The premium price of the option's buy option "working_option_<n>_premium"; 0 (no
+        /// purchase) where the shop offers none.
+        /// </summary>
+        private static int GetPremium(int option)
+        {
+            var payment = ServiceLocator.Instance.GetService<IPaymentManager>();
+            var buyOption = "working_option_" + option + "_premium";
+            return payment.HasBuyOption(buyOption) ? (int)payment.GetBuyOption(buyOption).Amount : 0;
         }
 
         /// <summary>
