@@ -431,6 +431,12 @@ namespace Quatatia.Player
             Resources.Load<GalsaNia.Quatatia.Modules.Upgrade.UpgradeWindow>("Prefabs/UI/Windows/UpgradeWindow").UpgradeView.SwipeListConfig.ItemsPerPage = 3;
             // The living place's context menu shows its upgrade view only when asked to.
             Resources.Load<GalsaNia.Quatatia.Modules.Family.LivingPlaceContextMenu>("Prefabs/UI/ContextMenus/LivingPlaceContextMenu").UpgradeView.gameObject.SetActive(false);
+            // The job and working option menus' button prefab is the button it clicks, so that each copy is clicked on its own.
+            foreach (var menu in new[] { "EmployeeChooseJobMenu", "ChooseWorkingOptionMenu" })
+            {
+                var button = Resources.Load<GalsaNia.Quatatia.Modules.Employees.Scripts.EmployeeChooseJobMenu>("Prefabs/UI/ContextMenus/" + menu).ButtonPrefab.GetComponent<GalsaNia.Quatatia.Input.Scripts.ContextMenuButton>();
+                button.Button = button.gameObject.AddComponent<Button>();
+            }
             // The skill popup's swiped list shows a page of a few skills.
             Resources.Load<GalsaNia.Quatatia.Modules.Employees.Skills.Scripts.ChooseSkillNotification>("Prefabs/UI/Notifications/ChooseSkillNotification").SwipeListConfig.ItemsPerPage = 4;
         }
@@ -509,8 +515,7 @@ namespace Quatatia.Player
                 {
                     var part = (Component)Resources.Load(path + "/" + field.Name, carried);
                     part.transform.SetParent(root, false);
-                    // Its own parts inside it, so that each copy of it has its own (a button's button).
-                    WirePrefab(part, part.transform, path + "/" + field.Name, depth - 1, listItems);
+                    WirePrefab(part, root, path + "/" + field.Name, depth - 1, listItems);
                     field.SetValue(component, part.gameObject);
                 }
                 else if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(RectTransform))

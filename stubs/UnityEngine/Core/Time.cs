@@ -20,6 +20,8 @@ namespace UnityEngine
 		public static float fixedTime { get { return _fixedTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
+		// A long frame advances game time by a third of a second at most, as in Unity.
+		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static int frameCount { get { return _frameCount; } }
 		public static float realtimeSinceStartup { get { return (float)(_clock.Elapsed.TotalSeconds + _realTimePassed); } }
 
@@ -28,7 +30,7 @@ namespace UnityEngine
 			_frameCount++;
 			_unscaledDeltaTime = frameTime;
 			_unscaledTime += frameTime;
-			_deltaTime = frameTime * timeScale;
+			_deltaTime = Math.Min(frameTime, maximumDeltaTime) * timeScale;
 			_time += _deltaTime;
 		}
 

@@ -259,13 +259,21 @@ namespace Quatatia.Tests.Jobs
             widget.ChangeSpell(SpellType.Default);
         }
 
-        // Job 29: an employee (a newcomer, so the park's others stay) whose life span is over is mourned with the
-        // next simulation step; the death popup's OK removes it in the game and the server drops it.
+        // Jobs 29 and 24: an employee (a newcomer, so the park's others stay) grown into the last life phase gets
+        // its new looks with the next simulation step, in the popup and on the server. Its life span over, it is
+        // mourned with the next step; the death popup's OK removes it in the game and the server drops it.
         [Fact]
-        public void AnEmployeeWhoseLifeEndedIsMournedAndRemovedOnBothSides()
+        public void AnEmployeeAgesAndWhoseLifeEndedIsMournedAndRemovedOnBothSides()
         {
             var manager = _game.Get<IEmployeeManager>();
             var employee = NewEmployee();
+            employee.Data.Age = LifePhase.GetStartAge(LifePhase.ELDER);
+            ServerEmployee(employee)["age"] = (long)employee.Data.Age;
+            var aged = Acts.Popups(_game, _game.PlayOneSimulationStep, p => p.PopupType == typeof(LifePhaseChangedNotification)).Single();
+            Acts.Press(_game, aged);
+            _game.RunUntil(() => (string)ServerEmployee(employee)["parts"][0] == "head_02");
+            Assert.Equal(new[] { "head_02", "body_01" }, employee.Data.Parts);
+
             employee.Data.Age = employee.Data.LifeSpan;
             ServerEmployee(employee)["age"] = (long)ServerEmployee(employee)["life_span"];
 
