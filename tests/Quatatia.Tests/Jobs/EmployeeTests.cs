@@ -166,7 +166,8 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 25: the player taps an employee; in its context menu's inventory the axe dropped from the warehouse
-        // goes into the free slot and the slot's remove button puts it back, in the game and on the server.
+        // goes into the free slot, the spear dropped on it takes its place and the slot's remove button puts it
+        // back; the locked slot tapped is bought; in the game and on the server.
         [Fact]
         public void AnAxeGoesIntoTheInventoryOfATappedEmployeeAndBack()
         {
@@ -184,10 +185,24 @@ namespace Quatatia.Tests.Jobs
                 var slot = menu.Inventory.InventorySlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot == employee.Data.Inventory.Slots.First());
                 Assert.Equal("product_axe", (string)slot.Slot.Equipment.EquipmentId);
 
+                // The spear dropped on the axe's slot takes its place, the axe goes back to the warehouse.
+                menu.Inventory.AssignEquipmentToSlot(slot.Slot, _game.Get<IProductManager>().GetWarehouse().Products.First(p => p.ProductTemplate.Id == "product_spear"));
+                _game.RunUntil(() => (string)ServerEmployee(employee)["inventory"]["Slots"][0]["Equipment"]?["equipment_id"] == "product_spear");
+                Assert.Equal(axes, server.ProductCount("product_axe"));
+
                 menu.Inventory.OnRemoveEquipment(slot.gameObject);
                 _game.RunUntil(() => ServerEmployee(employee)["inventory"]["Slots"][0]["Equipment"] == null);
-                Assert.Equal(axes, server.ProductCount("product_axe"));
+                Assert.Equal(1, server.ProductCount("product_spear"));
                 Assert.Null(employee.Data.Inventory.Slots.First().Equipment);
+
+                // A tap on the locked slot offers it for premium; the purchase unlocks it on both sides.
+                int premium = server.ProductCount(GameState.PremiumProduct);
+                var locked = menu.Inventory.InventorySlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot != null && s.Slot.Locked);
+                var buy = Acts.Popups(_game, () => menu.Inventory.OnInventorySlotClicked(locked.gameObject), p => p.Sender is BuyInventorySlotRequest).Single();
+                Acts.Press(_game, buy);
+                _game.RunUntil(() => ServerEmployee(employee)["inventory"]["Slots"][1]["Locked"].GetValue<bool>() == false);
+                Assert.False(employee.Data.Inventory.Slots.ElementAt(1).Locked);
+                Assert.Equal(premium - 8, server.ProductCount(GameState.PremiumProduct));
             }
             finally
             {
