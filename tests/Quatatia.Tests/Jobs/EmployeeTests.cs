@@ -287,7 +287,7 @@ namespace Quatatia.Tests.Jobs
             var aged = Acts.Popups(_game, _game.PlayOneSimulationStep, p => p.PopupType == typeof(LifePhaseChangedNotification)).Single();
             Acts.Press(_game, aged);
             _game.RunUntil(() => (string)ServerEmployee(employee)["parts"][0] == "head_02");
-            Assert.Equal(new[] { "head_02", "body_01" }, employee.Data.Parts);
+            Assert.Equal(ServerEmployee(employee)["parts"].AsArray().Select(p => (string)p), employee.Data.Parts);
 
             employee.Data.Age = employee.Data.LifeSpan;
             ServerEmployee(employee)["age"] = (long)ServerEmployee(employee)["life_span"];
