@@ -370,6 +370,7 @@ namespace Quatatia.Player
             { "PagePrefab", typeof(GridLayoutGroup) },
             { "SwipeListPager.Prefab", typeof(PagerIconViewModel) },
             { "PaintingPartPrefab", typeof(Quatatia.Modules.CavePaintings.UI.PaintingPartViewModel) },
+            { "EmployeeChooseJobMenu.ButtonPrefab", typeof(GalsaNia.Quatatia.Input.Scripts.ContextMenuButton) },
         };
 
         // The page sizes of swipe lists by their item's view model: the cave's chambers and stored decorations six
@@ -435,6 +436,12 @@ namespace Quatatia.Player
             Resources.Load<GalsaNia.Quatatia.Modules.Upgrade.UpgradeWindow>("Prefabs/UI/Windows/UpgradeWindow").UpgradeView.SwipeListConfig.ItemsPerPage = 3;
             // The living place's context menu shows its upgrade view only when asked to.
             Resources.Load<GalsaNia.Quatatia.Modules.Family.LivingPlaceContextMenu>("Prefabs/UI/ContextMenus/LivingPlaceContextMenu").UpgradeView.gameObject.SetActive(false);
+            // The job and working option menus' button prefab is the button it clicks, so that each copy is clicked on its own.
+            foreach (var menu in new[] { "EmployeeChooseJobMenu", "ChooseWorkingOptionMenu" })
+            {
+                var button = Resources.Load<GalsaNia.Quatatia.Modules.Employees.Scripts.EmployeeChooseJobMenu>("Prefabs/UI/ContextMenus/" + menu).ButtonPrefab.GetComponent<GalsaNia.Quatatia.Input.Scripts.ContextMenuButton>();
+                button.Button = button.gameObject.AddComponent<Button>();
+            }
             // The skill popup's swiped list shows a page of a few skills.
             Resources.Load<GalsaNia.Quatatia.Modules.Employees.Skills.Scripts.ChooseSkillNotification>("Prefabs/UI/Notifications/ChooseSkillNotification").SwipeListConfig.ItemsPerPage = 4;
         }

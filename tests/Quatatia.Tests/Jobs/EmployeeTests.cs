@@ -21,6 +21,11 @@ using GalsaNia.Quatatia.Modules.Employees.Commands;
 using GalsaNia.Quatatia.Modules.Employees.Lifespan;
 using GalsaNia.Quatatia.Modules.Employees.Skills.Scripts;
 using GalsaNia.Quatatia.Park.Simulation;
+using GalsaNia.Quatatia.Input.Scripts;
+using GalsaNia.Quatatia.Modules.Employees.Living;
+using GalsaNia.Quatatia.Modules.Info.Scripts;
+using Quatatia.Player;
+using Quatatia.Server;
 using Quatatia.Tests.Support;
 using Xunit;
 
@@ -93,21 +98,34 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(onServer, Employees().Count);
         }
 
-        // Job 23: an idle employee is sent to a tree (as the choose-job menu does) and called back from the
-        // context menu; the server records the working place and clears it again.
+        // Job 23: the player taps an idle employee (its context menu starts the assignment mode) and then the tree,
+        // chooses the premium working option in the options menu and buys it; the employee walks to the tree and works
+        // there, on the server too. A tap on the working employee opens the tree's info, whose cancel calls it back.
         [Fact]
-        public void AnEmployeeIsAssignedToATreeAndCalledBack()
+        public void AnEmployeeIsAssignedToATreeWithAPremiumOptionAndCalledBack()
         {
             var own = _game.Get<IInstanceManager>().Own;
+            var input = _game.Get<IInputManager>();
             var tree = own.EntityManager.GetEntities().First(e => e.HasModule<MaterialSupplierDataProvider>()).GetModule<WorkingPlaceAssignmentModule>();
-            var employee = own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => !e.IsAssigned);
+            var employee = own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>())
+                .First(e => !e.IsAssigned && !e.Owner.GetModule<EmployeeLivingPlaceModule>().HasNeed());
+            int premium = _game.Server.State.ProductCount(GameState.PremiumProduct);
 
-            tree.Assign(employee);
+            _game.RunUntil(() => ((MeshRenderModule)employee.Owner.Renderer).PrefabInstance != null); // tapped where it shows
+            input.InjectEntitySelected(employee.Owner);
+            Assert.IsType<EmployeeAssignmentInputMode>(input.GetCurrentInputMode());
+            input.InjectEntitySelected(tree.Owner);
+            var option = UnityEngine.Object.FindObjectOfType<ChooseWorkingOptionMenu>().GetComponentsInChildren<ContextMenuButton>().Where(b => b.Config != null).ElementAt(1);
+            var buy = Acts.Popups(_game, () => Host.Click(option.Button), p => p.Sender is EmployeeAssignmentInputMode).Single();
+            Acts.Press(_game, buy);
+            Assert.True(employee.WalkingToAssignment);
             _game.RunUntil(() => (string)ServerEmployee(employee)["working_place_id"] == tree.WorkingPlaceId);
             Assert.Same(tree, employee.CurrentAssignment);
-            Assert.Contains(employee, tree.CurrentAssignedEmployees);
+            Assert.Equal(1, tree.WorkingPlace.WorkingPlaceData.WorkingOption);
+            Assert.Equal(premium - 2, _game.Server.State.ProductCount(GameState.PremiumProduct));
 
-            new UnassignEmployeeCommand(employee.CurrentAssignment, employee).Execute();
+            input.InjectEntitySelected(employee.Owner);
+            UnityEngine.Object.FindObjectOfType<AccelerateIngameInfo>().Cancel();
             _game.RunUntil(() => ServerEmployee(employee)["working_place_id"] == null);
             Assert.False(employee.IsAssigned);
             Assert.Empty(tree.CurrentAssignedEmployees);
@@ -148,7 +166,8 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 25: the player taps an employee; in its context menu's inventory the axe dropped from the warehouse
-        // goes into the free slot and the slot's remove button puts it back, in the game and on the server.
+        // goes into the free slot, the spear dropped on it takes its place and the slot's remove button puts it
+        // back; the locked slot tapped is bought; in the game and on the server.
         [Fact]
         public void AnAxeGoesIntoTheInventoryOfATappedEmployeeAndBack()
         {
@@ -166,10 +185,24 @@ namespace Quatatia.Tests.Jobs
                 var slot = menu.Inventory.InventorySlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot == employee.Data.Inventory.Slots.First());
                 Assert.Equal("product_axe", (string)slot.Slot.Equipment.EquipmentId);
 
+                // The spear dropped on the axe's slot takes its place, the axe goes back to the warehouse.
+                menu.Inventory.AssignEquipmentToSlot(slot.Slot, _game.Get<IProductManager>().GetWarehouse().Products.First(p => p.ProductTemplate.Id == "product_spear"));
+                _game.RunUntil(() => (string)ServerEmployee(employee)["inventory"]["Slots"][0]["Equipment"]?["equipment_id"] == "product_spear");
+                Assert.Equal(axes, server.ProductCount("product_axe"));
+
                 menu.Inventory.OnRemoveEquipment(slot.gameObject);
                 _game.RunUntil(() => ServerEmployee(employee)["inventory"]["Slots"][0]["Equipment"] == null);
-                Assert.Equal(axes, server.ProductCount("product_axe"));
+                Assert.Equal(1, server.ProductCount("product_spear"));
                 Assert.Null(employee.Data.Inventory.Slots.First().Equipment);
+
+                // A tap on the locked slot offers it for premium; the purchase unlocks it on both sides.
+                int premium = server.ProductCount(GameState.PremiumProduct);
+                var locked = menu.Inventory.InventorySlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot != null && s.Slot.Locked);
+                var buy = Acts.Popups(_game, () => menu.Inventory.OnInventorySlotClicked(locked.gameObject), p => p.Sender is BuyInventorySlotRequest).Single();
+                Acts.Press(_game, buy);
+                _game.RunUntil(() => ServerEmployee(employee)["inventory"]["Slots"][1]["Locked"].GetValue<bool>() == false);
+                Assert.False(employee.Data.Inventory.Slots.ElementAt(1).Locked);
+                Assert.Equal(premium - 8, server.ProductCount(GameState.PremiumProduct));
             }
             finally
             {
@@ -241,13 +274,21 @@ namespace Quatatia.Tests.Jobs
             widget.ChangeSpell(SpellType.Default);
         }
 
-        // Job 29: an employee (a newcomer, so the park's others stay) whose life span is over is mourned with the
-        // next simulation step; the death popup's OK removes it in the game and the server drops it.
+        // Jobs 29 and 24: an employee (a newcomer, so the park's others stay) grown into the last life phase gets
+        // its new looks with the next simulation step, in the popup and on the server. Its life span over, it is
+        // mourned with the next step; the death popup's OK removes it in the game and the server drops it.
         [Fact]
-        public void AnEmployeeWhoseLifeEndedIsMournedAndRemovedOnBothSides()
+        public void AnEmployeeAgesAndWhoseLifeEndedIsMournedAndRemovedOnBothSides()
         {
             var manager = _game.Get<IEmployeeManager>();
             var employee = NewEmployee();
+            employee.Data.Age = LifePhase.GetStartAge(LifePhase.ELDER);
+            ServerEmployee(employee)["age"] = (long)employee.Data.Age;
+            var aged = Acts.Popups(_game, _game.PlayOneSimulationStep, p => p.PopupType == typeof(LifePhaseChangedNotification)).Single();
+            Acts.Press(_game, aged);
+            _game.RunUntil(() => (string)ServerEmployee(employee)["parts"][0] == "head_02");
+            Assert.Equal(ServerEmployee(employee)["parts"].AsArray().Select(p => (string)p), employee.Data.Parts);
+
             employee.Data.Age = employee.Data.LifeSpan;
             ServerEmployee(employee)["age"] = (long)ServerEmployee(employee)["life_span"];
 
