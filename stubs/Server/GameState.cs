@@ -499,7 +499,8 @@ namespace Quatatia.Server
                     JsonObject supplier = FindObject("material_suppliers", Str(action["instance_id"]));
                     if (supplier != null)
                     {
-                        supplier["quarries_left"] = Math.Max(0, (int)supplier["quarries_left"] - 1);
+                        // A worker's harvest takes every quarry left, a friend's help one.
+                        supplier["quarries_left"] = name == "harvestMaterialSupplier" ? 0 : Math.Max(0, (int)supplier["quarries_left"] - 1);
                     }
                     // Harvests read the supplier's next random rewards.
                     data = new JsonObject { ["next_rewards"] = new JsonArray() };

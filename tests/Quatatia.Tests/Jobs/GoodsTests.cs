@@ -1,7 +1,15 @@
 using System.Linq;
 using System.Reflection;
+using GalsaNia.Core.Game;
+using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
+using GalsaNia.Assets.Quatatia.Helper;
+using GalsaNia.Quatatia.Input.Scripts;
+using GalsaNia.Quatatia.Modules.Info.Scripts;
+using GalsaNia.Quatatia.Modules.Pins;
+using GalsaNia.Quatatia.Park.MaterialSupplier.Commands;
 using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.Decoration;
 using GalsaNia.Quatatia.Modules.Energy.Scripts;
 using GalsaNia.Quatatia.Modules.Energy;
 using GalsaNia.Quatatia.Modules.Items.Food.Commands;
@@ -50,12 +58,14 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 15: in the energy mode the player taps a rock; its every quarry is harvested at once for energy, the
-        // stone goes to the warehouse and the rock is empty, in the game and on the server.
+        // stone goes to the warehouse and the rock is empty. A decoration moved onto the other, full rock hides it
+        // and swaps its quarries onto the empty one. An employee tapped and then that rock walks there; the rock's
+        // in-game info speeds the work up for premium and its finish pin takes every quarry left. All in the game
+        // and on the server.
         [Fact]
-        public void ARockIsHarvestedWithEnergy()
+        public void ARockIsHarvestedWithEnergySwappedAndHarvestedByAnEmployee()
         {
-            var rock = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<MaterialSupplierDataProvider>())
-                .First(m => m != null && m.Data.material_supplier_id == "ms_rock" && m.QuarriesLeft > 0);
+            var rock = Rock(m => m.QuarriesLeft > 0);
             var server = _game.Server.State;
             int stone = server.ProductCount("product_stone"), quarries = rock.QuarriesLeft;
             var input = _game.Get<IInputManager>();
@@ -70,7 +80,66 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(stone + 2 * quarries, Products.GetProductCount("product_stone"));
             Assert.Equal(50 - quarries, (int)server.User["energy"]);
             Assert.Equal(50 - quarries, _game.Get<IEnergyProvider>().EnergyInfo.Energy);
-            Assert.Equal(0, (int)server.Park["material_suppliers"].AsArray().Single(m => (string)m["_id"] == rock.Id)["quarries_left"]);
+            Assert.Equal(0, Quarries(rock));
+
+            var full = Rock(m => m.QuarriesLeft > 0);
+            var deco = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Single(e => e.HasModule<DecorationDataProvider>() && e.GetModule<DecorationDataProvider>().Id == "deco_1");
+            var from = deco.Spatial.Cell;
+            quarries = full.QuarriesLeft;
+            Drag(deco, full.Owner.Spatial.Cell);
+            _game.RunUntil(() => Quarries(rock) == quarries && Quarries(full) == 0);
+            Assert.Equal(quarries, rock.QuarriesLeft);
+            Assert.True(full.IsHidden);
+            Drag(deco, from);
+            Assert.False(full.IsHidden);
+
+            // An idle employee with a home, standing where a path leads to the rock.
+            var own = _game.Get<IInstanceManager>().Own;
+            var place = rock.Owner.GetModule<WorkingPlaceAssignmentModule>();
+            var employee = own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>()).First(e => !e.IsAssigned
+                && e.Owner.GetModules<IEmployeeAssignmentValidator>().All(v => v.MayAssignTo(place) == HasJobResultType.Accept)
+                && own.PathNetwork.FindPath(e.Owner.Spatial.Cell, place.GetWorkingCell(e.Owner.Spatial.Cell), place.AllowedPathGroups).Count > 0);
+            BuildMoreTests.GivePremium(_game, 10);
+            stone = server.ProductCount("product_stone");
+            int premium = server.ProductCount(Premium);
+            input.InjectEntitySelected(employee.Owner);
+            input.InjectEntitySelected(rock.Owner);
+            _game.RunUntil(() => rock.CompletionTime != null);
+            input.InjectEntitySelected(rock.Owner);
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AccelerateIngameInfo>() != null);
+            Acts.Press(_game, Acts.Popups(_game, UnityEngine.Object.FindObjectOfType<AccelerateIngameInfo>().Accelerate, p => p.Sender is AccelerateHarvestRequest).Single());
+            _game.RunUntil(() => server.ProductCount(Premium) < premium);
+            Pin pin = null;
+            _game.RunUntil(() => (pin = UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.PinType == "finish_material_supplier" && p.GetComponentInParent<EntityInfoComponent>(true).Entity == rock.Owner)) != null);
+            pin.OnClick();
+            _game.RunUntil(() => server.ProductCount("product_stone") == stone + 2 * quarries);
+            Assert.Equal(stone + 2 * quarries, Products.GetProductCount("product_stone"));
+            Assert.Equal(server.ProductCount(Premium), Products.GetProductCount(Premium));
+            Assert.Equal(0, Quarries(rock));
+            Assert.False(employee.IsAssigned);
+        }
+
+        private MaterialSupplierDataProvider Rock(System.Func<MaterialSupplierDataProvider, bool> which)
+        {
+            return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<MaterialSupplierDataProvider>())
+                .First(m => m != null && m.Data.material_supplier_id == "ms_rock" && which(m));
+        }
+
+        private int Quarries(MaterialSupplierDataProvider supplier)
+        {
+            return (int)_game.Server.State.Park["material_suppliers"].AsArray().Single(m => (string)m["_id"] == supplier.Id)["quarries_left"];
+        }
+
+        // The player holds the park object down, drags it onto the cell and confirms with the placement controls.
+        private void Drag(GameEntity entity, Cell to)
+        {
+            var input = _game.Get<IInputManager>();
+            input.InjectEntityHeldDown(entity);
+            input.InjectDown(entity.Spatial.Cell);
+            input.InjectCurrentCell(to);
+            input.InjectUp(to);
+            Host.Click(UnityEngine.Object.FindObjectOfType<PlacementButtonProvider>().Confirm);
+            _game.RunUntil(() => (int)_game.Server.State.Park["decoration"].AsArray().Single(d => (string)d["_id"] == "deco_1")["cell_x"] == to.X);
         }
 
         // Job 16: from the warehouse widget the player throws away part of a stack (the count popup's ok) and buys
