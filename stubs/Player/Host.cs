@@ -149,7 +149,7 @@ namespace Quatatia.Player
         }
 
         // A button of the HUD for each of the menu's handlers, named after it, that sounds "menu_open" when clicked and
-        // is a tutorial's button of that id.
+        // is a tutorial's button of that id; a feature's button is hidden until the feature is unlocked.
         private static void HudButtons(MenuButtons menu)
         {
             foreach (var handler in typeof(MenuButtons).GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
@@ -158,6 +158,11 @@ namespace Quatatia.Player
                 var tutorialButton = button.gameObject.AddComponent<GalsaNia.Quatatia.Modules.Tutorial.Scripts.TutorialButton>();
                 tutorialButton.Id = handler.Name;
                 tutorialButton.SubId = new GalsaNia.Quatatia.Modules.Tutorial.Scripts.PropertyReference();
+                // The shop's button is the shop feature's, shown while that is unlocked.
+                if (handler.Name == "ShowShop")
+                {
+                    button.gameObject.AddComponent<GalsaNia.Quatatia.Modules.Unlocking.Scripts.UnlockableFeatureButton>().Id = "feature_shop";
+                }
                 var sound = button.gameObject.AddComponent<GalsaNia.Quatatia.Modules.Sound.Scripts.PlayUISound>();
                 sound.Sound = "menu_open";
                 button.onClick.AddListener(sound.PlaySound);
