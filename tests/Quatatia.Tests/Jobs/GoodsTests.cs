@@ -101,7 +101,7 @@ namespace Quatatia.Tests.Jobs
                 && own.PathNetwork.FindPath(e.Owner.Spatial.Cell, place.GetWorkingCell(e.Owner.Spatial.Cell), place.AllowedPathGroups).Count > 0);
             BuildMoreTests.GivePremium(_game, 10);
             stone = server.ProductCount("product_stone");
-            int premium = server.ProductCount(Premium);
+            int premium = server.ProductCount(Premium), ownPremium = Products.GetProductCount(Premium);
             input.InjectEntitySelected(employee.Owner);
             input.InjectEntitySelected(rock.Owner);
             _game.RunUntil(() => rock.CompletionTime != null);
@@ -114,7 +114,7 @@ namespace Quatatia.Tests.Jobs
             pin.OnClick();
             _game.RunUntil(() => server.ProductCount("product_stone") == stone + 2 * quarries);
             Assert.Equal(stone + 2 * quarries, Products.GetProductCount("product_stone"));
-            Assert.Equal(server.ProductCount(Premium), Products.GetProductCount(Premium));
+            Assert.Equal(ownPremium - (premium - server.ProductCount(Premium)), Products.GetProductCount(Premium));
             Assert.Equal(0, Quarries(rock));
             Assert.False(employee.IsAssigned);
         }
