@@ -546,7 +546,8 @@ namespace Quatatia.Player
                         }
                     }
                     var part = Filled((Component)Resources.Load(path + "/" + field.Name, type));
-                    part.transform.SetParent(root, false);
+                    // A label or a picture sits in a panel of its own (its badge, its frame), which the code shows and hides.
+                    part.transform.SetParent(part is Text || part is Image ? PrefabPart<RectTransform>(root, path + "/" + field.Name + "Panel") : root, false);
                     // A view model panel of a window (its details) holds its own parts.
                     WirePrefab(part, part is ViewModelBehavior ? part.transform : root, path + "/" + field.Name, depth - 1, listItems);
                     field.SetValue(component, part);

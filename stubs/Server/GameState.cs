@@ -199,22 +199,33 @@ namespace Quatatia.Server
                 case "friends.getFriends":
                     return new JsonObject { ["data"] = new JsonArray(_data["friends"].AsArray().Skip(Number(args, 1)).Take(Number(args, 0)).Select(Copy).ToArray()) };
                 case "friends.getFriendSuggestions":
-                case "friends.getMessages":
                     return new JsonArray();
+                case "friends.getMessages":
+                    // The messages of the relation, kept by sendMessage.
+                    return Copy(Relation(Text(args, 0))["Messages"] ?? new JsonArray());
                 case "friends.createInvite":
                     // The stand-in knows no other player than the friends of data.json.
                     bool isFriend = _data["friends"].AsArray().Any(f => Str(f["login"]) == Text(args, 0));
                     return new JsonObject { ["Success"] = false, ["IsEmail"] = false, ["login"] = Text(args, 0), ["State"] = isFriend ? "Accepted" : "Unknown", ["Email"] = null };
                 case "friends.acceptInvite":
-                    return new JsonObject { ["Success"] = false, ["Reason"] = "Deleted" };
+                    // The user's entry of the relation accepts; an invite no longer there is gone.
+                    JsonNode invite = _data["friends"].AsArray().Select(f => f["Relation"]).FirstOrDefault(r => Str(r["_id"]) == Text(args, 0));
+                    if (invite == null)
+                        return new JsonObject { ["Success"] = false, ["Reason"] = "Deleted" };
+                    invite["Friends"].AsArray().First(e => Str(e["user_id"]) == Str(User["_id"]))["State"] = "Accepted";
+                    return new JsonObject { ["Success"] = true };
                 case "friends.removeInvite":
                     return false;
                 case "friends.sendMessage":
+                    JsonNode relation = Relation(Text(args, 0));
+                    if (relation["Messages"] == null)
+                        relation["Messages"] = new JsonArray();
+                    relation["Messages"].AsArray().Add(new JsonObject { ["Sender"] = Str(User["_id"]), ["Created"] = Now, ["Message"] = Text(args, 1) });
                     // FriendMessageResult.MESSAGE_RESULT_SUCCESS
                     return 1;
                 case "friends.jobDone":
                     // The user's entry of the relation records the help.
-                    _data["friends"].AsArray().Select(f => f["Relation"]).First(r => Str(r["_id"]) == Text(args, 0))["Friends"].AsArray()
+                    Relation(Text(args, 0))["Friends"].AsArray()
                         .First(e => Str(e["user_id"]) == Str(User["_id"]))["job_done_date"] = Now;
                     return new JsonObject { ["granted_points"] = 0, ["invite_id"] = Text(args, 0) };
                 case "highscores.getUserHighscores":
@@ -1532,6 +1543,12 @@ namespace Quatatia.Server
         private static JsonNode Copy(JsonNode node)
         {
             return node == null ? null : node.DeepClone();
+        }
+
+        // The relation (invite) of that id between the user and a friend.
+        private JsonNode Relation(string inviteId)
+        {
+            return _data["friends"].AsArray().Select(f => f["Relation"]).First(r => Str(r["_id"]) == inviteId);
         }
 
         private static string Text(JsonArray args, int index)

@@ -1,6 +1,7 @@
 using System.Linq;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Friends;
+using GalsaNia.Quatatia.Modules.Friends.ManagerHelper;
 using GalsaNia.Quatatia.Modules.Friends.Payment;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
@@ -48,6 +49,32 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => instances.Friend == null && _game.Server.State.Data["friends"][0]["Relation"]["Friends"][0]["job_done_date"] != null);
             Assert.True(friend.Relation.HelpedFriend(friend.Id));
             Assert.Same(instances.Own, instances.Current);
+        }
+
+        // Job 48: in the friends window the player accepts the invitation a player sent and writes to the new friend;
+        // the friendship and the message are on the server and in the window.
+        [Fact]
+        public void AnInvitationIsAcceptedAndTheNewFriendGetsAMessage()
+        {
+            Acts.CloseAllPopups(_game);
+            Host.Click(Object.FindObjectsOfType<Button>().Single(b => b.name == "ShowFriends"));
+            FriendViewModel slot = null;
+            _game.RunUntil(() => (slot = Object.FindObjectsOfType<FriendViewModel>().FirstOrDefault(v => v.FriendSlot != null && v.FriendSlot.Friend != null && v.FriendSlot.Friend.State == FriendState.FriendInvited)) != null);
+            var window = Object.FindObjectOfType<FriendsWindow>();
+            var name = slot.FriendSlot.Friend.Name;
+
+            Acts.Press(_game, Acts.Popups(_game, () => window.AcceptInvite(slot.AcceptButton.gameObject), p => p.Sender is IFriendInviteManager).Single());
+            _game.RunUntil(() => (slot = Object.FindObjectsOfType<FriendViewModel>().FirstOrDefault(v => v.FriendSlot != null && v.FriendSlot.Friend != null && v.FriendSlot.Friend.Name == name && v.FriendSlot.Friend.State == FriendState.Accepted)) != null);
+            window.OnSlotClicked(slot.gameObject);
+            window.Details.ShowMessages();
+            window.Details.Messages.Input.text = "Hello";
+            window.Details.Messages.SendInput();
+            _game.RunUntil(() => window.Details.Messages.Messages.text.Contains("Hello"));
+            window.OnCloseClicked();
+
+            var relation = _game.Server.State.Data["friends"].AsArray().Single(f => (string)f["login"] == name)["Relation"];
+            Assert.Equal("Accepted", (string)relation["Friends"][0]["State"]);
+            Assert.Equal("Hello", (string)relation["Messages"][0]["Message"]);
         }
 
         // Job 48: the player opens a closed friend slot of the friend list (as FriendsWindow does) and confirms;
