@@ -132,6 +132,13 @@ namespace Quatatia.Player
             SceneObject<NeedsWidget>();
             SceneObject<InventoryWidget>();
             SceneObject<EmployeeContextMenu>();
+            // The HUD of a friend's park, internal to the game's assembly; its finish-jobs button's click event holds FinishJobs.
+            SceneObject(typeof(Bootstrap).Assembly.GetType("FriendVisitUi", true), ui =>
+            {
+                var finish = (Button)Blank(ui.transform, "FinishJobsButton", typeof(Button), 2);
+                finish.onClick.AddListener((UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), ui, "FinishJobs"));
+                ui.GetType().GetField("FinishJobsButton").SetValue(ui, finish.gameObject);
+            });
             SceneObject<ToolTipManager>();
             // The park's input, which turns taps and drags on the park into the game's input.
             SceneObject<ParkInputComponent>(p => p.CameraComponent = rig);

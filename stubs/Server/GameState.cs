@@ -224,9 +224,7 @@ namespace Quatatia.Server
                     // FriendMessageResult.MESSAGE_RESULT_SUCCESS
                     return 1;
                 case "friends.jobDone":
-                    // The user's entry of the relation records the help.
-                    Relation(Text(args, 0))["Friends"].AsArray()
-                        .First(e => Str(e["user_id"]) == Str(User["_id"]))["job_done_date"] = Now;
+                    HelpFriend(Relation(Text(args, 0)));
                     return new JsonObject { ["granted_points"] = 0, ["invite_id"] = Text(args, 0) };
                 case "highscores.getUserHighscores":
                     return Highscores();
@@ -592,6 +590,18 @@ namespace Quatatia.Server
                     return true;
                 case "buyIncreaseMaxFood":
                     Park["max_food"] = (int)Park["max_food"] + (int)_data["constants"]["buy_foodbar_space_size"];
+                    return true;
+                case "completeFriendJobs":
+                    // The friend's jobs bought done: the user's entry of their relation records the help.
+                    HelpFriend(_data["friends"].AsArray().First(f => Str(f["_id"]) == Str(action["friend_id"]))["Relation"]);
+                    return true;
+                case "completeAllFriendJobs":
+                    foreach (JsonNode friendRelation in _data["friends"].AsArray().Select(f => f["Relation"]).Where(r => r["Friends"].AsArray().All(e => Str(e["State"]) == "Accepted")).ToList())
+                        HelpFriend(friendRelation);
+                    return true;
+                case "fetchCollectedPoints":
+                case "fetchReceivedPoints":
+                    AddProduct("product_friend_point", (int)ToDouble(action["amount"]));
                     return true;
                 case "extendMaxFriendSlots":
                     User["max_friends"] = (int)User["max_friends"] + 1;
@@ -1549,6 +1559,12 @@ namespace Quatatia.Server
         private JsonNode Relation(string inviteId)
         {
             return _data["friends"].AsArray().Select(f => f["Relation"]).First(r => Str(r["_id"]) == inviteId);
+        }
+
+        // The user's entry of the relation records the help, today.
+        private void HelpFriend(JsonNode relation)
+        {
+            relation["Friends"].AsArray().First(e => Str(e["user_id"]) == Str(User["_id"]))["job_done_date"] = Now;
         }
 
         private static string Text(JsonArray args, int index)

@@ -3,6 +3,7 @@ using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Friends.ManagerHelper;
 using GalsaNia.Quatatia.Modules.Friends.Payment;
+using GalsaNia.Quatatia.Modules.Friends.Payment.Commands;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Items.Products;
@@ -19,7 +20,7 @@ namespace Quatatia.Tests.Jobs
     [Collection(StartedGameCollection.Name)]
     public class SocialTests
     {
-        private const string Premium = "product_currency_premium";
+        private const string Premium = "product_currency_premium", FriendPoint = "product_friend_point";
         private readonly StartedGame _game;
 
         public SocialTests(StartedGame game)
@@ -28,26 +29,33 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 49: the player picks the friend in the friends window and visits; the friend's park loads with a task
-        // on each of the friend's workers, the player taps it, the popup's OK goes home and the server records the help.
+        // on each of the friend's workers, the player taps one and buys the rest done with the HUD's finish button,
+        // the popup's OK goes home and the server records the help, the price and the friend points.
         [Fact]
         public void AFriendVisitedFromTheFriendsWindowIsHelped()
         {
             Acts.CloseAllPopups(_game);
             var instances = _game.Get<IInstanceManager>();
+            var server = _game.Server.State;
+            int premium = server.ProductCount(Premium), points = server.ProductCount(FriendPoint), ownPoints = _game.Get<IProductManager>().GetProductCount(FriendPoint);
             Host.Click(Object.FindObjectsOfType<Button>().Single(b => b.name == "ShowFriends"));
             FriendViewModel slot = null;
             _game.RunUntil(() => (slot = Object.FindObjectsOfType<FriendViewModel>().FirstOrDefault(v => v.FriendSlot != null && v.FriendSlot.Friend != null)) != null);
             var window = Object.FindObjectOfType<FriendsWindow>();
             window.OnSlotClicked(slot.gameObject);
-            var friend = window.Details.Friend;
+            Assert.True(window.Details.VisitFriendButton.interactable);
             window.OnVisitFriend();
-            _game.RunUntil(() => instances.Friend != null && instances.Friend.EntityManager.GetEntities().Any());
+            _game.RunUntil(() => instances.Friend != null && instances.Friend.EntityManager.GetEntities().Count() == 2);
 
-            var done = Acts.Popups(_game, () => _game.Get<IInputManager>().InjectEntitySelected(instances.Friend.EntityManager.GetEntities().Single()), p => p.PopupType.Name == "HelpedFriendNotification");
+            _game.Get<IInputManager>().InjectEntitySelected(instances.Friend.EntityManager.GetEntities().First());
+            var confirm = Acts.Popups(_game, () => Host.Click(Object.FindObjectsOfType<Button>().Single(b => b.name == "FinishJobsButton")), p => p.Sender is CompleteFriendJobsRequest).Single();
+            var done = Acts.Popups(_game, () => Acts.Press(_game, confirm), p => p.PopupType.Name == "HelpedFriendNotification");
             Acts.Press(_game, done.Single());
 
-            _game.RunUntil(() => instances.Friend == null && _game.Server.State.Data["friends"][0]["Relation"]["Friends"][0]["job_done_date"] != null);
-            Assert.True(friend.Relation.HelpedFriend(friend.Id));
+            _game.RunUntil(() => instances.Friend == null && _game.Get<IProductManager>().GetProductCount(FriendPoint) == ownPoints + 2);
+            Assert.NotNull(server.Data["friends"][0]["Relation"]["Friends"][0]["job_done_date"]);
+            Assert.Equal(premium - 2, server.ProductCount(Premium));
+            Assert.Equal(points + 2, server.ProductCount(FriendPoint));
             Assert.Same(instances.Own, instances.Current);
         }
 
