@@ -588,7 +588,7 @@ namespace Quatatia.Player
         // Gives each unset serialized reference of a scene object a blank object of its type, and so on down
         // to a few levels; the engine's own components get their references set the same way. The parts sit side
         // by side under the scene object, as lists lay out every child of theirs; a list's item carries the view
-        // models that the list's owner makes of it.
+        // models that the list's owner makes of it, with their parts.
         public static void Wire(Component component, int depth = PartDepth)
         {
             Wire(component, component.transform, depth, new Type[0]);
@@ -632,15 +632,21 @@ namespace Quatatia.Player
             }
         }
 
-        // A progress bar of the scene fills its image, which it can do before it has woken; a paged list shows a
-        // page of a few items; a button holds its caption as its first child and the binder that finds the view
-        // model it belongs to.
+        // A progress bar of the scene fills its image, which it can do before it has woken; a product's picture
+        // carries its tool tip's trigger; a paged list shows a page of a few items; a button holds its caption as
+        // its first child and the binder that finds the view model it belongs to.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
             if (bar != null)
             {
                 bar.FillType = ProgressBarFillType.FillImage;
+            }
+            // A product's picture shows the product's tool tip when tapped.
+            var productImage = part as ProductImage;
+            if (productImage != null && productImage.GetComponent<ProductToolTipTrigger>() == null)
+            {
+                productImage.gameObject.AddComponent<ProductToolTipTrigger>().ProductImage = productImage;
             }
             var list = part as GalsaNia.Quatatia.Helper.PagedListConfig;
             if (list != null && list.ItemsPerPage == 0)
@@ -695,7 +701,8 @@ namespace Quatatia.Player
             }
             foreach (var carried in carries ?? new Type[0])
             {
-                Wire(Filled(child.GetComponent(carried) ?? child.AddComponent(carried)), root, depth - 1, new Type[0]);
+                // A list's item holds its own parts, which each copy of it has of its own.
+                Wire(Filled(child.GetComponent(carried) ?? child.AddComponent(carried)), name == "Prefab" ? child.transform : root, depth - 1, new Type[0]);
             }
             if (carries != null && carries.Length > 0 && name == "Prefab")
             {

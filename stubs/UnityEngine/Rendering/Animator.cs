@@ -97,8 +97,8 @@ namespace UnityEngine
 		}
 
 		// The blank art's clip events: the bool parameter, the value that plays the clip, the message its end sends
-		// (a popup's close clip).
-		private static readonly Tuple<string, bool, string>[] BlankClipEvents = { Tuple.Create("IsOpen", false, "OnCloseAnimFinished") };
+		// (a popup's close clip; the warehouse's open and close clips).
+		private static readonly Tuple<string, bool, string>[] BlankClipEvents = { Tuple.Create("IsOpen", false, "OnCloseAnimFinished"), Tuple.Create("IsOpen", true, "OnAnim"), Tuple.Create("IsOpen", false, "OnAnim") };
 
 		private readonly List<Parameter> _parameters = new List<Parameter>();
 		private string _state;

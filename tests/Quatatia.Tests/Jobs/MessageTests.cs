@@ -3,13 +3,22 @@ using System.Text.Json.Nodes;
 using Alvario.Modules.CrossPromotion2;
 using Alvario.Stonies.UI;
 using Alvario.Stonies.Tracking.CrossPromotion;
+using GalsaNia.Core.Game.Input;
 using GalsaNia.Core.Service;
+using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
+using GalsaNia.Quatatia.Modules.Items.Products.ToolTip;
 using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.PlayerHelp;
 using GalsaNia.Quatatia.Modules.Rating;
+using GalsaNia.Quatatia.Modules.ToolTips;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.MaterialSupplier;
 using GalsaNia.Quatatia.User;
 using Quatatia.Player;
 using Quatatia.Tests.Support;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -74,6 +83,28 @@ namespace Quatatia.Tests.Jobs
             var second = Acts.Popups(_game, rating.Show);
 
             Assert.DoesNotContain(second, p => p.PopupType == typeof(RatingNotification));
+        }
+
+        // Job 53: a tap on a tree shows the player help's bubble, which harvests a quarry once filled, in the game and
+        // on the server; in the opened warehouse a tap on a product's picture shows its tool tip.
+        [Fact]
+        public void PlayerHelpHarvestsATappedTreeAndAProductShowsItsToolTip()
+        {
+            var tree = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<MaterialSupplierDataProvider>())
+                .First(m => m != null && m.Data.material_supplier_id == "ms_tree" && m.QuarriesLeft > 0);
+            int quarries = tree.QuarriesLeft, logged = _game.Log.Count;
+            _game.Get<IInputManager>().InjectEntitySelected(tree.Owner);
+            _game.RunUntil(() => Object.FindObjectOfType<PlayerHelpIngameInfo>() != null);
+            _game.RunUntil(() => tree.QuarriesLeft == quarries - 1 && (int)_game.Server.State.Park["material_suppliers"].AsArray().Single(m => (string)m["_id"] == tree.Id)["quarries_left"] == quarries - 1);
+
+            WarehouseWidget.Instance.OpenWarehouse();
+            UserProductViewModel product = null;
+            _game.RunUntil(() => (product = Object.FindObjectsOfType<UserProductViewModel>().FirstOrDefault(v => v.UserProduct != null)) != null);
+            product.ProductImage.GetComponent<ProductToolTipTrigger>().OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Same(product.UserProduct.ProductTemplate, Object.FindObjectOfType<ProductToolTip>().ProductImage.Product);
+            WarehouseWidget.Instance.ToggleWarehouse();
+            ToolTipManager.Instance.HideToolTip();
+            Assert.DoesNotContain(_game.Log.Skip(logged), l => l.StartsWith("[Exception]"));
         }
 
         // Job 51: news the server holds for the user are fetched at the tick and open the newsletter the module
