@@ -129,6 +129,8 @@ namespace Quatatia.Player
                 SpellType = t, Toggle = (Toggle)Blank(e.transform, t + "Toggle", typeof(Toggle), 2), Icon = (Transform)Blank(e.transform, t + "Icon", typeof(Transform), 1),
                 IconOverlay = (Transform)Blank(e.transform, t + "IconOverlay", typeof(Transform), 1), ScreenOverlay = (Transform)Blank(e.transform, t + "ScreenOverlay", typeof(Transform), 1),
             }).ToList());
+            // The warehouse's open and close clips end with their event to the widget.
+            Animator.BlankClipEvents = Animator.BlankClipEvents.Concat(new[] { Tuple.Create("IsOpen", true, "OnAnim"), Tuple.Create("IsOpen", false, "OnAnim") }).ToArray();
             SceneObject<NeedsWidget>();
             SceneObject<InventoryWidget>();
             SceneObject<EmployeeContextMenu>();
@@ -413,6 +415,8 @@ namespace Quatatia.Player
                     }
                 }
             }
+            // A popup's close clip ends with its event to the popup.
+            Animator.BlankClipEvents = new[] { Tuple.Create("IsOpen", false, "OnCloseAnimFinished") };
             // The popups whose prefabs are saved active: a copy wakes at once, before its data comes.
             foreach (var popup in new[] { "PaintingPartNotification", "ChamberDecoNotification" })
             {

@@ -96,9 +96,9 @@ namespace UnityEngine
 			public object Value;
 		}
 
-		// The blank art's clip events: the bool parameter, the value that plays the clip, the message its end sends
-		// (a popup's close clip; the warehouse's open and close clips).
-		private static readonly Tuple<string, bool, string>[] BlankClipEvents = { Tuple.Create("IsOpen", false, "OnCloseAnimFinished"), Tuple.Create("IsOpen", true, "OnAnim"), Tuple.Create("IsOpen", false, "OnAnim") };
+		// The blank art's clip events, as the host's assets hold them: the bool parameter, the value that plays the
+		// clip, the message its end sends.
+		public static Tuple<string, bool, string>[] BlankClipEvents = new Tuple<string, bool, string>[0];
 
 		private readonly List<Parameter> _parameters = new List<Parameter>();
 		private string _state;
