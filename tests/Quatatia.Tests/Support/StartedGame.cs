@@ -95,6 +95,11 @@ namespace Quatatia.Tests.Support
             {
                 field.SetValue(null, null);
             }
+            // The store set up for this game (its listener is this game's payment module) ends with the player.
+            foreach (var field in typeof(global::Alvario.Modules.Payment.PaymentModule).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                field.SetValue(null, null);
+            }
         }
 
         private void OnLog(string text, string stackTrace, LogType type)
