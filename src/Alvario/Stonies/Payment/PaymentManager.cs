@@ -91,6 +91,13 @@ namespace Alvario.Stonies.Payment
             _paymentModule.OnUserCanceled -= PaymentModuleOnUserCanceled;
             _paymentModule.OnUserCanceled += PaymentModuleOnUserCanceled;
 
+            // A module already set up (the game restarted) gets back the error popup handler that unregistering it
+            // took away; EverythingInitialized does not set it up again.
+            if (_paymentModule.IsInitialized)
+            {
+                PaymentModuleOnPaymentInitialized();
+            }
+
             _paymentService.GetPaymentItems();
 
             // Backend notifications of type 192 show a "payment arrived" popup with a single OK

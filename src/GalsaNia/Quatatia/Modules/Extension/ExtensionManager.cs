@@ -119,6 +119,8 @@ namespace GalsaNia.Quatatia.Modules.Extension
 
 		protected override void DeInitializeSelf ()
 		{
+			// A restarted game fetches the server list again, so the manifest's definitions alone do not finish it.
+			_extensions = null;
 		}
 
 		public void SetPark(IPark park)
