@@ -129,9 +129,18 @@ namespace Quatatia.Player
                 SpellType = t, Toggle = (Toggle)Blank(e.transform, t + "Toggle", typeof(Toggle), 2), Icon = (Transform)Blank(e.transform, t + "Icon", typeof(Transform), 1),
                 IconOverlay = (Transform)Blank(e.transform, t + "IconOverlay", typeof(Transform), 1), ScreenOverlay = (Transform)Blank(e.transform, t + "ScreenOverlay", typeof(Transform), 1),
             }).ToList());
+            // The warehouse's open and close clips end with their event to the widget.
+            Animator.BlankClipEvents = Animator.BlankClipEvents.Concat(new[] { Tuple.Create("IsOpen", true, "OnAnim"), Tuple.Create("IsOpen", false, "OnAnim") }).ToArray();
             SceneObject<NeedsWidget>();
             SceneObject<InventoryWidget>();
             SceneObject<EmployeeContextMenu>();
+            // The HUD of a friend's park, internal to the game's assembly; its finish-jobs button's click event holds FinishJobs.
+            SceneObject(typeof(Bootstrap).Assembly.GetType("FriendVisitUi", true), ui =>
+            {
+                var finish = (Button)Blank(ui.transform, "FinishJobsButton", typeof(Button), 2);
+                finish.onClick.AddListener((UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), ui, "FinishJobs"));
+                ui.GetType().GetField("FinishJobsButton").SetValue(ui, finish.gameObject);
+            });
             SceneObject<ToolTipManager>();
             // The park's input, which turns taps and drags on the park into the game's input.
             SceneObject<ParkInputComponent>(p => p.CameraComponent = rig);
@@ -563,7 +572,8 @@ namespace Quatatia.Player
                         }
                     }
                     var part = Filled((Component)Resources.Load(path + "/" + field.Name, type));
-                    part.transform.SetParent(root, false);
+                    // A label or a picture sits in a panel of its own (its badge, its frame), which the code shows and hides.
+                    part.transform.SetParent(part is Text || part is Image ? PrefabPart<RectTransform>(root, path + "/" + field.Name + "Panel") : root, false);
                     // A view model panel of a window (its details) holds its own parts.
                     WirePrefab(part, part is ViewModelBehavior ? part.transform : root, path + "/" + field.Name, depth - 1, listItems);
                     field.SetValue(component, part);
@@ -597,7 +607,7 @@ namespace Quatatia.Player
         // Gives each unset serialized reference of a scene object a blank object of its type, and so on down
         // to a few levels; the engine's own components get their references set the same way. The parts sit side
         // by side under the scene object, as lists lay out every child of theirs; a list's item carries the view
-        // models that the list's owner makes of it.
+        // models that the list's owner makes of it, with their parts.
         public static void Wire(Component component, int depth = PartDepth)
         {
             Wire(component, component.transform, depth, new Type[0]);
@@ -641,15 +651,21 @@ namespace Quatatia.Player
             }
         }
 
-        // A progress bar of the scene fills its image, which it can do before it has woken; a paged list shows a
-        // page of a few items; a button holds its caption as its first child and the binder that finds the view
-        // model it belongs to.
+        // A progress bar of the scene fills its image, which it can do before it has woken; a product's picture
+        // carries its tool tip's trigger; a paged list shows a page of a few items; a button holds its caption as
+        // its first child and the binder that finds the view model it belongs to.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
             if (bar != null)
             {
                 bar.FillType = ProgressBarFillType.FillImage;
+            }
+            // A product's picture shows the product's tool tip when tapped.
+            var productImage = part as ProductImage;
+            if (productImage != null && productImage.GetComponent<ProductToolTipTrigger>() == null)
+            {
+                productImage.gameObject.AddComponent<ProductToolTipTrigger>().ProductImage = productImage;
             }
             var list = part as GalsaNia.Quatatia.Helper.PagedListConfig;
             if (list != null && list.ItemsPerPage == 0)
@@ -704,7 +720,8 @@ namespace Quatatia.Player
             }
             foreach (var carried in carries ?? new Type[0])
             {
-                Wire(Filled(child.GetComponent(carried) ?? child.AddComponent(carried)), root, depth - 1, new Type[0]);
+                // A list's item holds its own parts, which each copy of it has of its own.
+                Wire(Filled(child.GetComponent(carried) ?? child.AddComponent(carried)), name == "Prefab" ? child.transform : root, depth - 1, new Type[0]);
             }
             if (carries != null && carries.Length > 0 && name == "Prefab")
             {

@@ -199,23 +199,32 @@ namespace Quatatia.Server
                 case "friends.getFriends":
                     return new JsonObject { ["data"] = new JsonArray(_data["friends"].AsArray().Skip(Number(args, 1)).Take(Number(args, 0)).Select(Copy).ToArray()) };
                 case "friends.getFriendSuggestions":
-                case "friends.getMessages":
                     return new JsonArray();
+                case "friends.getMessages":
+                    // The messages of the relation, kept by sendMessage.
+                    return Copy(Relation(Text(args, 0))["Messages"] ?? new JsonArray());
                 case "friends.createInvite":
                     // The stand-in knows no other player than the friends of data.json.
                     bool isFriend = _data["friends"].AsArray().Any(f => Str(f["login"]) == Text(args, 0));
                     return new JsonObject { ["Success"] = false, ["IsEmail"] = false, ["login"] = Text(args, 0), ["State"] = isFriend ? "Accepted" : "Unknown", ["Email"] = null };
                 case "friends.acceptInvite":
-                    return new JsonObject { ["Success"] = false, ["Reason"] = "Deleted" };
+                    // The user's entry of the relation accepts; an invite no longer there is gone.
+                    JsonNode invite = _data["friends"].AsArray().Select(f => f["Relation"]).FirstOrDefault(r => Str(r["_id"]) == Text(args, 0));
+                    if (invite == null)
+                        return new JsonObject { ["Success"] = false, ["Reason"] = "Deleted" };
+                    invite["Friends"].AsArray().First(e => Str(e["user_id"]) == Str(User["_id"]))["State"] = "Accepted";
+                    return new JsonObject { ["Success"] = true };
                 case "friends.removeInvite":
                     return false;
                 case "friends.sendMessage":
+                    JsonNode relation = Relation(Text(args, 0));
+                    if (relation["Messages"] == null)
+                        relation["Messages"] = new JsonArray();
+                    relation["Messages"].AsArray().Add(new JsonObject { ["Sender"] = Str(User["_id"]), ["Created"] = Now, ["Message"] = Text(args, 1) });
                     // FriendMessageResult.MESSAGE_RESULT_SUCCESS
                     return 1;
                 case "friends.jobDone":
-                    // The user's entry of the relation records the help.
-                    _data["friends"].AsArray().Select(f => f["Relation"]).First(r => Str(r["_id"]) == Text(args, 0))["Friends"].AsArray()
-                        .First(e => Str(e["user_id"]) == Str(User["_id"]))["job_done_date"] = Now;
+                    HelpFriend(Relation(Text(args, 0)));
                     return new JsonObject { ["granted_points"] = 0, ["invite_id"] = Text(args, 0) };
                 case "highscores.getUserHighscores":
                     return Highscores();
@@ -583,6 +592,18 @@ namespace Quatatia.Server
                     return true;
                 case "buyIncreaseMaxFood":
                     Park["max_food"] = (int)Park["max_food"] + (int)_data["constants"]["buy_foodbar_space_size"];
+                    return true;
+                case "completeFriendJobs":
+                    // The friend's jobs bought done: the user's entry of their relation records the help.
+                    HelpFriend(_data["friends"].AsArray().First(f => Str(f["_id"]) == Str(action["friend_id"]))["Relation"]);
+                    return true;
+                case "completeAllFriendJobs":
+                    foreach (JsonNode friendRelation in _data["friends"].AsArray().Select(f => f["Relation"]).Where(r => r["Friends"].AsArray().All(e => Str(e["State"]) == "Accepted")).ToList())
+                        HelpFriend(friendRelation);
+                    return true;
+                case "fetchCollectedPoints":
+                case "fetchReceivedPoints":
+                    AddProduct("product_friend_point", (int)ToDouble(action["amount"]));
                     return true;
                 case "extendMaxFriendSlots":
                     User["max_friends"] = (int)User["max_friends"] + 1;
@@ -1534,6 +1555,18 @@ namespace Quatatia.Server
         private static JsonNode Copy(JsonNode node)
         {
             return node == null ? null : node.DeepClone();
+        }
+
+        // The relation (invite) of that id between the user and a friend.
+        private JsonNode Relation(string inviteId)
+        {
+            return _data["friends"].AsArray().Select(f => f["Relation"]).First(r => Str(r["_id"]) == inviteId);
+        }
+
+        // The user's entry of the relation records the help, today.
+        private void HelpFriend(JsonNode relation)
+        {
+            relation["Friends"].AsArray().First(e => Str(e["user_id"]) == Str(User["_id"]))["job_done_date"] = Now;
         }
 
         private static string Text(JsonArray args, int index)
