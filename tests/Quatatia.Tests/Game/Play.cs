@@ -25,13 +25,12 @@ namespace Quatatia.Tests.Game
     // batch sent and answered.
     internal static class Play
     {
-        // What earlier games leave in static state: Loca and Const keep the first locator's services, the payment
-        // module keeps the store it set up (with the first game's listener), and a
+        // What earlier games leave in static state: Loca and Const keep the first locator's services, and a
         // started game's Bootstrap stays a listener of the log after its scene is gone (the player's process
         // would end with it), turning any logged exception into the old game's error handling.
         public static void ForgetEarlierGames()
         {
-            foreach (var type in new[] { typeof(Loca), typeof(Const), typeof(global::Alvario.Modules.Payment.PaymentModule) })
+            foreach (var type in new[] { typeof(Loca), typeof(Const) })
             {
                 foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
                 {

@@ -17,6 +17,7 @@ namespace Quatatia.Tests.Jobs
         [Fact]
         public void ANewUsersTutorialStepIsPlayedFromItsButtonAndFinishedOnTheServer()
         {
+            Play.ForgetEarlierGames();
             using (var game = new StartedGame(server => Play.Add(server.User["tutorials_todo"], "\"tutorial_intro\"")))
             {
                 Assert.True(game.Started);

@@ -37,8 +37,6 @@ namespace Quatatia.Tests.Support
         // A start-level test's own game: the server's data as the test changes it before the start.
         internal StartedGame(Action<GameState> prepare)
         {
-            // A new process: nothing of a game started earlier in this one.
-            Game.Play.ForgetEarlierGames();
             Engine.Reset();
             PlayerPrefs.DeleteAll();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "Quatatia.Tests", Guid.NewGuid().ToString("N"));
