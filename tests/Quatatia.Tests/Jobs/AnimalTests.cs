@@ -15,9 +15,6 @@ using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Info.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Input.Scripts;
-using GalsaNia.Quatatia.Modules.Employees.Scripts;
-using Quatatia.Player;
 using Quatatia.Tests.Support;
 using Xunit;
 
@@ -36,13 +33,6 @@ namespace Quatatia.Tests.Jobs
         private GameEntity Entity<T>()
         {
             return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<T>());
-        }
-
-        // The working place tapped asks for a working option (unlocked for the user): the player takes the first, free one.
-        private static void TakeTheFreeWorkingOption()
-        {
-            var menu = UnityEngine.Object.FindObjectOfType<ChooseWorkingOptionMenu>();
-            Host.Click(menu.GetComponentsInChildren<ContextMenuButton>().First(b => b.Config != null).Button);
         }
 
         private T Module<T>(System.Func<T, bool> which) where T : class
@@ -154,7 +144,7 @@ namespace Quatatia.Tests.Jobs
             int meat = server.ProductCount("product_meat"), ownMeat = _game.Get<IProductManager>().GetProductCount("product_meat");
             input.InjectEntitySelected(hunter.Owner);
             input.InjectEntitySelected(deer.Owner);
-            TakeTheFreeWorkingOption();
+            Acts.TakeTheFreeWorkingOption();
             _game.RunUntil(() => hunter.IsAssigned);
             BuildMoreTests.GivePremium(_game, 10);
             int premium = server.ProductCount(Quatatia.Server.GameState.PremiumProduct);
@@ -189,7 +179,7 @@ namespace Quatatia.Tests.Jobs
             animal.Data.HungerValue = 0;
             input.InjectEntitySelected(feeder.Owner);
             input.InjectEntitySelected(animal.Owner);
-            TakeTheFreeWorkingOption();
+            Acts.TakeTheFreeWorkingOption();
             _game.RunUntil(() => feeder.IsAssigned);
             BuildMoreTests.GivePremium(_game, 10);
             input.InjectEntitySelected(animal.Owner);

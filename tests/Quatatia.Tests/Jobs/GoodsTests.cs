@@ -104,6 +104,7 @@ namespace Quatatia.Tests.Jobs
             int premium = server.ProductCount(Premium), ownPremium = Products.GetProductCount(Premium);
             input.InjectEntitySelected(employee.Owner);
             input.InjectEntitySelected(rock.Owner);
+            Acts.TakeTheFreeWorkingOption();
             _game.RunUntil(() => rock.CompletionTime != null);
             input.InjectEntitySelected(rock.Owner);
             _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AccelerateIngameInfo>() != null);

@@ -239,6 +239,13 @@ namespace Quatatia.Tests.Jobs
             pressed.OnUIButtonClicked(null);
         }
 
+        // The working place tapped asks for a working option (unlocked for the user): the player takes the first, free one.
+        public static void TakeTheFreeWorkingOption()
+        {
+            var menu = UnityEngine.Object.FindObjectOfType<GalsaNia.Quatatia.Modules.Employees.Scripts.ChooseWorkingOptionMenu>();
+            Host.Click(menu.GetComponentsInChildren<GalsaNia.Quatatia.Input.Scripts.ContextMenuButton>().First(b => b.Config != null).Button);
+        }
+
         public static void CloseAllPopups(StartedGame game)
         {
             game.RunUntil(() =>
