@@ -33,6 +33,8 @@ namespace Quatatia.Server
     public partial class GameState
     {
         public const string PremiumProduct = "product_currency_premium";
+        // The seconds a couple waits for its baby.
+        public const long BabyTime = 3600;
         private const int PaymentFault = 1;
         private const int FailureBalance = 2;
         private const int PaymentInvalid = 4;
@@ -383,7 +385,7 @@ namespace Quatatia.Server
                     Park["last_sim_update"] = Now;
                     SimulateTimeAway(action);
                     AgeEmployees(action);
-                    data = new JsonObject { ["payments"] = new JsonArray(), ["gifts_info"] = DailyGift(), ["baby_info"] = null, ["time_challenges"] = Copy(User["time_challenges"]) };
+                    data = new JsonObject { ["payments"] = new JsonArray(), ["gifts_info"] = DailyGift(), ["baby_info"] = AnnounceBaby(), ["time_challenges"] = Copy(User["time_challenges"]) };
                     return true;
                 case "timeChallengeUserNotified":
                     // The event starts for the player: its start rewards are granted.
@@ -788,6 +790,9 @@ namespace Quatatia.Server
                     JsonObject named = FamilyInfo(FindObject("buildings", Str(action["building_instance_id"])));
                     named["baby_name_id"] = Copy(action["baby_name_id"]);
                     named["baby_gender"] = Copy(action["baby_gender"]);
+                    return true;
+                case "buyShuffleName":
+                    // The price is all: the client draws the baby's new name and confirms it with confirmBabyBirth.
                     return true;
                 case "buyFinishBabyBirth":
                     FamilyInfo(FindObject("buildings", Str(action["instance_id"])))["baby_completion_time"] = Now;
@@ -1258,6 +1263,27 @@ namespace Quatatia.Server
                 Experience(employee)["bonus_factor"] = factor;
             }
             return family;
+        }
+
+        /// <summary>
+        /// A couple that has had no baby and waits for none is expecting one now (one a couple here): the
+        /// wait of BabyTime seconds starts, the population counts the baby; the simulation's answer tells
+        /// the client (baby_info), else null.
+        /// </summary>
+        private JsonNode AnnounceBaby()
+        {
+            JsonObject family = ParkList("buildings").Select(b => b["family_info"] as JsonObject)
+                .FirstOrDefault(f => f != null && (Field(f, "Couple") as JsonArray)?.Count == 2 && f["baby_completion_time"] == null && (int)ToDouble(f["baby_count"] ?? 0) == 0);
+            if (family == null)
+            {
+                return null;
+            }
+            family["baby_completion_time"] = Now + BabyTime;
+            family["baby_count"] = 1;
+            family["baby_skill_points"] = 0;
+            Park["current_population"] = (int)Park["current_population"] + 1;
+            string house = Str(ParkList("buildings").First(b => b["family_info"] == family)["_id"]);
+            return new JsonObject { ["BuildingInstanceId"] = house, ["baby_completion_time"] = Copy(family["baby_completion_time"]), ["baby_skill_points"] = 0 };
         }
 
         /// <summary>

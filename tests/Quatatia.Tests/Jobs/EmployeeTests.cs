@@ -6,6 +6,8 @@ using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Energy;
 using GalsaNia.Quatatia.Modules.Energy.Scripts;
 using GalsaNia.Assets.Quatatia.Modules.Family.Scripts;
+using GalsaNia.Assets.Quatatia.Modules.Family.Payment;
+using GalsaNia.Quatatia.Modules.Family.Scripts;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;
 using GalsaNia.Quatatia.Modules.Employees.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
@@ -23,6 +25,7 @@ using GalsaNia.Quatatia.Modules.Employees.Skills.Scripts;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Employees.Living;
+using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Info.Scripts;
 using Quatatia.Player;
 using Quatatia.Server;
@@ -249,7 +252,7 @@ namespace Quatatia.Tests.Jobs
 
         // Job 28: a tap on the empty hut (through the input manager) says it is empty and its OK closes the popup;
         // then the energy widget's love spell joins the two singles tapped into a couple living in the hut, in the
-        // game and on the server.
+        // game and on the server; the couple's baby follows: named, shuffled, born for premium.
         [Fact]
         public void TheLoveSpellMakesTheTwoSinglesACoupleInTheEmptyHut()
         {
@@ -272,6 +275,35 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal("b_hut_1", (string)Employee("emp_2").Data.LivingPlaceId);
             Acts.Press(_game, partners);
             widget.ChangeSpell(SpellType.Default);
+
+            // The next simulation step brings the couple's baby (the server's baby_info) and the hut's naming popup:
+            // its shuffle, bought, draws another name, its OK names the baby on the server; the speed-up bought in
+            // the hut's in-game info has the baby born, in the game and on the server.
+            var family = hut.GetModule<BuildingDataProvider>().Data.FamilyInfo;
+            BuildMoreTests.GivePremium(_game, 4);
+            int premium = _game.Server.State.ProductCount(GameState.PremiumProduct);
+            var naming = Acts.Popups(_game, _game.PlayOneSimulationStep, p => p.PopupType == typeof(BirthBabyNotification)).Single();
+            Assert.True(family.BabyCompletionTime.GetRemainingSeconds() > 0);
+            string name = family.BabyNameId;
+            var shuffle = Acts.Popups(_game, () => Acts.Press(_game, naming), p => p.Sender is ShuffleNameRequest).Single();
+            naming = Acts.Popups(_game, () => Acts.Press(_game, shuffle), p => p.PopupType == typeof(BirthBabyNotification)).Single();
+            Assert.NotEqual(name, family.BabyNameId);
+            name = family.BabyNameId;
+            Acts.Press(_game, naming, 1);
+            _game.RunUntil(() => (string)ServerFamily()["baby_name_id"] == name);
+
+            _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(LivingPlaceIngameInfo), hut));
+            var grow = Acts.Popups(_game, UnityEngine.Object.FindObjectsOfType<LivingPlaceIngameInfo>().First(i => i.Building.Owner == hut).OnGrowWonder, p => p.Sender is FinishBabyBirthRequest).Single();
+            Acts.Press(_game, grow);
+            _game.RunUntil(() => ServerFamily()["Employees"].AsArray().Count == 3);
+            var baby = Employee((string)ServerFamily()["Employees"][2]);
+            Assert.Equal(name, baby.Data.EmployeeNameId);
+            Assert.Equal(name, (string)ServerEmployee(baby)["name"]);
+            Assert.Equal(new[] { "emp_1", "emp_2" }, ServerEmployee(baby)["parents"].AsArray().Select(id => (string)id));
+            Assert.Null(family.BabyCompletionTime);
+            Assert.Null(ServerFamily()["baby_completion_time"]);
+            Assert.Equal(premium - 4, _game.Server.State.ProductCount(GameState.PremiumProduct));
+            Acts.CloseAllPopups(_game);
         }
 
         // Jobs 29 and 24: an employee (a newcomer, so the park's others stay) grown into the last life phase gets
@@ -305,9 +337,10 @@ namespace Quatatia.Tests.Jobs
         private EmployeeDataProvider NewEmployee()
         {
             int onServer = Employees().Count;
-            if (onServer > 4)
+            var outsider = Employees().Skip(4).LastOrDefault(e => e["parents"] == null); // not a baby born in the park
+            if (outsider != null)
             {
-                return Employee((string)Employees().Last()["_id"]);
+                return Employee((string)outsider["_id"]);
             }
             _game.Get<IInstanceManager>().Own.ParkManager.ParkData.MaySpawnExternalStoniesCounter++;
             Acts.Popups(_game, () => _game.RunUntil(() => Employees().Count == onServer + 1), p => p.PopupType == typeof(NewEmployeeNotification));
@@ -317,7 +350,12 @@ namespace Quatatia.Tests.Jobs
 
         private System.Text.Json.Nodes.JsonArray ServerCouple()
         {
-            return _game.Server.State.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_hut_1")["family_info"]?["Couple"]?.AsArray();
+            return ServerFamily()?["Couple"]?.AsArray();
+        }
+
+        private System.Text.Json.Nodes.JsonNode ServerFamily()
+        {
+            return _game.Server.State.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_hut_1")["family_info"];
         }
 
         private EmployeeDataProvider Employee(string id)
