@@ -91,12 +91,10 @@ namespace Quatatia.Tests.Support
             Server.Stop();
             Engine.Reset();
             ServiceLocator.Instance = null;
-            foreach (var field in typeof(AbstractCommand).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            {
-                field.SetValue(null, null);
-            }
-            // The store set up for this game (its listener is this game's payment module) ends with the player.
-            foreach (var field in typeof(global::Alvario.Modules.Payment.PaymentModule).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            // The commands' statics and the store set up for this game (its listener is this game's payment module)
+            // end with the player.
+            foreach (var field in new[] { typeof(AbstractCommand), typeof(global::Alvario.Modules.Payment.PaymentModule) }
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic)))
             {
                 field.SetValue(null, null);
             }
