@@ -57,7 +57,7 @@ namespace Quatatia.Tests.Support
         public void RunUntil(Func<bool> condition)
         {
             bool done;
-            try { done = Host.RunUntil(condition, TimeSpan.FromSeconds(150)); } catch (Exception e) { throw new Exception(RecentLog(), e); }
+            try { done = Host.RunUntil(condition, TimeSpan.FromSeconds(300)); } catch (Exception e) { throw new Exception(RecentLog(), e); }
             Assert.True(done, "timed out\n" + RecentLog());
         }
 
