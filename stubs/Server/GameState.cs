@@ -538,6 +538,9 @@ namespace Quatatia.Server
                     finished["completion_time"] = Now;
                     return true;
                 case "collectAnimalProducts":
+                    WearAnimalFood(action);
+                    AddProducts(action["products_changed"] as JsonArray, 1);
+                    return true;
                 case "harvestField":
                     AddProducts(action["products_changed"] as JsonArray, 1);
                     return true;
@@ -1155,6 +1158,27 @@ namespace Quatatia.Server
         {
             JsonNode inventory = FindObject("employees", Str(action["employee_id"]))["inventory"];
             return Field(inventory, "Slots").AsArray().Select(o => o.AsObject()).First(o => Str(o["_id"]) == Str(action["slot_id"]));
+        }
+
+        /// <summary>
+        /// The animal food the collect's workers (work_times) carry wears by the animal's collect units, as the client
+        /// wears it (their other gear by the collect's durability_loss, 0 in the data).
+        /// </summary>
+        private void WearAnimalFood(JsonObject action)
+        {
+            JsonObject animalTemplate = FindById(_data["prototypes"]["animals"] as JsonArray, Str(FindAnimal(Str(action["instance_id"]))["animal_id"]));
+            double units = ToDouble(animalTemplate["collect_info"]["durability_loss_units"]);
+            foreach (JsonNode work in action["work_times"] as JsonArray ?? new JsonArray())
+            {
+                foreach (JsonNode slot in Field(FindObject("employees", Str(work["employee_id"]))["inventory"], "Slots").AsArray())
+                {
+                    JsonNode equipment = Field(slot, "Equipment");
+                    if (equipment != null && ProductTemplate(Str(equipment["equipment_id"]))["animal_food_types"] != null)
+                    {
+                        SetField(equipment.AsObject(), "Durability", Math.Max(0, ToDouble(Field(equipment, "Durability")) - units));
+                    }
+                }
+            }
         }
 
         /// <summary>

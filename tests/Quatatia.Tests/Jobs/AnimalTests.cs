@@ -15,6 +15,7 @@ using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Info.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Park;
+using Alvario.Stonies.Modules.Equipment;
 using Quatatia.Tests.Support;
 using Xunit;
 
@@ -137,7 +138,7 @@ namespace Quatatia.Tests.Jobs
             var onServer = server.Park["animals"].AsArray().Single(a => (string)a["_id"] == "animal_3");
             input.InjectEntitySelected(hunter.Owner);
             input.InjectEntitySelected(deer.Owner);
-            _game.RunUntil(() => !(bool)onServer["Alive"]);
+            _game.RunUntil(() => !(bool)onServer["Alive"], 1f); // with blank art the kill comes from the hunt's 120 s fallback
             Assert.False(deer.Alive);
             Assert.Equal(new[] { "product_meat", "product_fur" }, deer.Data.Loot);
 
@@ -165,7 +166,8 @@ namespace Quatatia.Tests.Jobs
 
         // Job 33: the player taps the employee who carries hay (animal food), then the hungry mammoth in the
         // enclosure: the employee feeds it; sped up for premium, its finish pin brings the fur to the warehouse in the
-        // game and on the server, and the hay wears by the feeding's units (not by the time worked).
+        // game and on the server, and the hay wears by the feeding's units (not by the time worked). Job 25: the hay,
+        // worn out by this feeding, is offered for repair; the player's yes and confirm make it whole for premium.
         [Fact]
         public void AHungryAnimalIsFedWithTheAnimalFoodAnEmployeeCarries()
         {
@@ -174,7 +176,9 @@ namespace Quatatia.Tests.Jobs
             var animal = Module<AnimalDataProvider>(a => a.Id == "animal_2");
             var feeder = Module<EmployeeDataProvider>(e => e.Id == "emp_3");
             var hay = feeder.Data.Inventory.Slots.Single(s => s.Equipment != null && s.Equipment.EquipmentId == "product_hay").Equipment;
-            float durability = hay.Durability;
+            var onServer = server.Park["employees"].AsArray().Single(e => (string)e["_id"] == "emp_3")["inventory"]["Slots"].AsArray().Single(s => (string)s["_id"] == "emp_3_slot_3")["Equipment"];
+            hay.Durability = 1; // worn by earlier feedings, on both sides
+            onServer["Durability"] = 1;
             int fur = server.ProductCount("product_fur"), ownFur = _game.Get<IProductManager>().GetProductCount("product_fur");
             animal.Data.HungerValue = 0;
             input.InjectEntitySelected(feeder.Owner);
@@ -188,11 +192,18 @@ namespace Quatatia.Tests.Jobs
             System.Func<Pin> pin = () => UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.Config != null && p.Config.PinProvider == animal.Owner.GetModule<PinModule>() && p.PinType == "icon_finish_3");
             _game.RunUntil(() => pin() != null);
 
-            pin().OnClick();
+            var repair = Acts.Popups(_game, pin().OnClick, p => p.PopupType == typeof(RepairEquipmentNotification)).Single();
             _game.RunUntil(() => server.ProductCount("product_fur") == fur + 2);
             Assert.Equal(ownFur + 2, _game.Get<IProductManager>().GetProductCount("product_fur"));
             Assert.False(feeder.IsAssigned);
-            Assert.Equal(durability - 1, hay.Durability);
+            Assert.Equal(0, hay.Durability);
+            Assert.Equal(0, (double)onServer["Durability"]);
+
+            int premium = server.ProductCount(Quatatia.Server.GameState.PremiumProduct);
+            Acts.Press(_game, Acts.Popups(_game, () => Acts.Press(_game, repair, 1), p => p.Sender is RepairEquipmentCommand).Single());
+            _game.RunUntil(() => (double)onServer["Durability"] == 10);
+            Assert.Equal(10, hay.Durability);
+            Assert.Equal(premium - 1, server.ProductCount(Quatatia.Server.GameState.PremiumProduct));
         }
     }
 }

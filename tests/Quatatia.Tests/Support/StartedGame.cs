@@ -61,21 +61,34 @@ namespace Quatatia.Tests.Support
             Assert.True(done, "timed out\n" + RecentLog());
         }
 
+        // Plays on at long frames (a slow machine's; the game's clock takes a third of a second a frame at most) until
+        // the condition holds.
+        public void RunUntil(Func<bool> condition, float frameTime)
+        {
+            var usual = Engine.FrameTime;
+            Engine.FrameTime = frameTime;
+            try
+            {
+                RunUntil(condition);
+            }
+            finally
+            {
+                Engine.FrameTime = usual;
+            }
+        }
+
         // Plays on (a second a frame) until the park's next simulation step has gone out and its answer is back.
         public void PlayOneSimulationStep()
         {
             var bus = Get<GalsaNia.Core.Messages.IMessageBus>();
             var answered = false;
             var answer = bus.Subscribe<GalsaNia.Quatatia.Park.Simulation.ParkBackendSimulationMessage>(m => answered = true);
-            var frameTime = Engine.FrameTime;
-            Engine.FrameTime = 1f;
             try
             {
-                RunUntil(() => answered);
+                RunUntil(() => answered, 1f);
             }
             finally
             {
-                Engine.FrameTime = frameTime;
                 bus.Unsubscribe(answer);
             }
         }
