@@ -46,7 +46,7 @@ namespace Quatatia.Server
                 case "executeHunt":
                     // The hunted animal is killed and holds the products of its template's loot.
                     JsonObject hunted = FindAnimal(Str(action["instance_id"]));
-                    JsonObject animalTemplate = FindById(_data["prototypes"]["animals"] as JsonArray, Str(hunted["animal_id"]));
+                    JsonObject animalTemplate = AnimalTemplate(hunted);
                     JsonArray loot = animalTemplate["loot_info"] != null ? animalTemplate["loot_info"]["Loot"] as JsonArray : null;
                     hunted["Loot"] = new JsonArray((loot ?? new JsonArray()).Select(l => (JsonNode)Str(l["product_id"])).ToArray());
                     hunted["Alive"] = false;
@@ -228,6 +228,12 @@ namespace Quatatia.Server
         {
             return ParkList("animals").Concat(ParkList("enclosures").SelectMany(e => e["animals"] as JsonArray ?? new JsonArray()))
                 .Select(a => a.AsObject()).First(a => Str(a["_id"]) == id);
+        }
+
+        // The template the animal is of.
+        private JsonObject AnimalTemplate(JsonObject animal)
+        {
+            return FindById(_data["prototypes"]["animals"] as JsonArray, Str(animal["animal_id"]));
         }
 
         // An animal that enters or leaves an enclosure starts untamed and without a job.

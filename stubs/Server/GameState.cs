@@ -211,10 +211,10 @@ namespace Quatatia.Server
                     return new JsonObject { ["Success"] = false, ["IsEmail"] = false, ["login"] = Text(args, 0), ["State"] = isFriend ? "Accepted" : "Unknown", ["Email"] = null };
                 case "friends.acceptInvite":
                     // The user's entry of the relation accepts; an invite no longer there is gone.
-                    JsonNode invite = _data["friends"].AsArray().Select(f => f["Relation"]).FirstOrDefault(r => Str(r["_id"]) == Text(args, 0));
+                    JsonNode invite = Relation(Text(args, 0));
                     if (invite == null)
                         return new JsonObject { ["Success"] = false, ["Reason"] = "Deleted" };
-                    invite["Friends"].AsArray().First(e => Str(e["user_id"]) == Str(User["_id"]))["State"] = "Accepted";
+                    OwnEntry(invite)["State"] = "Accepted";
                     return new JsonObject { ["Success"] = true };
                 case "friends.removeInvite":
                     return false;
@@ -1166,8 +1166,7 @@ namespace Quatatia.Server
         /// </summary>
         private void WearAnimalFood(JsonObject action)
         {
-            JsonObject animalTemplate = FindById(_data["prototypes"]["animals"] as JsonArray, Str(FindAnimal(Str(action["instance_id"]))["animal_id"]));
-            double units = ToDouble(animalTemplate["collect_info"]["durability_loss_units"]);
+            double units = ToDouble(AnimalTemplate(FindAnimal(Str(action["instance_id"])))["collect_info"]["durability_loss_units"]);
             foreach (JsonNode work in action["work_times"] as JsonArray ?? new JsonArray())
             {
                 foreach (JsonNode slot in Field(FindObject("employees", Str(work["employee_id"]))["inventory"], "Slots").AsArray())
@@ -1607,16 +1606,22 @@ namespace Quatatia.Server
             return node == null ? null : node.DeepClone();
         }
 
-        // The relation (invite) of that id between the user and a friend.
+        // The relation (invite) of that id between the user and a friend, or null.
         private JsonNode Relation(string inviteId)
         {
-            return _data["friends"].AsArray().Select(f => f["Relation"]).First(r => Str(r["_id"]) == inviteId);
+            return _data["friends"].AsArray().Select(f => f["Relation"]).FirstOrDefault(r => Str(r["_id"]) == inviteId);
+        }
+
+        // The user's entry of the relation.
+        private JsonNode OwnEntry(JsonNode relation)
+        {
+            return relation["Friends"].AsArray().First(e => Str(e["user_id"]) == Str(User["_id"]));
         }
 
         // The user's entry of the relation records the help, today.
         private void HelpFriend(JsonNode relation)
         {
-            relation["Friends"].AsArray().First(e => Str(e["user_id"]) == Str(User["_id"]))["job_done_date"] = Now;
+            OwnEntry(relation)["job_done_date"] = Now;
         }
 
         private static string Text(JsonArray args, int index)

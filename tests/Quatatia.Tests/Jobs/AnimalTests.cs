@@ -112,7 +112,7 @@ namespace Quatatia.Tests.Jobs
         public void AWildAnimalIsTamedFromItsFinishPinAndPutInTheEnclosure()
         {
             var server = _game.Server.State;
-            var animal = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<AnimalDataProvider>()).First(a => a != null && a.Id == "animal_1");
+            var animal = Module<AnimalDataProvider>(a => a.Id == "animal_1");
             var enclosure = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<EnclosureDataProvider>());
             animal.Data.CurrentJob = AnimalJob.Tame;
             animal.Data.CompletionTime = EpochTime.FromDelta(-1);
