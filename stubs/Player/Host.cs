@@ -179,14 +179,39 @@ namespace Quatatia.Player
             }
         }
 
+        // A developer build's first scene: the developer console with its parts, its toggles calling its handlers and its
+        // language list holding the game's languages; the console loads "default" itself.
+        public static global::Alvario.Scripts.UI.DeveloperConsole CreateConsoleScene()
+        {
+            Scene.Clear();
+            _canvas = null;
+            var console = SceneObject<global::Alvario.Scripts.UI.DeveloperConsole>();
+            console.transform.Find("toggleConsole").GetComponent<Toggle>().onValueChanged.AddListener(on => console.ChangeConsole());
+            console.transform.Find("toggleToolTip").GetComponent<Toggle>().onValueChanged.AddListener(on => console.ChangeToggleTooltip());
+            console.transform.Find("_togglePortalLogin").GetComponent<Toggle>().onValueChanged.AddListener(on => console.ChangeTogglePortalLogin());
+            console.transform.Find("_dropDownLanguage").GetComponent<Dropdown>().AddOptions(global::Alvario.Languages.LanguageHelper.GetAvailableLanguageCodes().ToList());
+            Engine.LoadScene(Scene);
+            return console;
+        }
+
         // The player's click on a button.
         // Starts the game from the start scene as a new user would, who presses the loading screen's button after
         // the intro; true once all services are initialized and the loading screen is hidden.
-        public static bool StartGame(TimeSpan timeout, Action<string> report)
+        public static bool StartGame(TimeSpan timeout, Action<string> report, bool console = false)
         {
             // The machine's host settings point the cross promotion's ad host at the configured game server.
             UnityEngine.Networking.UnityWebRequest.HostAddresses["crosspromo.example"] = new Uri(System.Xml.Linq.XElement.Parse(
                 Resources.Load<TextAsset>("config").text).Element("remote").Element("baseurl").Value).Authority;
+            // A developer build starts from the developer console's scene; the start scene comes when that loads "default".
+            if (console)
+            {
+                CreateConsoleScene();
+                report("[Host] developer console's scene loaded");
+                if (!RunUntil(() => GameObject.Find("default") != null, timeout))
+                {
+                    return false;
+                }
+            }
             CreateScene();
             report("[Host] Bootstrap awake, services registered and loaded");
             var bus = ServiceLocator.Instance.GetService<IMessageBus>();

@@ -29,7 +29,7 @@ namespace Quatatia.Player
             };
             try
             {
-                var started = Host.StartGame(TimeSpan.FromSeconds(120), Console.WriteLine);
+                var started = Host.StartGame(TimeSpan.FromSeconds(120), Console.WriteLine, args.Contains("--console"));
                 Console.WriteLine(started ? "Game started." : "Game did not start.");
                 PrintSummary(errors);
                 return started && errors == 0 ? 0 : 1;

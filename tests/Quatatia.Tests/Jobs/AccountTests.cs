@@ -40,29 +40,28 @@ namespace Quatatia.Tests.Jobs
             return seen;
         }
 
-        // Job 1: with an earlier login by name and password stored, the developer console stays at the start and
-        // shows it; the player picks English and presses start, and the game, started again, logs in with it.
+        // Job 1: with an earlier login by name and password stored, the developer console's scene (the player's
+        // --console start) keeps the console and shows it; the player picks English and presses start, and the game,
+        // started again, logs in with it as the server's user.
         [Fact]
         public void TheDeveloperConsoleShowsTheStoredLoginAndTheGameLogsInWithIt()
         {
             var server = _game.Server.State;
             Bootstrap.SetNewLoginData((string)server.User["login"], (string)server.Data["account"]["password"]);
-            var go = new GameObject("DeveloperConsole");
-            go.SetActive(false);
-            var console = go.AddComponent<DeveloperConsole>();
-            Host.Wire(console);
-            go.SetActive(true);
+            var console = Host.CreateConsoleScene();
             _game.RunUntil(() => !DeveloperConsole.UseDeviceLogin);
 
-            Assert.True(go.activeSelf);
-            Assert.Equal((string)server.User["login"], go.transform.Find("inputUsername").GetComponent<InputField>().text);
-            go.GetComponentInChildren<Dropdown>(true).value = LanguageHelper.GetAvailableLanguageCodes().ToList().IndexOf("en");
+            Assert.True(console.gameObject.activeSelf);
+            Assert.Equal((string)server.User["login"], console.transform.Find("inputUsername").GetComponent<InputField>().text);
+            console.GetComponentInChildren<Dropdown>(true).value = LanguageHelper.GetAvailableLanguageCodes().ToList().IndexOf("en");
             console.StartGame();
             Await<UserLoggedInMessage>(() => Bootstrap.Instance.ReloadGame(true));
             Bootstrap.LoginData login;
             Assert.True(Bootstrap.HasOldLoginData(out login));
             Assert.Equal((string)server.User["login"], login.Name);
-            UnityEngine.Object.Destroy(go);
+            Assert.Equal("en", Bootstrap.Language);
+            Assert.Equal((string)server.User["login"], _game.Get<IUserManager>().User.Username);
+            UnityEngine.Object.Destroy(console.transform.parent.gameObject);
         }
 
         // A tap on a toggle of a window, as the player's.
