@@ -74,10 +74,11 @@ namespace Quatatia.Player
             bootstrapObject.AddComponent<WWWResourceLoader>();
             bootstrapObject.AddComponent<ResourcesResourceLoader>();
             bootstrapObject.AddComponent<AllResourcesResourceLoader>();
-            // The newsletter's popup is the game's own.
+            // The newsletter's popup is the game's own; it holds the "News" group.
             var newsLetter = bootstrapObject.AddComponent<NewsLetterModule>();
-            typeof(NewsLetterModule).GetField("NewsfeedPopupPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(newsLetter, Blank(bootstrapObject.transform, "NewsfeedPopupPrefab", typeof(StoniesNewsLetterPopup), PartDepth));
+            var newsPopup = (StoniesNewsLetterPopup)Blank(bootstrapObject.transform, "NewsfeedPopupPrefab", typeof(StoniesNewsLetterPopup), PartDepth);
+            typeof(NewsLetterModule).GetField("NewsfeedPopupPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(newsLetter, newsPopup);
+            NewsGroup(newsPopup);
             Wire(newsLetter);
             var bootstrap = bootstrapObject.AddComponent<Bootstrap>();
             bootstrap.AmbientLoopAudioSource = new GameObject("AmbientLoop").AddComponent<AudioSource>();
@@ -155,6 +156,27 @@ namespace Quatatia.Player
             EntityPrefabs();
             Engine.LoadScene(Scene);
             return bootstrap;
+        }
+
+        // The newsletter popup's "News" group: a swipe list of a page at a time, each page in the Stonies layout with
+        // its title, text and picture.
+        private static void NewsGroup(StoniesNewsLetterPopup popup)
+        {
+            var page = (StoniesOldStandartNewsLayout)Blank(popup.transform, "Page", typeof(StoniesOldStandartNewsLayout), 1);
+            Wire(page);
+            page.Titles.Add((Text)Blank(page.transform, "Title", typeof(Text), 1));
+            page.Descriptions.Add((Text)Blank(page.transform, "Description", typeof(Text), 1));
+            page.Images.Add((RawImage)Blank(page.transform, "Image", typeof(RawImage), 1));
+            var group = (StoniesNewsGroupView)Blank(popup.transform, "News", typeof(StoniesNewsGroupView), 1);
+            group.SwipeListConfig = (GalsaNia.Quatatia.Helper.SwipeListConfig)Blank(popup.transform, "SwipeListConfig", typeof(GalsaNia.Quatatia.Helper.SwipeListConfig), 1);
+            group.SwipeListConfig.Prefab = page.gameObject;
+            group.SwipeListConfig.ItemsPerPage = 1;
+            Wire(group.SwipeListConfig, popup.transform, PartDepth, new Type[0]);
+            var groups = (System.Collections.IList)typeof(StoniesNewsLetterPopup).GetField("Groups", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+            var news = (global::Alvario.Various.StringObjectPair<StoniesNewsGroupView>)Activator.CreateInstance(groups.GetType().GetGenericArguments()[0]);
+            news.Key = "News";
+            news.Obj = group;
+            groups.Add(news);
         }
 
         // A button of the HUD for each of the menu's handlers, named after it, that sounds "menu_open" when clicked and
@@ -388,7 +410,7 @@ namespace Quatatia.Player
         };
 
         // The page sizes of swipe lists by their item's view model: the cave's chambers and stored decorations six
-        // a page, the paintings one, the friends, the shop's and the bank's items six.
+        // a page, the paintings one, the friends, the shop's and the bank's items six, the employees four.
         private static readonly Dictionary<Type, int> PageSizes = new Dictionary<Type, int>
         {
             { typeof(Quatatia.Modules.Container.ui.ContainerChamberViewModel), 6 },
@@ -397,6 +419,7 @@ namespace Quatatia.Player
             { typeof(GalsaNia.Quatatia.Modules.Friends.FriendViewModel), 6 },
             { typeof(GalsaNia.Quatatia.Modules.Shop.Scripts.ShopItemWrapperViewModel), 6 },
             { typeof(global::Alvario.Stonies.Payment.PaymentStoreItemViewModel), 6 },
+            { typeof(GalsaNia.Quatatia.Modules.Employees.Scripts.EmployeeViewModel), 4 },
         };
 
         // The folders of Resources that the game's managers load their prefabs from by type name (the popups, the
@@ -458,6 +481,19 @@ namespace Quatatia.Player
             }
             // The skill popup's swiped list shows a page of a few skills.
             Resources.Load<GalsaNia.Quatatia.Modules.Employees.Skills.Scripts.ChooseSkillNotification>("Prefabs/UI/Notifications/ChooseSkillNotification").SwipeListConfig.ItemsPerPage = 4;
+            // The video ads' notice, saved active (a copy wakes at once): its handler, the buttons and texts it finds
+            // by name, and the animator that plays its way out.
+            const string notice = "AlvarioVideoAdNotification/AlvarioVideoAdNotification";
+            var noticePrefab = Resources.Load<Animator>(notice).gameObject;
+            foreach (var button in new[] { "btn_Close", "btn_Activate" })
+            {
+                PrefabPart<Button>(noticePrefab.transform, notice + "/" + button);
+            }
+            foreach (var text in new[] { "txt_Notification", "txt_Activate", "txt_Hint" })
+            {
+                PrefabPart<Text>(noticePrefab.transform, notice + "/" + text);
+            }
+            noticePrefab.AddComponent<global::Alvario.AlvarioVideoAdHandler>();
         }
 
         // How deep the references of a scene object or prefab are followed.

@@ -104,6 +104,7 @@ namespace Quatatia.Tests.Jobs
         // Job 23: the player taps an idle employee (its context menu starts the assignment mode) and then the tree,
         // chooses the premium working option in the options menu and buys it; the employee walks to the tree and works
         // there, on the server too. A tap on the working employee opens the tree's info, whose cancel calls it back.
+        // The HUD's employee window then lists the park's employees.
         [Fact]
         public void AnEmployeeIsAssignedToATreeWithAPremiumOptionAndCalledBack()
         {
@@ -132,6 +133,13 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => ServerEmployee(employee)["working_place_id"] == null);
             Assert.False(employee.IsAssigned);
             Assert.Empty(tree.CurrentAssignedEmployees);
+
+            // The HUD's employee window lists the park's employees, as the server holds them.
+            Host.Click(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Single(b => b.name == "ShowEmployees"));
+            _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<EmployeeWindow>() != null);
+            var window = UnityEngine.Object.FindObjectOfType<EmployeeWindow>();
+            Assert.Equal(Employees().Select(e => (string)e["_id"]), window.GetComponentsInChildren<EmployeeViewModel>().Where(v => v.Employee != null).Select(v => v.Employee.Id));
+            window.OnCloseClicked();
         }
 
         // Job 24: the player taps an employee with skill points and opens its skill popup from the context menu; one

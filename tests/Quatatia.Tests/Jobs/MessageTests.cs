@@ -108,7 +108,7 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 51: news the server holds for the user are fetched at the tick and open the newsletter the module
-        // asks for; the player closes it, and the server marks the news fetched.
+        // asks for, its page showing the news' title; the player closes it, and the server marks the news fetched.
         [Fact]
         public void ServerNewsOpenTheNewsletterAndAreFetchedWhenItCloses()
         {
@@ -118,6 +118,7 @@ namespace Quatatia.Tests.Jobs
 
             _game.Get<IBackendNotificationManager>().RefreshNotifications();
             _game.RunUntil(() => popup() != null);
+            Assert.Contains(popup().GetComponentsInChildren<StoniesOldStandartNewsLayout>(), p => p.Titles[0].text == "T");
             popup().ClickClose();
 
             _game.RunUntil(() => notifications.Count == 0);

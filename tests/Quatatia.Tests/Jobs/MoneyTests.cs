@@ -4,6 +4,7 @@ using System.Linq;
 
 using Alvario.GameCore.UI.PrimeDayOffers;
 using Alvario.Stonies.UI.Starterpack;
+using GameCore.UI.Various;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Friends;
@@ -167,15 +168,17 @@ namespace Quatatia.Tests.Jobs
             Acts.CloseAllPopups(_game);
         }
 
-        // Job 61: the player asks for a video ad; no ad is ever ready, so after its wait the game says so and grants
-        // no premium shards.
+        // Job 61: the player taps the HUD's video ad button and activates the videos in the notice that comes first; no
+        // ad is ever ready, so after its wait the game says so and grants no premium shards.
         [Fact]
         public void AVideoAdIsNotAvailableAndGrantsNothing()
         {
             var server = _game.Server.State;
             int shards = server.ProductCount("product_premium_shard"), ownShards = _game.Get<IProductManager>().GetProductCount("product_premium_shard");
 
-            var popups = Acts.Popups(_game, () => ((AdManager)_game.Get<IAdsManager>()).ShowVideoAd(), p => p.Sender is AdManager);
+            Shown<AdVideoActionButton>().Click();
+            var activate = Shown<global::Alvario.AlvarioVideoAdHandler>().GetComponentsInChildren<Button>().Single(b => b.name == "btn_Activate");
+            var popups = Acts.Popups(_game, () => Host.Click(activate), p => p.Sender is AdManager);
 
             Assert.Equal(Loca("popup_video_ads_not_available_title"), popups.Single().Data.Title);
             Assert.Equal(shards, server.ProductCount("product_premium_shard"));
