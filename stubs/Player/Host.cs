@@ -472,8 +472,8 @@ namespace Quatatia.Player
                     }
                 }
             }
-            // A popup's close clip ends with its event to the popup.
-            Animator.BlankClipEvents = new[] { Tuple.Create("IsOpen", false, "OnCloseAnimFinished") };
+            // A popup's close clip ends with its event to the popup; the video ads' notice's way out ends by removing it.
+            Animator.BlankClipEvents = new[] { Tuple.Create("IsOpen", false, "OnCloseAnimFinished"), Tuple.Create("Out", true, "Destroy") };
             // The popups whose prefabs are saved active: a copy wakes at once, before its data comes.
             foreach (var popup in new[] { "PaintingPartNotification", "ChamberDecoNotification" })
             {

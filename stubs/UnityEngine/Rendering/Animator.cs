@@ -96,8 +96,8 @@ namespace UnityEngine
 			public object Value;
 		}
 
-		// The blank art's clip events, as the host's assets hold them: the bool parameter, the value that plays the
-		// clip, the message its end sends.
+		// The blank art's clip events, as the host's assets hold them: the bool parameter (or the state that Play
+		// enters, with true), the value that plays the clip, the message its end sends.
 		public static Tuple<string, bool, string>[] BlankClipEvents = new Tuple<string, bool, string>[0];
 
 		private readonly List<Parameter> _parameters = new List<Parameter>();
@@ -225,6 +225,9 @@ namespace UnityEngine
 			_stateHash = hash;
 			if (float.IsNegativeInfinity(normalizedTime)) { if (!same) _stateTime = 0f; }
 			else _stateTime = normalizedTime * StateLength(name != null ? ShortName(name) : null);
+			if (name == null || runtimeAnimatorController != null) return;
+			foreach (var clip in BlankClipEvents)
+				if (clip.Item1 == ShortName(name) && clip.Item2) Engine.QueueAnimationEvent(this, clip.Item3);
 		}
 
 		// Advances the state by the game time passed since the last look, as Unity's per-frame update would.

@@ -168,7 +168,7 @@ namespace Quatatia.Tests.Jobs
             Acts.CloseAllPopups(_game);
         }
 
-        // Job 61: the player taps the HUD's video ad button and activates the videos in the notice that comes first; no
+        // Job 61: the player taps the HUD's video ad button and activates the videos in the notice that comes first (it goes); no
         // ad is ever ready, so after its wait the game says so and grants no premium shards.
         [Fact]
         public void AVideoAdIsNotAvailableAndGrantsNothing()
@@ -181,6 +181,7 @@ namespace Quatatia.Tests.Jobs
             var popups = Acts.Popups(_game, () => Host.Click(activate), p => p.Sender is AdManager);
 
             Assert.Equal(Loca("popup_video_ads_not_available_title"), popups.Single().Data.Title);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<global::Alvario.AlvarioVideoAdHandler>());
             Assert.Equal(shards, server.ProductCount("product_premium_shard"));
             Assert.Equal(ownShards, _game.Get<IProductManager>().GetProductCount("product_premium_shard"));
             Acts.CloseAllPopups(_game);
