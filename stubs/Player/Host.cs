@@ -142,6 +142,8 @@ namespace Quatatia.Player
                 ui.GetType().GetField("FinishJobsButton").SetValue(ui, finish.gameObject);
             });
             SceneObject<ToolTipManager>();
+            // The icon that follows a drag: the cursor's own image, which registers with the drag manager when it wakes.
+            SceneObject<GalsaNia.Quatatia.Input.DragDrop.DragDropCursor>(c => c.DragDropIcon = c.gameObject.AddComponent<Image>());
             // The park's input, which turns taps and drags on the park into the game's input.
             SceneObject<ParkInputComponent>(p => p.CameraComponent = rig);
             // The placement controls that a mode placing an entity is handed.
@@ -526,7 +528,7 @@ namespace Quatatia.Player
                     }
                     foreach (var itemType in listItems)
                     {
-                        WirePrefab(item.GetComponent(itemType) ?? item.AddComponent(itemType), item.transform, path + "/" + field.Name, depth - 1, listItems);
+                        WirePrefab(Filled(item.GetComponent(itemType) ?? item.AddComponent(itemType)), item.transform, path + "/" + field.Name, depth - 1, listItems);
                     }
                     field.SetValue(component, item);
                 }
@@ -652,8 +654,8 @@ namespace Quatatia.Player
         }
 
         // A progress bar of the scene fills its image, which it can do before it has woken; a product's picture
-        // carries its tool tip's trigger; a paged list shows a page of a few items; a button holds its caption as
-        // its first child and the binder that finds the view model it belongs to.
+        // carries its tool tip's trigger; a drag source its DragObject; a paged list shows a page of a few items; a
+        // button holds its caption as its first child and the binder that finds the view model it belongs to.
         private static Component Filled(Component part)
         {
             var bar = part as ProgressBar;
@@ -666,6 +668,11 @@ namespace Quatatia.Player
             if (productImage != null && productImage.GetComponent<ProductToolTipTrigger>() == null)
             {
                 productImage.gameObject.AddComponent<ProductToolTipTrigger>().ProductImage = productImage;
+            }
+            // A tile that gives drag data (a list's item) is dragged by its DragObject.
+            if (part is GalsaNia.Scripts.UI.IDragObjectDataProvider && part.GetComponent<GalsaNia.Scripts.UI.DragObject>() == null)
+            {
+                part.gameObject.AddComponent<GalsaNia.Scripts.UI.DragObject>();
             }
             var list = part as GalsaNia.Quatatia.Helper.PagedListConfig;
             if (list != null && list.ItemsPerPage == 0)

@@ -30,7 +30,9 @@ using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Payment;
 using Quatatia.Player;
 using Quatatia.Tests.Support;
+using GalsaNia.Scripts.UI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Quatatia.Tests.Jobs
@@ -166,8 +168,8 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(ownPremium - (premium - server.ProductCount(Premium)), Products.GetProductCount(Premium));
         }
 
-        // Job 19: fruit dropped on the food bar feeds the population by its food value, and a refill bought for
-        // premium fills the bar, in the game and on the server.
+        // Job 19: fruit dragged from the warehouse onto the food bar feeds the population up to full (two fruits of
+        // food value 5 for a gap of 10), and a refill bought for premium fills the bar, in the game and on the server.
         [Fact]
         public void FoodIsEatenAndRefilledForPremium()
         {
@@ -175,15 +177,19 @@ namespace Quatatia.Tests.Jobs
             var server = _game.Server.State;
             int fruit = server.ProductCount("product_fruit"), premium = server.ProductCount(Premium);
             server.Park["max_food"] = (double)food.MaxFood;
-            server.Park["current_food"] = (double)food.MaxFood - 20;
-            food.UpdateFood(new ProductsChanged { CurrentFood = food.MaxFood - 20 });
+            void Hungry()
+            {
+                server.Park["current_food"] = (double)food.MaxFood - 10;
+                food.UpdateFood(new ProductsChanged { CurrentFood = food.MaxFood - 10 });
+            }
+            Hungry();
 
-            new ConvertProductToFoodCommand(Stack("product_fruit"), food, 2).Execute();
+            Drag(Tile("product_fruit", WarehouseWidget.Instance.ToggleFood), UnityEngine.Object.FindObjectOfType<NeedsWidget>());
             // The server changes before its answer reaches the game: wait for both.
-            _game.RunUntil(() => server.ProductCount("product_fruit") == fruit - 2 && food.CurrentFood == food.MaxFood - 10);
-            Assert.Equal(food.MaxFood - 10, food.CurrentFood);
-            Assert.Equal(food.MaxFood - 10, (double)server.Park["current_food"]);
+            _game.RunUntil(() => server.ProductCount("product_fruit") == fruit - 2 && food.CurrentFood == food.MaxFood);
+            Assert.Equal(food.MaxFood, (double)server.Park["current_food"]);
 
+            Hungry();
             var refill = new BuyFoodRequest(food, _game.Get<IPaymentManager>());
             Acts.Press(_game, Acts.Popups(_game, () => refill.ShowConfirmationPopup("", "", _ => _game.Get<IPaymentManager>().ExecuteRequest(refill)), p => p.Sender == refill).Single());
             _game.RunUntil(() => server.ProductCount(Premium) == premium - 10);
@@ -191,8 +197,30 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(food.MaxFood, (double)server.Park["current_food"]);
         }
 
-        // Job 20: a refill bought for premium fills the energy bar; an energy potion then adds its energy and is
-        // used up, in the game and on the server.
+        // The warehouse's tile of the product, once the player has opened the warehouse and the product's category.
+        private UserProductViewModel Tile(string productId, System.Action<bool> category)
+        {
+            WarehouseWidget.Instance.OpenWarehouse();
+            category(true);
+            UserProductViewModel tile = null;
+            _game.RunUntil(() => (tile = WarehouseWidget.Instance.GetComponentsInChildren<UserProductViewModel>().FirstOrDefault(t => t.ProductId == productId)) != null);
+            return tile;
+        }
+
+        // The player drags the tile and lets go over the target, as the event system sends it: the drag's begin and
+        // move to the tile's DragObject, the drop to the target (over the object under the pointer), the end to the tile.
+        internal static void Drag(Component tile, IDropHandler target, GameObject over = null)
+        {
+            var pointer = new PointerEventData(EventSystem.current) { pointerDrag = tile.gameObject, pointerEnter = over };
+            var drag = tile.GetComponent<DragObject>();
+            drag.OnBeginDrag(pointer);
+            drag.OnDrag(pointer);
+            target.OnDrop(pointer);
+            drag.OnEndDrag(pointer);
+        }
+
+        // Job 20: a refill bought for premium fills the energy bar; an energy potion dragged from the warehouse onto
+        // the energy bar then adds its energy and is used up, in the game and on the server.
         [Fact]
         public void EnergyIsRefilledForPremiumAndRaisedByAPotion()
         {
@@ -209,7 +237,7 @@ namespace Quatatia.Tests.Jobs
 
             server.User["energy"] = 50;
             energy.EnergyInfo.Energy = 50;
-            _game.Get<IPotionManager>().UsePotion(Stack("product_potion_energy"));
+            Drag(Tile("product_potion_energy", WarehouseWidget.Instance.ToggleSpecials), UnityEngine.Object.FindObjectOfType<EnergyWidget>());
             _game.RunUntil(() => server.ProductCount("product_potion_energy") == potions - 1);
             Assert.Equal(60, (int)server.User["energy"]);
             Assert.Equal(60, energy.EnergyInfo.Energy);

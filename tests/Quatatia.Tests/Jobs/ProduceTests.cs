@@ -147,10 +147,10 @@ namespace Quatatia.Tests.Jobs
             return UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.PinType == PinTemplate.PIN_FINISH.PinType && p.GetComponentInParent<EntityInfoComponent>(true).Entity == entity);
         }
 
-        // Job 18: grass seed dropped on the field is planted; its in-game info (a tap) speeds the growth up for
-        // premium and the finish pin harvests the hay; planted again, the info cancels it after the player's yes.
-        // The server takes the seeds and the premium, gives the hay and keeps the field's seed until the harvest
-        // and the cancel.
+        // Job 18: grass seed dragged from the field's menu onto the field is planted; its in-game info (a tap) speeds
+        // the growth up for premium and the finish pin harvests the hay; planted again, the info cancels it after the
+        // player's yes. The server takes the seeds and the premium, gives the hay and keeps the field's seed until the
+        // harvest and the cancel.
         [Fact]
         public void AFieldIsPlantedSpedUpHarvestedAndCancelled()
         {
@@ -160,7 +160,7 @@ namespace Quatatia.Tests.Jobs
             var products = _game.Get<IProductManager>();
             int seeds = server.ProductCount(Seed), hay = server.ProductCount("product_hay"), premium = server.ProductCount(Premium);
 
-            provider.HandleDrop(products.GetWarehouse().Products.Single(p => p.ProductId == Seed));
+            Plant(field);
             _game.RunUntil(() => (string)ServerObject("fields", field)["current_seed"] == Seed);
             _game.Get<IInputManager>().InjectEntitySelected(field);
             Acts.Press(_game, Acts.Popups(_game, Find<FieldIngameInfo>().FinishSeed, p => p.Sender is AccelerateSeedRequest).Single());
@@ -174,12 +174,20 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(server.ProductCount("product_hay"), products.GetProductCount("product_hay"));
             Assert.Null(provider.Data.CurrentSeed);
 
-            provider.HandleDrop(products.GetWarehouse().Products.Single(p => p.ProductId == Seed));
+            Plant(field);
             _game.Get<IInputManager>().InjectEntitySelected(field);
             Acts.Press(_game, Acts.Popups(_game, Find<FieldIngameInfo>().Cancel, p => p.Sender == provider).Single());
             _game.RunUntil(() => server.ProductCount(Seed) == seeds - 4 && ServerObject("fields", field)["current_seed"] == null);
             Assert.Null(provider.Data.CurrentSeed);
             Assert.Equal(seeds - 4, products.GetProductCount(Seed));
+        }
+
+        // The player taps the empty field and drags the seed's tile from the field's menu onto the field.
+        private void Plant(GameEntity field)
+        {
+            _game.Get<IInputManager>().InjectEntitySelected(field);
+            var tile = Find<FieldContextMenu>().GetComponentsInChildren<SeedViewModel>().Single(t => t.SeedInfo.ProductTemplate.Id.Value == Seed);
+            GoodsTests.Drag(tile, ParkInputComponent.Instance, UnityEngine.Object.FindObjectsOfType<GameEntityComponent>().Single(c => c.GameEntity == field).gameObject);
         }
 
         // Job 21: an employee sent to the lab prays; once the prayer's hour has passed, the finish pin grants the
