@@ -217,7 +217,9 @@ namespace Quatatia.Server
                     OwnEntry(invite)["State"] = "Accepted";
                     return new JsonObject { ["Success"] = true };
                 case "friends.removeInvite":
-                    return false;
+                    // The relation ends (an invite declined or deleted, a friend removed): the friend leaves the user's list.
+                    JsonNode removed = Relation(Text(args, 0));
+                    return removed != null && _data["friends"].AsArray().Remove(removed.Parent);
                 case "friends.sendMessage":
                     JsonNode relation = Relation(Text(args, 0));
                     if (relation["Messages"] == null)
@@ -482,15 +484,13 @@ namespace Quatatia.Server
                     assigned["working_place_id"] = Copy(action["working_place_id"]);
                     assigned["working_place_type"] = Copy(action["working_place_type"]);
                     assigned["assigned_time"] = Now;
+                    StartPraying(action);
                     return true;
                 case "setEmployeeParts":
                     FindObject("employees", Str(action["employee_id"]))["parts"] = Copy(action["parts"]);
                     return true;
                 case "unassignEmployeeFromWorkingPlace":
-                    JsonObject unassigned = FindObject("employees", Str(action["employee_id"]));
-                    unassigned["working_place_id"] = null;
-                    unassigned["working_place_type"] = null;
-                    unassigned["assigned_time"] = null;
+                    Unassign(FindObject("employees", Str(action["employee_id"])));
                     return true;
                 case "extendPark":
                     data = ExtendPark(Str(action["extension_id"]), action["used_products"] as JsonArray);
@@ -543,6 +543,10 @@ namespace Quatatia.Server
                     return true;
                 case "harvestField":
                     AddProducts(action["products_changed"] as JsonArray, 1);
+                    // The field is empty again, as after cancelSeed.
+                    JsonObject harvested = FindObject("fields", Str(action["instance_id"]));
+                    harvested["current_seed"] = null;
+                    harvested["completion_time"] = null;
                     return true;
                 case "collectLoot":
                     AddProducts(action["granted_loot"] as JsonArray, 1);
@@ -698,6 +702,11 @@ namespace Quatatia.Server
                     JsonObject praying = FindObject("buildings", Str(action["building_instance_id"]))["praying_slot"].AsObject();
                     praying["completion_time"] = null;
                     SetField(praying, "Started", false);
+                    // The prayers leave the place (their work_times).
+                    foreach (JsonNode work in action["work_times"] as JsonArray ?? new JsonArray())
+                    {
+                        Unassign(FindObject("employees", Str(work["employee_id"])));
+                    }
                     if (name == "finishPraying")
                     {
                         AddProduct("product_premium_shard", (int)_data["constants"]["pray_reward"]);
@@ -1083,6 +1092,36 @@ namespace Quatatia.Server
                 family["baby_skill_points"] = (long)ToDouble(family["baby_skill_points"] ?? 0) + (long)ToDouble(parameters["baby_skill_points"]);
             }
             decoration["times_used"] = (decoration["times_used"] != null ? (int)decoration["times_used"] : 0) + 1;
+        }
+
+        /// <summary>
+        /// An employee sent to a praying slot (working_place_id) prays: the slot is started and its completion time
+        /// set as the client's WorkingPlace.UpdateWorkTime sets it, the work left (the pray_time constant when no
+        /// prayer runs; praying has no working options and the data no boosts) at the place's new work_bonus.
+        /// </summary>
+        private void StartPraying(JsonObject action)
+        {
+            JsonObject slot = ParkList("buildings").Select(b => b["praying_slot"] as JsonObject).FirstOrDefault(p => p != null && Str(p["_id"]) == Str(action["working_place_id"]));
+            if (slot == null)
+            {
+                return;
+            }
+            double bonus = ToDouble(action["work_bonus"]);
+            double left = slot["completion_time"] != null ? ToDouble(slot["completion_time"]) - Now : 0;
+            double work = left > 0 && ToDouble(slot["work_bonus"]) > 0 ? left * ToDouble(slot["work_bonus"]) : ToDouble(_data["constants"]["pray_time"]);
+            SetField(slot, "Started", true);
+            slot["work_bonus"] = bonus;
+            slot["completion_time"] = Now + (long)Math.Ceiling(work / bonus);
+        }
+
+        /// <summary>
+        /// The employee leaves its working place.
+        /// </summary>
+        private static void Unassign(JsonObject employee)
+        {
+            employee["working_place_id"] = null;
+            employee["working_place_type"] = null;
+            employee["assigned_time"] = null;
         }
 
         /// <summary>

@@ -1,6 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Game.Input;
+using GalsaNia.Quatatia.Input.Scripts;
+using GalsaNia.Quatatia.Modules.Decoration;
+using GalsaNia.Quatatia.Modules.Decoration.Scripts;
+using GalsaNia.Quatatia.Modules.Info;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.Commands;
 using GalsaNia.Quatatia.Modules.Jobs;
@@ -17,6 +22,7 @@ using Quatatia.Modules.Container.ui;
 using Quatatia.Modules.CavePaintings.Commands;
 using Quatatia.Modules.CavePaintings.UI;
 using UnityEngine;
+using Quatatia.Player;
 using Quatatia.Tests.Support;
 using Xunit;
 
@@ -76,9 +82,11 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 37: the stored decoration's tile collects its due reward: the wood reaches the warehouse and the
-        // decoration's use counts, in the game and on the server; then the player deletes it from its popup.
+        // decoration's use counts, in the game and on the server; then the player deletes it from its popup. The
+        // park's decoration of its kind goes into the cave from its in-game info and back from its tile's popup,
+        // placed where it stood, in the game and on the server.
         [Fact]
-        public void AStoredDecorationsRewardIsCollectedFromItsTile()
+        public void AStoredDecorationsRewardIsCollectedFromItsTileAndADecorationMovesThroughTheCave()
         {
             var server = _game.Server.State;
             int wood = server.ProductCount("product_wood");
@@ -98,6 +106,30 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => Chamber("chamber_deco")["decorations"].AsArray().Count == 0);
             Assert.Empty(((VODecoStorageChamber)Cave().Owner.GetModule<DecoStorageChamberModule>().Data).Decorations);
             _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(DecoStorageChamberWindow), NavigateAction.Close));
+
+            // The park's charging totem (a tap on a due one would collect it) shows its in-game info on a tap.
+            const string id = "deco_4";
+            var deco = Decoration(d => d.Id == id);
+            var cell = deco.Owner.Spatial.Cell;
+            _game.Get<IInputManager>().InjectEntitySelected(deco.Owner);
+            _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(DecorationIngameInfo), deco.Owner));
+            var info = Object.FindObjectsOfType<DecorationIngameInfo>().Single(i => i.Entity == deco.Owner);
+            Acts.Press(_game, Acts.Popups(_game, info.MoveDecoToCave, p => p.Sender == info).Single());
+            _game.RunUntil(() => Chamber("chamber_deco")["decorations"].AsArray().Any(d => (string)d["_id"] == id));
+            Assert.DoesNotContain(server.Park["decoration"].AsArray(), d => (string)d["_id"] == id);
+            Assert.Null(Decoration(d => d.Id == id));
+            // The move leaves the info of the decoration gone open; closed here, as tests find open infos by type.
+            _game.Get<IMessageBus>().Publish(new HideIngameInfoMessage(this, typeof(DecorationIngameInfo), deco.Owner));
+
+            window = CaveMoreTests.OpenChamber<DecoStorageChamberWindow>(_game, "chamber_deco");
+            Acts.Popups(_game, () => window.OnDecoClicked(Object.FindObjectsOfType<ChamberDecoViewModel>().Single(t => t.Data != null && t.Data.Count > 0)), p => p.PopupType == typeof(ChamberDecoNotification));
+            _game.RunUntil(() => Object.FindObjectOfType<ChamberDecoNotification>() != null);
+            Object.FindObjectOfType<ChamberDecoNotification>().OnMoveToParkClicked();
+            _game.Get<IInputManager>().InjectCurrentCell(cell);
+            Host.Click(Object.FindObjectOfType<PlacementButtonProvider>().Confirm);
+            _game.RunUntil(() => server.Park["decoration"].AsArray().Any(d => (string)d["_id"] == id && (int)d["cell_x"] == cell.X && (int)d["cell_y"] == cell.Y));
+            Assert.Empty(Chamber("chamber_deco")["decorations"].AsArray());
+            Assert.Equal(cell, Decoration(d => d.Id == id).Owner.Spatial.Cell);
         }
 
         // Job 38: in the paintings chamber the player buys a missing part of the painting for premium: the part is
@@ -127,6 +159,11 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => Chamber("chamber_paintings")["boxes"].AsArray().Count == 0);
             window.OnBackButtonClicked();
             _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(ContainerWindow), NavigateAction.Close));
+        }
+
+        private DecorationDataProvider Decoration(System.Func<DecorationDataProvider, bool> which)
+        {
+            return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<DecorationDataProvider>()).FirstOrDefault(d => d != null && which(d));
         }
 
         private ContainerModule Cave()

@@ -173,6 +173,8 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => server.ProductCount("product_hay") > hay);
             Assert.Equal(server.ProductCount("product_hay"), products.GetProductCount("product_hay"));
             Assert.Null(provider.Data.CurrentSeed);
+            Assert.Null(ServerObject("fields", field)["current_seed"]);
+            Assert.Null(ServerObject("fields", field)["completion_time"]);
 
             provider.HandleDrop(products.GetWarehouse().Products.Single(p => p.ProductId == Seed));
             _game.Get<IInputManager>().InjectEntitySelected(field);
@@ -182,9 +184,10 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(seeds - 4, products.GetProductCount(Seed));
         }
 
-        // Job 21: an employee sent to the lab prays; once the prayer's hour has passed, the finish pin grants the
-        // pray_reward premium shards (finishPraying); sent again, the in-game info a tap shows cancels the prayer
-        // after the player's yes (cancelPraying), in the game and on the server.
+        // Job 21: an employee sent to the lab prays, on the server too with the game's completion time; once the
+        // prayer's hour has passed, the finish pin grants the pray_reward premium shards (finishPraying); sent again,
+        // the in-game info a tap shows cancels the prayer after the player's yes (cancelPraying) and the employee
+        // is free, in the game and on the server.
         [Fact]
         public void PrayingAtTheLabIsFinishedForShardsAndCancelled()
         {
@@ -193,9 +196,13 @@ namespace Quatatia.Tests.Jobs
             var server = _game.Server.State;
             int shards = server.ProductCount("product_premium_shard");
             var place = lab.GetModules<WorkingPlaceAssignmentModule>().Single(m => m.WorkingPlaceId == slot.Id);
+            var serverSlot = server.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_research_1")["praying_slot"];
 
             place.Assign(FreeEmployee());
-            _game.RunUntil(() => slot.CompletionTime != null);
+            _game.RunUntil(() => slot.CompletionTime != null && serverSlot["completion_time"] != null);
+            // The server started the prayer when the assignment reached it (its batch waits a few seconds at most).
+            Assert.True((bool)serverSlot["Started"]);
+            Assert.InRange((long)serverSlot["completion_time"], slot.CompletionTime.ToLong(), slot.CompletionTime.ToLong() + 6);
             slot.CompletionTime = EpochTime.NOW();
             _game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Pin>().Any(p => p.PinType == "finish_praying"));
             UnityEngine.Object.FindObjectsOfType<Pin>().First(p => p.PinType == "finish_praying").OnClick();
@@ -209,7 +216,8 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => slot.CompletionTime != null);
             _game.Get<IInputManager>().InjectEntitySelected(lab);
             Acts.Press(_game, Acts.Popups(_game, Find<PrayingIngameInfo>().CancelPraying, p => p.Sender is PrayingIngameInfo).Single());
-            _game.RunUntil(() => slot.CompletionTime == null && server.Park["buildings"].AsArray().First(b => (string)b["_id"] == "b_research_1")["praying_slot"]["completion_time"] == null);
+            _game.RunUntil(() => slot.CompletionTime == null && serverSlot["completion_time"] == null);
+            Assert.DoesNotContain(server.Park["employees"].AsArray(), e => (string)e["working_place_id"] == slot.Id.Value);
             foreach (var employee in place.CurrentAssignedEmployees.ToList())
             {
                 new UnassignEmployeeCommand(place, employee).Execute();

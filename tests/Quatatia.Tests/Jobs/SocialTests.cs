@@ -85,6 +85,27 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal("Hello", (string)relation["Messages"][0]["Message"]);
         }
 
+        // Job 48: in the friends window the player declines an invitation with its slot's decline button and confirms;
+        // the inviting player leaves the list, in the window and on the server.
+        [Fact]
+        public void AnInvitationIsDeclinedFromItsSlot()
+        {
+            Acts.CloseAllPopups(_game);
+            var friends = _game.Get<IFriendsManager>();
+            Host.Click(Object.FindObjectsOfType<Button>().Single(b => b.name == "ShowFriends"));
+            FriendViewModel slot = null;
+            _game.RunUntil(() => (slot = Object.FindObjectsOfType<FriendViewModel>().FirstOrDefault(v => v.FriendSlot != null && v.FriendSlot.Friend != null && v.FriendSlot.Friend.State == FriendState.FriendInvited)) != null);
+            var window = Object.FindObjectOfType<FriendsWindow>();
+            string name = slot.FriendSlot.Friend.Name;
+            int count = friends.CurrentFriendCount;
+
+            Acts.Press(_game, Acts.Popups(_game, () => window.DeleteInvite(slot.DeleteButton.gameObject), p => p.Sender is IFriendInviteManager).Single());
+            _game.RunUntil(() => friends.CurrentFriendCount == count - 1 && !Object.FindObjectsOfType<FriendViewModel>().Any(v => v.FriendSlot != null && v.FriendSlot.Friend != null && v.FriendSlot.Friend.Name == name));
+            window.OnCloseClicked();
+
+            Assert.DoesNotContain(_game.Server.State.Data["friends"].AsArray(), f => (string)f["login"] == name);
+        }
+
         // Job 48: the player opens a closed friend slot of the friend list (as FriendsWindow does) and confirms;
         // the slot's buy option is paid from the premium balance and the user has one friend slot more, in the
         // game and on the server.
