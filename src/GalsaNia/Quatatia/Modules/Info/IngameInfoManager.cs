@@ -17,7 +17,8 @@ namespace GalsaNia.Quatatia.Modules.Info
     // HideIngameInfoMessage. A panel is made once per type and entity, from the prefab repository's
     // entry of the type name or Resources "Prefabs/UI/IngameInfos/<type name>", under the "UI -
     // Infos" canvas. Opening a panel closes the open ones of other entities, except forced ones and,
-    // while the player's ShowIngameInfos setting is on, those that do not ignore it.
+    // while the player's ShowIngameInfos setting is on, those that do not ignore it. A removed entity's panels go
+    // with it.
     public class IngameInfoManager
     {
         private const string PrefabFolder = "Prefabs/UI/IngameInfos/";
@@ -35,6 +36,7 @@ namespace GalsaNia.Quatatia.Modules.Info
             _prefabRepository = prefabRepository;
             bus.Subscribe<ShowIngameInfoMessage>(OnShow);
             bus.Subscribe<HideIngameInfoMessage>(OnHide);
+            bus.Subscribe<EntitiesRemovedMessage>(OnEntitiesRemoved);
             Instance = this;
         }
 
@@ -107,6 +109,14 @@ namespace GalsaNia.Quatatia.Modules.Info
             else
             {
                 info.Hide();
+            }
+        }
+
+        private void OnEntitiesRemoved(EntitiesRemovedMessage msg)
+        {
+            foreach (var info in _infos.Where(info => info != null && msg.Entities.Contains(info.Entity)).ToList())
+            {
+                info.HideAndDestroy();
             }
         }
 
