@@ -703,9 +703,9 @@ namespace Quatatia.Server
                     praying["completion_time"] = null;
                     SetField(praying, "Started", false);
                     // The prayers leave the place (their work_times).
-                    foreach (JsonNode work in action["work_times"] as JsonArray ?? new JsonArray())
+                    foreach (JsonObject prayer in Workers(action))
                     {
-                        Unassign(FindObject("employees", Str(work["employee_id"])));
+                        Unassign(prayer);
                     }
                     if (name == "finishPraying")
                     {
@@ -1115,6 +1115,14 @@ namespace Quatatia.Server
         }
 
         /// <summary>
+        /// The employees a command's work_times name.
+        /// </summary>
+        private IEnumerable<JsonObject> Workers(JsonObject action)
+        {
+            return (action["work_times"] as JsonArray ?? new JsonArray()).Select(work => FindObject("employees", Str(work["employee_id"])));
+        }
+
+        /// <summary>
         /// The employee leaves its working place.
         /// </summary>
         private static void Unassign(JsonObject employee)
@@ -1206,9 +1214,9 @@ namespace Quatatia.Server
         private void WearAnimalFood(JsonObject action)
         {
             double units = ToDouble(AnimalTemplate(FindAnimal(Str(action["instance_id"])))["collect_info"]["durability_loss_units"]);
-            foreach (JsonNode work in action["work_times"] as JsonArray ?? new JsonArray())
+            foreach (JsonObject worker in Workers(action))
             {
-                foreach (JsonNode slot in Field(FindObject("employees", Str(work["employee_id"]))["inventory"], "Slots").AsArray())
+                foreach (JsonNode slot in Field(worker["inventory"], "Slots").AsArray())
                 {
                     JsonNode equipment = Field(slot, "Equipment");
                     if (equipment != null && ProductTemplate(Str(equipment["equipment_id"]))["animal_food_types"] != null)

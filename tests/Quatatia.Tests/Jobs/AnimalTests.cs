@@ -36,11 +36,6 @@ namespace Quatatia.Tests.Jobs
             return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<T>());
         }
 
-        private T Module<T>(System.Func<T, bool> which) where T : class
-        {
-            return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<T>()).First(m => m != null && which(m));
-        }
-
         // Job 35: once the event building's sparkle shows its reward is due, the player taps the building: the
         // berries reach the warehouse in the game and on the server, which draws the next reward and charge time.
         [Fact]
@@ -112,7 +107,7 @@ namespace Quatatia.Tests.Jobs
         public void AWildAnimalIsTamedFromItsFinishPinAndPutInTheEnclosure()
         {
             var server = _game.Server.State;
-            var animal = Module<AnimalDataProvider>(a => a.Id == "animal_1");
+            var animal = _game.Module<AnimalDataProvider>(a => a.Id == "animal_1");
             var enclosure = _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<EnclosureDataProvider>());
             animal.Data.CurrentJob = AnimalJob.Tame;
             animal.Data.CompletionTime = EpochTime.FromDelta(-1);
@@ -133,8 +128,8 @@ namespace Quatatia.Tests.Jobs
         {
             var server = _game.Server.State;
             var input = _game.Get<IInputManager>();
-            var deer = Module<AnimalDataProvider>(a => a.Id == "animal_3");
-            var hunter = Module<EmployeeDataProvider>(e => e.Id == "emp_3");
+            var deer = _game.Module<AnimalDataProvider>(a => a.Id == "animal_3");
+            var hunter = _game.Module<EmployeeDataProvider>(e => e.Id == "emp_3");
             var onServer = server.Park["animals"].AsArray().Single(a => (string)a["_id"] == "animal_3");
             input.InjectEntitySelected(hunter.Owner);
             input.InjectEntitySelected(deer.Owner);
@@ -173,8 +168,8 @@ namespace Quatatia.Tests.Jobs
         {
             var server = _game.Server.State;
             var input = _game.Get<IInputManager>();
-            var animal = Module<AnimalDataProvider>(a => a.Id == "animal_2");
-            var feeder = Module<EmployeeDataProvider>(e => e.Id == "emp_3");
+            var animal = _game.Module<AnimalDataProvider>(a => a.Id == "animal_2");
+            var feeder = _game.Module<EmployeeDataProvider>(e => e.Id == "emp_3");
             var hay = feeder.Data.Inventory.Slots.Single(s => s.Equipment != null && s.Equipment.EquipmentId == "product_hay").Equipment;
             var onServer = server.Park["employees"].AsArray().Single(e => (string)e["_id"] == "emp_3")["inventory"]["Slots"].AsArray().Single(s => (string)s["_id"] == "emp_3_slot_3")["Equipment"];
             hay.Durability = 1; // worn by earlier feedings, on both sides

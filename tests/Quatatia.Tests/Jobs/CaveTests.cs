@@ -109,7 +109,7 @@ namespace Quatatia.Tests.Jobs
 
             // The park's charging totem (a tap on a due one would collect it) shows its in-game info on a tap.
             const string id = "deco_4";
-            var deco = Decoration(d => d.Id == id);
+            var deco = _game.Module<DecorationDataProvider>(d => d.Id == id);
             var cell = deco.Owner.Spatial.Cell;
             _game.Get<IInputManager>().InjectEntitySelected(deco.Owner);
             _game.RunUntil(() => IngameInfoManager.Instance.IsIngameInfoVisible(typeof(DecorationIngameInfo), deco.Owner));
@@ -117,7 +117,7 @@ namespace Quatatia.Tests.Jobs
             Acts.Press(_game, Acts.Popups(_game, info.MoveDecoToCave, p => p.Sender == info).Single());
             _game.RunUntil(() => Chamber("chamber_deco")["decorations"].AsArray().Any(d => (string)d["_id"] == id));
             Assert.DoesNotContain(server.Park["decoration"].AsArray(), d => (string)d["_id"] == id);
-            Assert.Null(Decoration(d => d.Id == id));
+            Assert.Null(_game.Module<DecorationDataProvider>(d => d.Id == id));
             Assert.False(IngameInfoManager.Instance.IsIngameInfoVisible(typeof(DecorationIngameInfo), deco.Owner));
 
             window = CaveMoreTests.OpenChamber<DecoStorageChamberWindow>(_game, "chamber_deco");
@@ -128,7 +128,7 @@ namespace Quatatia.Tests.Jobs
             Host.Click(Object.FindObjectOfType<PlacementButtonProvider>().Confirm);
             _game.RunUntil(() => server.Park["decoration"].AsArray().Any(d => (string)d["_id"] == id && (int)d["cell_x"] == cell.X && (int)d["cell_y"] == cell.Y));
             Assert.Empty(Chamber("chamber_deco")["decorations"].AsArray());
-            Assert.Equal(cell, Decoration(d => d.Id == id).Owner.Spatial.Cell);
+            Assert.Equal(cell, _game.Module<DecorationDataProvider>(d => d.Id == id).Owner.Spatial.Cell);
         }
 
         // Job 38: in the paintings chamber the player buys a missing part of the painting for premium: the part is
@@ -158,11 +158,6 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => Chamber("chamber_paintings")["boxes"].AsArray().Count == 0);
             window.OnBackButtonClicked();
             _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(ContainerWindow), NavigateAction.Close));
-        }
-
-        private DecorationDataProvider Decoration(System.Func<DecorationDataProvider, bool> which)
-        {
-            return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<DecorationDataProvider>()).FirstOrDefault(d => d != null && which(d));
         }
 
         private ContainerModule Cave()

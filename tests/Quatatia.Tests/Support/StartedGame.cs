@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using GalsaNia.Core.Service;
+using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Modules.Commands;
 using Quatatia.Player;
 using Quatatia.Server;
@@ -50,6 +51,12 @@ namespace Quatatia.Tests.Support
         public T Get<T>()
         {
             return ServiceLocator.Instance.GetService<T>();
+        }
+
+        // The module of that type of the user's park's first entity that has one it picks, or null.
+        public T Module<T>(Func<T, bool> which) where T : class
+        {
+            return Get<IInstanceManager>().Own.EntityManager.GetEntities().Select(e => e.GetModule<T>()).FirstOrDefault(m => m != null && which(m));
         }
 
         // Runs frames, giving the network time between them, until the condition holds; a time-out or an
