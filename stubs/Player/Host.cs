@@ -132,7 +132,8 @@ namespace Quatatia.Player
             }).ToList());
             // The warehouse's open and close clips end with their event to the widget.
             Animator.BlankClipEvents = Animator.BlankClipEvents.Concat(new[] { Tuple.Create("IsOpen", true, "OnAnim"), Tuple.Create("IsOpen", false, "OnAnim") }).ToArray();
-            SceneObject<NeedsWidget>();
+            // The food bar's buy button: its click event holds BuyFood.
+            SceneObject<NeedsWidget>(n => ((Button)Blank(n.transform, "BuyFoodButton", typeof(Button), 2)).onClick.AddListener(n.BuyFood));
             SceneObject<InventoryWidget>();
             SceneObject<EmployeeContextMenu>();
             // The HUD of a friend's park, internal to the game's assembly; its finish-jobs button's click event holds FinishJobs.

@@ -600,7 +600,8 @@ namespace Quatatia.Server
                     Park["current_food"] = Copy(Park["max_food"]);
                     return true;
                 case "buyIncreaseMaxFood":
-                    Park["max_food"] = (int)Park["max_food"] + (int)_data["constants"]["buy_foodbar_space_size"];
+                    Park["max_food"] = ToDouble(Park["max_food"]) + (int)_data["constants"]["buy_foodbar_space_size"];
+                    Park["current_food"] = Copy(Park["max_food"]);
                     return true;
                 case "completeFriendJobs":
                     // The friend's jobs bought done: the user's entry of their relation records the help.

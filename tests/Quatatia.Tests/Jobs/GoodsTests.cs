@@ -20,6 +20,7 @@ using GalsaNia.Quatatia.Modules.Items.Products.Convertibles;
 using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Needs.Scripts;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Park.MaterialSupplier;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Modules.Employees;
@@ -169,7 +170,8 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 19: fruit dragged from the warehouse onto the food bar feeds the population up to full (two fruits of
-        // food value 5 for a gap of 10), and a refill bought for premium fills the bar, in the game and on the server.
+        // food value 5 for a gap of 10), and a refill bought for premium from the bar's buy button fills the bar, a bigger bar
+        // bought there raises the maximum and fills the bar to it, in the game and on the server.
         [Fact]
         public void FoodIsEatenAndRefilledForPremium()
         {
@@ -190,11 +192,27 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(food.MaxFood, (double)server.Park["current_food"]);
 
             Hungry();
-            var refill = new BuyFoodRequest(food, _game.Get<IPaymentManager>());
-            Acts.Press(_game, Acts.Popups(_game, () => refill.ShowConfirmationPopup("", "", _ => _game.Get<IPaymentManager>().ExecuteRequest(refill)), p => p.Sender == refill).Single());
+            Buy(0, p => p.Sender is BuyFoodRequest);
             _game.RunUntil(() => server.ProductCount(Premium) == premium - 10);
             Assert.Equal(food.MaxFood, food.CurrentFood);
             Assert.Equal(food.MaxFood, (double)server.Park["current_food"]);
+
+            // The bigger bar: the maximum rises by 20 and the bar is filled to it, on both sides.
+            Hungry();
+            float max = food.MaxFood;
+            Buy(1, p => p.Sender is IncreaseMaxFoodRequest);
+            _game.RunUntil(() => (double)server.Park["max_food"] == max + 20);
+            Assert.Equal(max + 20, food.CurrentFood);
+            Assert.Equal(max + 20, (double)server.Park["current_food"]);
+        }
+
+        // The food bar's buy button offers to refill the bar (0) or raise its maximum (1); the player takes one and
+        // confirms its price.
+        private void Buy(int choice, System.Func<ShowPopupMessage, bool> confirmation)
+        {
+            var widget = UnityEngine.Object.FindObjectOfType<NeedsWidget>();
+            var offer = Acts.Popups(_game, () => Host.Click(widget.transform.Find("BuyFoodButton").GetComponent<UnityEngine.UI.Button>()), p => p.Sender == widget).Single();
+            Acts.Press(_game, Acts.Popups(_game, () => Acts.Press(_game, offer, choice), confirmation).Single());
         }
 
         // The warehouse's tile of the product, once the player has opened the warehouse and the product's category.

@@ -51,25 +51,28 @@ namespace Quatatia.Tests.Jobs
             Assert.True((long)state.User["next_daily_gift"] > Quatatia.Server.GameState.Now);
         }
 
-        // Job 44: a reward pet waits as a pending-reward button; pressing it and confirming the popup places the pet
-        // in the game and on the server, and the reward leaves the pending rewards on both sides.
+        // Job 44: two equal reward pets wait as one pending-reward button; pressing it and confirming the popup, twice,
+        // places both pets in the game and on the server, and the rewards leave the pending rewards on both sides.
         [Fact]
-        public void APendingRewardPetIsPlacedFromItsButton()
+        public void PendingRewardPetsArePlacedFromTheirButton()
         {
             var state = _game.Server.State;
-            var reward = new VOReward { Type = RewardType.Pets, Params = new Dictionary<string, string> { { "pets_id", "pets_dog" } } };
-            state.User["pending_rewards"].AsArray().Add(JsonNode.Parse("{\"type\":\"Pets\",\"params\":{\"pets_id\":\"pets_dog\"}}"));
+            var rewards = Enumerable.Range(0, 2).Select(_ => new VOReward { Type = RewardType.Pets, Params = new Dictionary<string, string> { { "pets_id", "pets_dog" } } }).ToList();
+            rewards.ForEach(_ => state.User["pending_rewards"].AsArray().Add(JsonNode.Parse("{\"type\":\"Pets\",\"params\":{\"pets_id\":\"pets_dog\"}}")));
             int pets = state.Park["pets"].AsArray().Count;
 
-            _game.Get<IRewardManager>().GrantRewards(new[] { reward });
-            var button = Object.FindObjectsOfType<PendingRewardButton>().Single(b => b.GetData() == reward);
-            var popup = Acts.Popups(_game, button.Click, p => p.Sender is RewardManager).Single();
-            Acts.Press(_game, popup, 1);
+            _game.Get<IRewardManager>().GrantRewards(rewards);
+            var button = Object.FindObjectsOfType<PendingRewardButton>().Single(b => b.GetData() == rewards[0]);
+            foreach (int placed in new[] { 1, 2 })
+            {
+                Acts.Press(_game, Acts.Popups(_game, button.Click, p => p.Sender is RewardManager).Single(), 1);
+                _game.RunUntil(() => state.Park["pets"].AsArray().Count == pets + placed);
+            }
 
-            _game.RunUntil(() => state.Park["pets"].AsArray().Count == pets + 1);
             Assert.Equal("pets_dog", (string)state.Park["pets"].AsArray().Last()["pets_id"]);
-            Assert.DoesNotContain(reward, _game.Get<IUserManager>().User.PendingRewards);
-            Assert.DoesNotContain(Object.FindObjectsOfType<PendingRewardButton>(), b => b.GetData() == reward);
+            Assert.DoesNotContain(_game.Get<IUserManager>().User.PendingRewards, r => r.Type == RewardType.Pets);
+            Assert.DoesNotContain(state.User["pending_rewards"].AsArray(), r => (string)r["type"] == "Pets");
+            Assert.DoesNotContain(Object.FindObjectsOfType<PendingRewardButton>(), b => b.GetData() == rewards[0]);
             Acts.CloseAllPopups(_game);
         }
 

@@ -65,8 +65,10 @@ namespace GalsaNia.Quatatia.Modules.Rewards
             _messageBus = messageBus;
             _userManager = ServiceLocator.Instance.GetService<IUserManager>();
             _productService = productService;
-            // A placed or confirmed pending reward leaves the user's pending rewards.
-            _messageBus.Subscribe<OnSubmitPendingRewardMessage>(m => _userManager.User.PendingRewards.Remove(m.Reward));
+            // A placed or confirmed pending reward leaves the user's pending rewards: the first equal one, as a button
+            // stacks equal rewards and hands over its first.
+            _messageBus.Subscribe<OnSubmitPendingRewardMessage>(m => _userManager.User.PendingRewards.Remove(
+                _userManager.User.PendingRewards.FirstOrDefault(r => r.Type == m.Reward.Type && r.Params.SequenceEqual(m.Reward.Params))));
         }
 
         public void GrantRewards(IEnumerable<VOReward> rewards)
