@@ -74,11 +74,13 @@ namespace Quatatia.Player
             bootstrapObject.AddComponent<WWWResourceLoader>();
             bootstrapObject.AddComponent<ResourcesResourceLoader>();
             bootstrapObject.AddComponent<AllResourcesResourceLoader>();
-            // The newsletter's popup is the game's own; it holds the "News" group.
+            // The newsletter's popup prefab (an asset, which never wakes) is the game's own; it holds the "News" group.
             var newsLetter = bootstrapObject.AddComponent<NewsLetterModule>();
-            var newsPopup = (StoniesNewsLetterPopup)Blank(bootstrapObject.transform, "NewsfeedPopupPrefab", typeof(StoniesNewsLetterPopup), PartDepth);
+            const string newsPopupPath = "Host/NewsLetterModule/NewsfeedPopupPrefab";
+            Prefab(newsPopupPath, typeof(StoniesNewsLetterPopup));
+            var newsPopup = Resources.Load<StoniesNewsLetterPopup>(newsPopupPath);
             typeof(NewsLetterModule).GetField("NewsfeedPopupPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(newsLetter, newsPopup);
-            NewsGroup(newsPopup);
+            NewsGroup(newsPopup, newsPopupPath);
             Wire(newsLetter);
             var bootstrap = bootstrapObject.AddComponent<Bootstrap>();
             bootstrap.AmbientLoopAudioSource = new GameObject("AmbientLoop").AddComponent<AudioSource>();
@@ -160,20 +162,20 @@ namespace Quatatia.Player
             return bootstrap;
         }
 
-        // The newsletter popup's "News" group: a swipe list of a page at a time, each page in the Stonies layout with
-        // its title, text and picture.
-        private static void NewsGroup(StoniesNewsLetterPopup popup)
+        // The newsletter popup's "News" group, parts of the popup's prefab: a swipe list of a page at a time, each page
+        // in the Stonies layout with its title, text and picture.
+        private static void NewsGroup(StoniesNewsLetterPopup popup, string path)
         {
-            var page = (StoniesOldStandartNewsLayout)Blank(popup.transform, "Page", typeof(StoniesOldStandartNewsLayout), 1);
-            Wire(page);
-            page.Titles.Add((Text)Blank(page.transform, "Title", typeof(Text), 1));
-            page.Descriptions.Add((Text)Blank(page.transform, "Description", typeof(Text), 1));
-            page.Images.Add((RawImage)Blank(page.transform, "Image", typeof(RawImage), 1));
-            var group = (StoniesNewsGroupView)Blank(popup.transform, "News", typeof(StoniesNewsGroupView), 1);
-            group.SwipeListConfig = (GalsaNia.Quatatia.Helper.SwipeListConfig)Blank(popup.transform, "SwipeListConfig", typeof(GalsaNia.Quatatia.Helper.SwipeListConfig), 1);
+            var page = PrefabPart<StoniesOldStandartNewsLayout>(popup.transform, path + "/Page");
+            WirePrefab(page, page.transform, path + "/Page", PartDepth, new Type[0]);
+            page.Titles.Add(PrefabPart<Text>(page.transform, path + "/Page/Title"));
+            page.Descriptions.Add(PrefabPart<Text>(page.transform, path + "/Page/Description"));
+            page.Images.Add(PrefabPart<RawImage>(page.transform, path + "/Page/Image"));
+            var group = PrefabPart<StoniesNewsGroupView>(popup.transform, path + "/News");
+            group.SwipeListConfig = PrefabPart<GalsaNia.Quatatia.Helper.SwipeListConfig>(popup.transform, path + "/SwipeListConfig");
             group.SwipeListConfig.Prefab = page.gameObject;
             group.SwipeListConfig.ItemsPerPage = 1;
-            Wire(group.SwipeListConfig, popup.transform, PartDepth, new Type[0]);
+            WirePrefab(group.SwipeListConfig, popup.transform, path + "/SwipeListConfig", PartDepth, new Type[0]);
             var groups = (System.Collections.IList)typeof(StoniesNewsLetterPopup).GetField("Groups", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
             var news = (global::Alvario.Various.StringObjectPair<StoniesNewsGroupView>)Activator.CreateInstance(groups.GetType().GetGenericArguments()[0]);
             news.Key = "News";

@@ -108,17 +108,25 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 51: news the server holds for the user are fetched at the tick and open the newsletter the module
-        // asks for, its page showing the news' title; the player closes it, and the server marks the news fetched.
+        // asks for, a page for each news with its title and its picture from the content server; after a moment the
+        // player pages on (the pager's right button's handler) to the second news with its picture and closes the
+        // newsletter, and the server marks the news fetched.
         [Fact]
         public void ServerNewsOpenTheNewsletterAndAreFetchedWhenItCloses()
         {
             var notifications = _game.Server.State.Data["notifications"].AsArray();
-            notifications.Add(JsonNode.Parse("{\"_id\":\"news_1\",\"type\":181,\"params\":{\"title\":\"T\",\"body\":\"B\",\"background\":\"\"}}"));
-            System.Func<StoniesNewsLetterPopup> popup = () => Object.FindObjectsOfType<StoniesNewsLetterPopup>().SingleOrDefault(v => v.isActiveAndEnabled && v.name.EndsWith("(Clone)"));
+            notifications.Add(JsonNode.Parse("{\"_id\":\"news_1\",\"type\":181,\"params\":{\"title\":\"T\",\"body\":\"B\",\"background\":\"news/a.png\"}}"));
+            notifications.Add(JsonNode.Parse("{\"_id\":\"news_2\",\"type\":181,\"params\":{\"title\":\"T2\",\"body\":\"B2\",\"background\":\"news/b.png\"}}"));
+            System.Func<StoniesNewsLetterPopup> popup = () => Object.FindObjectsOfType<StoniesNewsLetterPopup>().SingleOrDefault(v => v.isActiveAndEnabled);
+            System.Func<StoniesOldStandartNewsLayout> page = () => popup().GetComponentInChildren<GalsaNia.Quatatia.Helper.SwipeListConfig>().GetCurrentVisiblePage().GetComponentInChildren<StoniesOldStandartNewsLayout>();
 
             _game.Get<IBackendNotificationManager>().RefreshNotifications();
-            _game.RunUntil(() => popup() != null);
-            Assert.Contains(popup().GetComponentsInChildren<StoniesOldStandartNewsLayout>(), p => p.Titles[0].text == "T");
+            _game.RunUntil(() => popup() != null && page().Images[0].texture != null);
+            Assert.Equal("T", page().Titles[0].text);
+            float shown = Time.time;
+            _game.RunUntil(() => Time.time > shown + 1);
+            popup().GetComponentInChildren<GalsaNia.Quatatia.Helper.SwipeListPager>().NextPage();
+            _game.RunUntil(() => popup() != null && page().Titles[0].text == "T2" && page().Images[0].texture != null);
             popup().ClickClose();
 
             _game.RunUntil(() => notifications.Count == 0);

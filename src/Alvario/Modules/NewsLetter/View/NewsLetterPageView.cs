@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Alvario.Modules.Core;
 using Alvario.Modules.NewsLetter.Model;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -72,6 +73,7 @@ namespace Alvario.Modules.NewsLetter.View
             }
 
             img.texture = DownloadHandlerTexture.GetContent(request);
+            ModuleManager.GetModule<INewsLetterModule>().GetCache().AddToCache(url, (Texture2D)img.texture);
             img.enabled = true;
         }
     }
