@@ -124,7 +124,14 @@ namespace Quatatia.Player
             SceneObject<CrossPromotion2Module>(m => m.gameObject.AddComponent<Button>());
             SceneObject<PinUIRenderManager>(PinPrefabs);
             // The HUD's widgets: the warehouse with a drop target for each category, the energy with its spells.
-            SceneObject<WarehouseWidget>(w => w.CategoryDropTargets = Enumerable.Range(0, 6).Select(i => (Transform)Blank(w.transform, "Category" + i, typeof(Transform), 1)).ToArray());
+            // The warehouse takes back the gear of a slot's tile dragged onto it, an employee's or a repair slot's.
+            SceneObject<WarehouseWidget>(w =>
+            {
+                w.CategoryDropTargets = Enumerable.Range(0, 6).Select(i => (Transform)Blank(w.transform, "Category" + i, typeof(Transform), 1)).ToArray();
+                var takeBack = DropAction(w.gameObject, "OnDrop");
+                w.gameObject.AddComponent<GalsaNia.Assets.Quatatia.Modules.Items.Products.Scripts.DropInventorySlotHandler>().Action = takeBack;
+                w.gameObject.AddComponent<GalsaNia.Quatatia.Modules.Repair.DropEquipmentSlotHandler>().Action = takeBack;
+            });
             SceneObject<EnergyWidget>(e => e.Spells = ((SpellType[])Enum.GetValues(typeof(SpellType))).Select(t => new EnergyWidget.Spell
             {
                 SpellType = t, Toggle = (Toggle)Blank(e.transform, t + "Toggle", typeof(Toggle), 2), Icon = (Transform)Blank(e.transform, t + "Icon", typeof(Transform), 1),
@@ -133,8 +140,8 @@ namespace Quatatia.Player
             // The warehouse's open and close clips end with their event to the widget.
             Animator.BlankClipEvents = Animator.BlankClipEvents.Concat(new[] { Tuple.Create("IsOpen", true, "OnAnim"), Tuple.Create("IsOpen", false, "OnAnim") }).ToArray();
             SceneObject<NeedsWidget>();
-            SceneObject<InventoryWidget>();
-            SceneObject<EmployeeContextMenu>();
+            SlotDrops(SceneObject<InventoryWidget>());
+            SlotDrops(SceneObject<EmployeeContextMenu>().Inventory);
             // The HUD of a friend's park, internal to the game's assembly; its finish-jobs button's click event holds FinishJobs.
             SceneObject(typeof(Bootstrap).Assembly.GetType("FriendVisitUi", true), ui =>
             {
@@ -506,6 +513,12 @@ namespace Quatatia.Player
                 var button = Resources.Load<GalsaNia.Quatatia.Modules.Employees.Scripts.EmployeeChooseJobMenu>("Prefabs/UI/ContextMenus/" + menu).ButtonPrefab.GetComponent<GalsaNia.Quatatia.Input.Scripts.ContextMenuButton>();
                 button.Button = button.gameObject.AddComponent<Button>();
             }
+            // The repair window's slots take the equipment dropped on them, the window the equipment dropped on it.
+            var repair = Resources.Load<GalsaNia.Quatatia.Modules.Repair.UI.RepairWindow>("Prefabs/UI/Windows/RepairWindow");
+            var repairSlot = repair.EquipmentSlotsListConfig.Prefab.AddComponent<GalsaNia.Quatatia.Modules.Repair.DropOnRepairSlotHandler>();
+            repairSlot.SlotViewModel = repairSlot.GetComponent<GalsaNia.Quatatia.Modules.Repair.EquipmentSlotViewModel>();
+            repairSlot.Action = DropAction(repairSlot.gameObject, "AssignEquipmentToSlot");
+            repair.DropHandler.Action = DropAction(repair.DropHandler.gameObject, "AssignEquipment");
             // The skill popup's swiped list shows a page of a few skills.
             Resources.Load<GalsaNia.Quatatia.Modules.Employees.Skills.Scripts.ChooseSkillNotification>("Prefabs/UI/Notifications/ChooseSkillNotification").SwipeListConfig.ItemsPerPage = 4;
             // The video ads' notice, saved active (a copy wakes at once): its handler, the buttons and texts it finds
@@ -521,6 +534,26 @@ namespace Quatatia.Player
                 PrefabPart<Text>(noticePrefab.transform, notice + "/" + text);
             }
             noticePrefab.AddComponent<global::Alvario.AlvarioVideoAdHandler>();
+        }
+
+        // The inventory's slots take what is dropped on them: a general slot equipment, a clothing slot a cloth or a dye.
+        private static void SlotDrops(InventoryWidget inventory)
+        {
+            var general = inventory.InventorySlots.Prefab.AddComponent<DropEquipmentOnSlotHandler>();
+            general.SlotViewModel = general.GetComponent<InventorySlotViewModel>();
+            general.Action = DropAction(general.gameObject, "AssignEquipmentToSlot");
+            var clothing = inventory.ClothingSlots.Prefab.AddComponent<DropClothingOnSlotHandler>();
+            clothing.SlotViewModel = clothing.GetComponent<InventorySlotViewModel>();
+            clothing.Action = DropAction(clothing.gameObject, "AssignEquipmentToSlot");
+            clothing.ColorAction = DropAction(clothing.gameObject, "AssignDyeToSlot");
+        }
+
+        // A drop handler's action: the method of that name of the first behaviour at or above the object that has it.
+        private static GalsaNia.Scripts.DI.BubblingAction DropAction(GameObject gameObject, string functionName)
+        {
+            var action = gameObject.AddComponent<GalsaNia.Scripts.DI.BubblingAction>();
+            action.functionName = functionName;
+            return action;
         }
 
         // How deep the references of a scene object or prefab are followed.
@@ -783,7 +816,8 @@ namespace Quatatia.Player
             else if (type != typeof(GameObject))
             {
                 var component = Filled(child.AddComponent(type));
-                Wire(component, root, depth - 1, listItems ?? new Type[0]);
+                // The inventory panel holds its own slot lists, whose drops go up to it.
+                Wire(component, component is InventoryWidget ? child.transform : root, depth - 1, listItems ?? new Type[0]);
                 value = component;
             }
             foreach (var carried in carries ?? new Type[0])

@@ -468,6 +468,11 @@ namespace Quatatia.Server
                     employee.Remove("forced_id");
                     employee.Remove("skill_points");
                     employee["_id"] = Copy(action["forced_id"]);
+                    // The server lists an employee's clothing slots first, as its data does.
+                    JsonArray slots = Field(employee["inventory"], "Slots").AsArray();
+                    List<JsonNode> clothingFirst = slots.OrderBy(s => Field(s, "categories").AsArray().Count > 0 ? 0 : 1).ToList();
+                    slots.Clear();
+                    clothingFirst.ForEach(slots.Add);
                     // As the client does, the newcomer is given its life phase's start age and the longest life span.
                     employee["age"] = Copy(_data["constants"]["employee_life_phase_" + (long)action["lifePhase"] + "_start"]);
                     employee["life_span"] = Copy(_data["constants"]["employee_max_lifespan"]);

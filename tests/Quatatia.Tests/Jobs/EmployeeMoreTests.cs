@@ -22,7 +22,7 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 26: a tap on the idle repair workshop opens its window; the axe dropped there is planned with the
+        // Job 26: a tap on the idle repair workshop opens its window; the axe dragged onto its slot is planned with the
         // window's start button, started and cancelled from the workshop's in-game info; the server keeps the
         // slot's axe and plan, starts it, and drops the plan on the cancel.
         [Fact]
@@ -35,7 +35,8 @@ namespace Quatatia.Tests.Jobs
             var window = Object.FindObjectOfType<RepairWindow>();
             int axes = _game.Server.State.ProductCount("product_axe");
 
-            window.AssignEquipment(_game.Get<IProductManager>().GetWarehouse().Products.First(p => p.ProductTemplate.Id == "product_axe"));
+            var free = window.EquipmentSlotsListConfig.LayoutGroup.GetComponentsInChildren<EquipmentSlotViewModel>().First(s => s.Slot != null && !s.Slot.Locked);
+            GoodsTests.Drag(GoodsTests.Tile(_game, "product_axe", WarehouseWidget.Instance.ToggleTools), free.GetComponent<DropOnRepairSlotHandler>());
             _game.RunUntil(() => (string)ServerSlot()["equipment_slots"][0]["Equipment"]?["equipment_id"] == "product_axe");
             window.PlanRepairing();
             _game.RunUntil(() => (bool)ServerSlot()["Planned"]);
@@ -52,7 +53,7 @@ namespace Quatatia.Tests.Jobs
             _game.Get<IInputManager>().InjectEntitySelected(workshop);
             _game.RunUntil(() => window.gameObject.activeInHierarchy);
             var slot = window.EquipmentSlotsListConfig.LayoutGroup.GetComponentsInChildren<EquipmentSlotViewModel>().First(s => s.Slot?.Equipment != null);
-            WarehouseWidget.Instance.OnDrop(slot.DragSource);
+            GoodsTests.Drag(slot, WarehouseWidget.Instance.GetComponent<DropEquipmentSlotHandler>());
             _game.RunUntil(() => ServerSlot()["equipment_slots"][0]["Equipment"] == null);
             Assert.Equal(axes, _game.Server.State.ProductCount("product_axe"));
             Assert.Equal(axes, _game.Get<IProductManager>().GetProductCount("product_axe"));

@@ -11,6 +11,8 @@ using GalsaNia.Quatatia.Modules.Family.Scripts;
 using GalsaNia.Quatatia.Modules.Employees.Inventory;
 using GalsaNia.Quatatia.Modules.Employees.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Products;
+using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
+using GalsaNia.Assets.Quatatia.Modules.Items.Products.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Dye;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Employees;
@@ -176,9 +178,9 @@ namespace Quatatia.Tests.Jobs
             }
         }
 
-        // Job 25: the player taps an employee; in its context menu's inventory the axe dropped from the warehouse
-        // goes into the free slot, the spear dropped on it takes its place and the slot's remove button puts it
-        // back; the locked slot tapped is bought; in the game and on the server.
+        // Job 25: the player taps an employee; in its context menu's inventory the axe dragged from the warehouse
+        // onto the free slot goes into it, the spear dragged onto it takes its place and the slot dragged onto the
+        // warehouse puts it back; the locked slot tapped is bought; in the game and on the server.
         [Fact]
         public void AnAxeGoesIntoTheInventoryOfATappedEmployeeAndBack()
         {
@@ -190,29 +192,28 @@ namespace Quatatia.Tests.Jobs
             try
             {
                 Assert.Same(employee.Data, menu.Inventory.Employee);
-                menu.Inventory.AssignEquipment(_game.Get<IProductManager>().GetWarehouse().Products.First(p => p.ProductTemplate.Id == "product_axe"));
-                _game.RunUntil(() => (string)ServerEmployee(employee)["inventory"]["Slots"][0]["Equipment"]?["equipment_id"] == "product_axe");
-                Assert.Equal(axes - 1, server.ProductCount("product_axe"));
-                var slot = menu.Inventory.InventorySlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot == employee.Data.Inventory.Slots.First());
+                var slot = menu.Inventory.InventorySlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot != null && !s.Slot.Locked);
+                GoodsTests.Drag(GoodsTests.Tile(_game, "product_axe", WarehouseWidget.Instance.ToggleTools), slot.GetComponent<DropEquipmentOnSlotHandler>());
+                // The server fills the slot before it takes the axe from its warehouse: wait for both.
+                _game.RunUntil(() => (string)ServerSlot(employee, "emp_4_slot_1")["Equipment"]?["equipment_id"] == "product_axe" && server.ProductCount("product_axe") == axes - 1);
                 Assert.Equal("product_axe", (string)slot.Slot.Equipment.EquipmentId);
 
-                // The spear dropped on the axe's slot takes its place, the axe goes back to the warehouse.
-                menu.Inventory.AssignEquipmentToSlot(slot.Slot, _game.Get<IProductManager>().GetWarehouse().Products.First(p => p.ProductTemplate.Id == "product_spear"));
-                _game.RunUntil(() => (string)ServerEmployee(employee)["inventory"]["Slots"][0]["Equipment"]?["equipment_id"] == "product_spear");
-                Assert.Equal(axes, server.ProductCount("product_axe"));
+                // The spear dragged onto the axe's slot takes its place, the axe goes back to the warehouse.
+                GoodsTests.Drag(GoodsTests.Tile(_game, "product_spear", WarehouseWidget.Instance.ToggleAll), slot.GetComponent<DropEquipmentOnSlotHandler>());
+                _game.RunUntil(() => (string)ServerSlot(employee, "emp_4_slot_1")["Equipment"]?["equipment_id"] == "product_spear" && server.ProductCount("product_axe") == axes);
 
-                menu.Inventory.OnRemoveEquipment(slot.gameObject);
-                _game.RunUntil(() => ServerEmployee(employee)["inventory"]["Slots"][0]["Equipment"] == null);
+                GoodsTests.Drag(slot, WarehouseWidget.Instance.GetComponent<DropInventorySlotHandler>());
+                _game.RunUntil(() => ServerSlot(employee, "emp_4_slot_1")["Equipment"] == null);
                 Assert.Equal(1, server.ProductCount("product_spear"));
-                Assert.Null(employee.Data.Inventory.Slots.First().Equipment);
+                Assert.Null(slot.Slot.Equipment);
 
                 // A tap on the locked slot offers it for premium; the purchase unlocks it on both sides.
                 int premium = server.ProductCount(GameState.PremiumProduct);
                 var locked = menu.Inventory.InventorySlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot != null && s.Slot.Locked);
                 var buy = Acts.Popups(_game, () => menu.Inventory.OnInventorySlotClicked(locked.gameObject), p => p.Sender is BuyInventorySlotRequest).Single();
                 Acts.Press(_game, buy);
-                _game.RunUntil(() => ServerEmployee(employee)["inventory"]["Slots"][1]["Locked"].GetValue<bool>() == false);
-                Assert.False(employee.Data.Inventory.Slots.ElementAt(1).Locked);
+                _game.RunUntil(() => ServerSlot(employee, "emp_4_slot_2")["Locked"].GetValue<bool>() == false);
+                Assert.False(locked.Slot.Locked);
                 Assert.Equal(premium - 8, server.ProductCount(GameState.PremiumProduct));
             }
             finally
@@ -221,28 +222,29 @@ namespace Quatatia.Tests.Jobs
             }
         }
 
-        // Jobs 25 and 27: the fur cloth dropped on a tapped employee's clothing slot goes into it and the
-        // red dye dropped on that slot colours it; the employee keeps its (rebuilt) look; the server holds the cloth
-        // and the slot's colour. The slot's remove button puts the cloth back into the warehouse.
+        // Jobs 25 and 27: the fur cloth dragged from the warehouse onto an employee in the park goes into its clothing
+        // slot and selects it, which opens its context menu; the red dye dragged onto that slot there colours it; the
+        // employee keeps its (rebuilt) look; the server holds the cloth and the slot's colour. The slot's remove
+        // button puts the cloth back into the warehouse.
         [Fact]
-        public void AClothOnATappedEmployeeIsDyedAndPutBack()
+        public void AClothDroppedOnAnEmployeeIsDyedAndPutBack()
         {
             var employee = Employee("emp_4");
-            var warehouse = _game.Get<IProductManager>().GetWarehouse();
-            _game.Get<IInputManager>().InjectEntitySelected(employee.Owner);
+            var slot = employee.Data.Inventory.Slots.Single(s => s.Categories.Contains(ProductCategory.Clothing));
+            GoodsTests.Drag(GoodsTests.Tile(_game, "product_cloth_fur", WarehouseWidget.Instance.ToggleClothing), ParkInputComponent.Instance,
+                UnityEngine.Object.FindObjectsOfType<GameEntityComponent>().Single(c => c.GameEntity == employee.Owner).gameObject);
+            _game.RunUntil(() => (string)ServerSlot(employee, "emp_4_slot_5")["Equipment"]?["equipment_id"] == "product_cloth_fur");
             var menu = UnityEngine.Object.FindObjectOfType<EmployeeContextMenu>();
             try
             {
-                var slot = employee.Data.Inventory.Slots.Single(s => s.Categories.Contains(ProductCategory.Clothing));
-                menu.Inventory.AssignEquipmentToSlot(slot, warehouse.Products.First(p => p.ProductTemplate.Id == "product_cloth_fur"));
-                _game.RunUntil(() => (string)ServerSlot(employee, "emp_4_slot_5")["Equipment"]?["equipment_id"] == "product_cloth_fur");
-                menu.Inventory.AssignDyeToSlot(slot, warehouse.Products.First(p => p.ProductTemplate.Id == "product_dye_red"));
+                Assert.Same(employee.Data, menu.Inventory.Employee);
+                var view = menu.Inventory.ClothingSlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot == slot);
+                GoodsTests.Drag(GoodsTests.Tile(_game, "product_dye_red", WarehouseWidget.Instance.ToggleAll), view.GetComponent<DropClothingOnSlotHandler>());
                 _game.RunUntil(() => (string)ServerSlot(employee, "emp_4_slot_5")["dye_color"] == "Red");
                 Assert.Equal(DyeColor.Red, slot.DyeColor);
                 Assert.Equal(0, _game.Server.State.ProductCount("product_dye_red"));
                 Assert.NotNull(((MeshRenderModule)employee.Owner.Renderer).PrefabInstance);
 
-                var view = menu.Inventory.ClothingSlots.LayoutGroup.GetComponentsInChildren<InventorySlotViewModel>().First(s => s.Slot == slot);
                 menu.Inventory.OnRemoveEquipment(view.gameObject);
                 _game.RunUntil(() => ServerSlot(employee, "emp_4_slot_5")["Equipment"] == null);
                 Assert.Equal(1, _game.Server.State.ProductCount("product_cloth_fur"));

@@ -184,7 +184,7 @@ namespace Quatatia.Tests.Jobs
             }
             Hungry();
 
-            Drag(Tile("product_fruit", WarehouseWidget.Instance.ToggleFood), UnityEngine.Object.FindObjectOfType<NeedsWidget>());
+            Drag(Tile(_game, "product_fruit", WarehouseWidget.Instance.ToggleFood), UnityEngine.Object.FindObjectOfType<NeedsWidget>());
             // The server changes before its answer reaches the game: wait for both.
             _game.RunUntil(() => server.ProductCount("product_fruit") == fruit - 2 && food.CurrentFood == food.MaxFood);
             Assert.Equal(food.MaxFood, (double)server.Park["current_food"]);
@@ -197,13 +197,22 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(food.MaxFood, (double)server.Park["current_food"]);
         }
 
-        // The warehouse's tile of the product, once the player has opened the warehouse and the product's category.
-        private UserProductViewModel Tile(string productId, System.Action<bool> category)
+        // The warehouse's tile of the product, once the player has opened the warehouse and the product's category
+        // and turned its pages to the product.
+        internal static UserProductViewModel Tile(StartedGame game, string productId, System.Action<bool> category)
         {
             WarehouseWidget.Instance.OpenWarehouse();
             category(true);
             UserProductViewModel tile = null;
-            _game.RunUntil(() => (tile = WarehouseWidget.Instance.GetComponentsInChildren<UserProductViewModel>().FirstOrDefault(t => t.ProductId == productId)) != null);
+            game.RunUntil(() =>
+            {
+                tile = WarehouseWidget.Instance.GetComponentsInChildren<UserProductViewModel>().FirstOrDefault(t => t.ProductId == productId);
+                if (tile == null)
+                {
+                    WarehouseWidget.Instance.PagedListConfig.Pager.OnNextPage();
+                }
+                return tile != null;
+            });
             return tile;
         }
 
@@ -237,7 +246,7 @@ namespace Quatatia.Tests.Jobs
 
             server.User["energy"] = 50;
             energy.EnergyInfo.Energy = 50;
-            Drag(Tile("product_potion_energy", WarehouseWidget.Instance.ToggleSpecials), UnityEngine.Object.FindObjectOfType<EnergyWidget>());
+            Drag(Tile(_game, "product_potion_energy", WarehouseWidget.Instance.ToggleSpecials), UnityEngine.Object.FindObjectOfType<EnergyWidget>());
             _game.RunUntil(() => server.ProductCount("product_potion_energy") == potions - 1);
             Assert.Equal(60, (int)server.User["energy"]);
             Assert.Equal(60, energy.EnergyInfo.Energy);
