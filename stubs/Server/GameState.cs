@@ -381,6 +381,11 @@ namespace Quatatia.Server
         private bool Apply(string name, JsonObject action, out JsonNode data)
         {
             data = new JsonObject();
+            // The workers a command's work_times name leave their place, as the client's UnassignAll frees them.
+            foreach (JsonObject worker in Workers(action))
+            {
+                Unassign(worker);
+            }
             switch (name)
             {
                 case "updateParkSimulation":
@@ -708,11 +713,6 @@ namespace Quatatia.Server
                     JsonObject praying = FindObject("buildings", Str(action["building_instance_id"]))["praying_slot"].AsObject();
                     praying["completion_time"] = null;
                     SetField(praying, "Started", false);
-                    // The prayers leave the place (their work_times).
-                    foreach (JsonObject prayer in Workers(action))
-                    {
-                        Unassign(prayer);
-                    }
                     if (name == "finishPraying")
                     {
                         AddProduct("product_premium_shard", (int)_data["constants"]["pray_reward"]);

@@ -1,8 +1,10 @@
 using System.Linq;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
+using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
+using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Repair;
 using GalsaNia.Quatatia.Modules.Repair.UI;
 using GalsaNia.Quatatia.Park;
@@ -23,8 +25,8 @@ namespace Quatatia.Tests.Jobs
         }
 
         // Job 26: a tap on the idle repair workshop opens its window; the axe dragged onto its slot is planned with the
-        // window's start button, started and cancelled from the workshop's in-game info; the server keeps the
-        // slot's axe and plan, starts it, and drops the plan on the cancel.
+        // window's start button, started from the workshop's in-game info, an idle employee sent there, and cancelled
+        // from the info; the server keeps the slot's axe and plan, starts it, and drops the plan and frees the worker on the cancel.
         [Fact]
         public void AnAxeIsPlannedStartedAndCancelledAtTheRepairWorkshop()
         {
@@ -45,9 +47,17 @@ namespace Quatatia.Tests.Jobs
             info.StartRepairing();
             _game.RunUntil(() => (bool)ServerSlot()["Started"]);
             Assert.True(workshop.GetModule<RepairEntityModule>().RepairSlot.Started);
+            var employee = _game.Get<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>())
+                .First(e => !e.IsAssigned && e.Owner.GetModules<IEmployeeAssignmentValidator>().All(v => v.MayAssignTo(workshop.GetModule<WorkingPlaceAssignmentModule>()) == HasJobResultType.Accept));
+            var onServer = _game.Server.State.Park["employees"].AsArray().Single(e => (string)e["_id"] == employee.Id);
+            _game.Get<IInputManager>().InjectEntitySelected(employee.Owner);
+            _game.Get<IInputManager>().InjectEntitySelected(workshop);
+            _game.RunUntil(() => (string)onServer["working_place_id"] == (string)ServerSlot()["_id"]);
             var popup = Acts.Popups(_game, info.CancelRepairing).Single();
             Acts.Press(_game, popup);
             _game.RunUntil(() => !(bool)ServerSlot()["Started"] && !(bool)ServerSlot()["Planned"]);
+            Assert.Null(onServer["working_place_id"]);
+            Assert.False(employee.IsAssigned);
 
             // The player taps the idle workshop again and drags the axe from its slot back to the warehouse.
             _game.Get<IInputManager>().InjectEntitySelected(workshop);
