@@ -47,8 +47,8 @@ namespace Quatatia.Tests.Jobs
             info.StartRepairing();
             _game.RunUntil(() => (bool)ServerSlot()["Started"]);
             Assert.True(workshop.GetModule<RepairEntityModule>().RepairSlot.Started);
-            var employee = _game.Get<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.EMPLOYEES).Select(e => e.GetModule<EmployeeDataProvider>())
-                .First(e => !e.IsAssigned && e.Owner.GetModules<IEmployeeAssignmentValidator>().All(v => v.MayAssignTo(workshop.GetModule<WorkingPlaceAssignmentModule>()) == HasJobResultType.Accept));
+            var employee = _game.Module<EmployeeDataProvider>(e => !e.IsAssigned
+                && e.Owner.GetModules<IEmployeeAssignmentValidator>().All(v => v.MayAssignTo(workshop.GetModule<WorkingPlaceAssignmentModule>()) == HasJobResultType.Accept));
             var onServer = _game.Server.State.Park["employees"].AsArray().Single(e => (string)e["_id"] == employee.Id);
             _game.Get<IInputManager>().InjectEntitySelected(employee.Owner);
             _game.Get<IInputManager>().InjectEntitySelected(workshop);
