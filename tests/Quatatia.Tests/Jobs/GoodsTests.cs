@@ -72,6 +72,8 @@ namespace Quatatia.Tests.Jobs
             var server = _game.Server.State;
             int stone = server.ProductCount("product_stone"), quarries = rock.QuarriesLeft;
             var input = _game.Get<IInputManager>();
+            // A simulation step just played, the next one's energy gain comes a minute later, after the harvest.
+            _game.PlayOneSimulationStep();
             server.User["energy"] = 50;
             _game.Get<IEnergyProvider>().EnergyInfo.Energy = 50;
 
