@@ -4,6 +4,7 @@ using Algorithms;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.Agents.Jobs;
 using GalsaNia.Quatatia.Modules.Paths;
 using Quatatia.Tests.Support;
 using Xunit;
@@ -52,6 +53,9 @@ namespace Quatatia.Tests.Park
                 var around = own.PathNetwork.FindPath(from, to, PathNetwork.PathGroups.AllDudes);
                 Assert.DoesNotContain(around, node => storage.Spatial.Occupies(Cell.GetCell(node.X, node.Y)));
                 Assert.Equal(new[] { 55, 45 }, new[] { around.First().X, around.Last().X });
+
+                // A character the building was placed on walks off it by the next free cell.
+                Assert.True(WalkJob.HasPath(own.PathNetwork, Cell.GetCell(50, 71), to, PathNetwork.PathGroups.UnassignedDudes));
 
                 // Outside the unlocked area nothing can be reached.
                 Assert.Empty(own.PathNetwork.FindPath(from, Cell.GetCell(30, 71), PathNetwork.PathGroups.AllDudes));

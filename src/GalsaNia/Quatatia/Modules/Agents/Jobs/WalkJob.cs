@@ -39,7 +39,7 @@ namespace GalsaNia.Quatatia.Modules.Agents.Jobs
 
         /// <summary>
         /// Whether the network has a path between the two cells; a cell to itself counts as
-        /// reachable.
+        /// reachable. A blocked start counts from the next free cell.
         /// </summary>
         public static bool HasPath(PathNetwork pathNetwork, Cell from, Cell to, PathNetwork.PathGroups pathGroups)
         {
@@ -47,6 +47,7 @@ namespace GalsaNia.Quatatia.Modules.Agents.Jobs
             {
                 return false;
             }
+            from = FreeStart(pathNetwork, from, pathGroups);
             if (from.X == to.X && from.Y == to.Y)
             {
                 return true;
@@ -59,7 +60,7 @@ namespace GalsaNia.Quatatia.Modules.Agents.Jobs
             JobStarted = true;
             int walk = ++_walk;
 
-            Cell start = entity.Spatial.Cell;
+            Cell start = entity.Spatial.Cell == null ? null : FreeStart(_pathNetwork, entity.Spatial.Cell, _pathGroups);
             if (!HasPath(_pathNetwork, start, _target, _pathGroups))
             {
                 Finish(false);
@@ -86,6 +87,15 @@ namespace GalsaNia.Quatatia.Modules.Agents.Jobs
                     Finish(result == MotionActionResult.Success);
                 }
             });
+        }
+
+        /// <summary>
+        /// A character standing on a blocked cell (a building was placed over it since) leaves by the
+        /// next free cell, as the hunting job does, so the search has an open cell to start from.
+        /// </summary>
+        private static Cell FreeStart(PathNetwork pathNetwork, Cell cell, PathNetwork.PathGroups pathGroups)
+        {
+            return pathNetwork.IsCellBlocked(cell, pathGroups) ? pathNetwork.GetNextFreeCell(cell, pathGroups) : cell;
         }
 
         public void Stop(GameEntity entity, IActorController animator)
