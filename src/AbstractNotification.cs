@@ -28,7 +28,7 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
 
 	protected NotificationDelegate _onClose;
 
-	private List<NotificationButton> _buttons;
+	private List<NotificationButton> _buttons = new List<NotificationButton>();
 
 	protected T _notificationData;
 
@@ -60,7 +60,6 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
 	public override void OnAwake()
 	{
 		base.OnAwake();
-		_buttons = new List<NotificationButton>();
 		
     _animator = GetComponent<Animator>();
 	}
@@ -228,6 +227,7 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
 		{
 			buttonInfo.Register(buttonScript);
 			buttonInfo.Notification = this;
+			_buttons.Add(buttonInfo);
 		}
 		button.transform.SetParent(ButtonGroup.transform, false);
 		// Each newly added button takes UI focus, so the last one added ends up selected.
