@@ -11,6 +11,7 @@ namespace Alvario {
         public bool ShowPendingBathces;
         public Image ImgSpinner;
         public Text TxtSaving;
+        private GalsaNia.Core.Messages.MessageSubscriptionToken _pendingToken;
 
         public BatchPendingDisplay() { }
 
@@ -18,9 +19,15 @@ namespace Alvario {
             // When the flag is off, the object disables itself and never subscribes, so the
             // indicator stays hidden.
             if(ShowPendingBathces) {
-                ServiceLocator.Instance.GetService<GalsaNia.Core.Messages.IMessageBus>().Subscribe<PendingBatchMessage>(OnPendingBatchStatusChanged);
+                _pendingToken = ServiceLocator.Instance.GetService<GalsaNia.Core.Messages.IMessageBus>().Subscribe<PendingBatchMessage>(OnPendingBatchStatusChanged);
             } else {
                 gameObject.SetActive(false);
+            }
+        }
+
+        private void OnDestroy() {
+            if(_pendingToken != null) {
+                _pendingToken.Dispose();
             }
         }
 
