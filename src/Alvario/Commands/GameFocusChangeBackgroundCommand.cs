@@ -16,7 +16,7 @@ namespace Alvario.Commands {
         /// back on return.
         /// </summary>
         protected override void ExecuteCommand() {
-			_timeStamp = (int)DateUtils.GetTime() / 1000;
+			_timeStamp = (int)(DateUtils.GetTime() / 1000);
 			PlayerPrefs.SetInt("lastRequestTime", _timeStamp);
             Debug.LogWarning("app went to background. saving current timestamp: " + _timeStamp);
 
