@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Alvario.Helper;
@@ -40,6 +41,8 @@ namespace Alvario.Modules.CrossPromotion2
         }
 
         private CrossPromotionInstalls _installs = new CrossPromotionInstalls();
+
+        private readonly HashSet<string> _pendingRegistrations = new HashSet<string>();
 
         private WebViewObject _webViewObject;
 
@@ -278,7 +281,7 @@ namespace Alvario.Modules.CrossPromotion2
         /// <param name="installData">Install data.</param>
         private void InstallRegistered(CrossPromotionInstallData installData)
         {
-            _installs.CrossPromotionInstallData = _installs.CrossPromotionInstallData.Where(id => id != installData).ToArray();
+            _installs.CrossPromotionInstallData = _installs.CrossPromotionInstallData.Where(id => id.Hash != installData.Hash).ToArray();
             SavePlayerPrefsData();
 
             var js =
@@ -431,7 +434,7 @@ namespace Alvario.Modules.CrossPromotion2
                     var calcHash = CrossPromotionStatic.CalculateHash(theoreticalHash);
 
                     // Check if the hash exists (has been installed over crosspromo)
-                    if (installData.Hash == calcHash)
+                    if (installData.Hash == calcHash && _pendingRegistrations.Add(installData.Hash))
                     {
                         StartCoroutine(RegisterInstall(installData));
                     }
@@ -498,6 +501,8 @@ namespace Alvario.Modules.CrossPromotion2
             WWW request = new WWW(CrossPromotionStatic.APIUrl + CrossPromotionStatic.APIController, form);
 
             yield return request;
+
+            _pendingRegistrations.Remove(installData.Hash);
 
             var success = request.text == "{\"status\":\"OK\"}" ||
                           request.text == "{\"status\":\"ALREADY_INSTALLED\"}";
