@@ -60,7 +60,7 @@ namespace Alvario.PortalConnectionHandler
             else
             {
                 var reference = JsonConvert.DeserializeObject<PortalLoginResponse>(Encoding.UTF8.GetString(request.downloadHandler.data));
-                Debug.Log(request.downloadHandler.text);
+                Debug.Log("portal response received");
 
                 if (reference != null && !string.IsNullOrEmpty(reference.AccessToken) && !string.IsNullOrEmpty(reference.Secret))
                 {
