@@ -35,6 +35,7 @@ namespace Alvario.Quatatia.Modules.TimeChallenge
         private Alvario.Stonies.Modules.TimeChallenge.StageReward _data;
         private bool _isUnlocked;
         private bool _isDone;
+        private readonly List<GameObject> _placeholders = new List<GameObject>();
 
         /// <summary>
         /// Assigning Data redraws at once, so set IsUnlocked, IsDone and UpgradeTemplate before
@@ -91,6 +92,10 @@ namespace Alvario.Quatatia.Modules.TimeChallenge
 
             StageText.text = _data.UpgradeStage + string.Empty;
 
+            foreach (GameObject placeholder in _placeholders)
+                Destroy(placeholder);
+            _placeholders.Clear();
+
             var puc = new List<ProductUserCount>();
             // UpgradeTemplate must be set before Refresh, or this line throws.
             foreach (VOProductEntry requiredProduct in UpgradeTemplate.RequiredProducts)
@@ -103,13 +108,14 @@ namespace Alvario.Quatatia.Modules.TimeChallenge
                         UserCount = manager.GetProductCount(requiredProduct.ProductId),
                         Count = requiredProduct.Amount
                     });
-                else
-                    Instantiate(NotUnlockedPrefab, ResourcesListConfig.transform, false);
             }
 
-            // Locked stages leave the resource list unchanged.
-            if (IsUnlocked)
-                _resourcesContentProvider.UpdateData(puc);
+            // Locked stages get an empty resource list; the placeholders are added after it is
+            // rebuilt, so the rebuild cannot remove them.
+            _resourcesContentProvider.UpdateData(puc);
+            if (!IsUnlocked)
+                foreach (VOProductEntry requiredProduct in UpgradeTemplate.RequiredProducts)
+                    _placeholders.Add(Instantiate(NotUnlockedPrefab, ResourcesListConfig.transform, false));
 
             _rewardContentProvider.UpdateData(_data.Rewards);
 
