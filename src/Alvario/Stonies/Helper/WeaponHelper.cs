@@ -17,6 +17,7 @@ namespace Alvario.Stonies.Helper {
                 return;
             }
             Projectile.SetActive(false);
+            projectile.SetActive(true);
             // Unparenting keeps the flight independent of the weapon's later movement.
             projectile.transform.SetParent(null);
         
