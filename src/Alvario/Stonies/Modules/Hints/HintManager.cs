@@ -420,10 +420,13 @@ namespace Alvario.Stonies.Modules.Hints
             gameObject.SetActive(true);
 
             _loading = false;
-            // The pending message is not cleared here, so it is replayed again after each later
-            // loading screen.
+            // The pending message is cleared before it is replayed, so it is shown only once.
             if (_pendingMessage != null)
-                OnShowHint(_pendingMessage);
+            {
+                var pending = _pendingMessage;
+                _pendingMessage = null;
+                OnShowHint(pending);
+            }
         }
 
         private void OnEmployeeDeselected(EmployeeDeselectedMessage employeeDeselectedMessage)
