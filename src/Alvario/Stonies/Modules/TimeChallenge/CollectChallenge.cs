@@ -145,8 +145,8 @@ namespace Alvario.Stonies.Modules.TimeChallenge
 		}
 
 		/// <summary>
-		/// Walks stages from the first ungranted one, granting each that is met; several stages can
-		/// be granted in one call, each with its own popup.
+		/// Walks stages from the first ungranted one, granting them in order until one is unmet;
+		/// several stages can be granted in one call, each with its own popup.
 		/// </summary>
 		public bool CheckRequirementChange()
 		{
@@ -167,9 +167,13 @@ namespace Alvario.Stonies.Modules.TimeChallenge
 				{
 					notificationAdded=true;
 					ShowRewardNotification(Template.RewardStages[i].Rewards);
-                    // Set for each granted stage; an unmet stage does not stop the loop, so a
-                    // later one can still be granted past it.
+                    // Set for each granted stage; an unmet stage stops the loop, so no later
+                    // stage is granted past it.
                     Data.StageRewardGranted=i+1;
+				}
+				else
+				{
+					break;
 				}
 			}
             return notificationAdded;
