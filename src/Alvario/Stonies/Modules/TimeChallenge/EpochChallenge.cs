@@ -120,7 +120,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
             var userStoryMissions = new List<VOUserStoryTask>(_storyTasksManager.GetUserStoryTasks());
             var filteredMissions = new List<VOUserStoryTask>();
 
-            if (epochReached > startEpoch)
+            if (epochReached > 0)
             {
                 // The task list is indexed by epoch; too few entries make this throw.
                 filteredMissions.Add(userStoryMissions[(startEpoch + 1)]);
