@@ -180,6 +180,10 @@ namespace Alvario.Stonies.Modules.TimeChallenge
                     ShowRewardNotification(Template.RewardStages[i].Rewards);
                     Data.StageRewardGranted = i + 1;
                 }
+                else
+                {
+                    break;
+                }
             }
 
             return rewardGranted;
@@ -227,6 +231,10 @@ namespace Alvario.Stonies.Modules.TimeChallenge
                 {
                     ShowRewardNotification(Template.RewardStages[i].Rewards);
                     Data.StageRewardGranted = i + 1;
+                }
+                else
+                {
+                    break;
                 }
             }
         }
