@@ -115,8 +115,9 @@ namespace Alvario.Stonies.Modules.TimeChallenge
 
                     var userEpoch = ServiceLocator.Instance.GetService<IUserManager>().User.EvoLevel;
 
-                    // GetTemplate returns null for an unknown id, and this line then throws.
-                    if (userEpoch < GetTemplate(timeChallenge.TemplateId).MinEvolevel)
+                    // Challenges without a known template are skipped.
+                    var template = GetTemplate(timeChallenge.TemplateId);
+                    if (template == null || userEpoch < template.MinEvolevel)
                         continue;
 
                     var challenge = CreateFromData(timeChallenge);
