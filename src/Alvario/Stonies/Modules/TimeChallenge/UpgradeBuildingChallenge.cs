@@ -156,6 +156,10 @@ namespace Alvario.Stonies.Modules.TimeChallenge
                 // The first entry whose UpgradeStage equals the building's current stage wins; if
                 // no entry matches, stageReward is null.
                 VOUpgradeChallengeStageReward stageReward = Template.PossibleRewards.FirstOrDefault(sR => sR.UpgradeStage == building.UpgradeStage);
+                if (stageReward == null)
+                {
+                    return;
+                }
                 NotificationConfig notification = new NotificationConfig(
                         typeof(CollectUpgradeBuildingChallengeNotification),
                         new[] {
