@@ -29,6 +29,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge.ui
             }
 
             _currentProgress = currentProgress;
+            _highestReachedIndex = 0;
 
             // Stages are sorted by first requirement count, highest first, for spawn order. Both
             // lists are reversed below, so index 0 is the lowest stage.
@@ -76,10 +77,10 @@ namespace Alvario.Stonies.Modules.TimeChallenge.ui
 
             var reachedValue = _stages[_highestReachedIndex].transform.localPosition;
             
-            // The divisor is the next stage's full count, not the gap between stages. Example:
-            // reached 10, next 30, progress 20 gives (20-10)/30, about 0.33.
+            // The divisor is the gap between the reached stage and the next stage. Example:
+            // reached 10, next 30, progress 20 gives (20-10)/(30-10), 0.5.
             var diffToNextStage = _highestReachedIndex < (_stageRewards.Count - 1)
-                ? _stageRewards[_highestReachedIndex + 1].Requirements.First().Count
+                ? _stageRewards[_highestReachedIndex + 1].Requirements.First().Count - _stageRewards[_highestReachedIndex].Requirements.First().Count
                 : _stageRewards[_highestReachedIndex].Requirements.First().Count;
             
             var beforeReachedStage = _stageRewards[_highestReachedIndex].Requirements.First().Count;
