@@ -28,6 +28,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge.ui
                 // Only the first reward of the stage supplies the icon.
                 ImgRewardIcon.sprite = data.Template.RewardStages[data.ChallengeData.StageRewardGranted - 1].Rewards.First().IconSprite;
                 ImgRewardIcon.SetNativeSize();
+                ImgRewardIcon.gameObject.SetActive(true);
             }
             else
             {
