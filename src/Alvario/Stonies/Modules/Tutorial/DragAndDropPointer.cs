@@ -43,9 +43,11 @@ namespace Alvario.Stonies.Modules.Tutorial
             {
                 _pointer.color = new Color(_pointer.color.r, _pointer.color.g, _pointer.color.b, 1);
                 _animationTarget.color = new Color(_animationTarget.color.r, _animationTarget.color.g, _animationTarget.color.b, 1);
-                // The start is taken as the raw world position of _from, while the end point comes
+                // The start comes from GetFromPosition, while the end point comes
                 // from GetToPosition.
-                transform.position = _from.Go.transform.position;
+                Vector3 fromWorld;
+                RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), GetFromPosition(), _uiCamera, out fromWorld);
+                transform.position = fromWorld;
 
                 float distance;
 
