@@ -16,6 +16,7 @@ namespace Alvario.Stonies.Modules.Tutorial
         private int _amount;
         private int _used;
         private string _id;
+        private MessageSubscriptionToken _energyUsedToken;
         public UseEnergyCondition(int id, IMessageBus bus) : base(id, bus, 1) { }
 
         public override void InitParam(IGraphSerializer param) {
@@ -28,7 +29,7 @@ namespace Alvario.Stonies.Modules.Tutorial
         }
 
         protected override void Init() {
-            _bus.Subscribe<EnergyUsedMessage>(OnEnergyChanged);
+            _energyUsedToken = _bus.Subscribe<EnergyUsedMessage>(OnEnergyChanged);
         }
 
         private void OnEnergyChanged(EnergyUsedMessage energyUsedMessage) {
@@ -41,6 +42,7 @@ namespace Alvario.Stonies.Modules.Tutorial
         }
 
         protected override void Deinit() {
+            _bus.Unsubscribe<EnergyUsedMessage>(_energyUsedToken);
         }
     }
 }
