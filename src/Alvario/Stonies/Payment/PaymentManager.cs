@@ -132,9 +132,11 @@ namespace Alvario.Stonies.Payment
             if (!_paymentModule.IsInitialized)
             {
                 _paymentModule.OnError -= PaymentModuleOnError;
+                _paymentModule.OnError -= OnEventPaymentInitializingFailed;
                 _paymentModule.OnError += OnEventPaymentInitializingFailed;
 
                 _paymentModule.OnPaymentInitialized -= PaymentModuleOnPaymentInitialized;
+                _paymentModule.OnPaymentInitialized -= OnEventPaymentSuccessfullyInitialized;
                 _paymentModule.OnPaymentInitialized += OnEventPaymentSuccessfullyInitialized;
 
                 _paymentModule.Initialize();
