@@ -40,6 +40,7 @@ namespace Alvario.Stonies.Payment
 			}
 			else
 			{
+				gameObject.SetActive(true);
                 _btnBuy.interactable = true;
 
 				_imgIcon.sprite = IconUtils.GetIcon (data.ImageName);
