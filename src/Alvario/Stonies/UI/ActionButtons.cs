@@ -172,6 +172,7 @@ namespace Alvario.Stonies.UI
 
 			adButton.OnClick += addAdVideoButtonMessage.OnClick;
 			adButton.SetData(addAdVideoButtonMessage.Data, _bus);
+			adButton.OnDestroy += OnButtonDestroyed;
 			_buttons.Add(adButton);
 
 			UpdateAll();
