@@ -70,6 +70,10 @@ namespace Alvario.Stonies.UI.TimeChallenge
 		public override void OnCloseAnimFinished()
 		{
 			base.OnCloseAnimFinished();
+			if (SpawnedRewards == null)
+			{
+				return;
+			}
 			foreach (RewardViewModel vm in SpawnedRewards)
 			{
 				UnityEngine.Object.Destroy(vm.gameObject);
