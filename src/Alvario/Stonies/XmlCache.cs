@@ -27,11 +27,11 @@ namespace Alvario.Stonies {
         }
 
         protected override IEnumerator DownloadAndCache(string url, string expireDate = null) {
-            var www = UnityWebRequestTexture.GetTexture(url, true);
+            var www = UnityWebRequest.Get(url);
             yield return www.Send();
-            // On a network error the failure is only logged; nothing is cached and no event is
+            // On a network or HTTP error the failure is only logged; nothing is cached and no event is
             // raised.
-            if (www.isNetworkError) {
+            if (www.isNetworkError || www.isHttpError) {
                 Debug.Log(www.error);
             } else {
 
