@@ -197,12 +197,12 @@ public class DebugPanel : MonoBehaviour
         int i = 0;
         // Splits the text into chunks of 5000 characters, because a single UI Text has a size
         // limit. At most four chunks are kept, and a "[...]" marker is added after them.
-        while (content.Length >= i * DebugPanel.DetailSplitLenght)
+        while (content.Length > i * DebugPanel.DetailSplitLenght)
         {
             entryList.Add(content.Substring(i * DebugPanel.DetailSplitLenght,
                 i * DebugPanel.DetailSplitLenght + DebugPanel.DetailSplitLenght < content.Length
                     ? DebugPanel.DetailSplitLenght
-                    : content.Length - (i * DebugPanel.DetailSplitLenght) - 1));
+                    : content.Length - (i * DebugPanel.DetailSplitLenght)));
             i++;
             if (i > 3)
             {
@@ -243,10 +243,16 @@ public class DebugPanel : MonoBehaviour
     private void Awake()
     {
         // The most recently awakened panel becomes the singleton that DebugPanelEntry relies on.
-        // The events are subscribed here and never unsubscribed.
+        // The events are subscribed here and unsubscribed in OnDestroy.
         Instance = this;
         MessageQueue.RequestSent += RequestSent;
         MessageQueue.RequestResponded += RequestResponded;
+    }
+
+    private void OnDestroy()
+    {
+        MessageQueue.RequestSent -= RequestSent;
+        MessageQueue.RequestResponded -= RequestResponded;
     }
 
     private void ClearDetails()
