@@ -193,7 +193,7 @@ public class EnclosureContainerModule : ISpatialStateListener, IHostsEntities, I
 		{
 			return false;
 		}
-		IEnumerable<AnimalDataProvider> enumerable = _containedObjects.Select((GameEntity each) => each.GetModule<AnimalDataProvider>());
+		IEnumerable<AnimalDataProvider> enumerable = _containedObjects.Where((GameEntity each) => each != entity).Select((GameEntity each) => each.GetModule<AnimalDataProvider>());
 		int num = enumerable.Sum((AnimalDataProvider e) => e.Template.TameInfo.required_space);
 		num += entity.GetModule<AnimalDataProvider>().Template.TameInfo.required_space;
 		return _dataProvider.Template.Space >= num && enumerable.Count() < entity.GetModule<AnimalDataProvider>().Template.TameInfo.max_roommates;
