@@ -359,7 +359,7 @@ internal class EntityRenderComponent : MonoBehaviour, IUpdatable
                 }
             }
         }
-        else
+        else if (rendererModule.PrefabInstance != null)
         {
             _gameObjectPool.DestroyPrefabPool(rendererModule.PrefabInstance.name);
             Destroy(rendererModule.PrefabInstance);
@@ -448,6 +448,11 @@ internal class EntityRenderComponent : MonoBehaviour, IUpdatable
             var prefab = _prefabRepo.GetEntry(resourceName);
             foreach (var go in _gameObjectsWaitingForPrefab[resourceName])
             {
+                if (go == null)
+                {
+                    continue;
+                }
+
                 ApplyPrefab(go, prefab, go.GetComponentInParent<GameEntityComponent>().GameEntity);
             }
 
