@@ -87,9 +87,9 @@ public class FillProgressBar : MonoBehaviour
 			// The countdown runs only while the bar is not filling.
 			TimeBeforeLose -= Time.deltaTime;
 		}
-		if ( TimeBeforeLose <= 0 && clicks < maxClicks) {
+		if ( TimeBeforeLose <= 0 && clicks < maxClicks && _timeBeforeLose > 0) {
 			// Drains the current share in about _timeBeforeLose seconds. _timeBeforeLose is 0
-			// until IncreaseFillAmount is called, which would divide by zero.
+			// until IncreaseFillAmount is called, so draining waits for that call.
 			FillBar.fillAmount -= (clicks / maxClicks) * (Time.deltaTime / _timeBeforeLose);		
 		}
 
