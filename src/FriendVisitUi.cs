@@ -42,6 +42,7 @@ internal class FriendVisitUi : ViewModelBehavior
             OwnParkUi.SetActive(value == null);
 
             _subject = value;
+            _jobsDone = -1;
 
             // The finish button is hidden only here; Update leaves it alone in view-only visits.
             if (value != null && value.ViewOnly)
