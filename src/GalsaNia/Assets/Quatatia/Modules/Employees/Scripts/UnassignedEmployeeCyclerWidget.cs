@@ -174,7 +174,7 @@ namespace GalsaNia.Assets.Quatatia.Modules.Employees.Scripts {
 
         public void SelectPreviousEmployee() {
             // Wraps to the last entry before the first; this path does not refresh the list.
-            _selectedIndex = (_selectedIndex - 1 < 0) ? _unassignedEmployees.Count - 1 : _selectedIndex - 1;
+            _selectedIndex = (_selectedIndex - 1 < 0 || _selectedIndex > _unassignedEmployees.Count) ? _unassignedEmployees.Count - 1 : _selectedIndex - 1;
             SelectEmployee();
         }
 
