@@ -72,6 +72,7 @@ namespace GalsaNia.Assets.Quatatia.Modules.Family.Scripts
             else
             {
                 BabyName = EmployeeManager.GetEmployeeNames().First(e => e.Id == FamilyInfo.BabyNameId);
+                _countNames = EmployeeManager.GetEmployeeNames().Count(p => p.Gender == FamilyInfo.BabyGender);
             }
         }
 
