@@ -201,6 +201,7 @@ namespace GalsaNia.Assets.Scripts.Actors
 
         public void SetTargetRotation(Quaternion rot, float tolerance = 0f)
         {
+            _rotTarget = rot;
             _steering.SetTargetRotation(rot, tolerance);
         }
 
