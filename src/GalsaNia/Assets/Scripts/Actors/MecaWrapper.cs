@@ -149,11 +149,12 @@ namespace GalsaNia.Assets.Scripts.Actors
 				{
 					_state = MotionState.Walk;
 				}
-				else
+				else if (!driver.IsWalkRequested())
 				{
-					// A walk that did not take hold within one frame falls back to Idle and is
-					// re-requested from there.
+					// A walk request that ends before the animator reaches Walk falls back to Idle
+					// and clears the Walk bool.
 					_state = MotionState.Idle;
+					_animator.SetBool("Walk", false);
 				}
 			}
 			else if (_state == MotionState.Walk)
@@ -215,9 +216,9 @@ namespace GalsaNia.Assets.Scripts.Actors
 				if (_currentAnimation != null
 					&& (_currentAnimation.State == AutoAnimationPlaybackState.Stoped
 						|| _currentAnimation.State == AutoAnimationPlaybackState.Finished)
-					&& (IsStateActive("Base Layer.SpecialA")
+					&& ((IsStateActive("Base Layer.SpecialA")
 						&& IsClipComplete(driver.CurrentClipFadeTime))
-						|| IsStateActive("Base Layer.Walk"))
+						|| IsStateActive("Base Layer.Walk")))
 				{
 					_currentAnimation.Complete();
 				    _prevAnimation = _currentAnimation.Clip != null ? _currentAnimation : null;
