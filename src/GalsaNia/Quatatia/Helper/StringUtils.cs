@@ -18,7 +18,7 @@ namespace GalsaNia.Quatatia.Helper
       var result = (((int)value) + string.Empty);
       var remainder = value - (float)Math.Floor(value);
 
-      while (result.Length > 3)
+      while (result.Length > (result.StartsWith("-") ? 4 : 3))
       {
         if (units != string.Empty)
           units = Loca.Get("string_format_separator_thousand") + units;
