@@ -247,6 +247,7 @@ namespace GalsaNia.Quatatia.Helper
         public void UpdatePageContent(GameObject go, int index)
         {
             go.SetActive(true);
+            _currentPages[go] = index;
             if (!_pages.ContainsKey(go))
             {
                 AddPageContent(go);
