@@ -64,7 +64,7 @@ namespace GalsaNia.Quatatia.Helper
 
                 _dataProvider.LayoutGroup = GetComponent<GridLayoutGroup>();
 
-                // Before Start, the first UpdateAllPages waits; Start sets the flag only.
+                // Before Start, the first UpdateAllPages waits; Start runs it then.
                 if (_initialized)
                 {
                     UpdateAllPages();
@@ -77,6 +77,11 @@ namespace GalsaNia.Quatatia.Helper
         {
             base.Start();
             _initialized = true;
+            if (_dataProvider != null)
+            {
+                UpdateAllPages();
+                InitializeScrollbars();
+            }
         }
 
         protected override void UpdatePageSelection(ScrollDirection dir)
