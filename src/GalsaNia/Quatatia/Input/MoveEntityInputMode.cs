@@ -377,6 +377,7 @@ namespace GalsaNia.Quatatia.Input
 public class MoveMaterialSupplierInputMode : GalsaNia.Quatatia.Input.MoveEntityInputMode
 {
 	private Cell _startCell;
+	private bool _startFlipped;
 	private PlacementButtonProvider _buttons;
 	private readonly GalsaNia.Quatatia.Payment.IPaymentManager _paymentManager;
 
@@ -384,6 +385,7 @@ public class MoveMaterialSupplierInputMode : GalsaNia.Quatatia.Input.MoveEntityI
 		: base(entity, drag)
 	{
 		_startCell = entity.Spatial.Cell;
+		_startFlipped = entity.Spatial.Flipped;
 		_paymentManager = paymentManager;
 	}
 
@@ -405,13 +407,17 @@ public class MoveMaterialSupplierInputMode : GalsaNia.Quatatia.Input.MoveEntityI
 	}
 
 	/// <summary>
-	/// Flip state is not restored here, only the cell.
+	/// Restores the cell and the flip state captured at construction.
 	/// </summary>
 	protected override void CancelInternal()
 	{
 		if (_entity.Spatial.Cell != _startCell)
 		{
 			_entity.Spatial.MoveTo(_startCell);
+		}
+		if (_entity.Spatial.Flipped ^ _startFlipped)
+		{
+			_entity.Spatial.Flip();
 		}
 		_entity.CurrentState = GameEntityState.Usable;
 		_placableModule.PlacementCanceled();
