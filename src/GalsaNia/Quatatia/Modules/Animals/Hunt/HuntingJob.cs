@@ -92,8 +92,7 @@ namespace GalsaNia.Quatatia.Modules.Animals.Hunt
                     }
                 }
                 // Picks the first inventory item whose activity types meet the hunt's
-                // requirements. If none match, _equipment stays null and the Range lookup in
-                // Update fails.
+                // requirements. If none match, _equipment stays null and Update ends the job.
                 IEquipmentTemplate equipment = GetFirstMatchingEquipment(_employee.CurrentAssignment.WorkingPlace.WorkingPlaceTemplate.ActivityTypes, equipments);
                 if (equipment != null)
                 {
@@ -150,6 +149,13 @@ namespace GalsaNia.Quatatia.Modules.Animals.Hunt
 
             if (DoneForced)
             {
+                return;
+            }
+
+            if (_equipment == null)
+            {
+                animator.StopMove();
+                _done = true;
                 return;
             }
 
