@@ -129,10 +129,10 @@ namespace GalsaNia.Quatatia.Modules.Animals.Park
                         _foodManager));
 
                     entity.AddModule(new CollectIngameInfoModule(animalModule, collectModule, _messageBus, _paymentManager));
-                    // The enclosure is found by scanning the Own instance's enclosures for one
+                    // The enclosure is found by scanning the Current instance's enclosures for one
                     // whose stored animal list holds this animal's id, not by a reference kept on
                     // the animal.
-                    var enclosures = ServiceLocator.Instance.GetService<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.ENCLOSURES).ToList();
+                    var enclosures = _instanceManager.Current.EntityManager.GetEntitiesOfType(GameEntityTypeStone.ENCLOSURES).ToList();
                     GameEntity enclosure = enclosures.Find(
                         (e) => 
                         {
