@@ -202,8 +202,8 @@ namespace GalsaNia.Quatatia.Modules.Construction
             foreach (VOConstructionResource entry in construction.Data.Resources)
             {
                 IProductTemplate product = _productManager.GetTemplate(entry.product_id);
-                // Each command adds the full needed amount, not just the missing part.
-                AddMaterialCommand addCmd = new AddMaterialCommand(_bus, construction, product, entry.needed);
+                // Each command adds only the missing part, needed minus count.
+                AddMaterialCommand addCmd = new AddMaterialCommand(_bus, construction, product, entry.needed - entry.count);
                 cmds.Add(addCmd);
             }
             // A missing product with price 0 cannot be bought, so the whole start is refused with
