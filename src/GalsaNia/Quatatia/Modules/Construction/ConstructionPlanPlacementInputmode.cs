@@ -84,8 +84,8 @@ namespace GalsaNia.Quatatia.Modules.Construction
             }
             if(OnSubmit != null)
             {
-                // The callback gets the preview entity, which was just removed, not the new site.
-                OnSubmit(_entity);
+                // The callback gets the new construction site.
+                OnSubmit(ge);
             }
         }
 
