@@ -124,7 +124,7 @@ namespace GalsaNia.Quatatia.Modules.Construction
                 if (decoTemplate != null) {
                     // Only containers that carry a storage chamber module can hold decorations.
                     IEnumerable<GameEntity> containers = instanceManager.Own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.CONTAINER).Where((t) => {
-                        return (t.GetModules<DecoStorageChamberModule>() != null);
+                        return t.HasModule<DecoStorageChamberModule>();
                     });
 
                     if (containers != null) {
@@ -318,7 +318,7 @@ namespace GalsaNia.Quatatia.Modules.Construction
                             GetEntitiesOfType(GameEntityTypeStone.BUILDINGS).Where(each =>
                                 each.GetModule<BuildingDataProvider>().BuildingType == BuildingType.RESEARCH).FirstOrDefault();
 
-                        UpgradeModule ugm = researchBuilding.GetModule<UpgradeModule>();
+                        UpgradeModule ugm = researchBuilding != null ? researchBuilding.GetModule<UpgradeModule>() : null;
                         // The link to the research building is offered only while nothing is being
                         // researched and the building isn't upgrading.
                         if(!rm.IsResearching && ugm!=null && !ugm.Active)
