@@ -20,9 +20,11 @@ namespace GalsaNia.Quatatia.Modules.Construction.Tasks
 
             else
             {
-                // If there is no "_", IndexOf returns -1 and Substring throws.
+                // If there is no "_", or it comes first, the id is used as it is.
                 var seperatorPosition = objectId.IndexOf("_");
-                _constructionId = objectId.Replace(objectId.Substring(0, seperatorPosition), "construction");
+                _constructionId = seperatorPosition > 0
+                    ? objectId.Replace(objectId.Substring(0, seperatorPosition), "construction")
+                    : objectId;
             }
         }
 
