@@ -58,6 +58,7 @@ namespace GalsaNia.Quatatia.Modules.Decoration
             // Holds the most recent property name, so each string or integer value is matched to
             // the key read before it.
             string key = string.Empty;
+            int startDepth = reader.Depth;
 
             while (reader.Read())
             {
@@ -103,8 +104,8 @@ namespace GalsaNia.Quatatia.Modules.Decoration
                     }
                 }
 
-                // Reading stops at the first EndObject token reached, whatever its depth.
-                if (reader.TokenType == JsonToken.EndObject)
+                // Reading stops at the EndObject token that closes the template object.
+                if (reader.TokenType == JsonToken.EndObject && reader.Depth == startDepth)
                 {
                     break;
                 }
