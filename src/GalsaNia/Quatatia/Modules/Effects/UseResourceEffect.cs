@@ -41,9 +41,9 @@ namespace GalsaNia.Quatatia.Modules.Effects
 			{
 				for (int i = 0; i < _amount; i++)
 				{
-					// Completion is requested only when i < _amount - 1, which is false for the
-					// final icon. With _amount 1, no spawn passes OnDone.
-					showRessourceEffect(true, i < _amount - 1);
+					// Completion is requested only when i == _amount - 1, which is true for the
+					// final icon alone. With _amount 1, the single spawn passes OnDone.
+					showRessourceEffect(true, i == _amount - 1);
 				}
 			}
 		}
