@@ -57,9 +57,9 @@ namespace GalsaNia.Quatatia.Modules.Employees.Effects
                     var effectValue = dataEffect["value"].ToString();
                     var effect = new VOEmployeEffect();
                     effect.Type = EnumConverter<EmployeeEffectType>.Convert(effectType, true);
-                    // float.Parse reads the text with the current thread culture, so the decimal
-                    // separator in the data must match that culture or parsing fails.
-                    effect.Value = float.Parse(effectValue);
+                    // The value is read from the token with the invariant culture, so the decimal
+                    // separator does not depend on the machine culture.
+                    effect.Value = (float)dataEffect["value"];
 
                     effects.Add(effect);
                 }
