@@ -54,6 +54,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
         private EmployeeBehaviour _behaviour;
         private bool _optionsMenuVisible;
         private IUnlockManager _unlockManager;
+        private MessageSubscriptionToken _deselectedToken;
 
         private delegate void AssignmentChosen(IWorkerAssignmentModule module);
 
@@ -74,7 +75,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
             _employee.Owner.GetModule<AgentModule>().CancelCurrentJob();
             _employee.Owner.GetModule<PinModule>().HideAllPins();
 
-            _bus.Subscribe<EmployeeDeselectedMessage>(OnEmployeeDeselected);
+            _deselectedToken = _bus.Subscribe<EmployeeDeselectedMessage>(OnEmployeeDeselected);
         }
 
         public EmployeeDataProvider SelectedEmployee { get { return _employee; } }
@@ -107,6 +108,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
             // This must happen before the pending target callbacks run, so OnTargetReached does
             // not stop the input mode again.
             _running = false;
+            _bus.Unsubscribe<EmployeeDeselectedMessage>(_deselectedToken);
 
             if (_employee != null && _employee.Owner != null)
             {
@@ -126,6 +128,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
             PinUIRenderManager.Instance.RemovePinClickValidator(this);
             _behaviour.Selected = false;
             _running = false;
+            _bus.Unsubscribe<EmployeeDeselectedMessage>(_deselectedToken);
             if (_employee != null)
                 _employee.Owner.GetModule<AgentModule>().CancelCurrentJob();
         }
@@ -305,7 +308,8 @@ namespace GalsaNia.Quatatia.Modules.Employees
             var target = _assignment.GetWorkingCell(_employee.Owner.Spatial.Cell);
             // If no path can be started, the worker is not marked as walking, not registered and
             // shows no pins; the mode stays active.
-            if(!_behaviour.MoveTo(_employee.Owner.Spatial.Cell, target, _assignment.AllowedPathGroups, OnTargetReached, OnTargetNotReached))
+            var walkTarget = _assignment;
+            if(!_behaviour.MoveTo(_employee.Owner.Spatial.Cell, target, _assignment.AllowedPathGroups, () => { _assignment = walkTarget; OnTargetReached(); }, OnTargetNotReached))
                 return;
 
             _employee.WalkingToAssignment = true;
