@@ -551,9 +551,9 @@ namespace GalsaNia.Quatatia.Modules.Employees
             
             if (pinConfig.PinType == WorkingPlaceAssignmentModule.PIN_TOOL_MISSING)
             {
-                // The assignment module is looked up on the employee's own entity, not through
-                // _currentAssignment.
-                WorkingPlaceAssignmentModule wpam = Owner.GetModule<WorkingPlaceAssignmentModule>();
+                // The assignment module is taken from _currentAssignment, which belongs to the
+                // workplace.
+                WorkingPlaceAssignmentModule wpam = _currentAssignment;
 
                 if(wpam != null && wpam.WorkingPlace != null)
                 {
