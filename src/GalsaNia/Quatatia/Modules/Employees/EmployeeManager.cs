@@ -464,9 +464,10 @@ namespace GalsaNia.Quatatia.Modules.Employees
 			}
 			else if (!_instanceManager.Current.IsOwn && message.Park.Employees != null)
 			{
-				// Visiting another park: the list shown so far is kept as a copy before the
+				// Visiting another park: the own list is kept as a copy before the
 				// visited park's employees take over _currentEmployees.
-				_ownEmployees = _currentEmployees.ToList();
+				if (_ownEmployees == null || _currentEmployees == _ownEmployees)
+					_ownEmployees = _currentEmployees.ToList();
 				_currentEmployees = message.Park.Employees.Cast<IEmployee>().ToList();
 				SetEmployeeNames();
 			}
