@@ -206,6 +206,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Inventory
 				// "locked".
 				_slotMarkedLocked = false;
 				GeneralInventoryListProvider.UpdateData(Employee.Inventory.Slots.Where(each => each.Locked == true));
+				_slotMarkedLocked = false;
 				// The call before this is replaced by this one, so the general list shows slots
 				// with no categories.
 				GeneralInventoryListProvider.UpdateData(Employee.Inventory.Slots.Where(each => each.Categories.Count() == 0));
