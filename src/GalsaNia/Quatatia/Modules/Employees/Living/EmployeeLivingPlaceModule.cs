@@ -99,7 +99,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Living
             return _employee.Data.WorkerType != WorkerType.External &&
                    _employee.Data.LifePhase >= 3 &&
                    (_employee.Data.LivingPlaceId == null
-                    || livingPlace.Data.FamilyInfo.Couple.Any(couple => _employee.Data.Parents.Contains(couple)));
+                    || (livingPlace != null && livingPlace.Data.FamilyInfo.Couple.Any(couple => _employee.Data.Parents.Contains(couple))));
         }
 
         public HasJobResultType MayAssignTo(IWorkerAssignmentModule workingPlace)
