@@ -86,7 +86,8 @@ namespace GalsaNia.Quatatia.Modules.Employees.Scripts {
         protected override void DeInit() {
             foreach (GameEntityViewConfig cachedView in _gameEntityViews.Values) {
                 if (cachedView.Camera != null) {
-                    Destroy(cachedView.Camera);
+                    Destroy(cachedView.Camera.targetTexture);
+                    Destroy(cachedView.Camera.gameObject);
                 }
                 if (cachedView.GameObject != null) {
                     Destroy(cachedView.GameObject);
