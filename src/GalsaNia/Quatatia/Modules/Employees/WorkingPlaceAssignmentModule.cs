@@ -331,7 +331,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
 			{
 				HasJobResultType hasJob = _jobProvider.HasJob(employee.Data.GetActivityTypes());
 
-				if (hasJob == HasJobResultType.None)
+				if (hasJob != HasJobResultType.None && hasJob != HasJobResultType.Accept)
 				{
 					return hasJob;
 				}
@@ -370,7 +370,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
 		public void VisualizeCause(HasJobResultType cause, EmployeeDataProvider employee)
 		{
 			// If the job provider already visualized the cause, nothing else is shown.
-			if (_jobProvider.VisualizeCause(cause, employee.Owner, _messageBus))
+			if (_jobProvider != null && _jobProvider.VisualizeCause(cause, employee.Owner, _messageBus))
 			{
 				return;
 			}
