@@ -29,6 +29,7 @@ namespace GalsaNia.Quatatia.Modules.Extension
 	{
 		private List<ExtensionDef> _definitions;
 		private List<VOParkExtension> _extensions;
+		private bool _extensionsLoaded;
 
 		private ExtensionService _extensionService;
 		private IProductManager _productManager;
@@ -121,6 +122,7 @@ namespace GalsaNia.Quatatia.Modules.Extension
 		{
 			// A restarted game fetches the server list again, so the manifest's definitions alone do not finish it.
 			_extensions = null;
+			_extensionsLoaded = false;
 		}
 
 		public void SetPark(IPark park)
@@ -196,6 +198,7 @@ namespace GalsaNia.Quatatia.Modules.Extension
 			// Sorted by EvoLevel so that LastOrDefault in the respawn lookups finds the highest
 			// owned level.
 			_extensions = response.OrderBy (e => e.EvoLevel).ToList ();
+			_extensionsLoaded = true;
 			_extensions.ForEach (c =>
 			{
 				if (c.Cost != null)
@@ -338,7 +341,7 @@ namespace GalsaNia.Quatatia.Modules.Extension
 			}
 
 			// Same two-part completion check as in getExtensions_OnComplete.
-			if (!IsInitialized && _extensions != null)
+			if (!IsInitialized && _extensionsLoaded)
 			{
 				IsInitializedSelf = true;
 			}
