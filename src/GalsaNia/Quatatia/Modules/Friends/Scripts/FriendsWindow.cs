@@ -233,6 +233,10 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
             var cmd = new CompleteAllFriendJobsRequestCommand(_friends, _paymentManager.GetBuyOption("complete_all_friend_jobs"));
             cmd.ShowConfirmationPopup(Loca.Get("popup_help_all_friends_title"),Loca.Get("popup_help_all_friends_content"),(n)=>
             {
+                _refreshFriendsToken = _bus.Subscribe<FriendsChangedMessage>(OnFriendsChanged);
+
+                AddSubscribtionForCleanup(_refreshFriendsToken);
+
                 _paymentManager.ExecuteRequest(cmd);
 
                 _manager.RefreshFriends();
@@ -414,6 +418,10 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
 
         void OnInvitesReceived(FriendInvitesReceivedMessage msg)
         {
+            _refreshFriendsToken = _bus.Subscribe<FriendsChangedMessage>(OnFriendsChanged);
+
+            AddSubscribtionForCleanup(_refreshFriendsToken);
+
             _manager.RefreshFriends();
         }
 
