@@ -63,8 +63,11 @@ namespace GalsaNia.Quatatia.Modules.Hints
 
         private IEnumerator WaitForSecondsAndHide(float lifeTime)
         {
+            var config = Config;
             yield return new WaitForSeconds(lifeTime);
 
+            if (Config != config)
+                yield break;
             ServiceLocator.Instance.GetService<IMessageBus>().Publish(
                 new HideHintMessage(this, Config.HintType, true)
                 );
