@@ -500,7 +500,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Equipment
                 {
                     Id = template.Id,
                     ActivityTypes = templateActivityTypes,
-                    Durability = float.Parse(data["durability"].ToString()),
+                    Durability = (float)data["durability"],
                 };
 
                 foreach (var manager in _managers)
@@ -527,7 +527,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Equipment
             {
                 // Stored products take their durability from the saved JSON instead of from the
                 // template.
-                var equip = AddWarehouseEquipment(product, float.Parse(data["durability"].ToString()));
+                var equip = AddWarehouseEquipment(product, (float)data["durability"]);
                 return equip;
             }
             return null;
