@@ -55,9 +55,10 @@ namespace GalsaNia.Quatatia.Modules.Items.Potions.Commands
                 {
                     if (effect.Type == PotionEffectType.Energy)
                     {
-                        // UpdateCurrentEnergy already adds up every energy effect, so a template
-                        // with two energy effects would apply the total twice here.
+                        // UpdateCurrentEnergy already adds up every energy effect, so it is
+                        // called only once here.
                         UpdateCurrentEnergy();
+                        break;
                     }
                 }
             }
