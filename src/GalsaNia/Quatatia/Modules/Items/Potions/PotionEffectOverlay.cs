@@ -13,6 +13,8 @@ namespace GalsaNia.Quatatia.Modules.Items.Potions
     {
 
         private IMessageBus _messageBus;
+        private MessageSubscriptionToken _startedToken;
+        private MessageSubscriptionToken _endedToken;
 
         public PotionEffectOverlay()
         {
@@ -21,8 +23,17 @@ namespace GalsaNia.Quatatia.Modules.Items.Potions
         protected void Awake()
         {
             _messageBus = ServiceLocator.Instance.GetService<IMessageBus>();
-            _messageBus.Subscribe<PotionEffectInputModeStartedMessage>(OnPotionEffectInputModeStarted);
-            _messageBus.Subscribe<PotionEffectInputModeEndedMessage>(OnPotionEffectInputModeEnded);
+            _startedToken = _messageBus.Subscribe<PotionEffectInputModeStartedMessage>(OnPotionEffectInputModeStarted);
+            _endedToken = _messageBus.Subscribe<PotionEffectInputModeEndedMessage>(OnPotionEffectInputModeEnded);
+        }
+
+        protected void OnDestroy()
+        {
+            if (_messageBus != null)
+            {
+                _messageBus.Unsubscribe<PotionEffectInputModeStartedMessage>(_startedToken);
+                _messageBus.Unsubscribe<PotionEffectInputModeEndedMessage>(_endedToken);
+            }
         }
 
         private void OnPotionEffectInputModeStarted(PotionEffectInputModeStartedMessage msg)
