@@ -44,9 +44,8 @@ namespace GalsaNia.Quatatia.Modules.Items.Potions
             {
                 if (propertie.Name == "amount")
                 {
-                    // Parsed as an integer even though Amount is a float, so a fractional amount
-                    // in the data makes Int32.Parse throw.
-                    ret.Amount = Int32.Parse(propertie.Value + "");
+                    // Parsed as a float to match Amount, so fractional amounts are kept.
+                    ret.Amount = propertie.Value.Value<float>();
                 }
                 else if (propertie.Name == "valid_targets")
                 {
