@@ -65,9 +65,8 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
 
             gameObject.SetActive(true);
 
-            // SelectedConversion is read here before its null check below, so a slot without a
-            // conversion fails at this line.
-            var product = _productManager.GetTemplate(SelectedConversion.ProductId);
+            // The product template is looked up only when a conversion is selected.
+            var product = SelectedConversion != null ? _productManager.GetTemplate(SelectedConversion.ProductId) : null;
 
             if (SelectedConversion != null
                 && Slot.ProductConversionId != null)
