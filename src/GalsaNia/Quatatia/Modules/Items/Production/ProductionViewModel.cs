@@ -239,8 +239,8 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
                     DisabledOverlay.gameObject.SetActive(false);
                 }
 
-                // A running slot shows its own quantity; otherwise the card resets to 1.
-                if (SelectedSlot.Started)
+                // A running or planned slot shows its own quantity; otherwise the card resets to 1.
+                if (SelectedSlot.Started || (SelectedSlot.Planned && SelectedSlot.ProductConversion == _production.ProductConversion))
                 {
                     SetQuantity(SelectedSlot.Quantity);
                 }
