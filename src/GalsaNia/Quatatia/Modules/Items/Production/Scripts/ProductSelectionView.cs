@@ -71,7 +71,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
                     ProductConversion = conversion,
                     ProductManager = _productManager,
                     LockInfoText = GetLockedInfoText(upgradeModule, conversion),
-                    Unlocked = upgradeModule == null || (upgradeModule.CurrentStage >= conversion.UpgradeStage && _evoLevelProvider.EvoLevel.Level >= conversion.Evolevel),
+                    Unlocked = _evoLevelProvider.EvoLevel.Level >= conversion.Evolevel && (upgradeModule == null || upgradeModule.CurrentStage >= conversion.UpgradeStage),
                 };
 
                 // Time-challenge conversions are inserted at the front; later ones end up before
