@@ -118,7 +118,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
 		#region IInitializable implementation
 
 		/// <summary>
-		/// Balance was registered in InitializeSelf but only the Product registration is removed
+		/// Both the Product and Balance registrations made in InitializeSelf are removed
 		/// here.
 		/// </summary>
 		protected override void DeInitializeSelf()
@@ -128,6 +128,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
 
 			_templates = null;
 			_balanceProvider.DeregisterValidator(this,PriceType.Product);
+			_balanceProvider.DeregisterValidator(this,PriceType.Balance);
 		}
 
 
