@@ -80,9 +80,9 @@ namespace GalsaNia.Quatatia.Modules.Items.Products.Scripts
                     Count.text = ProductCount.Count + "x";
                 }
             }
-            // An unlock text overrides whatever count text was set above; Count is not
-            // null-checked here, unlike the block before.
-            if (_productCount.UnlockableProductText != null)
+            // An unlock text overrides whatever count text was set above; Count is
+            // null-checked here, like the block before.
+            if (Count != null && _productCount.UnlockableProductText != null)
             {
                 Count.text = _productCount.UnlockableProductText;
             }
