@@ -130,7 +130,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
                 {
                     // Parsing uses the current culture's float format, and a non-numeric value
                     // throws.
-                    obj.Price = property.Value != null ? float.Parse(property.Value.ToString()) : 0;
+                    obj.Price = property.Value != null && property.Value.Type != JTokenType.Null ? float.Parse(property.Value.ToString()) : 0;
                     continue;
                 }
                 if (property.Name=="evolevel")
