@@ -39,13 +39,14 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
         }
 
         /// <summary>
-        /// Scalars are read until the first EndObject. Nested objects end the loop early, and array
-        /// or object start tokens carry no value, so they are skipped.
+        /// Scalars are read until the EndObject that closes this object. Array or object start
+        /// tokens carry no value, so they are skipped.
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             VOUserProduct obj = new VOUserProduct();
             string currentPropertyName = string.Empty;
+            int startDepth = reader.Depth;
 
             while (reader.Read())
             {
@@ -66,7 +67,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
                             AddExtension(obj.ExtensionInfoToken, currentPropertyName, reader.Value);
                     }
                 }
-                else if (reader.TokenType == JsonToken.EndObject)
+                else if (reader.TokenType == JsonToken.EndObject && reader.Depth <= startDepth)
                     break;
             }
 
