@@ -220,7 +220,7 @@ namespace GalsaNia.Quatatia.Modules.Notifications {
         {
             // An advert lacking any of these fields is marked fetched so it is not delivered
             // again, then reported as an error.
-            if (notification.Params["advert_background"] == null || notification.Params["advert_linktarget"] == null || notification.Params["advert_bgcolor"] == null)
+            if (notification.Params["title"] == null || notification.Params["advert_background"] == null || notification.Params["advert_linktarget"] == null || notification.Params["advert_bgcolor"] == null)
             {
                 SetNotificationFetched(notification.Id);
                 ServiceLocator.Instance.GetService<ErrorLoggerService>().ThrowException(LogType.Error, "Advert has no title, background or link!");
