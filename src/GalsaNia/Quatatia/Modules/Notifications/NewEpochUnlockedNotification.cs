@@ -85,8 +85,8 @@ namespace GalsaNia.Quatatia.Modules.Notifications
 			// Old entries are cleared first because the popup object is reused between showings.
 			this.StroyTaskUnlockables.transform.DestroyChildren();
 
-			// Throws if EpochUnlocks is null; the null check below runs only after this loop.
-			foreach (var rew in this.EpochUnlocks)
+			// A null EpochUnlocks is treated as an empty list.
+			foreach (var rew in this.EpochUnlocks ?? Enumerable.Empty<IReward>())
 			{
 				var uiReward = Instantiate(this.StoryTaskRewardPrefab);
 				uiReward.transform.SetParent(this.StroyTaskUnlockables.transform, false);
@@ -108,8 +108,8 @@ namespace GalsaNia.Quatatia.Modules.Notifications
 		{
 			this.StoryTaskRewards.transform.DestroyChildren();
 
-			// Throws if EpochRewards is null, as when data had no StoryTaskManager.
-			foreach (var reward in this.EpochRewards)
+			// A null EpochRewards, as when data had no StoryTaskManager, is treated as an empty list.
+			foreach (var reward in this.EpochRewards ?? Enumerable.Empty<IReward>())
 			{
 				var uiReward = Instantiate(this.StoryTaskRewardPrefab);
 				uiReward.transform.SetParent(this.StoryTaskRewards.transform, false);
