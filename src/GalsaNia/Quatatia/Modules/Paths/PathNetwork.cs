@@ -228,7 +228,7 @@ namespace GalsaNia.Quatatia.Modules.Paths
             int yMin = nextTo == null ? 0 : Math.Min(Math.Max(0, nextTo.Y - maxDistance), _cells.GetUpperBound(1));
             int yMax = nextTo == null ? _cells.GetUpperBound(1) : Math.Max(Math.Min(nextTo.Y + maxDistance, _cells.GetUpperBound(1)), 0);
 
-            if (!(from eachX in Enumerable.Range(xMin, xMax) from eachY in Enumerable.Range(yMin, yMax) select Cell.GetCell(eachX, eachY, 0)).Any((each) => IsCellFree(each, group)))
+            if (!(from eachX in Enumerable.Range(xMin, Math.Max(1, xMax - xMin)) from eachY in Enumerable.Range(yMin, Math.Max(1, yMax - yMin)) select Cell.GetCell(eachX, eachY, 0)).Any((each) => IsCellFree(each, group)))
             {
                 return null;
             }
@@ -257,19 +257,20 @@ namespace GalsaNia.Quatatia.Modules.Paths
             {
                 for (counterY = 0; (counterY < Height) && notFound; counterY++)
                 {
-                    for (int x = 0; x < sizeX; x++)
+                    notFound = false;
+                    for (int x = 0; (x < sizeX) && !notFound; x++)
                     {
-                        for (int y = 0; (y < sizeY) && Extensions.IsPositionUnlocked(counterX + x, counterY + y); y++)
+                        for (int y = 0; y < sizeY; y++)
                         {
                             cell = Cell.GetCell(counterX + x, counterY + y, 0);
-                            if (!IsCellStaticallyBlocked(cell))
+                            if (Extensions.IsPositionUnlocked(counterX + x, counterY + y) && !IsCellStaticallyBlocked(cell))
                             {
                                 notFound = false;
                             }
                             else
                             {
                                 notFound = true;
-                                counterY = y;
+                                counterY += y;
                                 break;
                             }
                         }
