@@ -92,6 +92,11 @@ namespace GalsaNia.Quatatia.Modules.Pins
                 return 1;
             }
 
+            if (Config == null)
+            {
+                return 1;
+            }
+
             MeshRenderModule meshRenderModule = Config.PinProvider.Entity.Renderer as MeshRenderModule;
 
             if (meshRenderModule == null || meshRenderModule.PrefabInstance == null)
@@ -115,7 +120,8 @@ namespace GalsaNia.Quatatia.Modules.Pins
 
             // Returns positive when the other pin is farther, so farther pins sort first; the
             // offset breaks ties between equal distances.
-            return Vector3.SqrMagnitude (pointToCamera).CompareTo(distanceToCamera + _offset);
+            int result = Vector3.SqrMagnitude (pointToCamera).CompareTo(distanceToCamera);
+            return result != 0 ? result : _offset.CompareTo(other._offset);
         }
     }
 }
