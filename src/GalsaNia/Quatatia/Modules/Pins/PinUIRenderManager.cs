@@ -96,16 +96,17 @@ namespace GalsaNia.Quatatia.Modules.Pins
             {
                 foreach (var pinProvider in _toDelete)
                 {
-                    // Only the first pin object of a provider is destroyed, and the provider's
-                    // entries stay in the dictionaries when it has no pins yet.
-                    if (_providers[pinProvider].Count > 0)
+                    // Every pin object of a provider is destroyed with its holder, and the
+                    // provider's entries are removed from all dictionaries.
+                    if (!_providers.ContainsKey(pinProvider)) continue;
+                    foreach (var pin in _providers[pinProvider])
                     {
-                        var gameObject = _providers[pinProvider][0].gameObject;
-                        _visiblePinPins.Remove(_providers[pinProvider][0]);
-                        Destroy(gameObject);
-                        _providers.Remove(pinProvider);
-                        _visiblePins.Remove(pinProvider);
+                        _visiblePinPins.Remove(pin);
+                        Destroy(pin.transform.parent.gameObject);
                     }
+                    _providers.Remove(pinProvider);
+                    _visiblePins.Remove(pinProvider);
+                    _queuedPins.Remove(pinProvider);
                 }
 
                 _toDelete.Clear();
@@ -289,6 +290,7 @@ namespace GalsaNia.Quatatia.Modules.Pins
         {
             var pin = mb.gameObject.GetComponent<Pin>();
             pin.transform.parent.gameObject.SetActive(false);
+            _visiblePinPins.Remove(pin);
             RemovePinTypeEntry(pin.Config);
             ShowNextPinInQueue(pin.Config.PinProvider);
         }
