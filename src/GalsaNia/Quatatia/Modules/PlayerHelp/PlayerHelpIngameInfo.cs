@@ -14,8 +14,8 @@ namespace GalsaNia.Quatatia.Modules.PlayerHelp
     public class PlayerHelpIngameInfo : IngameInfo, IPointerClickHandler
     {
         /// <summary>
-        /// Static, so it is shared across all instances and scenes; entries leave only through
-        /// DestroySelf.
+        /// Static, so it is shared across all instances and scenes; entries leave through
+        /// DestroySelf, and destroyed ones are dropped in Update.
         /// </summary>
         public static List<PlayerHelpIngameInfo> HelpQueue = new List<PlayerHelpIngameInfo>(); 
 
@@ -76,6 +76,7 @@ namespace GalsaNia.Quatatia.Modules.PlayerHelp
                 return;
             }
 
+            HelpQueue.RemoveAll(info => info == null);
             // Runs once when this bubble reaches the front of the queue; the first frame counts
             // too.
             if (!_isFirstInQueue && HelpQueue[0] == this)
