@@ -208,7 +208,8 @@ namespace GalsaNia.Quatatia.Modules.PlayerHelp
             var effect = helpable.Effect;
             if (effect != null && effect != string.Empty)
             {
-                var prefab = (Owner.Renderer as MeshRenderModule).PrefabInstance.gameObject;
+                var prefabInstance = (Owner.Renderer as MeshRenderModule).PrefabInstance;
+                var prefab = prefabInstance != null ? prefabInstance.gameObject : null;
                 Vector3 pos = new Vector3(0f, 0f, 0f);
                 Vector3 size = new Vector3(0f, 0f, 0f);
                 // Without a prefab the effect is placed at the origin with zero size.
