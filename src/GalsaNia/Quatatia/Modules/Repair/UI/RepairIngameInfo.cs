@@ -108,7 +108,7 @@ namespace GalsaNia.Quatatia.Modules.Repair.UI
                 if (BuyButton != null)
                 {
                     // Buying is only offered for a planned repair that still lacks resources.
-                    BuyButton.gameObject.SetActive(!_repairSlot.Started && _repairSlot.Planned && !_repairSlot.HasAllResources);
+                    BuyButton.gameObject.SetActive(!_repairSlot.Started && _repairSlot.Planned && !_repairSlot.HasAllResources && _buyAllowed);
                 }
             }
         }
@@ -119,6 +119,7 @@ namespace GalsaNia.Quatatia.Modules.Repair.UI
         protected void UpdateProducts()
         {
             var products = new List<ProductUserCount>();
+            _buyAllowed = true;
             
             if (_repairSlot.Repairings.Count() > 0 && !_repairSlot.Started)
             {
@@ -127,7 +128,7 @@ namespace GalsaNia.Quatatia.Modules.Repair.UI
                 {
                     var productCount = _productManager.GetProductCount(prod.Product.Id);
                     // A product priced 0 cannot be bought, so a shortfall of it disables buying.
-                    // _buyAllowed is only ever reset to true in Init.
+                    // _buyAllowed is reset to true at the start of each product update.
                     if (prod.Product.Price == 0 && productCount < prod.Count)
                     {
                         _buyAllowed = false;
