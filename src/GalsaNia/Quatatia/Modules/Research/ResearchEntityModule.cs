@@ -41,6 +41,7 @@ namespace GalsaNia.Quatatia.Modules.Research {
 
 			_messageBus = messageBus;
 			_messageTokens = new List<MessageSubscriptionToken>();
+			_messageTokens.Add( _messageBus.Subscribe<ResearchStartedMessage>( OnResearchStarted ) );
 
 			var buildingData = entity.GetModule<BuildingDataProvider>();
 			_buildingData = buildingData;
@@ -99,7 +100,7 @@ namespace GalsaNia.Quatatia.Modules.Research {
 			}
 		}
 
-		private void OnResearchStarted( ProductionStartedMessage msg ) {
+		private void OnResearchStarted( ResearchStartedMessage msg ) {
 			// Messages about other buildings are ignored by comparing instance ids.
 			if( msg.Slot.BuildingInstanceId == Owner.GetModule<ParkObjectDataProvider>().Id )
 				RefreshNextFinishableSlot();
