@@ -74,7 +74,7 @@ namespace GalsaNia.Quatatia.Modules.Research {
                         });
                     }
                 }
-				SetDataWithFood(productList, _slot.Research.NeededFood);
+				SetDataWithFood(productList, _slot.Research != null ? _slot.Research.NeededFood : default);
                 ProductParent.gameObject.SetActive(!_slot.Started && _slot.Planned && _slot.Research.ProductSources.Any(e=> _productManager.GetProductCount(e.Product.Id) < e.Quantity));
                 if (StartButton!=null) {
                     StartButton.gameObject.SetActive(!_slot.Started && _slot.Planned && _slot.Research.ProductSources.All(e=> _productManager.GetProductCount(e.Product.Id) >= e.Quantity));
