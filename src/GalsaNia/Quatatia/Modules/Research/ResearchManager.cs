@@ -209,9 +209,9 @@ namespace GalsaNia.Quatatia.Modules.Research
 			{
 				var researchBuilding = ServiceLocator.Instance.GetService<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeStone.BUILDINGS).Where(each => each.GetModule<BuildingDataProvider>().BuildingType == BuildingType.RESEARCH).FirstOrDefault();
 
-				// Assumes a research building exists. Without one, FirstOrDefault yields null and
-				// this throws.
-				return researchBuilding.GetModule<BuildingDataProvider>().Data.research_slots.Exists(rs => rs.Started);
+				// Without a research building, FirstOrDefault yields null and this returns
+				// false.
+				return researchBuilding != null && researchBuilding.GetModule<BuildingDataProvider>().Data.research_slots.Exists(rs => rs.Started);
 			}
 		}
 
