@@ -225,7 +225,7 @@ namespace GalsaNia.Quatatia.Modules.Research {
             List<string> prerequisiteNames = new List<string>();
             if (Research != null && Research.PrerequisiteIdentifiers != null) {
                 foreach (MongoId each in Research.PrerequisiteIdentifiers) {
-                    prerequisiteNames.Add(Loca.Get(each.Value + "_name"));
+                    prerequisiteNames.Add(Loca.Get("research_" + each.Value + "_name"));
                 }
             }
             _researchPrerequisitesContentProvider.UpdateData(prerequisiteNames, false);
