@@ -253,8 +253,8 @@ namespace GalsaNia.Quatatia.Modules.Rewards
                     case RewardType.Boost:
                     {
                         // The factor is a fraction shown as a percentage, e.g. "0.5" gives "50".
-                        // float.Parse reads the value using the current culture.
-                        return Loca.Get("reward_boost_" + Params["boost_type"], "factor", (float.Parse(Params["factor"]) * 100).ToString());
+                        // float.Parse reads the value using the invariant culture.
+                        return Loca.Get("reward_boost_" + Params["boost_type"], "factor", (float.Parse(Params["factor"], System.Globalization.CultureInfo.InvariantCulture) * 100).ToString());
                     }
                 }
                 // Types without a case, such as Boost in NameTranslation, show this placeholder.
