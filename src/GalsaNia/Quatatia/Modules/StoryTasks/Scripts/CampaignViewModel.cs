@@ -127,8 +127,8 @@ namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
                 {
                     // Position is the index share of the list, e.g. index 2 of 5 gives 0.5; focus
                     // is set as 1 - pos because a vertical scroll of 1 is the top. A single entry
-                    // divides 0 by 0.
-                    pos = (float)i / ((float)(children.Length - 1));
+                    // stays at the top.
+                    pos = children.Length > 1 ? (float)i / ((float)(children.Length - 1)) : 0f;
                 }
             }
 
