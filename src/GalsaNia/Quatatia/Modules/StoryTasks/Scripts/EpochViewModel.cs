@@ -129,7 +129,7 @@ namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
 
             if(index > 0)
             {
-                previousStorytask = _storyTaskManager.GetUserStoryTasks().ElementAt(index-1);
+                previousStorytask = sortedStorTasks[index - 1];
             }
 
             if (previousStorytask == null)
