@@ -100,10 +100,11 @@ namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
                 return;
             }
 
+            HideSubTasks();
+
             foreach (var element in StoryTask.Tasks)
             {
-                // Each call adds new rows without clearing old ones, so calling it twice in a row
-                // lists every sub-task twice.
+                // Rows from an earlier call are removed above, so each sub-task is listed once.
                 var sub = Instantiate(StorySubTaskPrefab);
                 sub.transform.SetParent(SubTaskContainer.transform, false);
 
