@@ -150,10 +150,9 @@ namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
                 return;
             }
 
-            // The page is the index in the full Tasks list, and "evolevelWait" entries are
-            // filtered out before paging; if one comes earlier, the jump lands later than the
-            // task.
-            RefreshStoryTaskList(epochTask, epochTask.Tasks.IndexOf(storyTask));
+            // The page is the index in the Tasks list with "evolevelWait" entries filtered out,
+            // matching the paging in RefreshStoryTaskList.
+            RefreshStoryTaskList(epochTask, epochTask.Tasks.Where(t => t.TaskTemplate.Type != "evolevelWait").ToList().IndexOf(storyTask));
         }
 
         private bool IsChildOf(VOUserStoryTask child, List<VOUserStoryTask> tasks)
