@@ -447,7 +447,7 @@ public class StoryTaskManager : InitializableService, IStoryTaskManager {
         foreach (IStoryTask task in _storyTasks.OrderBy(s => s.Id)) {
 
             if (task.Id == storyTaskId) {
-                return previousTask.Rewards.Cast<IReward> ().Where (r => r.Type == RewardType.UnlockObject)
+                return (previousTask != null ? previousTask.Rewards.Cast<IReward> () : Enumerable.Empty<IReward> ()).Where (r => r.Type == RewardType.UnlockObject)
                     .Concat (GetSubTasksRewards (task.SubTasks).Where (r => r.Type == RewardType.UnlockObject));
             }
 
