@@ -57,12 +57,12 @@ namespace GalsaNia.Quatatia.Modules.Tasks
         }
 
         /// <summary>
-        /// Uses raw progress without subtracting the start count, and divides by a zero target if
+        /// Uses progress relative to the start count, and divides by a zero target if
         /// one is configured.
         /// </summary>
         public float ProgressPercent
         {
-            get { return CurrentProgress / Target; }
+            get { return (CurrentProgress - _startCount) / Target; }
         }
 
         public DoTaskAction Action { get; set; }
