@@ -52,9 +52,9 @@ namespace GalsaNia.Quatatia.Modules.ToolTips
 				return;
 			}
 
-			if (_eventData != null)
+			if (eventData != null)
 			{
-				_currentPosition = _eventData.position;
+				_currentPosition = eventData.position;
 			}
 
 			Show();
@@ -137,9 +137,9 @@ namespace GalsaNia.Quatatia.Modules.ToolTips
 				return;
 			}
 
-			if (_eventData != null)
+			if (eventData != null)
 			{
-				_currentPosition = _eventData.position;
+				_currentPosition = eventData.position;
 			}
 			DelayedShow();
 		}
