@@ -41,6 +41,7 @@ namespace GalsaNia.Quatatia.Modules.ToolTips
                 _currentToolTip = toolTipView;
                 toolTipObject.gameObject.SetActive(true);
                 toolTipView.SetData(config);
+                RepositionToolTip(position);
 			}else{
 				if(config.Trigger != null)
 				{
@@ -65,9 +66,12 @@ namespace GalsaNia.Quatatia.Modules.ToolTips
         private IEnumerator _PlaceToolTip(Vector2 pos)
         {
             // The tooltip is placed at the end of the frame so the layout has set its size before
-            // it is clamped.
+            // it is clamped; one hidden meanwhile is left alone.
             yield return new WaitForEndOfFrame();
-            _currentToolTip.RectTransform.anchoredPosition = KeepInBounds(pos, _currentToolTip.RectTransform.sizeDelta, _screenRect);
+            if (_currentToolTip != null)
+            {
+                _currentToolTip.RectTransform.anchoredPosition = KeepInBounds(pos, _currentToolTip.RectTransform.sizeDelta, _screenRect);
+            }
         }
 
         /// <summary>
