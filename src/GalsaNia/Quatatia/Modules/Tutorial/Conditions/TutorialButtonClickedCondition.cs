@@ -47,7 +47,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
         {
             if (_id == button.Id)
             {
-                if (_subId == string.Empty || _subId == (string) button.SubId.Get())
+                if (string.IsNullOrEmpty(_subId) || _subId == (string) button.SubId.Get())
                 {
                     return true;
                 }
