@@ -73,10 +73,11 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
         {
             base.Init();
 
+            AddSubscribtionForCleanup(_bus.Subscribe<RefreshTutorialProviderMessage>(OnRefresh));
+
             if (!_tutorialManager.TutorialsInitialized)
             {
                 AddSubscribtionForCleanup(_bus.Subscribe<TutorialsInitializedMessage>(OnTutorialsInitialized));
-                _bus.Subscribe<RefreshTutorialProviderMessage>(OnRefresh);
             }
             else
             {
@@ -133,9 +134,9 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 
         public void Refresh()
         {
-            // Steps numbered 1 or lower leave pointers, locks and text untouched; only a missing
-            // tutorial or a step above 1 runs the full reset and reapply.
-            if (_tutorial == null || (_tutorial.CurrentStep != null && _tutorial.CurrentStep.Step > 1))
+            // A missing tutorial, a finished tutorial or any step from 1 on runs the full reset
+            // and reapply.
+            if (_tutorial == null || _tutorial.CurrentStep == null || _tutorial.CurrentStep.Step >= 1)
             {
                 // Everything is reset before reapplying so that locks and pointers from the
                 // previous step never carry over.
@@ -277,10 +278,10 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 			// there are no more buttons that are active in the tutorial, so just reactivate all
 			if (activeButtons == null || activeButtons.Count () == 0) {
 				ReactivateButtons ();
+				return;
 			}
 
-            // DisableAll runs even after the empty case above has reactivated everything, so every
-            // button ends up locked again.
+            // DisableAll only runs when the step has active buttons configured.
             DisableAll();
 
             IEnumerable<TutorialButton> buttonsList = gameObject.GetComponentsInChildren<TutorialButton>(true);
@@ -325,7 +326,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 			}
 
             IEnumerable<Behaviour> dragObjects = button.gameObject.GetComponentsInChildren<DragObject>(true);
-            dragObjects.Concat(button.gameObject.GetComponentsInChildren<DropInventorySlotHandler>(true));
+            dragObjects = dragObjects.Concat(button.gameObject.GetComponentsInChildren<DropInventorySlotHandler>(true));
 
             foreach (var each in dragObjects)
             {
@@ -367,7 +368,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
             _disabledButtons = buttonList;
 
             IEnumerable<Behaviour> dragObjects = gameObject.GetComponentsInChildren<DragObject>(true);
-            dragObjects.Concat(gameObject.GetComponentsInChildren<DropInventorySlotHandler>(true));
+            dragObjects = dragObjects.Concat(gameObject.GetComponentsInChildren<DropInventorySlotHandler>(true));
             List<Behaviour> behaviourList = new List<Behaviour>();
             foreach (var each in dragObjects)
             {
@@ -404,9 +405,9 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 
         public void EnableSwipeBehaviour()
         {
-            // Swipe lists stay locked while any tutorial is loaded; they unlock only after DeInit
-            // clears it.
-            if (_disabledSwipeables != null && _tutorial == null)
+            // Swipe lists stay locked while an unfinished tutorial is loaded; they unlock once it
+            // is fulfilled or DeInit clears it.
+            if (_disabledSwipeables != null && (_tutorial == null || _tutorial.Fulfilled))
             {
                 foreach (SwipeListConfig swipeable in _disabledSwipeables)
                 {
