@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
@@ -90,21 +91,21 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
                     }
 
                     var anchorMinNode = preset.GetChildNode("anchorMin");
-                    // float.Parse uses the current culture and throws on a missing attribute,
+                    // float.Parse uses the invariant culture and throws on a missing attribute,
                     // since the empty-string default is not a number; every preset needs
                     // anchorMin, anchorMax, offset and rotation.
-                    var anchorMin = new Vector2(float.Parse(anchorMinNode.GetAttribute("x", string.Empty)),
-                                                    float.Parse(anchorMinNode.GetAttribute("y", string.Empty)));
+                    var anchorMin = new Vector2(float.Parse(anchorMinNode.GetAttribute("x", string.Empty), CultureInfo.InvariantCulture),
+                                                    float.Parse(anchorMinNode.GetAttribute("y", string.Empty), CultureInfo.InvariantCulture));
 
                     var anchorMaxNode = preset.GetChildNode("anchorMax");
-                    var anchorMax = new Vector2(float.Parse(anchorMaxNode.GetAttribute("x", string.Empty)),
-                                                    float.Parse(anchorMaxNode.GetAttribute("y", string.Empty)));
+                    var anchorMax = new Vector2(float.Parse(anchorMaxNode.GetAttribute("x", string.Empty), CultureInfo.InvariantCulture),
+                                                    float.Parse(anchorMaxNode.GetAttribute("y", string.Empty), CultureInfo.InvariantCulture));
 
                     var offsetNode = preset.GetChildNode("offset");
-                    var offset = new Vector2(float.Parse(offsetNode.GetAttribute("x", string.Empty)),
-                                                    float.Parse(offsetNode.GetAttribute("y", string.Empty)));
+                    var offset = new Vector2(float.Parse(offsetNode.GetAttribute("x", string.Empty), CultureInfo.InvariantCulture),
+                                                    float.Parse(offsetNode.GetAttribute("y", string.Empty), CultureInfo.InvariantCulture));
 
-                    float rotation = float.Parse(preset.GetChildNode("rotation").GetAttribute("value", string.Empty));
+                    float rotation = float.Parse(preset.GetChildNode("rotation").GetAttribute("value", string.Empty), CultureInfo.InvariantCulture);
 
                     _pointerPresets.Add(presetId, new PointerPreset { Id = presetId, AnchorMin = anchorMin, AnchorMax = anchorMax, Offset = offset, Rotation = rotation });
 
