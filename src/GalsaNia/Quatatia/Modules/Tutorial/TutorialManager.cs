@@ -110,8 +110,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
             _service.getTutorialRewards.OnError += OnError;
 
             // Initialization finishes only after rewards arrive when there are tutorials; with
-            // none it finishes at once. OnError sets nothing, so a failed request leaves
-            // initialization open.
+            // none it finishes at once. A failed request also finishes it, without rewards.
             if (_tutorials != null && _tutorials.Count() > 0)
             {
                 _service.GetTutorialRewards();
@@ -196,6 +195,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
         /// </summary>
         private VOTutorialReward GetTutorialReward(string tutorialId)
         {
+            if (_rewards == null) return null;
             foreach (VOTutorialReward r in _rewards)
             {
                 if (r.TutorialId == tutorialId) return r;
@@ -213,6 +213,8 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
 
         void OnError(WebError error)
         {
+            Logger.Log("[Tutorial]Loading tutorial rewards failed: " + error, LogLevel.Warning);
+            IsInitializedSelf = true;
         }
 
         private void InitTutorials()
