@@ -15,6 +15,8 @@ namespace GalsaNia.Quatatia.Modules.Unlocking.Scripts
 
 		private MessageSubscriptionToken _token;
 
+		private MessageSubscriptionToken _receivedToken;
+
 		private bool _unlocked = true;
 
 		void Awake()
@@ -33,8 +35,8 @@ namespace GalsaNia.Quatatia.Modules.Unlocking.Scripts
 			else
 			{
 				IMessageBus bus = ServiceLocator.Instance.GetService<IMessageBus>();
-				// This subscription keeps no token, so OnDestroy does not dispose it.
-				bus.Subscribe<UnlockedObjectsReceivedMessage>(OnUnlockedObjectsReceived);
+				// This subscription keeps its token, so OnDestroy disposes it.
+				_receivedToken = bus.Subscribe<UnlockedObjectsReceivedMessage>(OnUnlockedObjectsReceived);
 			}
 		}
 
@@ -52,6 +54,11 @@ namespace GalsaNia.Quatatia.Modules.Unlocking.Scripts
 			{
 				_token.Dispose();
 				_token = null;
+			}
+			if (_receivedToken != null)
+			{
+				_receivedToken.Dispose();
+				_receivedToken = null;
 			}
 		}
 
