@@ -69,7 +69,7 @@ namespace GalsaNia.Quatatia.Modules.Unlocking
 		{
 			// Replaces the set with the user's own collection, dropping earlier unlocks; if that
 			// collection is null, IsObjectUnlocked returns false for every id.
-			_unlockedList = message.UserData.UnlockedObjects;
+			_unlockedList = message.UserData.UnlockedObjects ?? new HashSet<MongoId>();
 			_bus.Publish(new UnlockedObjectsReceivedMessage(this));
 		}
 
