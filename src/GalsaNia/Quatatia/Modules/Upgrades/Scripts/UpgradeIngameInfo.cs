@@ -122,12 +122,18 @@ namespace GalsaNia.Quatatia.Modules.Upgrades.Scripts
 					UpgradeIcon.sprite = IconUtils.GetIcon(string.Format("upgrades/upgrade_building_{0}", _upgrade.Template.Stage));
 				}
 
-				// Icon and UpgradeIcon are read here without a null check.
+				// Icon and UpgradeIcon are optional here as well.
 				if (Entity.GetModule<UpgradeModule>().UpgradeTarget.BuildingType == BuildingType.POPULATION)
 				{
 					// use the new small icon to display the living place upgrade independent of the size
-					Icon.sprite = IconUtils.GetLivingPlaceUpgradeIcon(Entity.GetModule<BuildingDataProvider>().Template.id.Value, _upgrade.Template.Stage - 1);
-					UpgradeIcon.gameObject.SetActive(false);
+					if (Icon != null)
+					{
+						Icon.sprite = IconUtils.GetLivingPlaceUpgradeIcon(Entity.GetModule<BuildingDataProvider>().Template.id.Value, _upgrade.Template.Stage - 1);
+					}
+					if (UpgradeIcon != null)
+					{
+						UpgradeIcon.gameObject.SetActive(false);
+					}
 				}
 
 				UpdateTime();
