@@ -310,11 +310,8 @@ namespace GalsaNia.Quatatia.Modules.Upgrades.Scripts
 					});
 			}
 
-			// With no required products the list keeps its previous data.
-			if (products.Count != 0)
-			{
-				_pagedListProvider.UpdateData (products, false);
-			}
+			// With no required products the list is cleared.
+			_pagedListProvider.UpdateData (products, false);
 
 			List<ProductUserCount> newProducts = new List<ProductUserCount> ();
 
@@ -329,9 +326,9 @@ namespace GalsaNia.Quatatia.Modules.Upgrades.Scripts
 				}
 			}
 
-			// This checks the required products list, not newProducts, so unlocked products are
-			// not updated for a stage without required goods.
-			if (products.Count != 0 && UnlockProdductConfig != null)
+			// Unlocked products are updated whenever the unlock list is configured, also when the
+			// stage has no required goods.
+			if (UnlockProdductConfig != null)
 			{
 				_unlockProductProvider.UpdateData (newProducts, false);
 			}
