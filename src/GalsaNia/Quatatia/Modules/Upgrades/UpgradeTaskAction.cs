@@ -61,8 +61,8 @@ namespace GalsaNia.Quatatia.Modules.Upgrades
             if (target == null)
             {
                 // Otherwise the first building whose template offers this id and that has never
-                // had it in its list. This throws if such a building has no UpgradeModule.
-                target = array.FirstOrDefault(e => e != null && e.GetModule<BuildingDataProvider>() != null && e.GetModule<BuildingDataProvider>().Template != null && e.GetModule<BuildingDataProvider>().Template.upgrades != null && e.GetModule<BuildingDataProvider>().Template.upgrades.Any(upgrade => upgrade.Id == _upgradeId) && !e.GetModule<UpgradeModule>().CurrentUpgrades.Any(u => string.Equals(u.UpgradeId, _upgradeId)));
+                // had it in its list. Buildings without an UpgradeModule are skipped.
+                target = array.FirstOrDefault(e => e != null && e.GetModule<BuildingDataProvider>() != null && e.GetModule<BuildingDataProvider>().Template != null && e.GetModule<BuildingDataProvider>().Template.upgrades != null && e.GetModule<BuildingDataProvider>().Template.upgrades.Any(upgrade => upgrade.Id == _upgradeId) && e.GetModule<UpgradeModule>() != null && !e.GetModule<UpgradeModule>().CurrentUpgrades.Any(u => string.Equals(u.UpgradeId, _upgradeId)));
             }
 
             //if something was found, publish opening message
