@@ -89,13 +89,13 @@ namespace GalsaNia.Quatatia.Modules.Upgrades
         }
 
         /// <summary>
-        /// Two nulls compare as unequal here, so null == null is false.
+        /// Two nulls compare as equal here; a null and a non-null compare as unequal.
         /// </summary>
         public static bool operator ==(UpgradeType a, UpgradeType b)
         {
             if ((object)a == null || (object)b == null)
             {
-                return false;
+                return (object)a == (object)b;
             }
             return a.Equals(b);
         }
