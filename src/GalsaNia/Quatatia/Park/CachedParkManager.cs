@@ -42,7 +42,7 @@ namespace GalsaNia.Quatatia.Park
                 // a checksum.
                 return true;
             }
-            return false;
+            return true;
         }
 
         protected override void getGamePrototypes_OnComplete(GetGamePrototypesResponse prototypesResponse)
