@@ -82,7 +82,7 @@ namespace GalsaNia.Quatatia.Park
                 var free = true;
                 foreach (var cell in supplier.Owner.Spatial.OccupiedCells)
                 {
-                    var entities = _entity.EntityManager.GetNonGroundEntitiesAt(cell, true);
+                    var entities = (_entity.EntityManager ?? supplier.Owner.EntityManager).GetNonGroundEntitiesAt(cell, true);
 
                     // A supplier is shown again only when no entity other than itself and this
                     // site stands on any of its cells.
@@ -344,7 +344,7 @@ namespace GalsaNia.Quatatia.Park
         }
 
         /// <summary>
-        /// Runs once. Shows each listed supplier whose owner still exists and none of whose cells
+        /// Runs once. On an explicit call, shows each listed supplier whose owner still exists and none of whose cells
         /// holds an entity of a blocking type, in any state.
         /// </summary>
         protected virtual void Dispose(bool explicitCall)
@@ -353,7 +353,7 @@ namespace GalsaNia.Quatatia.Park
 
             foreach (var supplier in _suppliersToHide)
             {
-                if (supplier.Owner != null && supplier.Owner.Spatial.OccupiedCells.Any(e => supplier.Owner.EntityManager.GetNonGroundEntitiesAtOfTypes(e, BlockingGameEntityTypes).Count() > 0) == false)
+                if (explicitCall && supplier.Owner != null && supplier.Owner.Spatial.OccupiedCells.Any(e => supplier.Owner.EntityManager.GetNonGroundEntitiesAtOfTypes(e, BlockingGameEntityTypes).Count() > 0) == false)
                     supplier.Show();
             }
             _disposed = true;
