@@ -165,9 +165,12 @@ namespace GalsaNia.Quatatia.Park
 			ServiceLocator.Instance.GetService<IExtensionManager>().SetPark(_current.ParkManager.ParkData);
 
 			// Subscribers get the old friend instance before it is disposed; it is null if no
-			// friend park was open, and the Dispose call then throws.
+			// friend park was open, and then nothing is disposed.
 			_messageBus.Publish(new ParkSwitchedMessage(oldFriend, _own, this, true));
-			oldFriend.Dispose();
+			if (oldFriend != null)
+			{
+				oldFriend.Dispose();
+			}
 
 			// Das Switchen zurück soll erst stattfinden, wenn der Wechsel abgeschlossen ist.
 			// Disposen ausserhalb des sackgassenartigen Codes.
@@ -208,11 +211,16 @@ namespace GalsaNia.Quatatia.Park
             _messageBus.Publish<FocusMessage>(new FocusMessage(GetFocusCell(), this));
 
             // Each visit creates a new friend instance; an earlier friend instance is replaced
-            // here without being disposed.
+            // here and disposed.
             Instance newFriend = CreateInstance(_messageBus, _factory, _parkService, _userManager, m.UserId);
 
+            Instance previousFriend = _friend;
             _friend = newFriend;
             _current = _friend;
+            if (previousFriend != null)
+            {
+                previousFriend.Dispose();
+            }
 
 			_messageBus.Publish<HideAllPinsMessage>(new HideAllPinsMessage(this));
             // _switching stays true until the friend park finishes initializing in this callback.
