@@ -88,8 +88,8 @@ namespace GalsaNia.Quatatia.Park.MaterialSupplier
                     if(reader.TokenType == JsonToken.PropertyName){
                         propName = val.ToString();
                     }
-                    // Each key is only read under its expected token type. For example, an integer
-                    // written for work_bonus is silently ignored.
+                    // Each key is only read under its expected token type. For example, work_bonus
+                    // is read whether it is written as an integer or a float.
                     if(reader.TokenType==JsonToken.Integer){
                         if(propName=="cell_x"){
                             result.cell_x = CastToInt(val);
@@ -100,6 +100,8 @@ namespace GalsaNia.Quatatia.Park.MaterialSupplier
                         }else if(propName=="move_price"){
                             result.move_price = CastToInt(val);
                             UnityEngine.Debug.Log("Move price set");
+                        }else if(propName=="work_bonus"){
+                            result.WorkBonus = CastToFloat(val);
                         }
                     }else if(reader.TokenType==JsonToken.Float){
                         if(propName=="scale"){
