@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace GalsaNia.Quatatia.Resource
 {
 	/// <summary>
-	/// Reuses inactive instances per prefab; an instance counts as free when inactive in the
-	/// hierarchy.
+	/// Reuses inactive instances per prefab; an instance counts as free when it is itself
+	/// inactive.
 	/// </summary>
 	public class GameObjectPool : IGameObjectPool
 	{
@@ -27,6 +27,10 @@ namespace GalsaNia.Quatatia.Resource
 		{
 			
 			GameObject instance = null;
+			if (prefab == null)
+			{
+				return null;
+			}
 			if (!_pool.ContainsKey(prefab))
 			{
 				_pool[prefab] = new List<GameObject>();
@@ -39,7 +43,7 @@ namespace GalsaNia.Quatatia.Resource
 			// Picks the first inactive instance, reactivating it before it is returned.
 			foreach (var each in _pool[prefab])
 			{
-				if (!each.activeInHierarchy)
+				if (!each.activeSelf)
 				{
 					instance = each; 
 					break;
