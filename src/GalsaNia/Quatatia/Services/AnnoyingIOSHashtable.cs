@@ -33,8 +33,9 @@ namespace GalsaNia.Quatatia.Services
             if (reader.TokenType != JsonToken.StartObject)
             {
                 var startDepth = reader.Depth;
+                var isContainer = reader.TokenType == JsonToken.StartArray || reader.TokenType == JsonToken.StartConstructor;
 
-                while (reader.Read() && reader.Depth == startDepth)
+                while (isContainer && reader.Read() && reader.Depth > startDepth)
                 {
                 }
 
