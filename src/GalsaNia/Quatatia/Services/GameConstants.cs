@@ -82,7 +82,7 @@ namespace GalsaNia.Quatatia.Services
                 else if (gameConstant is double)
                     value = (float) (double) gameConstant;
                 else if (gameConstant is string)
-                    value = float.Parse((string) gameConstant);
+                    value = float.Parse((string) gameConstant, System.Globalization.CultureInfo.InvariantCulture);
                 _gameConstants[key] = value;
             }
             IsInitializedSelf = true;
