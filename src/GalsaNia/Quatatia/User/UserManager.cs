@@ -83,7 +83,7 @@ namespace GalsaNia.Quatatia.User
             this._userService.getUser.OnError += onError;
 
             this._userService.changeUserName.OnComplete += changeUserName_OnComplete;
-            this._userService.changeUserName.OnError += onError;
+            this._userService.changeUserName.OnError += changeUserName_OnError;
 
             this._userService.loginWithSessionId.OnComplete += validateLogin_OnComplete;
             this._userService.loginWithSessionId.OnError += onError;
