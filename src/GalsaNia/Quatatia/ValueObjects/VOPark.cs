@@ -195,6 +195,10 @@ namespace GalsaNia.Quatatia.ValueObjects
 						}else if (key == "containers")
 						{
 							park.Containers = this.ParseObjectList<VOContainer>(reader);
+						}else if (key == "material_supplier_respawn_remainings" && reader.TokenType == JsonToken.StartObject)
+						{
+							var respawnObj = Newtonsoft.Json.Linq.JObject.Load (reader);
+							park.MaterialSupplierRespawnRemainings = RemoteServices.Converter.DeserializeObject<Dictionary<string, VOMaterialSupplierRespawnRemaining>> (respawnObj.ToString (Formatting.None));
 						}
 						// The loop ends at an EndObject seen when no key is pending, which is the
 						// park object's own closing brace.
