@@ -773,7 +773,7 @@
 
           float delta = localMousePos.y - ActiveChildrenList[0].anchoredPosition.y;
           if (Mathf.Abs(delta) > 0.01f) {
-            MoveChildren(new Vector2(delta, 0));
+            MoveChildren(new Vector2(0, delta));
           }
         }
       }
@@ -996,7 +996,7 @@
           if (target != null) {
             d = Vector2.Distance (target.position, center);
           }
-          if (d < dist && target.gameObject.activeSelf) {
+          if (target != null && d < dist && target.gameObject.activeSelf) {
             dist = d;
             closestChild = target;
           }
