@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Orders by world X descending, then Y ascending; equal positions never return 0, so the order is
-/// not symmetric for ties.
+/// Orders by world X descending, then Y ascending; equal positions return 0.
 /// </summary>
 public class GameEntityTransformPositionComparer : IComparer<GameEntityComponent>
 {
@@ -26,6 +25,6 @@ public class GameEntityTransformPositionComparer : IComparer<GameEntityComponent
             return ta.position.x > tb.position.x ? -1 : 1;
         }
 
-        return ta.position.y > tb.position.y ? 1 : -1;
+        return ta.position.y == tb.position.y ? 0 : (ta.position.y > tb.position.y ? 1 : -1);
     }
 }
