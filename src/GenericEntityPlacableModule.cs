@@ -32,12 +32,11 @@ internal class GenericEntityPlacableModule : IPlacableModule, ISpatialStateListe
 	}
 
 	/// <summary>
-	/// Runs the check again, but returns the lists filled by the last spatial change, not this
-	/// call's result.
+	/// Runs the check again and returns the lists filled by this call.
 	/// </summary>
 	public IEnumerable<Cell> GetInvalidCells(out IEnumerable<NotPlacableReason> reasons)
 	{
-		FindInvalidCells();
+		RenewInvalidCellsAndReasons();
 		reasons = _reasons;
 		return _invalidCells;
 	}
