@@ -49,9 +49,9 @@ public class PagerViewModel : MonoBehaviour {
         refresh();
         if (keepPage)
         {
-            // The restored selection is capped at PageItemCount, which is one past the last item
+            // The restored selection is capped at PageItemCount - 1, the last item
             // on the page.
-            SelectedIndex = stored < _data.PageItemCount ? stored : _data.PageItemCount;
+            SelectedIndex = stored < _data.PageItemCount ? stored : _data.PageItemCount - 1;
         }
     }
 
