@@ -227,11 +227,19 @@ internal class ParkRenderComponent : EntityRenderComponent, IVisualElementFactor
                 // still receive updates.
                 var visualStateComponents = prebuildInstance.GetComponentsInChildren<IVisualStateComponent>(true);
 
+                _visualStateComponents.RemoveAll(c => c is UnityEngine.Object && (UnityEngine.Object)c == null);
+
                 if (visualStateComponents != null && visualStateComponents.Length > 0)
                 {
-                    // Rebuilding the same element adds its components again, so those components
-                    // are then updated more than once per tick.
-                    _visualStateComponents.AddRange(visualStateComponents);
+                    // Rebuilding the same element skips components already collected, so each
+                    // component is updated once per tick.
+                    foreach (var visualStateComponent in visualStateComponents)
+                    {
+                        if (!_visualStateComponents.Contains(visualStateComponent))
+                        {
+                            _visualStateComponents.Add(visualStateComponent);
+                        }
+                    }
                 }
             }            
         }
