@@ -78,7 +78,10 @@ public class PopupManager : MonoBehaviour
 	private void OnLoadingScreenHidden(LoadingScreenHiddenMessage msg)
 	{
 		_loadingScreenVisible = false;
-		ShowNextFromQueue();
+		if (_activePopup == null)
+		{
+			ShowNextFromQueue();
+		}
 	}
 
 	private GameObject LoadPopup(string name)
