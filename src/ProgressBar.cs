@@ -161,7 +161,7 @@ public class ProgressBar : MonoBehaviour
 		}
 
         if (this.BoolInterpolateColor)
-            this.Foreground.color = Color.Lerp(Color.red, Color.green, this.Foreground.fillAmount);
+            this.Foreground.color = Color.Lerp(Color.red, Color.green, progress);
         else
             this.Foreground.color = Color;
 
