@@ -87,6 +87,7 @@ namespace Quatatia.Alvario.Ads
             if (PlayerPrefs.GetString("Alvario.VideoAdsActivated", "false") == "false")
             {
                 GameObject.Instantiate(Resources.Load<GameObject>("AlvarioVideoAdNotification/AlvarioVideoAdNotification"));
+                AlvarioVideoAdHandler.Instance.Activated -= ShowVideoAd;
                 AlvarioVideoAdHandler.Instance.Activated += ShowVideoAd;
             }
             else
