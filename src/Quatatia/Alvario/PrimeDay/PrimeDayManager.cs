@@ -92,6 +92,9 @@ namespace Quatatia.Alvario.PrimeDay
         public void OnNewEpochReached(NewEpochReachedMessage msg) {
             if (_templates == null) return;
 
+            bool anyMatched = false;
+            int missed = 0;
+
             // show new completed offers but do not propose the offer which belong to the next epoch
             foreach (var template in _templates) {
                 
@@ -108,6 +111,7 @@ namespace Quatatia.Alvario.PrimeDay
                         msg.EpochLevel <= r.MaxEvolevel);
                 
                 if(epochLevel != null) {
+                    anyMatched = true;
                     var preEpochLevel = template.EvolevelRewards.FirstOrDefault(r =>
                         (msg.EpochLevel-1) >= r.MinEvolevel &&
                         (msg.EpochLevel-1) <= r.MaxEvolevel);
@@ -119,8 +123,11 @@ namespace Quatatia.Alvario.PrimeDay
                         _bus.Publish(new ShowPrimeDayOfferButtonMessage(this, template, OnShowPrimeDayOffer));
                 }
                 else
-                    _bus.Publish(new DestroyButtonMessage(this, DestroyButtonMessage.Button.PrimeDayOfferButton));
+                    missed++;
             }
+
+            for (int i = 0; !anyMatched && i < missed; i++)
+                _bus.Publish(new DestroyButtonMessage(this, DestroyButtonMessage.Button.PrimeDayOfferButton));
         }
     }
 }
