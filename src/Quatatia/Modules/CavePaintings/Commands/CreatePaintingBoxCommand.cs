@@ -63,7 +63,7 @@ namespace Quatatia.Modules.CavePaintings.Commands
             {
                 totalIncludingDuplicates += part.Rarity;
             }
-            int randomValue = Random.Range(1, (totalIncludingDuplicates + 1) * 10) / 10;
+            int randomValue = Random.Range(1, totalIncludingDuplicates + 1);
             int seenSoFar = 0;
             foreach (VOPaintingPartTemplate part in allParts)
             {
