@@ -391,7 +391,7 @@ namespace Quatatia.Modules.CavePaintings
 			// use painting id from part
 			VOPainting painting = this.GetUserPainting((string)template.Id);
 
-			return !painting.PartsData.Any(p => p.PartId.Equals(partId) && p.AlreadyAdded);
+			return painting == null || !painting.PartsData.Any(p => p.PartId.Equals(partId) && p.AlreadyAdded);
 		}
 		#endregion
 
