@@ -137,8 +137,8 @@ namespace Quatatia.Modules.CavePaintings.UI {
             for(int i = 0; i < 3; i++) {
                 for(int j = 0; j < 3; j++) {
                     var painting = Parts.ElementAt(3 * i + j);
-                    // Reads painting.Data.AlreadyAdded, so every cell needs part data here.
-                    if(painting != null && painting.Data.AlreadyAdded) {
+                    // Cells without part data are skipped.
+                    if(painting != null && painting.Data != null && painting.Data.AlreadyAdded) {
                         SetNeighbourBorders(j, i);
                     }
                 }
@@ -162,7 +162,7 @@ namespace Quatatia.Modules.CavePaintings.UI {
                 painting.DeactivateBorder(2);
             }
 
-            painting = Parts.ElementAtOrDefault(3 * y + x + 1);
+            painting = x < 2 ? Parts.ElementAtOrDefault(3 * y + x + 1) : null;
             if(painting != null) {
                 painting.DeactivateBorder(3);
             }
@@ -172,9 +172,9 @@ namespace Quatatia.Modules.CavePaintings.UI {
                 painting.DeactivateBorder(0);
             }
 
-            // At x == 0 the index 3 * y - 1 lands on the previous row's last cell instead of being
-            // out of range; likewise 3 * y + x + 1 at x == 2 lands on the next row.
-            painting = Parts.ElementAtOrDefault(3 * y + x - 1);
+            // At x == 0 the index 3 * y - 1 would land on the previous row's last cell, and
+            // 3 * y + x + 1 at x == 2 on the next row, so both are skipped at the edges.
+            painting = x > 0 ? Parts.ElementAtOrDefault(3 * y + x - 1) : null;
             if(painting != null) {
                 painting.DeactivateBorder(1);
             }
@@ -185,7 +185,7 @@ namespace Quatatia.Modules.CavePaintings.UI {
         /// lookup happens after the rebuild.
         /// </summary>
         private void OnShowPartAddedEffect(ShowPartAddedEffectMessage msg) {
-            if(!Data.Id.Equals(msg.PaintingId)) {
+            if(Data == null || !Data.Id.Equals(msg.PaintingId)) {
                 return;
             }
 
