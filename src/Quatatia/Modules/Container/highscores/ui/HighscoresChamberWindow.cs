@@ -232,9 +232,9 @@ namespace Quatatia.Modules.Container.highscores.ui
 
                 _bus.Publish(new ShowPopupMessage(this, notificationConfig));
 
-                // This subscription is not registered for cleanup and is added again each time the
-                // popup is shown.
-                _bus.Subscribe<ValidatedCredentialsMessage>(OnCredentialsValidated);
+                // This subscription is registered for cleanup and released together with the
+                // window.
+                AddSubscribtionForCleanup(_bus.Subscribe<ValidatedCredentialsMessage>(OnCredentialsValidated));
 
                 return false;
             }
