@@ -68,6 +68,8 @@ namespace Quatatia.Modules.Container.ui
                 StopTimer();
                 return;
             }
+            StopTimer();
+            StartTimer(1f);
             IFactoryManager factoryManager = _serviceLocator.GetService<IFactoryManager>();
             
             Icon.sprite = VOConstructionPlan.GetIcon(factoryManager.GetPlanIdForTemplateId(Data.DecorationId), true);
