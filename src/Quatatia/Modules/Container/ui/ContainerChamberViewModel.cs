@@ -49,6 +49,8 @@ namespace Quatatia.Modules.Container.ui
 
             // Room name and preview icon are looked up from the chamber id, so both keys must
             // exist for every id.
+            GOTitleSign.SetActive(true);
+            GOLockedOverlay.SetActive(false);
             TxtRoomName.text = Loca.Get(Data.ChamberId + "_name");
             ImgRoomPreview.gameObject.SetActive(Data.IsUnlocked);
             if (Data.IsUnlocked)
