@@ -184,7 +184,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
                     continue;
                 
                 var userEpoch = ServiceLocator.Instance.GetService<IUserManager>().User.EvoLevel;
-                if (userEpoch < GetTemplate(t.TemplateId).MinEvolevel)
+                if (GetTemplate(t.TemplateId) == null || userEpoch < GetTemplate(t.TemplateId).MinEvolevel)
                     continue;
 
                 if (t.State == TimeChallengeState.STATE_COLLECTED)
