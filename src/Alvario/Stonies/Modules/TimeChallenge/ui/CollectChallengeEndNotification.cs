@@ -29,6 +29,7 @@ namespace  Alvario.Stonies.Modules.TimeChallenge.ui
 			if (data.ChallengeData.StageRewardGranted>0) {
 				TxtRewardDescription.text=Loca.Get("produce_challenge_reached_reward");
 				ImgRewardIcon.sprite=data.Template.RewardStages[data.ChallengeData.StageRewardGranted - 1].Rewards.First().IconSprite;
+				ImgRewardIcon.gameObject.SetActive(true);
 			}
             else
             {
