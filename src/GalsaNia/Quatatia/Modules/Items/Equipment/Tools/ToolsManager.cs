@@ -66,7 +66,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Equipment.Tools {
             {
                 VOToolTemplate vo = new VOToolTemplate ()
                     {
-                        WorkBonus = float.Parse( data[ "work_bonus" ].ToString() )
+                        WorkBonus = (float)data[ "work_bonus" ]
                     };
                 return vo;
             }
