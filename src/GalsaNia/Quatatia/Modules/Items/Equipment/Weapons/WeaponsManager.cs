@@ -27,11 +27,10 @@ namespace GalsaNia.Quatatia.Modules.Items.Equipment.Weapons
 			// Only templates carrying the Weapon category get weapon data.
 			if (ValidateCategories(template.Categories))
 			{
-				// A missing "range" key or non-numeric text throws here. Parsing uses the current
-				// culture's decimal separator.
+				// A missing "range" key or non-numeric text throws here.
 				return new VOWeaponTemplate()
 				{
-					Range = Double.Parse(data["range"].ToString()),
+					Range = (double)data["range"],
 				};
 			}
 			return null;
