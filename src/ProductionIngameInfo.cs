@@ -65,7 +65,7 @@ public class ProductionIngameInfo : ResourceIngameInfo
         // the slot reads below would throw.
         _productionSlot = this.Entity.GetModule<BuildingDataProvider>().Data.production_slots.FirstOrDefault();
 
-        // Reset before Refresh, because UpdateProducts can only clear it and never set it back.
+        // Reset before Refresh; UpdateProducts also resets it before recomputing.
         _buyAllowed = true;
 
         this.Refresh(true);
@@ -158,7 +158,7 @@ public class ProductionIngameInfo : ResourceIngameInfo
 
             // Buy is offered only for a planned but unstarted slot that still lacks resources.
             if (BuyButton != null)
-                BuyButton.gameObject.SetActive(!_productionSlot.Started && _productionSlot.Planned && _productionSlot.ProductConversion != null && !_productionSlot.HasAllResources);
+                BuyButton.gameObject.SetActive(!_productionSlot.Started && _productionSlot.Planned && _productionSlot.ProductConversion != null && !_productionSlot.HasAllResources && _buyAllowed);
 
         }
     }
@@ -186,6 +186,7 @@ public class ProductionIngameInfo : ResourceIngameInfo
     protected void UpdateProducts()
     {
         List<ProductUserCount> from = new List<ProductUserCount>();
+        _buyAllowed = true;
         // Inputs are listed only before start; a started slot shows an empty input list.
         if (_productionSlot.ProductConversion != null)
         {
