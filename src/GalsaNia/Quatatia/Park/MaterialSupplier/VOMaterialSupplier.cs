@@ -88,8 +88,8 @@ namespace GalsaNia.Quatatia.Park.MaterialSupplier
                     if(reader.TokenType == JsonToken.PropertyName){
                         propName = val.ToString();
                     }
-                    // Each key is only read under its expected token type. For example, work_bonus
-                    // is read whether it is written as an integer or a float.
+                    // Each key is only read under its expected token type. For example, work_bonus,
+                    // scale and rotation are read whether written as an integer or a float.
                     if(reader.TokenType==JsonToken.Integer){
                         if(propName=="cell_x"){
                             result.cell_x = CastToInt(val);
@@ -102,6 +102,10 @@ namespace GalsaNia.Quatatia.Park.MaterialSupplier
                             UnityEngine.Debug.Log("Move price set");
                         }else if(propName=="work_bonus"){
                             result.WorkBonus = CastToFloat(val);
+                        }else if(propName=="scale"){
+                            result.Scale = CastToFloat(val);
+                        }else if(propName=="rotation"){
+                            result.Rotation = CastToFloat(val);
                         }
                     }else if(reader.TokenType==JsonToken.Float){
                         if(propName=="scale"){
