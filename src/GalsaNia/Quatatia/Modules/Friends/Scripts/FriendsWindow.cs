@@ -133,7 +133,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
             var config = new NotificationConfig(typeof(SetAccountNotification), new NotificationButton[]{}, data);
 
             _bus.Publish(new ShowPopupMessage(this, config));
-            _bus.Subscribe<ValidatedCredentialsMessage>(OnCredentialsValidated);
+            AddSubscribtionForCleanup(_bus.Subscribe<ValidatedCredentialsMessage>(OnCredentialsValidated));
         }
 
         private void OnCloseSetAccountNot(SetAccountNotification setAccountNotification)
