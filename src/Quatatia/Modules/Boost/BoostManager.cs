@@ -20,7 +20,7 @@ namespace Quatatia.Modules.Boost
 			_bus.Subscribe<UserDataReceivedMessage> (OnUserDataReceived);
 
 			rewards.AddRewardHandler (RewardType.Boost, delegate(System.Collections.Generic.Dictionary<string, string> rewardParams) {
-				SetBoost ((WorkingPlaceType)rewardParams ["boost_type"], float.Parse (rewardParams ["factor"]));
+				SetBoost ((WorkingPlaceType)rewardParams ["boost_type"], float.Parse (rewardParams ["factor"], System.Globalization.CultureInfo.InvariantCulture));
 			});		
 		}
 
