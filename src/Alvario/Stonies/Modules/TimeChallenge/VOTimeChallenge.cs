@@ -49,7 +49,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
 	/// <summary>
 	/// Picks the concrete challenge class from the template type that template_id refers to. Only
 	/// produce and collect challenges get subclasses; every other type, including an empty one,
-	/// gets the plain class.
+	/// gets the plain class, as does an unknown template.
 	/// </summary>
 	public class VOTimeChallengeConverter : JsonCreationConverter<VOTimeChallenge>
 	{
@@ -59,7 +59,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
             // chosen class depends on it.
             VOTimeChallengeTemplate template = ServiceLocator.Instance.GetService<ITimeChallengeManager>()
 			                                                 .GetTemplate(jObject["template_id"].ToString());
-            if (string.IsNullOrEmpty(template.Type))
+            if (template == null || string.IsNullOrEmpty(template.Type))
             {
                 return new VOTimeChallenge();
             }
