@@ -17,6 +17,8 @@ namespace Quatatia.Tests.Game
             using (var game = new GameServices(withServer: true))
             {
                 Play.ForgetEarlierGames();
+                // An event whose template the server no longer has is left out; the events after it still load.
+                Play.Add(game.Server.State.User["time_challenges"], "{\"template_id\":\"tc_ended\",\"state\":0,\"time_left\":3600,\"user_notified\":true}");
                 Play.Add(game.Server.State.User["time_challenges"], "{\"template_id\":\"tc_gift\",\"state\":0,\"time_left\":3600,\"user_notified\":true}");
                 var users = game.Get<IUserManager>();
                 var challenges = game.Get<ITimeChallengeManager>();

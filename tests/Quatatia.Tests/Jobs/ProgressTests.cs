@@ -137,6 +137,8 @@ namespace Quatatia.Tests.Jobs
 
             Assert.Equal(new object[] { "focusChangedBackground", "focusChangedForeground" }, sent().Select(d => d["command_name"]));
             Assert.Equal(sent()[0]["timestamp"], sent()[1]["timestamp"]);
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            Assert.InRange(Convert.ToInt64(sent()[0]["timestamp"]), now - 60, now);
             _game.RunUntil(() => sent().Count == 0);
         }
 
