@@ -115,8 +115,9 @@ namespace Alvario.Stonies.Modules.TimeChallenge
 
                     var userEpoch = ServiceLocator.Instance.GetService<IUserManager>().User.EvoLevel;
 
-                    // GetTemplate returns null for an unknown id, and this line then throws.
-                    if (userEpoch < GetTemplate(timeChallenge.TemplateId).MinEvolevel)
+                    // Challenges without a known template are skipped.
+                    var template = GetTemplate(timeChallenge.TemplateId);
+                    if (template == null || userEpoch < template.MinEvolevel)
                         continue;
 
                     var challenge = CreateFromData(timeChallenge);
@@ -183,7 +184,7 @@ namespace Alvario.Stonies.Modules.TimeChallenge
                     continue;
                 
                 var userEpoch = ServiceLocator.Instance.GetService<IUserManager>().User.EvoLevel;
-                if (userEpoch < GetTemplate(t.TemplateId).MinEvolevel)
+                if (GetTemplate(t.TemplateId) == null || userEpoch < GetTemplate(t.TemplateId).MinEvolevel)
                     continue;
 
                 if (t.State == TimeChallengeState.STATE_COLLECTED)

@@ -133,7 +133,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
             var config = new NotificationConfig(typeof(SetAccountNotification), new NotificationButton[]{}, data);
 
             _bus.Publish(new ShowPopupMessage(this, config));
-            _bus.Subscribe<ValidatedCredentialsMessage>(OnCredentialsValidated);
+            AddSubscribtionForCleanup(_bus.Subscribe<ValidatedCredentialsMessage>(OnCredentialsValidated));
         }
 
         private void OnCloseSetAccountNot(SetAccountNotification setAccountNotification)
@@ -233,6 +233,10 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
             var cmd = new CompleteAllFriendJobsRequestCommand(_friends, _paymentManager.GetBuyOption("complete_all_friend_jobs"));
             cmd.ShowConfirmationPopup(Loca.Get("popup_help_all_friends_title"),Loca.Get("popup_help_all_friends_content"),(n)=>
             {
+                _refreshFriendsToken = _bus.Subscribe<FriendsChangedMessage>(OnFriendsChanged);
+
+                AddSubscribtionForCleanup(_refreshFriendsToken);
+
                 _paymentManager.ExecuteRequest(cmd);
 
                 _manager.RefreshFriends();
@@ -414,6 +418,10 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
 
         void OnInvitesReceived(FriendInvitesReceivedMessage msg)
         {
+            _refreshFriendsToken = _bus.Subscribe<FriendsChangedMessage>(OnFriendsChanged);
+
+            AddSubscribtionForCleanup(_refreshFriendsToken);
+
             _manager.RefreshFriends();
         }
 
