@@ -156,11 +156,11 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
 		}
 		else
 		{
-			_LleanUp();
+			_CleanUp();
 		}
 	}
 
-	private void _LleanUp()
+	private void _CleanUp()
 	{
 		_buttons = new List<NotificationButton>();
 		ButtonGroup.transform.DestroyChildren();
