@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Quatatia.Tests.Game
 {
-    // Job 46 at the start: a user whose data holds a running event (already told) starts with it; the user data's
+    // At the start, a user whose data holds a running event (already told) starts with it; the user data's
     // events are read with the templates, so the initializer takes the templates first.
     [Collection(StaticState.Name)]
     public class TimeChallengeTests

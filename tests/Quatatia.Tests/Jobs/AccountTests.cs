@@ -40,7 +40,7 @@ namespace Quatatia.Tests.Jobs
             return seen;
         }
 
-        // Job 1: with an earlier login by name and password stored, the developer console's scene (the player's
+        // With an earlier login by name and password stored, the developer console's scene (the player's
         // --console start) keeps the console and shows it; the player picks English and presses start, and the game,
         // started again, logs in with it as the server's user.
         [Fact]
@@ -79,7 +79,7 @@ namespace Quatatia.Tests.Jobs
             return (T)(Component)message.Buttons.First().Notification;
         }
 
-        // Job 2: the friends window asks a user without a validated name for one; a taken name is refused by the
+        // The friends window asks a user without a validated name for one; a taken name is refused by the
         // server's check, a free one is set as the account's login on submit.
         [Fact]
         public void TheFriendsWindowsFormChecksTheNameAndSetsTheAccount()
@@ -104,7 +104,7 @@ namespace Quatatia.Tests.Jobs
             _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(FriendsWindow), NavigateAction.Close));
         }
 
-        // Job 3: the settings window's user-name button opens the rename popup; its OK renames the user on the
+        // The settings window's user-name button opens the rename popup; its OK renames the user on the
         // server and in the game, and the stored login follows, so the next start logs in with the new name.
         [Fact]
         public void TheSettingsWindowRenamesTheUserAndTheStoredLogin()
@@ -129,7 +129,7 @@ namespace Quatatia.Tests.Jobs
             window.OnCloseClicked();
         }
 
-        // Job 4: the settings window's portal login and register buttons open their forms; with the portal refusing,
+        // The settings window's portal login and register buttons open their forms; with the portal refusing,
         // each ends in the game's connection-error popup, and no portal login is stored.
         [Fact]
         public void ThePortalLoginAndRegisterFormsEndInTheConnectionError()
@@ -152,7 +152,7 @@ namespace Quatatia.Tests.Jobs
             window.OnCloseClicked();
         }
 
-        // Job 5: the settings window: sound off mutes the game, the popup notifications switch lets mini quests
+        // The settings window: sound off mutes the game, the popup notifications switch lets mini quests
         // through, the avatar button takes the manifest's next avatar, all saved on the server; its e-mail button's
         // popup changes the account's e-mail there.
         [Fact]

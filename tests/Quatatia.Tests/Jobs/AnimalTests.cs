@@ -36,7 +36,7 @@ namespace Quatatia.Tests.Jobs
             return _game.Get<IInstanceManager>().Own.EntityManager.GetEntities().First(e => e.HasModule<T>());
         }
 
-        // Job 35: once the event building's sparkle shows its reward is due, the player taps the building: the
+        // Once the event building's sparkle shows its reward is due, the player taps the building: the
         // berries reach the warehouse in the game and on the server, which draws the next reward and charge time.
         [Fact]
         public void ADueEventBuildingRewardIsCollectedByATap()
@@ -64,7 +64,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(ownFruit + 2, _game.Get<IProductManager>().GetProductCount("product_fruit"));
         }
 
-        // Job 34: once the pet's sparkle shows its reward is due, the player taps it: the berries reach the warehouse
+        // Once the pet's sparkle shows its reward is due, the player taps it: the berries reach the warehouse
         // in the game and on the server; the next tap shows the pet's info.
         [Fact]
         public void APetsRewardIsCollectedThroughItsSparkleAndTheNextTapShowsItsInfo()
@@ -81,7 +81,7 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PetsIngameInfo>() != null);
         }
 
-        // Job 31: once the hungry animal's collect time has passed, its finish pin shows; the player taps it and the
+        // Once the hungry animal's collect time has passed, its finish pin shows; the player taps it and the
         // animal's products reach the warehouse in the game and on the server.
         [Fact]
         public void AnAnimalsProductsAreCollectedFromItsFinishPin()
@@ -101,7 +101,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Null(animal.Data.CompletionTime);
         }
 
-        // Job 30: once the wild animal's tame time has passed, the player taps its finish pin: it is tamed and the
+        // Once the wild animal's tame time has passed, the player taps its finish pin: it is tamed and the
         // enclosure assignment starts; the tap on the enclosure puts it in, in the game and on the server.
         [Fact]
         public void AWildAnimalIsTamedFromItsFinishPinAndPutInTheEnclosure()
@@ -120,7 +120,7 @@ namespace Quatatia.Tests.Jobs
             Assert.True(animal.Data.InEnclosure);
         }
 
-        // Job 32: the player taps the hunter (who carries a spear), then the wild deer: the hunter walks there and
+        // The player taps the hunter (who carries a spear), then the wild deer: the hunter walks there and
         // kills it, in the game and on the server. Tapped again, then the dead deer, the hunter loots it; the loot is
         // sped up for premium from the deer's in-game info and its finish pin brings the meat to the warehouse.
         [Fact]
@@ -159,9 +159,9 @@ namespace Quatatia.Tests.Jobs
             Assert.False(hunter.IsAssigned);
         }
 
-        // Job 33: the player taps the employee who carries hay (animal food), then the hungry mammoth in the
+        // The player taps the employee who carries hay (animal food), then the hungry mammoth in the
         // enclosure: the employee feeds it; sped up for premium, its finish pin brings the fur to the warehouse in the
-        // game and on the server, and the hay wears by the feeding's units (not by the time worked). Job 25: the hay,
+        // game and on the server, and the hay wears by the feeding's units (not by the time worked). The hay,
         // worn out by this feeding, is offered for repair; the player's yes and confirm make it whole for premium.
         [Fact]
         public void AHungryAnimalIsFedWithTheAnimalFoodAnEmployeeCarries()

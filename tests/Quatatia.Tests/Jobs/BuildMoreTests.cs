@@ -45,7 +45,7 @@ namespace Quatatia.Tests.Jobs
             get { return _game.Get<IInputManager>(); }
         }
 
-        // Job 8: a plan picked in the construction window is placed with the placement controls, its materials
+        // A plan picked in the construction window is placed with the placement controls, its materials
         // delivered and its work finished for premium from the site's in-game info; its finish pin then puts up
         // the building, in the park and on the server.
         [Fact]
@@ -79,7 +79,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(ownWood - 5, _game.Get<IProductManager>().GetProductCount("product_wood"));
         }
 
-        // Job 12: a due decoration shows its sparkle and is collected with a tap; tapped again, its in-game info
+        // A due decoration shows its sparkle and is collected with a tap; tapped again, its in-game info
         // speeds the next reward up for premium, in the game and on the server.
         [Fact]
         public void ADueDecorationIsCollectedAndItsNextRewardSpedUp()
@@ -104,7 +104,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(ownWood + 2, products.GetProductCount("product_wood"));
         }
 
-        // Job 12: the time-skip decoration's in-game info uses it; the player taps the house whose baby is on the
+        // The time-skip decoration's in-game info uses it; the player taps the house whose baby is on the
         // way, the wait is cut by the reward's factor and collectDecorationTimeSkipReward reaches the server.
         [Fact]
         public void ATimeSkipDecorationShortensABabyBirth()
@@ -123,7 +123,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(used + 1, deco.Data.times_used);
         }
 
-        // Job 10: the extension building, charged by a tap with the energy widget's lightning, opens its area from
+        // The extension building, charged by a tap with the energy widget's lightning, opens its area from
         // its in-game info: extendPark reaches the server, the area and its objects arrive in the game.
         [Fact]
         public void AChargedExtensionBuildingOpensItsArea()

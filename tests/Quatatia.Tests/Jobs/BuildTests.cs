@@ -43,7 +43,7 @@ namespace Quatatia.Tests.Jobs
             return _game.Server.State.Park[list].AsArray().Select(o => o.AsObject()).FirstOrDefault(o => (string)o["_id"] == id);
         }
 
-        // Job 9: a long press on a building starts moving it; dragged, flipped with the placement controls and
+        // A long press on a building starts moving it; dragged, flipped with the placement controls and
         // confirmed, it stands flipped on the new cells in the park and on the server.
         [Fact]
         public void ABuildingHeldDraggedFlippedAndConfirmedStandsThereOnTheServer()
@@ -65,7 +65,7 @@ namespace Quatatia.Tests.Jobs
             Assert.True((bool)ServerObject("buildings", "b_hut_1")["flipped"]);
         }
 
-        // Job 13: the warehouse's capacity at the start holds the standing storage building; removed with the
+        // The warehouse's capacity at the start holds the standing storage building; removed with the
         // placement controls' remove, it takes its space away in the game and on the server.
         [Fact]
         public void AStandingStorageBuildingRemovedTakesItsSpaceAway()
@@ -82,7 +82,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(before - 100, (int)serverWarehouse["max_space"]);
         }
 
-        // Job 11: the house's context menu opens the upgrade window; the upgrade picked there is planned, started
+        // The house's context menu opens the upgrade window; the upgrade picked there is planned, started
         // and sped up for premium from the house's in-game info, and its finish pin raises the house's stage, in
         // the game and on the server.
         [Fact]

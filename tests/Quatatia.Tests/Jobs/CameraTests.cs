@@ -17,7 +17,7 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 55: a focus on a cell (as a task's or the tutorial's focus asks) moves the camera rig so that the
+        // A focus on a cell (as a task's or the tutorial's focus asks) moves the camera rig so that the
         // middle of the view lies on that cell, once and again for a second cell.
         [Theory]
         [InlineData(82, 75), InlineData(60, 100)]

@@ -34,7 +34,7 @@ namespace Quatatia.Tests.Jobs
             return Object.FindObjectOfType<T>();
         }
 
-        // Job 39: the highscores chamber (which the start created on the server) shows the server's ranking: the
+        // The highscores chamber (which the start created on the server) shows the server's ranking: the
         // user with the server's name and evolevel, first; its back button returns to the cave's window.
         [Fact]
         public void TheHighscoresChamberShowsTheServersRanking()

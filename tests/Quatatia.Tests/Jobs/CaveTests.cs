@@ -38,7 +38,7 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 40: a boost reward (as paintings and events grant them) shortens the work at its kind
+        // A boost reward (as paintings and events grant them) shortens the work at its kind
         // of working place: a boost of 0.2 leaves 0.8 of the time to an employee sent to a supplier.
         [Fact]
         public void ABoostRewardSpeedsUpItsKindOfWorkingPlace()
@@ -64,7 +64,7 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => Employee(employee)["working_place_id"] == null);
         }
 
-        // Job 36: the cave's window lists the chamber the start created on the server; in the deco storage the
+        // The cave's window lists the chamber the start created on the server; in the deco storage the
         // player buys a slot for premium: the chamber has one more slot in the game and on the server.
         [Fact]
         public void TheCaveShowsItsChambersAndADecoSlotIsBought()
@@ -81,7 +81,7 @@ namespace Quatatia.Tests.Jobs
             _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(DecoStorageChamberWindow), NavigateAction.Close));
         }
 
-        // Job 37: the stored decoration's tile collects its due reward: the wood reaches the warehouse and the
+        // The stored decoration's tile collects its due reward: the wood reaches the warehouse and the
         // decoration's use counts, in the game and on the server; then the player deletes it from its popup. The
         // park's decoration of its kind goes into the cave from its in-game info and back from its tile's popup,
         // placed where it stood, in the game and on the server.
@@ -131,7 +131,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(cell, _game.Module<DecorationDataProvider>(d => d.Id == id).Owner.Spatial.Cell);
         }
 
-        // Job 38: in the paintings chamber the player buys a missing part of the painting for premium: the part is
+        // In the paintings chamber the player buys a missing part of the painting for premium: the part is
         // added in the window and on the server; a received box's part is recycled from its popup.
         [Fact]
         public void APaintingPartIsBoughtInThePaintingsChamber()

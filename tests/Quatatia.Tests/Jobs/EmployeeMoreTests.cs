@@ -24,7 +24,7 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 26: a tap on the idle repair workshop opens its window; the axe dragged onto its slot is planned with the
+        // A tap on the idle repair workshop opens its window; the axe dragged onto its slot is planned with the
         // window's start button, started from the workshop's in-game info, an idle employee sent there, and cancelled
         // from the info; the server keeps the slot's axe and plan, starts it, and drops the plan and frees the worker on the cancel.
         [Fact]

@@ -46,7 +46,7 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 22: when the park may take in an outsider, the next sim tick spawns one; the server stores it.
+        // When the park may take in an outsider, the next sim tick spawns one; the server stores it.
         [Fact]
         public void ANewEmployeeArrivesWhenTheParkMaySpawnOne()
         {
@@ -76,7 +76,7 @@ namespace Quatatia.Tests.Jobs
             Assert.NotNull(manager.GetEmployeeEntity(added));
         }
 
-        // Job 22: at the evo level's population limit no outsider comes, though the park may take one in.
+        // At the evo level's population limit no outsider comes, though the park may take one in.
         [Fact]
         public void NoNewEmployeeArrivesAtThePopulationLimit()
         {
@@ -103,7 +103,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(onServer, Employees().Count);
         }
 
-        // Job 23: the player taps an idle employee (its context menu starts the assignment mode) and then the tree,
+        // The player taps an idle employee (its context menu starts the assignment mode) and then the tree,
         // chooses the premium working option in the options menu and buys it; the employee walks to the tree and works
         // there, on the server too. A tap on the working employee opens the tree's info, whose cancel calls it back.
         // The HUD's employee window then lists the park's employees.
@@ -144,7 +144,7 @@ namespace Quatatia.Tests.Jobs
             window.OnCloseClicked();
         }
 
-        // Job 24: the player taps an employee with skill points and opens its skill popup from the context menu; one
+        // The player taps an employee with skill points and opens its skill popup from the context menu; one
         // improvement more than its points is refused; the confirm button sends the skill to the server.
         [Fact]
         public void ASkillPointIsSpentInTheSkillPopupOfATappedEmployee()
@@ -178,7 +178,7 @@ namespace Quatatia.Tests.Jobs
             }
         }
 
-        // Job 25: the player taps an employee; in its context menu's inventory the axe dragged from the warehouse
+        // The player taps an employee; in its context menu's inventory the axe dragged from the warehouse
         // onto the free slot goes into it, the spear dragged onto it takes its place and the slot dragged onto the
         // warehouse puts it back; the locked slot tapped is bought; in the game and on the server.
         [Fact]
@@ -260,7 +260,7 @@ namespace Quatatia.Tests.Jobs
             return ServerEmployee(employee)["inventory"]["Slots"].AsArray().First(s => (string)s["_id"] == id);
         }
 
-        // Job 28: a tap on the empty hut (through the input manager) says it is empty and its OK closes the popup;
+        // A tap on the empty hut (through the input manager) says it is empty and its OK closes the popup;
         // then the energy widget's love spell joins the two singles tapped into a couple living in the hut, in the
         // game and on the server; the couple's baby follows: named, shuffled, born for premium.
         [Fact]

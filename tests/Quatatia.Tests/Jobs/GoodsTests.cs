@@ -60,7 +60,7 @@ namespace Quatatia.Tests.Jobs
             return Products.GetWarehouse().Products.Single(p => p.ProductId == productId);
         }
 
-        // Job 15: in the energy mode the player taps a rock; its every quarry is harvested at once for energy, the
+        // In the energy mode the player taps a rock; its every quarry is harvested at once for energy, the
         // stone goes to the warehouse and the rock is empty. A decoration moved onto the other, full rock hides it
         // and swaps its quarries onto the empty one. An employee tapped and then that rock walks there; the rock's
         // in-game info speeds the work up for premium and its finish pin takes every quarry left. All in the game
@@ -148,7 +148,7 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => (int)_game.Server.State.Park["decoration"].AsArray().Single(d => (string)d["_id"] == "deco_1")["cell_x"] == to.X);
         }
 
-        // Job 16: from the warehouse widget the player throws away part of a stack (the count popup's ok) and buys
+        // From the warehouse widget the player throws away part of a stack (the count popup's ok) and buys
         // more space for premium; the server drops the products and raises its max_space, as the game does.
         [Fact]
         public void ProductsAreThrownAwayAndSpaceIsBoughtFromTheWarehouse()
@@ -171,7 +171,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(ownPremium - (premium - server.ProductCount(Premium)), Products.GetProductCount(Premium));
         }
 
-        // Job 19: fruit dragged from the warehouse onto the food bar feeds the population up to full (two fruits of
+        // Fruit dragged from the warehouse onto the food bar feeds the population up to full (two fruits of
         // food value 5 for a gap of 10), and a refill bought for premium from the bar's buy button fills the bar, a bigger bar
         // bought there raises the maximum and fills the bar to it, in the game and on the server.
         [Fact]
@@ -248,7 +248,7 @@ namespace Quatatia.Tests.Jobs
             drag.OnEndDrag(pointer);
         }
 
-        // Job 20: a refill bought for premium fills the energy bar; an energy potion dragged from the warehouse onto
+        // A refill bought for premium fills the energy bar; an energy potion dragged from the warehouse onto
         // the energy bar then adds its energy and is used up, in the game and on the server.
         [Fact]
         public void EnergyIsRefilledForPremiumAndRaisedByAPotion()
@@ -273,7 +273,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(potions - 1, Products.GetProductCount("product_potion_energy"));
         }
 
-        // Job 20: a time-skip potion, chosen in the warehouse (its potion mode) and put on a workshop whose
+        // A time-skip potion, chosen in the warehouse (its potion mode) and put on a workshop whose
         // production an employee works, shortens the production by its seconds and is used up: convertPotion
         // reaches the server.
         [Fact]

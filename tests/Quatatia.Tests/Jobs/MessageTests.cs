@@ -34,7 +34,7 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 50: a notification the server holds for the user (192, a payment arrived) is fetched as at each
+        // A notification the server holds for the user (192, a payment arrived) is fetched as at each
         // simulation tick and shown as its handler's popup; the next fetch lists it again, and it is not shown twice.
         [Fact]
         public void AServerNotificationIsFetchedAtTheTickAndShownOnce()
@@ -66,7 +66,7 @@ namespace Quatatia.Tests.Jobs
             }
         }
 
-        // Job 54: the rating popup shows; the player gives five stars and rates the game, and afterwards it is not
+        // The rating popup shows; the player gives five stars and rates the game, and afterwards it is not
         // asked again.
         [Fact]
         public void TheRatingPopupIsNotShownAgainOnceThePlayerRated()
@@ -85,7 +85,7 @@ namespace Quatatia.Tests.Jobs
             Assert.DoesNotContain(second, p => p.PopupType == typeof(RatingNotification));
         }
 
-        // Job 53: a tap on a tree shows the player help's bubble, which harvests a quarry once filled, in the game and
+        // A tap on a tree shows the player help's bubble, which harvests a quarry once filled, in the game and
         // on the server; in the opened warehouse a tap on a product's picture shows its tool tip.
         [Fact]
         public void PlayerHelpHarvestsATappedTreeAndAProductShowsItsToolTip()
@@ -107,7 +107,7 @@ namespace Quatatia.Tests.Jobs
             Assert.DoesNotContain(_game.Log.Skip(logged), l => l.StartsWith("[Exception]"));
         }
 
-        // Job 51: news the server holds for the user are fetched at the tick and open the newsletter the module
+        // News the server holds for the user are fetched at the tick and open the newsletter the module
         // asks for, a page for each news with its title and its picture from the content server; after a moment the
         // player pages on (the pager's right button's handler) to the second news with its picture and closes the
         // newsletter, and the server marks the news fetched.
@@ -133,7 +133,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Null(popup());
         }
 
-        // Job 62: the HUD's cross promotion button (the server's constants enable it) opens the promotion; when it
+        // The HUD's cross promotion button (the server's constants enable it) opens the promotion; when it
         // closes, the games the ad server promotes are fetched again and one of them is not installed yet.
         [Fact]
         public void TheCrossPromotionButtonOpensThePromotion()
@@ -149,7 +149,7 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => available);
         }
 
-        // Job 62: an advert the server holds for the user is fetched at the tick and opens as the cross promotion
+        // An advert the server holds for the user is fetched at the tick and opens as the cross promotion
         // popup with its background from the content server; the player closes it, and the server marks it fetched.
         [Fact]
         public void AServerAdvertOpensWithItsBackground()

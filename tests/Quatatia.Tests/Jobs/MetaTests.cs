@@ -32,7 +32,7 @@ namespace Quatatia.Tests.Jobs
             return _game.Get<IProductManager>().GetProductCount(productId);
         }
 
-        // Job 45: once the day's gift is due, the next simulation step brings it: the server grants it and
+        // Once the day's gift is due, the next simulation step brings it: the server grants it and
         // names it, the game shows the daily gifts popup and grants the same rewards in the warehouse.
         [Fact]
         public void TheDailyGiftArrivesWithTheSimulationStepAndIsGrantedOnBothSides()
@@ -51,7 +51,7 @@ namespace Quatatia.Tests.Jobs
             Assert.True((long)state.User["next_daily_gift"] > Quatatia.Server.GameState.Now);
         }
 
-        // Job 44: two equal reward pets wait as one pending-reward button; pressing it and confirming the popup, twice,
+        // Two equal reward pets wait as one pending-reward button; pressing it and confirming the popup, twice,
         // places both pets in the game and on the server, and the rewards leave the pending rewards on both sides.
         [Fact]
         public void PendingRewardPetsArePlacedFromTheirButton()
@@ -76,7 +76,7 @@ namespace Quatatia.Tests.Jobs
             Acts.CloseAllPopups(_game);
         }
 
-        // Job 44: a gift's reward under a running reward multiplier offers to multiply it; the player pays its
+        // A gift's reward under a running reward multiplier offers to multiply it; the player pays its
         // price in premium and the reward is granted once more (factor 2), in the game and on the server.
         [Fact]
         public void AMultipliedGiftRewardIsGrantedAgainForItsPrice()
@@ -96,7 +96,7 @@ namespace Quatatia.Tests.Jobs
             Acts.CloseAllPopups(_game);
         }
 
-        // Job 52: when the device pauses the game, the play reminders the player's settings allow are handed
+        // When the device pauses the game, the play reminders the player's settings allow are handed
         // to the device's notification module (the stand-in logs them): tomorrow at 20:00 for the 24h reminder.
         [Fact]
         public void PausingTheGameSchedulesTheEnabledPlayReminder()

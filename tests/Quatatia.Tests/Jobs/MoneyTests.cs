@@ -40,7 +40,7 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 56: the player opens the shop from the HUD, presses a shop item's (an energy refill's) buy button and
+        // The player opens the shop from the HUD, presses a shop item's (an energy refill's) buy button and
         // confirms; its price is taken from the premium balance and the energy is refilled, in the game and on the server.
         [Fact]
         public void AShopItemCostsItsPriceAndGrantsItsReward()
@@ -65,7 +65,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(energy.MaxEnergy, energy.Energy);
         }
 
-        // Job 57: the player opens the bank from the HUD and presses a coin package's buy button; the store has set
+        // The player opens the bank from the HUD and presses a coin package's buy button; the store has set
         // up with the packages of the payment config, billing declines the purchase, the game says so and nothing is
         // granted in the game or on the server.
         [Fact]
@@ -90,7 +90,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(ownPremium, _game.Get<IProductManager>().GetProductCount(Premium));
         }
 
-        // Job 58: the new user is offered the starter pack; its button shows the offer, whose buy button is a
+        // The new user is offered the starter pack; its button shows the offer, whose buy button is a
         // real-money purchase that billing declines, so the offer stays and nothing is granted.
         [Fact]
         public void TheStarterPackIsOfferedAndItsPurchaseIsNotPaid()
@@ -109,7 +109,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(premium, server.ProductCount(Premium));
         }
 
-        // Job 59: the server's prime day offer shows its button; the player opens the offer and buys it: its price
+        // The server's prime day offer shows its button; the player opens the offer and buys it: its price
         // is taken from the premium balance and its products are granted, in the game and on the server.
         [Fact]
         public void APrimeDayOfferIsBoughtWithPremiumAndGrantsItsProducts()
@@ -127,7 +127,7 @@ namespace Quatatia.Tests.Jobs
             Acts.CloseAllPopups(_game);
         }
 
-        // Job 59: an offer the server does not hold is refused by it: the premium on the server stays and the
+        // An offer the server does not hold is refused by it: the premium on the server stays and the
         // player sees the failure.
         [Fact]
         public void APrimeDayOfferTheServerDoesNotHoldIsRefused()
@@ -147,7 +147,7 @@ namespace Quatatia.Tests.Jobs
             Acts.CloseAllPopups(_game);
         }
 
-        // Job 60: a premium spend the balance does not cover is refused by the game before anything is sent; the
+        // A premium spend the balance does not cover is refused by the game before anything is sent; the
         // balance and the thing to buy stay as they are. The popup's "to bank" button opens the bank.
         [Fact]
         public void APremiumSpendAboveTheBalanceIsRefused()
@@ -168,7 +168,7 @@ namespace Quatatia.Tests.Jobs
             Acts.CloseAllPopups(_game);
         }
 
-        // Job 61: the player taps the HUD's video ad button and activates the videos in the notice that comes first (it goes); no
+        // The player taps the HUD's video ad button and activates the videos in the notice that comes first (it goes); no
         // ad is ever ready, so after its wait the game says so and grants no premium shards.
         [Fact]
         public void AVideoAdIsNotAvailableAndGrantsNothing()

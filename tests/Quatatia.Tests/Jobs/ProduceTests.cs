@@ -45,7 +45,7 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 14: from the window the workshop's tap opens, a production is planned, started, sped up for premium
+        // From the window the workshop's tap opens, a production is planned, started, sped up for premium
         // and collected; planned again, it is cancelled. The server takes the sources and the premium, gives the
         // goods and keeps the slot's plan until the collect and the cancel.
         [Fact]
@@ -79,7 +79,7 @@ namespace Quatatia.Tests.Jobs
             window.OnCloseClicked();
         }
 
-        // Job 17: the research window a tap on the idle lab opens starts a research from its tile (the wood is
+        // The research window a tap on the idle lab opens starts a research from its tile (the wood is
         // spent); the in-game info a tap then shows cancels it after the player's yes. Started again and worked by
         // an employee, it is sped up from the window that the construction plan it unlocks opens (its price is
         // zero by design, buyFinishResearch still goes), and the lab's finish pin finishes it.
@@ -147,7 +147,7 @@ namespace Quatatia.Tests.Jobs
             return UnityEngine.Object.FindObjectsOfType<Pin>().FirstOrDefault(p => p.PinType == PinTemplate.PIN_FINISH.PinType && p.GetComponentInParent<EntityInfoComponent>(true).Entity == entity);
         }
 
-        // Job 18: grass seed dragged from the field's menu onto the field is planted; its in-game info (a tap) speeds
+        // Grass seed dragged from the field's menu onto the field is planted; its in-game info (a tap) speeds
         // the growth up for premium and the finish pin harvests the hay; planted again, the info cancels it after the
         // player's yes. The server takes the seeds and the premium, gives the hay and keeps the field's seed until the
         // harvest and the cancel.
@@ -192,7 +192,7 @@ namespace Quatatia.Tests.Jobs
             GoodsTests.Drag(tile, ParkInputComponent.Instance, UnityEngine.Object.FindObjectsOfType<GameEntityComponent>().Single(c => c.GameEntity == field).gameObject);
         }
 
-        // Job 21: an employee sent to the lab prays, on the server too with the game's completion time; once the
+        // An employee sent to the lab prays, on the server too with the game's completion time; once the
         // prayer's hour has passed, the finish pin grants the pray_reward premium shards (finishPraying); sent again,
         // the in-game info a tap shows cancels the prayer after the player's yes (cancelPraying) and the employee
         // is free, in the game and on the server.

@@ -42,7 +42,7 @@ namespace Quatatia.Tests.Jobs
                 .Single(t => (string)t["story_task_id"] == id).AsObject();
         }
 
-        // Job 42: a quest of an epoch is done once its goal is met (two flints collected); the server
+        // A quest of an epoch is done once its goal is met (two flints collected); the server
         // records it and its reward arrives in the warehouse on both sides.
         [Fact]
         public void AStoryTaskIsDoneWhenItsGoalIsMetAndGrantsItsReward()
@@ -62,7 +62,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal(serverWood + 3, _game.Server.State.ProductCount("product_wood"));
         }
 
-        // Job 43: the epoch's last quest done (an amber collected) closes the epoch: the evo level rises and its
+        // The epoch's last quest done (an amber collected) closes the epoch: the evo level rises and its
         // objects unlock, in the game and on the server; its popup's "go to epoch view" opens the story task window.
         [Fact]
         public void ClosingAnEpochRaisesTheEvoLevelAndShowsTheEpochView()
@@ -83,7 +83,7 @@ namespace Quatatia.Tests.Jobs
             Acts.CloseAllPopups(_game);
         }
 
-        // Job 47: every minute of play the park's simulation step goes to the server, which keeps
+        // Every minute of play the park's simulation step goes to the server, which keeps
         // the time of the step, and its answer comes back to the managers.
         [Fact]
         public void EachMinuteTheParkSimulationStepReachesTheServer()
@@ -101,7 +101,7 @@ namespace Quatatia.Tests.Jobs
             Assert.True(long.Parse(state.Park["last_sim_update"].ToJsonString()) >= DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60);
         }
 
-        // Job 46: a gift event the server starts comes with the simulation step: the player is told with its popup,
+        // A gift event the server starts comes with the simulation step: the player is told with its popup,
         // its start reward arrives in the game and on the server, and the popup's OK collects the event there.
         [Fact]
         public void AGiftEventComesWithTheSimulationStepGrantsItsStartRewardAndIsCollected()
@@ -121,7 +121,7 @@ namespace Quatatia.Tests.Jobs
             Acts.CloseAllPopups(_game);
         }
 
-        // Job 47: when the game loses focus it stops its clock and tells the server when it went away; when it
+        // When the game loses focus it stops its clock and tells the server when it went away; when it
         // regains focus it runs on and tells the server again, with the time it went away.
         [Fact]
         public void LosingAndRegainingFocusTellsTheServerWhenTheGameWentAway()
@@ -142,7 +142,7 @@ namespace Quatatia.Tests.Jobs
             _game.RunUntil(() => sent().Count == 0);
         }
 
-        // Job 47: back after more than half an hour away, the game starts afresh: the loading screen shows, the user
+        // Back after more than half an hour away, the game starts afresh: the loading screen shows, the user
         // and the park come again from the server with what changed there meanwhile, and the player starts the game
         // with the loading screen's button as at the first start.
         [Fact]

@@ -28,7 +28,7 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 49: the player picks the friend in the friends window and visits; the friend's park loads with a task
+        // The player picks the friend in the friends window and visits; the friend's park loads with a task
         // on each of the friend's workers, the player taps one and buys the rest done with the HUD's finish button,
         // the popup's OK goes home and the server records the help, the price and the friend points.
         [Fact]
@@ -59,7 +59,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Same(instances.Own, instances.Current);
         }
 
-        // Job 48: in the friends window the player accepts the invitation a player sent and writes to the new friend;
+        // In the friends window the player accepts the invitation a player sent and writes to the new friend;
         // the friendship and the message are on the server and in the window.
         [Fact]
         public void AnInvitationIsAcceptedAndTheNewFriendGetsAMessage()
@@ -85,7 +85,7 @@ namespace Quatatia.Tests.Jobs
             Assert.Equal("Hello", (string)relation["Messages"][0]["Message"]);
         }
 
-        // Job 48: in the friends window the player declines an invitation with its slot's decline button and confirms;
+        // In the friends window the player declines an invitation with its slot's decline button and confirms;
         // the inviting player leaves the list, in the window and on the server.
         [Fact]
         public void AnInvitationIsDeclinedFromItsSlot()
@@ -106,7 +106,7 @@ namespace Quatatia.Tests.Jobs
             Assert.DoesNotContain(_game.Server.State.Data["friends"].AsArray(), f => (string)f["login"] == name);
         }
 
-        // Job 48: the player opens a closed friend slot of the friend list (as FriendsWindow does) and confirms;
+        // The player opens a closed friend slot of the friend list (as FriendsWindow does) and confirms;
         // the slot's buy option is paid from the premium balance and the user has one friend slot more, in the
         // game and on the server.
         [Fact]
@@ -128,7 +128,7 @@ namespace Quatatia.Tests.Jobs
             Assert.True(friends.HasFriendSlotsLeft);
         }
 
-        // Job 48: the player opens a free friend slot (as FriendsWindow does), types a name no player has and sends
+        // The player opens a free friend slot (as FriendsWindow does), types a name no player has and sends
         // the invite; the server answers with a state the game knows, shown as the unknown-user popup, and no friend
         // is added on the server.
         [Fact]

@@ -21,7 +21,7 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 6: a HUD button's click sound is not loaded at the start: its first click loads it from the content
+        // A HUD button's click sound is not loaded at the start: its first click loads it from the content
         // server and plays it on the game's default source, until the clip ends.
         [Fact]
         public void AHudClickLoadsItsSoundAndPlaysItToItsEnd()
@@ -36,7 +36,7 @@ namespace Quatatia.Tests.Jobs
             _game.Get<IMessageBus>().Publish(new Navigate(this, typeof(SettingsWindow), NavigateAction.Close));
         }
 
-        // Job 7: the player presses Esc; the game asks whether to quit, and its "no" button closes the question
+        // The player presses Esc; the game asks whether to quit, and its "no" button closes the question
         // (its close animation ends) while the game runs on. "Yes" quits the player (Application.Quit), which
         // the shared game must not.
         [Fact]

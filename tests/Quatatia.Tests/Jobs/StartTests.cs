@@ -19,7 +19,7 @@ namespace Quatatia.Tests.Jobs
             _game = game;
         }
 
-        // Job 1: a new user starts the game; the account and the park of the server's data arrive in the managers.
+        // A new user starts the game; the account and the park of the server's data arrive in the managers.
         [Fact]
         public void ANewUserStartsWithTheAccountAndParkOfTheServer()
         {

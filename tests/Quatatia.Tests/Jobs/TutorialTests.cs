@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Quatatia.Tests.Jobs
 {
-    // Job 41 at the start: a new user with the intro tutorial to do plays its step from the HUD button it names; the
+    // At the start, a new user with the intro tutorial to do plays its step from the HUD button it names; the
     // tutorial is finished and its reward granted, in the game and on the server.
     [Collection(StaticState.Name)]
     public class TutorialTests
