@@ -184,7 +184,8 @@ namespace Alvario.Stonies.Modules.TimeChallenge
                     continue;
                 
                 var userEpoch = ServiceLocator.Instance.GetService<IUserManager>().User.EvoLevel;
-                if (GetTemplate(t.TemplateId) == null || userEpoch < GetTemplate(t.TemplateId).MinEvolevel)
+                var template = GetTemplate(t.TemplateId);
+                if (template == null || userEpoch < template.MinEvolevel)
                     continue;
 
                 if (t.State == TimeChallengeState.STATE_COLLECTED)
