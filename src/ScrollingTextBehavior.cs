@@ -29,6 +29,8 @@ public class ScrollingTextBehavior : MoveToGameObject
     private static ILocalization _localization;
 
     public UnityEngine.UI.Image Icon;
+    // Set to 0 by ScrollingTextManager while texts are hidden; the fade below is scaled by it.
+    public float Alpha = 1f;
     
     /// <summary>
     /// Must run after Awake; State must be set, since Update reads it every frame.
@@ -105,8 +107,8 @@ public class ScrollingTextBehavior : MoveToGameObject
         var t = ((Time.time - _startTime)/_fadeTime);
         var progress = Math.Max(0, t*MNonFading + CNonFading);
         // The sine easing applies to both text and icon fade.
-        _label.color = Color.Lerp(_color, _targetColor, (float) Math.Sin(progress*Math.PI/2));
-        Icon.color = Color.Lerp(Color.white, _invisibleColor, (float)Math.Sin(progress * Math.PI / 2));
+        _label.color = Color.Lerp(_color, _targetColor, (float) Math.Sin(progress*Math.PI/2)) * Alpha;
+        Icon.color = Color.Lerp(Color.white, _invisibleColor, (float)Math.Sin(progress * Math.PI / 2)) * Alpha;
 
         // Scroll uses the unremapped t, so movement starts at once while the fade waits.
         _scrollOffset = (float) (_scrollingDistance*Math.Sin(t*Math.PI/2));

@@ -95,9 +95,10 @@ public class ScrollingTextManager : MonoBehaviour
         textInstance.transform.SetParent(this.transform, false);
         textInstance.GetComponent<ScrollingTextBehavior>().Init(obj, RootCanvasRect);
         
-        // New texts spawned while hidden get zero alpha; Update will then set their colour again.
+        // New texts spawned while hidden get zero alpha, which their Update keeps.
         if (_hideSpawnedTexts)
         {
+            textInstance.GetComponent<ScrollingTextBehavior>().Alpha = 0f;
             var originalcolor = textInstance.GetComponent<UnityEngine.UI.Text>().color;
             textInstance.GetComponent<UnityEngine.UI.Text>().color = new Color(originalcolor.r, originalcolor.g, originalcolor.b, 0f);
         }
@@ -108,6 +109,7 @@ public class ScrollingTextManager : MonoBehaviour
         var scrollingTextBehaviors = GetComponentsInChildren<ScrollingTextBehavior>();
         foreach (var each in scrollingTextBehaviors)
         {
+            each.Alpha = alpha;
             var eachText = each.GetComponent<UnityEngine.UI.Text>();
             var color = eachText.color;
             eachText.color = new Color(color.r, color.g, color.b, alpha);

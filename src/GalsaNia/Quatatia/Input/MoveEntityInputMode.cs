@@ -55,7 +55,7 @@ namespace GalsaNia.Quatatia.Input
 			// back to Usable.
 			_entity.CurrentState = GameEntityState.Selected;
 			_bus = ServiceLocator.Instance.GetService<GalsaNia.Core.Messages.IMessageBus>();
-			// This subscription token is not released anywhere in this class.
+			// Released in CleanUp, after commit or cancel.
 			_token = _bus.Subscribe<MoveArrowClickedMessage>(OnMoveArrowClicked);
 		}
 
@@ -188,6 +188,7 @@ namespace GalsaNia.Quatatia.Input
 		protected override void CleanUp()
 		{
 			_started = false;
+			_bus.Unsubscribe(_token);
 			ClearInValidCells();
 			ClearArrows();
 		}

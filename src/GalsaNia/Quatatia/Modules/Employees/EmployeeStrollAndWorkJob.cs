@@ -181,14 +181,11 @@ namespace GalsaNia.Quatatia.Modules.Employees
         private void OnJobReached(MotionActionResult result)
         {
             Debug.Log("[Uptest] Job Reached");
-            if (result == MotionActionResult.Success)
-            {
-                _workingSpotReached = true;
-                _workTime = 0;
-            }
+            // The employee counts as arrived, and is snapped to the target position and rotation,
+            // whether or not the move succeeded.
+            _workingSpotReached = true;
+            _workTime = 0;
 
-            // Snapping to the target position and rotation happens whether or not the move
-            // succeeded.
             _animator.ForceTargetPosition();
             _animator.ForceTargetRotation();
         }

@@ -123,7 +123,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
 
             if (data["identifier"] == "attach_working_tool")
             {
-                _attachement.Detach((string)_equipment.Id);
+                _attachement.Attach((string)_equipment.Id);
                 _equipment = null;
             }
             else if (data["identifier"] == "detach_working_tool")

@@ -24,12 +24,12 @@ namespace GalsaNia.Quatatia.Modules.Items.Special
             manager.RegisterProductInfoHandler(this);
         }
 
-        protected override void InitializeSelf()
+        protected override void DeInitializeSelf()
         {
 
         }
 
-        protected override void DeInitializeSelf()
+        protected override void InitializeSelf()
         {
             AddSubscribtionForCleanup(_bus.Subscribe<EquipmentEquippedMessage>(OnEquipmentEquipped));
             AddSubscribtionForCleanup(_bus.Subscribe<EquipmentUnEquippedMessage>(OnEquipmentUnEquipped));
@@ -63,7 +63,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Special
 
         /// <summary>
         /// An INVENTORY special locks the slot just before the first locked slot, which is the last
-        /// unlocked slot in front of it.
+        /// unlocked slot in front of it, or the last slot when none is locked.
         /// </summary>
         public void OnEquipmentUnEquipped(EquipmentUnEquippedMessage msg)
         {
@@ -77,14 +77,14 @@ namespace GalsaNia.Quatatia.Modules.Items.Special
                     {
                         if (slot.Locked)
                         {
-                            LockInventorySlotCommand unlockslotCommand = new LockInventorySlotCommand(slotBefore, msg.Employee.Inventory);
-                            unlockslotCommand.Execute();
                             break;
                         }
                         // Tracks the previous slot, so the slot locked is the one right before the
                         // first locked slot.
                         slotBefore = slot;
                     }
+                    LockInventorySlotCommand unlockslotCommand = new LockInventorySlotCommand(slotBefore, msg.Employee.Inventory);
+                    unlockslotCommand.Execute();
                 }
             }
         }

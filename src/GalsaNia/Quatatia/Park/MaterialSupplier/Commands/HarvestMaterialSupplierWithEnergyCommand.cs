@@ -78,11 +78,11 @@ namespace GalsaNia.Quatatia.Park.MaterialSupplier.Commands
             var effect = new ParticleVisualEffect(objectPosition, Vector3.zero, "ManaStrikeEffect");
             _messageBus.Publish(new EffectMessage(this, effect));
 
-            // QuarriesLeft is reset only after the one-second effect, so ActionDone may still read
-            // a non-zero count when it runs first.
+            // QuarriesLeft is reset before the one-second effect, so ActionDone, which may run
+            // first, reads the emptied site.
+            _dataProvider.QuarriesLeft = 0;
             yield return new WaitForSeconds(1f);
 
-            _dataProvider.QuarriesLeft = 0;
             _dataProvider.Data.CompletionTime = null;
             ShowHarvestedText();
             // Clearing this flag allows energy use and player help to be offered again.

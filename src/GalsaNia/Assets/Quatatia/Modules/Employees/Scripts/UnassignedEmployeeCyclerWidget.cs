@@ -61,17 +61,17 @@ namespace GalsaNia.Assets.Quatatia.Modules.Employees.Scripts {
             _soundManager = _serviceLocator.GetService<ISoundManager>();
             _input = _serviceLocator.GetService<IInputManager>();
 
-            _bus.Subscribe<UnassignEmployeeMessage>(OnUnassignEmployee);
-            _bus.Subscribe<AssignEmployeeMessage>(OnAssignEmployee);
-            _bus.Subscribe<EmployeesChangedMessage>(OnEmployeeChanged);
-            _bus.Subscribe<EmployeeGoesToWorkMessage>(OnEmployeeGoesToWork);
-            _bus.Subscribe<CanceledEmployeeGoesToWorkMessage>(OnCanceledEmployeeGoesToWork);
-            _bus.Subscribe<EmployeeSelectedMessage>(OnEmployeeSelected);
-            _bus.Subscribe<EmployeeDeselectedMessage>(OnEmployeeDeselected);
+            AddSubscribtionForCleanup(_bus.Subscribe<UnassignEmployeeMessage>(OnUnassignEmployee));
+            AddSubscribtionForCleanup(_bus.Subscribe<AssignEmployeeMessage>(OnAssignEmployee));
+            AddSubscribtionForCleanup(_bus.Subscribe<EmployeesChangedMessage>(OnEmployeeChanged));
+            AddSubscribtionForCleanup(_bus.Subscribe<EmployeeGoesToWorkMessage>(OnEmployeeGoesToWork));
+            AddSubscribtionForCleanup(_bus.Subscribe<CanceledEmployeeGoesToWorkMessage>(OnCanceledEmployeeGoesToWork));
+            AddSubscribtionForCleanup(_bus.Subscribe<EmployeeSelectedMessage>(OnEmployeeSelected));
+            AddSubscribtionForCleanup(_bus.Subscribe<EmployeeDeselectedMessage>(OnEmployeeDeselected));
             // The list is rebuilt every game tick as well as on each employee event, so age and
             // needs are rechecked.
-            _bus.Subscribe<GameTickMessage>(OnGameTick);
-            _bus.Subscribe<MissingWorkerMessage>(OnMissingWorkerPinClicked);
+            AddSubscribtionForCleanup(_bus.Subscribe<GameTickMessage>(OnGameTick));
+            AddSubscribtionForCleanup(_bus.Subscribe<MissingWorkerMessage>(OnMissingWorkerPinClicked));
         }
 
         private void OnEmployeeSelected(EmployeeSelectedMessage employeeSelectedMessage) {
