@@ -47,8 +47,8 @@ namespace GalsaNia.Quatatia.Modules.Employees
             _employee = employee;
             _equipmentManager = equipmentManager;
             // This subscribes to every entity move in the game, not just this employee's.
-            // OnEntityMoved filters for the moves that matter. Dispose releases it.
-            _entityMovedToken = _messageBus.Subscribe<EntityMovedMessage>(OnEntityMoved);
+            // OnEntityMoved filters for the moves that matter.
+            _messageBus.Subscribe<EntityMovedMessage>(OnEntityMoved);
         }
 
         public GatheringPlaceModule CurrentGatheringPlace { get; set; }
@@ -517,8 +517,6 @@ namespace GalsaNia.Quatatia.Modules.Employees
         [NonSerialized]
         private bool _disposed;
 
-        private MessageSubscriptionToken _entityMovedToken;
-
         ~EmployeeDataProvider()
         {
             Dispose(false);
@@ -538,7 +536,6 @@ namespace GalsaNia.Quatatia.Modules.Employees
                 return;
             }
 
-            _messageBus.Unsubscribe(_entityMovedToken);
             _disposed = true;
         }
 
